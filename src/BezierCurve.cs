@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class BezierCurve : MonoBehaviour {
+	
+	/// <summary>
+	/// Only the first four entries are used, so at least four are required.
+	/// </summary>
+	public Vector3[] points;
+	
+	public void Reset () {
+		points = new Vector3[] {
+			new Vector3(1f, 0f, 0f),
+			new Vector3(2f, 0f, 0f),
+			new Vector3(3f, 0f, 0f),
+			new Vector3(4f, 0f, 0f)	
+		};
+	}
+	
+	public Vector3 GetPoint (float t) {
+		return transform.TransformPoint (Bezier.GetPoint (points[0], points[1], points[2], points[3], t));
+	}
+	
+	public Vector3 GetVelocity (float t) {
+		// Subtracting position keeps rotation and scale but drops translation. The default points
+		// give (3,0,0) locally at every t.
+		return transform.TransformPoint(Bezier.GetFirstDerivative (points[0], points[1], points[2], points[3], t)) -
+			transform.position;
+	}
+	
+	public Vector3 GetDirection (float t) {
+		return GetVelocity (t).normalized;
+	}
+}

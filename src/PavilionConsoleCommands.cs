@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class PavilionConsoleCommands : MonoBehaviour {
+
+	private ConsoleCommandsRepository console;
+
+	// Use this for initialization
+	void Start () {
+		console = ConsoleCommandsRepository.Instance;
+	}
+
+	/// <summary>
+	/// Assumes at least one argument; an empty call throws on args[0].
+	/// </summary>
+	public string startLevel(params string[] args) {
+		return "Started level " + args[0];
+	}
+
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class RepinLight : MonoBehaviour {
+    Light light;
+
+    public int max_tile_count;
+    public float run_time;
+
+    void Start() {
+        light = GetComponent<Light>();
+        light.intensity = 0f;
+
+        max_tile_count = 6;
+        // With six tiles this is 6 * 0.35 * RESOLUTION_FIX + 1 seconds, using the same per-tile
+        // duration as the mirror's moves.
+        run_time = (max_tile_count * (0.35f*TileData.RESOLUTION_FIX)) + 1f;
+    }
+
+    public void restart() {
+        light.spotAngle = run_time;
+    }
+
+    public void stop() {
+        light.intensity = 0f;
+        Repin.inst.scared = false;
+    }
+
+    void Update() {
+
+    }
+}
