@@ -25,7 +25,7 @@ public class AbilityManager
 		return abilities[a_ability];
 	}
 
-	public void setAbility(string a_ability, bool a_value)
+	public void setAbility(string a_ability, bool a_value = true)
 	{
 		if (!abilities.ContainsKey(a_ability))
 		{

@@ -2228,7 +2228,7 @@ public class Block : MonoBehaviour
 
     return false;
   }
-  public bool hasIlluminatedTile(Tile a_tile)
+  public bool hasIlluminatedTile(Tile a_tile = null)
   {
     // A null tile asks whether this block lights any tile at all.
     if (a_tile == null)

@@ -831,3 +831,6 @@ public class Cursor : MonoBehaviour
         }
     }
 }
+
+// namespace named by the using above; nothing from it is used yet
+namespace PavilionExtensions { }

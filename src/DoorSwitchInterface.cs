@@ -31,7 +31,7 @@ public class DoorSwitchInterface
 		return null;
 	}
 
-	public void activate(Tile a_trigger, string a_exclusive_name = "")
+	public void activate(Tile a_trigger = null, string a_exclusive_name = "")
 	{
 		Switch s = switchFromTrigger(a_trigger);
 		if (s != null)

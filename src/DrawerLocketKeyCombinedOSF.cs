@@ -163,7 +163,7 @@ public class DrawerLocketKeyCombinedOSF : OnScreenFeedback {
 	public override void end()
 	{
 		LevelManager.instance.cameraLocked = false;
-		DestroyImmediate (key_go);
+		Object.DestroyImmediate (key_go);
 		isPlaying = false;
 		base.end ();
 	}

@@ -93,8 +93,8 @@ public class DrawerLocketKeyOSF : OnScreenFeedback {
 		// saves before its fade.
 		Save.setItem ("drawerLocketKey", 1);
 		LevelManager.instance.cameraLocked = false;
-		DestroyImmediate (key_go);
-		DestroyImmediate (shadow_go);
+		Object.DestroyImmediate (key_go);
+		Object.DestroyImmediate (shadow_go);
 		isPlaying = false;
 		base.end ();
 	}

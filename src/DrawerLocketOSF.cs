@@ -118,9 +118,9 @@ public class DrawerLocketOSF : OnScreenFeedback {
 	public void end()
 	{
 		LevelManager.instance.cameraLocked = false;
-		DestroyImmediate (drawer_go);
-		DestroyImmediate (key_go);
-		DestroyImmediate (shadow_go);
+		Object.DestroyImmediate (drawer_go);
+		Object.DestroyImmediate (key_go);
+		Object.DestroyImmediate (shadow_go);
 		isPlaying = false;
 		base.end ();
 	}

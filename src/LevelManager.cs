@@ -42,7 +42,7 @@ public class LevelManager : MonoBehaviour
         }
     }
 
-    public static Color spriteColor(tk2dBaseSprite a_sprite, bool a_transparent)
+    public static Color spriteColor(tk2dBaseSprite a_sprite, bool a_transparent = false)
     {
         if(a_transparent)
         {
@@ -71,7 +71,6 @@ public class LevelManager : MonoBehaviour
     }
 
     private bool m_cam_lock = true;
-    [HideInInspector]
     public bool cameraLocked
     {
         get { return m_cam_lock; }
@@ -229,6 +228,8 @@ public class LevelManager : MonoBehaviour
 
     [HideInInspector]
     public int input_mode = 1;
+    // values of input_mode, the same as PavilionInput.InputMode
+    public static class EInputModes { public const int KEYBOARD = 0, TOUCH = PavilionInput.InputMode.touch_mode; }
     [HideInInspector]
     public MirrorManager mirror_manager = new MirrorManager();
 
@@ -1192,7 +1193,7 @@ public class LevelManager : MonoBehaviour
         MasterAudio.StopAllOfSound(a_sound);
     }
 
-    public void fadeOutAllOfSound(string a_sounds, float a_time, bool a_stop = true)
+    public void fadeOutAllOfSound(string a_sounds, float a_time = 1f, bool a_stop = true)
     {
         if(audioManager == null)
         {
@@ -1201,7 +1202,7 @@ public class LevelManager : MonoBehaviour
         FadeSoundGroupToVolume(a_sounds, 0.0f, a_time, a_stop);
     }
 
-    public void FadeSoundGroupToVolume(string a_sounds, float a_volume, float a_time, bool a_stop, bool a_change_level = false)
+    public void FadeSoundGroupToVolume(string a_sounds, float a_volume, float a_time, bool a_stop = false, bool a_change_level = false)
     {
         if(audioManager == null)
         {
@@ -2957,7 +2958,7 @@ public class LevelManager : MonoBehaviour
         return null;
     }
 
-    public void disableAllBlocks(bool a_inactive, bool a_visible)
+    public void disableAllBlocks(bool a_inactive, bool a_visible = false)
     {
         GameObject[] gos = GameObject.FindGameObjectsWithTag("Block");
         for (int i = 0; i < gos.Length; ++i)

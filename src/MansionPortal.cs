@@ -9,6 +9,8 @@ public class MansionPortal : MonoBehaviour {
 	public tk2dSprite left_glow;
 	public tk2dSprite right_glow;
 	public int gateState;
+	// gateState counts visits down from 3 to 1; 1 is the full darkness
+	public enum gateStates { darkness = 1 }
 
 	public List<GameObject> smokes = new List<GameObject>();
 	private PortalGate portal_gate;

@@ -93,7 +93,7 @@ public class MenuManager : MonoBehaviour
 			isEyetracking = true;
 		}
 
-		Cursor.visible = true;
+		UnityEngine.Cursor.visible = true;
 
 		audioManager = GameObject.FindGameObjectWithTag("AudioManager");
 		
@@ -192,7 +192,7 @@ public class MenuManager : MonoBehaviour
 	void Update ()
 	{
 		// Hides the cursor every frame, overriding the visible setting made in Start.
-		Cursor.visible = false;
+		UnityEngine.Cursor.visible = false;
 		
 		if(async_loader != null)
 		{

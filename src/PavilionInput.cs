@@ -11,6 +11,12 @@ public static class PavilionInput
 		// input mode used to pick the default bindings
 		public static int input_mode = 1;
 
+		// values of input_mode (Save key "input_mode"): 0 keyboard, 1 gamepad, 2 touch, 3 eye tracker
+		public static class InputMode { public const int Gamepad = 1, touch_mode = 2, eyetracker_mode = 3; }
+		public static class INPUT_MODE { public const int GAMEPAD = InputMode.Gamepad; }
+		// the main menu creates the bindings in gamepad mode so both gamepad and keyboard work there
+		public static class CONTROL_LOC { public const int MENU = InputMode.Gamepad; }
+
 		public static bool has_input = false;
 
 		public static InControl.TouchManager touch_manager;

@@ -55,7 +55,7 @@ public abstract class RepinPathBase {
 
     public abstract void setState(RepinWalk.RepinState a_state);
     public abstract RepinWalk.RepinState getState();
-    public abstract void setIdle(Tile a_current_tile, Tile a_last_tile, bool a_scared = false);
+    public abstract void setIdle(Tile a_current_tile = null, Tile a_last_tile = null, bool a_scared = false);
     public abstract void transportToTile(Tile a_to_tile);
     public abstract void update();
     public abstract void fallToTile(Tile a_tile, Tile a_from_tile, string a_force_direction = "", string a_animation_override = "", bool a_fall_direct = false);
@@ -66,7 +66,7 @@ public abstract class RepinPathBase {
     public abstract void endTraverse(Tile a_tile);
     public abstract void traverse(bool a_restart);
     public abstract void pause(float a_time = -2.0f, bool a_traverse = true);
-    public abstract bool handleBasic(bool a_directh_path, bool a_linked_target_direct = true);
+    public abstract bool handleBasic(bool a_directh_path = true, bool a_linked_target_direct = true);
     public abstract bool handleOnDark();
     public abstract void handleChangeOnTraverse();
     public abstract bool handleOnInvestigate();

@@ -231,9 +231,9 @@ public class RijndaelSimple
 		byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 		
 		// Start decrypting.
-		int decryptedByteCount = cryptoStream.Read(plainTextBytes, 
-												0, 
-												plainTextBytes.Length);
+		int decryptedByteCount = cryptoStream.ReadAtLeast(plainTextBytes, 
+												plainTextBytes.Length, 
+												false);
 		
 		// Close both streams.
 		memoryStream.Close();

@@ -8,7 +8,7 @@ public tk2dSprite black;
 	// Use this for initialization
 	void Start ()
 	{
-		Cursor.visible = false;
+		UnityEngine.Cursor.visible = false;
 
 
 	GameObject listener = GameObject.FindGameObjectWithTag ("AudioListener");

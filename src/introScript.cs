@@ -40,7 +40,7 @@ public class introScript : MonoBehaviour
 
     void Start()
     {
-        Cursor.visible = false;
+        UnityEngine.Cursor.visible = false;
 
         // Clears every stored preference before the debug and door keys are written, so values
         // left over from a previous run never carry into this one.

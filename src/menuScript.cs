@@ -68,7 +68,7 @@ public class menuScript : MonoBehaviour {
 		menuScript.startedThroughMenu = true;
 
 
-		Cursor.visible = false;
+		UnityEngine.Cursor.visible = false;
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		// Mouse mode always skips the controller intro.

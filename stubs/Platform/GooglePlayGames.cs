@@ -1,0 +1,93 @@
+// Stand-in for the Google Play Games plug-in for Unity (PlayGamesPlatform, PlayGamesClientConfiguration,
+// IEventsClient; sign-in service, not rebuilt): there is no client here. Activation and configuration
+// are kept; an incremented event is logged.
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.Events;
+using UnityEngine.Hosting;
+
+namespace GooglePlayGames
+{
+	public class PlayGamesPlatform
+	{
+		static PlayGamesPlatform instance;
+		static PlayGamesClientConfiguration configuration;
+
+		public static bool DebugLogEnabled { get; set; }
+
+		public static PlayGamesPlatform Instance
+		{
+			get
+			{
+				if (instance == null)
+					instance = new PlayGamesPlatform();
+				return instance;
+			}
+		}
+
+		static bool activated;
+
+		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
+		{
+			PlayGamesPlatform.configuration = configuration;
+			instance = new PlayGamesPlatform();
+		}
+
+		// Makes this platform the one Social uses; there is no service behind it here.
+		public static PlayGamesPlatform Activate()
+		{
+			activated = true;
+			if (DebugLogEnabled)
+				Engine.Log("PlayGamesPlatform: activated (no sign-in service here)");
+			return Instance;
+		}
+
+		readonly IEventsClient events = new LoggedEvents();
+
+		public IEventsClient Events
+		{
+			get { return events; }
+		}
+
+		class LoggedEvents : IEventsClient
+		{
+			public void IncrementEvent(string eventId, uint stepsToIncrement)
+			{
+				Engine.Log("PlayGamesPlatform: event " + eventId + " +" + stepsToIncrement + " (not sent: no service here)");
+			}
+		}
+	}
+}
+
+namespace GooglePlayGames.BasicApi
+{
+	public struct PlayGamesClientConfiguration
+	{
+		public bool RequireGooglePlus { get; private set; }
+
+		public class Builder
+		{
+			bool requireGooglePlus;
+
+			public Builder RequireGooglePlus()
+			{
+				requireGooglePlus = true;
+				return this;
+			}
+
+			public PlayGamesClientConfiguration Build()
+			{
+				PlayGamesClientConfiguration config = new PlayGamesClientConfiguration();
+				config.RequireGooglePlus = requireGooglePlus;
+				return config;
+			}
+		}
+	}
+}
+
+namespace GooglePlayGames.BasicApi.Events
+{
+	public interface IEventsClient
+	{
+		void IncrementEvent(string eventId, uint stepsToIncrement);
+	}
+}

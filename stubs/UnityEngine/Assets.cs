@@ -1,0 +1,144 @@
+// Stand-in for the UnityEngine asset classes Material, Shader, Texture, Texture2D, Mesh, MeshFilter
+// and TextAsset (Unity engine): plain data holders; nothing reaches a GPU.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Shader : Object
+	{
+		private static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
+
+		private Shader(string shaderName) { name = shaderName; }
+
+		// Shaders are known by name only; the same name gives the same object.
+		public static Shader Find(string shaderName)
+		{
+			Shader s;
+			if (!found.TryGetValue(shaderName, out s)) found[shaderName] = s = new Shader(shaderName);
+			return s;
+		}
+	}
+
+	public class Material : Object
+	{
+		public Shader shader;
+		public Texture mainTexture;
+		public int renderQueue = -1;
+		private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+		private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : "Material"; }
+
+		public Material(Material source)
+		{
+			name = source.name;
+			shader = source.shader;
+			mainTexture = source.mainTexture;
+			renderQueue = source.renderQueue;
+			floats = new Dictionary<string, float>(source.floats);
+			colors = new Dictionary<string, Color>(source.colors);
+			textures = new Dictionary<string, Texture>(source.textures);
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+
+		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
+		public float GetFloat(string propertyName) { float v; return floats.TryGetValue(propertyName, out v) ? v : 0f; }
+		public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
+		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
+		public void SetTexture(string propertyName, Texture value) { textures[propertyName] = value; }
+		public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
+		public bool HasProperty(string propertyName)
+		{
+			return floats.ContainsKey(propertyName) || colors.ContainsKey(propertyName) || textures.ContainsKey(propertyName);
+		}
+	}
+
+	public class Texture : Object
+	{
+		public int width;
+		public int height;
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public int[] triangles = new int[0];
+		public Vector2[] uv = new Vector2[0];
+		public Color[] colors = new Color[0];
+
+		public Mesh() { }
+
+		public Mesh(Mesh source)
+		{
+			name = source.name;
+			vertices = (Vector3[])source.vertices.Clone();
+			triangles = (int[])source.triangles.Clone();
+			uv = (Vector2[])source.uv.Clone();
+			colors = (Color[])source.colors.Clone();
+		}
+
+		public int vertexCount { get { return vertices.Length; } }
+
+		public Bounds bounds
+		{
+			get
+			{
+				if (vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
+				Bounds b = new Bounds(vertices[0], Vector3.zero);
+				foreach (Vector3 v in vertices) b.Encapsulate(v);
+				return b;
+			}
+		}
+
+		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
+		public void RecalculateBounds() { }
+		public void RecalculateNormals() { }
+	}
+
+	public class MeshFilter : Component
+	{
+		private Mesh m_SharedMesh;
+		private Mesh m_Mesh;
+
+		// Reading mesh gives this filter its own copy of the shared one, as Unity does.
+		public Mesh mesh
+		{
+			get
+			{
+				if (m_Mesh == null)
+				{
+					m_Mesh = m_SharedMesh != null ? new Mesh(m_SharedMesh) : new Mesh();
+					m_SharedMesh = m_Mesh;
+				}
+				return m_Mesh;
+			}
+			set { m_Mesh = value; m_SharedMesh = value; }
+		}
+
+		public Mesh sharedMesh
+		{
+			get { return m_SharedMesh; }
+			set { m_SharedMesh = value; m_Mesh = null; }
+		}
+	}
+
+	public class TextAsset : Object
+	{
+		private readonly string m_Text;
+
+		public TextAsset(string text) { m_Text = text ?? ""; }
+
+		public string text { get { return m_Text; } }
+		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
+
+		public override string ToString() { return m_Text; }
+	}
+}

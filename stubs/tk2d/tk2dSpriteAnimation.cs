@@ -1,0 +1,118 @@
+// Stand-in for tk2dSpriteAnimation, tk2dSpriteAnimationClip and tk2dSpriteAnimationFrame (2D Toolkit
+// plug-in): a clip library is a list of clips; a clip is a named list of frames with an fps and a
+// wrap mode; a frame names a sprite (collection + id) and may carry an event. The host builds
+// libraries in code (Create, the clip constructors, SetEvent).
+using System;
+using UnityEngine;
+
+public class tk2dSpriteAnimation : MonoBehaviour
+{
+	public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
+
+	// Host helper: a new GameObject named `name` holding a library of the given clips.
+	public static tk2dSpriteAnimation Create(string name, params tk2dSpriteAnimationClip[] clips)
+	{
+		GameObject go = new GameObject(name);
+		tk2dSpriteAnimation a = go.AddComponent<tk2dSpriteAnimation>();
+		a.clips = clips ?? new tk2dSpriteAnimationClip[0];
+		return a;
+	}
+
+	// Null when no clip has the name.
+	public tk2dSpriteAnimationClip GetClipByName(string name)
+	{
+		int id = GetClipIdByName(name);
+		return id < 0 ? null : clips[id];
+	}
+
+	// -1 when no clip has the name.
+	public int GetClipIdByName(string name)
+	{
+		if (clips == null) return -1;
+		for (int i = 0; i < clips.Length; i++)
+		{
+			if (clips[i] != null && clips[i].name == name) return i;
+		}
+		return -1;
+	}
+
+	// Null for an id out of range.
+	public tk2dSpriteAnimationClip GetClipById(int id)
+	{
+		return clips != null && id >= 0 && id < clips.Length ? clips[id] : null;
+	}
+}
+
+[Serializable]
+public class tk2dSpriteAnimationClip
+{
+	// Loop: 0..n-1 again and again. LoopSection: 0..n-1, then loopStart..n-1 again and again.
+	// Once: 0..n-1, then the clip completes. PingPong: 0..n-1..1 again and again.
+	public enum WrapMode { Loop, LoopSection, Once, PingPong }
+
+	public string name = "";
+	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
+	public float fps = 30f;
+	public int loopStart;
+	public WrapMode wrapMode = WrapMode.Loop;
+
+	public tk2dSpriteAnimationClip() { }
+
+	public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, params tk2dSpriteAnimationFrame[] frames)
+	{
+		this.name = name;
+		this.fps = fps;
+		this.wrapMode = wrapMode;
+		this.frames = frames ?? new tk2dSpriteAnimationFrame[0];
+	}
+
+	// Host helper: `frameCount` frames that name no sprite (playing them leaves the sprite as it is).
+	public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, int frameCount)
+		: this(name, fps, wrapMode, new tk2dSpriteAnimationFrame[0])
+	{
+		frames = new tk2dSpriteAnimationFrame[Math.Max(0, frameCount)];
+		for (int i = 0; i < frames.Length; i++) frames[i] = new tk2dSpriteAnimationFrame();
+	}
+
+	// Host helper: one frame per sprite name of `collection`.
+	public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, tk2dSpriteCollectionData collection, params string[] spriteNames)
+		: this(name, fps, wrapMode, new tk2dSpriteAnimationFrame[0])
+	{
+		frames = new tk2dSpriteAnimationFrame[spriteNames == null ? 0 : spriteNames.Length];
+		for (int i = 0; i < frames.Length; i++) frames[i] = new tk2dSpriteAnimationFrame(collection, collection.GetSpriteIdByName(spriteNames[i]));
+	}
+
+	// Host helper: puts an event on a frame (negative index counts from the end: -1 = last frame).
+	public tk2dSpriteAnimationClip SetEvent(int frame, string eventInfo, int eventInt = 0, float eventFloat = 0f)
+	{
+		tk2dSpriteAnimationFrame f = frames[frame < 0 ? frames.Length + frame : frame];
+		f.triggerEvent = true;
+		f.eventInfo = eventInfo ?? "";
+		f.eventInt = eventInt;
+		f.eventFloat = eventFloat;
+		return this;
+	}
+
+	public tk2dSpriteAnimationFrame GetFrame(int frame) { return frames[frame]; }
+}
+
+[Serializable]
+public class tk2dSpriteAnimationFrame
+{
+	// Null: the frame names no sprite and the animated sprite is left as it is.
+	public tk2dSpriteCollectionData spriteCollection;
+	public int spriteId;
+	// Only frames with triggerEvent raise AnimationEventTriggered.
+	public bool triggerEvent;
+	public string eventInfo = "";
+	public int eventInt;
+	public float eventFloat;
+
+	public tk2dSpriteAnimationFrame() { }
+
+	public tk2dSpriteAnimationFrame(tk2dSpriteCollectionData spriteCollection, int spriteId)
+	{
+		this.spriteCollection = spriteCollection;
+		this.spriteId = spriteId;
+	}
+}
