@@ -23,6 +23,7 @@ namespace Host
 			Engine.ExecutionOrder[typeof(PavilionCamera)] = -30;
 			Engine.ExecutionOrder[typeof(RepinWalk)] = -20;
 			Engine.ExecutionOrder[typeof(LevelManager)] = -10;
+			RegisterCommonPrefabs();
 			RegisterMenus();
 			RegisterLevelSelect();
 			RegisterLevels();

@@ -33,6 +33,8 @@ namespace InControl
 
 		void Awake()
 		{
+			// The input manager's object is kept across scene loads, as the plug-in's manager keeps it.
+			DontDestroyOnLoad(gameObject);
 			InputUpdater.Hook();
 		}
 

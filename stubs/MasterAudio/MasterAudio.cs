@@ -18,6 +18,12 @@ namespace DarkTonic.MasterAudio
 		static readonly Dictionary<string, float> busVolumes = new Dictionary<string, float>();
 		static float playlistVolume = 1f;
 
+		// The audio object persists between scenes, as the plug-in's setting on the game's prefab has it.
+		void Awake()
+		{
+			DontDestroyOnLoad(gameObject);
+		}
+
 		// A fade in progress: moves one volume from `from` to `to` over `duration` seconds.
 		class Fade
 		{
