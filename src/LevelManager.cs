@@ -2382,8 +2382,8 @@ public class LevelManager : MonoBehaviour
     public void fadeOutBGM()
     {
         // The loader waits for sound until a fade started with a_change_level reaches its
-        // callback.
-        level_loader.waitForSound = true;
+        // callback; tracks that carry over are not faded, so then it does not wait.
+        level_loader.waitForSound = m_fade_out_bgm;
         
         // With m_fade_out_bgm off, the tracks keep playing and are only recorded in old_bgm. The
         // next level's startBGM then decides which of them continue.

@@ -22,7 +22,7 @@ namespace DG.Tweening.Core
 			if (Time.frameCount < lastFrame) // the world was reset since the last frame
 			{
 				DropAll();
-				lastFrame = Time.frameCount;
+				lastFrame = Time.frameCount - 1; // this frame's Update must not drop the new tween again
 			}
 			tweens.Add(t);
 		}

@@ -1,0 +1,308 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Boot, main menu, menu router, intro and demo end (jobs A1-A6, B1-B12).</summary>
+	public sealed class MenuTests : IDisposable
+	{
+		// The game's statics outlive a scene load (and a test's fresh world): start each test from none.
+		public MenuTests() { ResetStatics(); }
+		public void Dispose() { ResetStatics(); }
+
+		static void ResetStatics()
+		{
+			Scenes.MenuBuildSettings = MenuManager.MISC_BUILD_SETTINGS.STEAM;
+			Scenes.MenuMouse = false;
+			Scenes.MenuControllerIntro = false;
+			MenuManager.isDemo = MenuManager.isEyetracking = false;
+			menuScript.startedThroughMenu = false;
+			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
+			Save.items.Clear();
+			Save.DeleteAll();
+			PavilionInput.Destroy();
+			MainMenuInput.Destroy();
+		}
+
+		static GameObject Obj(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
+		static MainMenu Page(string name) { return Obj(name).GetComponent<MainMenu>(); }
+		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
+
+		// Runs frames until a line is logged (at most 5 s).
+		static void Until(Play p, string text)
+		{
+			for (int i = 0; i < 300 && !p.Logged(text); i++) p.Do("frames 1");
+			Assert.True(p.Logged(text));
+		}
+
+		// A saved game, as a level's exit writes it (door kept in the file only).
+		static void SaveGame(string level, string door = "start")
+		{
+			Save.SetString("door", door);
+			Save.doSave(level);
+			Save.DeleteAll();
+		}
+
+		[Fact]
+		public void A1_BootPlaysTheMovieThenLoadsTheMainMenu()
+		{
+			var p = new Play(Scenes.Boot).Do("frames 3");
+			int movie = p.Log.IndexOf("Movie: intro");
+			Assert.True(movie >= 0);
+			Assert.True(p.Log.IndexOf("Loaded scene: main_menu") > movie);
+			Assert.Equal("main_menu", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void B1_MenuStartMakesItsPrefabsOncePlaysMusicAndFadesIn()
+		{
+			var p = new Play("main_menu").Do("frames 40");
+			Assert.True(p.Logged("Sound: play end_music"));
+			Assert.Equal(0f, Obj("Fade").GetComponent<tk2dSprite>().color.a);
+			Engine.LoadScene("main_menu");
+			p.Do("frames 5");
+			foreach (var tag in new[] { "InControl", "Steamworks", "AudioManager" })
+				Assert.Single(GameObject.FindGameObjectsWithTag(tag));
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void B2_KeysStickAndMouseMoveTheSelectionSkippingGreyEntries()
+		{
+			var p = new Play("main_menu").Do("frames 40");
+			var main = Page("Main");
+			Assert.Equal(1, main.current_option);                   // Continue is grey without a save
+			p.Do("tap DownArrow", "stick 0 -1", "frames 1", "stick 0 0", "frames 20");
+			Assert.Equal(3, main.current_option);
+			p.Do("tap UpArrow", "tap UpArrow", "tap UpArrow", "frames 2");
+			Assert.Equal(5, main.current_option);                   // past the grey Continue to the last
+			Assert.Equal(1.2f, Obj("Quit").transform.localScale.x, 3);
+			Assert.Equal(1f, Obj("New Game").transform.localScale.x, 3);
+
+			Scenes.MenuMouse = true;
+			p = new Play("main_menu").Do("frames 40", "mouse 960 594", "frames 2");
+			Assert.Equal(2, Page("Main").current_option);
+			Assert.Equal(1.2f, Obj("Options").transform.localScale.x, 3);
+		}
+
+		[Fact]
+		public void B3_NewGameLoadsMenu()
+		{
+			Save.level_name = "a1_infront_church";
+			var p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40");
+			Assert.True(p.Logged("Loaded scene: Menu"));
+			Assert.Equal(string.Empty, Save.level_name);
+		}
+
+		[Fact]
+		public void B4_ContinueLoadsMenuOrLevelMenuAfterTheEnd()
+		{
+			var p = new Play("main_menu");
+			SaveGame("a1_infront_church");
+			p.Do("frames 40");
+			Assert.Equal(0, Page("Main").current_option);
+			p.Do("tap Return", "frames 40");
+			Assert.True(p.Logged("Loaded scene: menu"));
+
+			p = new Play("main_menu");
+			SaveGame("a1_end");
+			p.Do("frames 40", "tap Return", "frames 40");
+			Assert.True(p.Logged("scene: level_menu"));
+			Assert.False(p.Logged("Loaded scene: menu"));
+		}
+
+		[Fact]
+		public void B5_QuitEndsTheRun()
+		{
+			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return");
+			Assert.True(p.Runner.Ended);
+			Assert.True(p.Logged("Application quit"));
+		}
+
+		[Fact]
+		public void B6_OptionsOpensItsPageAndBackReturnsToTheSameEntry()
+		{
+			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap Return", "frames 2");
+			var manager = UnityEngine.Object.FindObjectOfType<MenuManager>();
+			Assert.Equal("Options", manager.current_menu.name);
+			Assert.Equal(0, manager.current_menu.current_option);
+			p.Do("tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return", "frames 2");
+			Assert.Equal("Main", manager.current_menu.name);
+			Assert.Equal(2, manager.current_menu.current_option);
+		}
+
+		[Fact]
+		public void B7_LevelSelectLoadsTheLevelMenu()
+		{
+			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap Return", "frames 40");
+			Assert.True(p.Logged("Sound: fade bus BackgroundBus"));
+			Assert.True(p.Logged("scene: level_menu"));
+		}
+
+		[Fact]
+		public void B8_CyclingValueAndCounterChangeAndAreSaved()
+		{
+			var p = new Play("main_menu");
+			Save.SetInt("Volume", 99);
+			p.Do("frames 40", "tap DownArrow", "tap Return", "frames 2", "tap Return");
+			Assert.Equal("Sounds: Off", Obj("Sounds").GetComponent<tk2dTextMesh>().text);
+			Assert.Equal(1, Save.GetInt("Sounds"));
+			p.Do("tap Return");
+			Assert.Equal(0, PlayerPrefs.GetInt("Sounds", -1));
+			Assert.Equal("Resolution: 1920x1080", Obj("Resolution").GetComponent<tk2dTextMesh>().text);
+
+			// The counter: Activate over its right button, up to 100 and no further.
+			p.Do("tap DownArrow", "mouse 1284 702", "tap Return", "tap Return");
+			Assert.Equal("100", Obj("Volume").GetComponent<tk2dTextMesh>().text);
+			Assert.Equal(100, Save.GetInt("Volume"));
+			p.Do("mouse 636 702", "tap Return");
+			Assert.Equal(99, PlayerPrefs.GetInt("Volume"));
+		}
+
+		[Fact]
+		public void B9_CreditSpritesFadeInOneASecondAndOutAgain()
+		{
+			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return", "seconds 0.4");
+			var c1 = Obj("Credits1").GetComponent<tk2dSprite>();
+			var c2 = Obj("Credits2").GetComponent<tk2dSprite>();
+			Assert.InRange(c1.color.a, 0.3f, 0.95f);
+			Assert.Equal(0f, c2.color.a);
+			p.Do("seconds 1.8");
+			Assert.Equal(1f, c1.color.a, 2);
+			Assert.Equal(1f, c2.color.a, 2);
+			p.Do("tap DownArrow");
+			Assert.Equal(4, Page("Main").current_option);           // the menu waits while they show
+			p.Do("tap Escape", "seconds 2.2");
+			Assert.Equal(0f, c1.color.a, 2);
+			Assert.Equal(0f, c2.color.a, 2);
+		}
+
+		[Fact]
+		public void B10_DeleteSaveMarksHideWithoutASave()
+		{
+			new Play("main_menu").Do("frames 2");
+			Assert.False(Obj("DeleteSave").activeSelf);
+			var p = new Play("main_menu");
+			SaveGame("a1_infront_church");
+			p.Do("frames 2");
+			Assert.True(Obj("DeleteSave").activeSelf);
+		}
+
+		[Fact]
+		public void B11_EyetrackerScreenActivateStartsOptionQuits()
+		{
+			Scenes.MenuBuildSettings |= MenuManager.MISC_BUILD_SETTINGS.EYETRACKING;
+			var p = new Play("main_menu").Do("frames 40");
+			Assert.False(Obj("Main").activeSelf);
+			p.Do("tap Space", "frames 40");
+			Assert.True(p.Logged("Loaded scene: Menu"));
+
+			p = new Play("main_menu").Do("frames 40", "tap Escape");
+			Assert.True(p.Runner.Ended);
+		}
+
+		[Fact]
+		public void B12_DemoBuildSetsIsDemoIgnoresTheSaveAndSkipsSignIn()
+		{
+			Scenes.MenuBuildSettings |= MenuManager.MISC_BUILD_SETTINGS.DEMO;
+			var p = new Play("main_menu");
+			SaveGame("a1_infront_church");
+			p.Do("frames 40");
+			Assert.True(MenuManager.isDemo);
+			Assert.Equal(1, Page("Main").current_option);           // Continue grey: no saves in the demo
+			Assert.False(p.Logged("PlayGamesPlatform"));
+			Assert.True(NoException(p));                              // OnGUI's demo label ran each frame
+		}
+
+		[Fact]
+		public void A2_DemoEndWipesTheSaveAndReturnsToANewMainMenu()
+		{
+			var p = new Play("main_menu").Do("frames 5");
+			var audio = GameObject.FindGameObjectWithTag("AudioManager");
+			SaveGame("a1_infront_church");
+			PlayerPrefs.SetInt("Sounds", 1);
+			Engine.LoadScene("a1_apartment");
+			p.Do("frames 5");
+			Assert.False(File.Exists(Path.Combine(p.DataPath, "userData.sav")));
+			Assert.False(PlayerPrefs.HasKey("Sounds"));
+			Assert.Equal("main_menu", Application.loadedLevelName);
+			Assert.False(audio);                                      // destroyed, a fresh one made
+			Assert.Single(GameObject.FindGameObjectsWithTag("AudioManager"));
+		}
+
+		[Fact]
+		public void A3_IntroStartsTheFirstLevelAfterBothInputsAndTheFade_EscapeQuits()
+		{
+			var p = new Play("intro").Do("frames 5", "tap Space", "frames 30");
+			Assert.Equal(0f, Obj("Black").GetComponent<tk2dSprite>().color.a);
+			p.Do("tap RightArrow", "seconds 3.5");
+			Assert.Equal("intro", Application.loadedLevelName);
+			Assert.InRange(Obj("Black").GetComponent<tk2dSprite>().color.a, 0.8f, 0.95f);
+			p.Do("seconds 1");
+			Assert.True(p.Logged("scene: " + Scenes.StartLevel));
+			Assert.Contains("0.9", p.Log);                           // the loader held ready until the fade ended
+
+			p = new Play("intro").Do("frames 5", "tap Escape");
+			Assert.True(p.Runner.Ended);
+		}
+
+		[Fact]
+		public void A4_MenuRoutesToTheStartOrSavedLevelAndWritesTheSettings()
+		{
+			var p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40");
+			Assert.True(p.Logged("Loaded scene: Menu"));
+			Assert.True(p.Logged("scene: " + Scenes.StartLevel));
+			Assert.True(menuScript.startedThroughMenu);
+			Assert.Equal(1, Save.GetInt("input_mode"));
+
+			p = new Play("main_menu");
+			SaveGame("a1_infront_church", "gate2");
+			p.Do("frames 40", "tap Return");
+			Until(p, "scene: a1_infront_church");                    // the level's own Start not run yet
+			Assert.True(p.Logged("Loaded scene: menu"));
+			Assert.Equal("gate2", Save.GetString("door"));
+			Assert.Equal(0, PlayerPrefs.GetInt("isDemo", -1));
+		}
+
+		[Fact]
+		public void A5_ControllerIntroRingsScrollsWhitesOutThenStarts_OptionGoesBack()
+		{
+			Scenes.MenuControllerIntro = true;
+			var p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40");
+			p.Do("tap Space", "frames 2");
+			Assert.False(p.Logged("BELL G"));                         // still behind the black fade
+			p.Do("seconds 2", "tap Space", "stick 1 0", "frames 2", "stick 0 0");
+			Assert.True(p.Logged("Sound: play BELL G"));
+			Assert.True(p.Logged("Sound: play BELL A"));
+			p.Do("seconds 10.2");
+			Assert.Equal(40f, Obj("MenuScript").transform.position.x, 2);
+			Assert.True(p.Logged("Sound: play ElectricityEnd"));
+			p.Do("seconds 7");
+			Assert.True(p.Logged("Sound: fade end_music to 0 over 1s"));
+			Assert.True(p.Logged("scene: " + Scenes.StartLevel));
+
+			p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40", "tap Escape", "seconds 2.5");
+			Assert.Equal("main_menu", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void A6_StartLevelAnswersAConsoleCallAndNeedsAnArgument()
+		{
+			Scenes.MenuControllerIntro = true;
+			var p = new Play("Menu").Do("frames 2");
+			var menu = UnityEngine.Object.FindObjectOfType<menuScript>();
+			var console = UnityEngine.Object.FindObjectOfType<PavilionConsoleCommands>();
+			Assert.Equal("Started level x", console.startLevel("x"));
+			Assert.Throws<IndexOutOfRangeException>(() => console.startLevel());
+			Assert.Throws<IndexOutOfRangeException>(() => menu.startLevel());
+			Assert.Equal("Started level main_menu", menu.startLevel("main_menu"));
+			p.Do("seconds 3.5");
+			Assert.Equal("main_menu", Application.loadedLevelName);
+		}
+	}
+}
