@@ -113,6 +113,11 @@ namespace Host
 				sb.Append("  ").Append(c.GetType().Name).Append('\n');
 				foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 					sb.Append("    ").Append(f.Name).Append(" = ").Append(Show(f.GetValue(c))).Append('\n');
+				// The state that stand-ins keep behind properties (a sprite's colour, a text, a scale).
+				for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+					foreach (var pr in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+						if (pr.CanRead && pr.GetIndexParameters().Length == 0 && pr.Name != "material" && pr.Name != "mesh")
+							sb.Append("    ").Append(pr.Name).Append(" = ").Append(Show(pr.GetValue(c))).Append('\n');
 			}
 			return sb.ToString().TrimEnd();
 		}

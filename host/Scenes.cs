@@ -27,11 +27,25 @@ namespace Host
 			RegisterMenus();
 			RegisterLevelSelect();
 			RegisterLevels();
+			RegisterInteractions();
+			RegisterOverlays();
+			RegisterStory();
+			RegisterUnderworld();
+			RegisterSetPieces();
+			RegisterSession();
+			RegisterDecor();
 		}
 
 		// One builder file a group of scenes (each adds its scenes and prefabs to the engine's registries).
 		static partial void RegisterMenus();
 		static partial void RegisterLevelSelect();
 		static partial void RegisterLevels();
+		static partial void RegisterInteractions();
+		static partial void RegisterOverlays();
+		static partial void RegisterStory();
+		static partial void RegisterUnderworld();
+		static partial void RegisterSetPieces();
+		static partial void RegisterSession();
+		static partial void RegisterDecor();
 	}
 }
