@@ -60,13 +60,14 @@ namespace Host
 		}
 
 		/// <summary>
-		/// Builds the objects every level scene needs and returns them. The level file is
-		/// Assets/Pavilion/Levels/LEVELNAME.xml (read through Application.dataPath), the tile index
-		/// Assets/Pavilion/tile_index.xml. music = LevelManager.m_background_music (a level change waits on
-		/// the fade of the last one, so name at least one). bounds = the camera bounds walls (x, y, width,
-		/// height; default: the view at cameraStart and 2 units around it); cameraStart = where the camera (and LevelManager)
-		/// starts. Call it inside a scene builder; change rig.Manager fields (m_abilities, m_fade_out_bgm,
+		/// Builds the objects every level scene needs and returns them. Call it inside a scene builder, then
+		/// add the scene's own objects and change rig.Manager fields (m_abilities, m_fade_out_bgm,
 		/// m_dark_level, ...) before the builder returns.
+		/// levelName: the level file Assets/Pavilion/Levels/LEVELNAME.xml (read through Application.dataPath;
+		/// the tile index is Assets/Pavilion/tile_index.xml). music: LevelManager.m_background_music (default
+		/// LEVELNAME_bgm; a level change waits on the fade of the last one). bounds: where the camera bounds
+		/// walls stand (default: the view at cameraStart and 2 units around it). cameraStart: where the
+		/// camera, with LevelManager, starts (default (1.5, -0.5)).
 		/// </summary>
 		public static LevelRig BuildLevelRig(string levelName, string[] music = null, Rect? bounds = null, Vector2? cameraStart = null)
 		{
@@ -154,7 +155,7 @@ namespace Host
 			rig.Manager.current_level = new TextAsset(File.ReadAllText(Path.Combine(Application.dataPath, "Pavilion", "Levels", levelName + ".xml")));
 			rig.Manager.data = rig.Data;
 			rig.Manager.m_osf_data = osf;
-			rig.Manager.m_background_music = new List<string>(music ?? new string[0]);
+			rig.Manager.m_background_music = new List<string>(music ?? new[] { levelName + "_bgm" });
 			rig.Manager.color_correction = new Texture2D(1, 1);
 			Child(rig.Camera, "AudioListener").tag = "AudioListener";
 			return rig;
@@ -188,14 +189,17 @@ namespace Host
 			};
 			Engine.Prefabs["OSFCamera"] = () =>
 			{
+				// The overlay camera goes where the level camera goes (it is tk2dCamera.Instance once made).
 				var go = new GameObject("OSFCamera");
 				go.AddComponent<Camera>().orthographicSize = ViewHalfHeight;
 				go.AddComponent<tk2dCamera>();
+				go.AddComponent<HighlightingEffect>();
+				go.AddComponent<FollowCamera>();
 				return go;
 			};
 		}
 
-		/// <summary>Every clip the Repin code plays (jobs.md 4.6), with the frame events the walk waits on.</summary>
+		/// <summary>Every clip the Repin code plays (jobs.md 4.6, and "Aware"), with the frame events the walk waits on.</summary>
 		static tk2dSpriteAnimation RepinClipLibrary()
 		{
 			var clips = new List<tk2dSpriteAnimationClip>();
@@ -223,7 +227,7 @@ namespace Host
 				{ "RepinHurtStand", "repinHurtStand" }, { "RepinHurtIntoHunch", "repinHurtIntoHunch" }, { "RepinPrayLoop", "RepinPrayLoop" },
 				{ "RepinPrayBell", "RepinPrayBellEnded" }, { "RepinPrayStart", "RepinPrayStartLoop" }, { "RepinWarmStart", "RepinWarmStart" },
 				{ "RepinSuckedIn", "repinSuckedIn" }, { "RepinSuckedDimension", "repinDimension" }, { "RepinHitGround", "RepinHitGround" },
-				{ "RepinIdleSpejj", "spejjDone" }, { "RepinInvest", "awareEnd" }, { "RepinInvestOneHand", "awareEnd" },
+				{ "RepinIdleSpejj", "spejjDone" }, { "Aware", "awareEnd" }, { "RepinInvest", "awareEnd" }, { "RepinInvestOneHand", "awareEnd" },
 				{ "RepinInvestOneHandAlt", "awareEnd" }, { "RepinInvestOneHandDen", "awareEnd" }, { "RepinDiscoverPath", "awareEnd" },
 				{ "RepinDiscoverPathDown", "awareEnd" }, { "RepinDiscoverPathDownShort", "awareEnd" }, { "RepinTieShoe", "returnToIdle" },
 				{ "RepinTurn", "repinTurned" }, { "RepinTurnHalf", "repinTurned" }, { "RepinLongJump", "finishedLongJump" },

@@ -2226,7 +2226,7 @@ public class LevelManager : MonoBehaviour
     {
         for (int i = 0; i < m_dark_repin.Count; ++i)
         {
-            for (int j = 0; j < m_dark_repin.Count; ++j)
+            for (int j = i + 1; j < m_dark_repin.Count; ++j)
             {
                 Tile t1 = m_dark_repin[i].m_current_tile;
                 Tile t2 = m_dark_repin[j].m_current_tile;
@@ -2247,6 +2247,7 @@ public class LevelManager : MonoBehaviour
         {
             m_dark_repin[i].moveTile(a_x, a_y, a_speed, a_animation, a_scale);
         }
+        checkDarkRepinCollide();
     }
 
     public DarkRepin withinDarkRepin(Vector3 a_position, float a_distance, Tile a_start_tile)

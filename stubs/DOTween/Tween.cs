@@ -84,7 +84,8 @@ namespace DG.Tweening
 			try { a(); return true; }
 			catch (Exception e)
 			{
-				UnityEngine.Hosting.Engine.Log("Tween killed, its getter/setter threw " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+				if (!(e is NullReferenceException))   // a destroyed target goes quietly
+					UnityEngine.Hosting.Engine.Log("Tween killed, its getter/setter threw " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 				Remove();
 				return false;
 			}
