@@ -113,7 +113,8 @@ namespace Host
 			rig.Cursor = new GameObject("Cursor") { tag = "cursor" };
 			rig.Cursor.transform.position = new Vector3(cam.x - 2f, cam.y, -50f);
 			rig.CursorScript = rig.Cursor.AddComponent<Cursor>();
-			rig.Cursor.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 10f);
+			// Deep enough to reach the close-up highlights, which sit at z -1800 or so.
+			rig.Cursor.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 4000f);
 			rig.Cursor.AddComponent<Rigidbody>().isKinematic = true;
 			var particles = Child(rig.Cursor, "Particles");
 			rig.CursorScript.standard_cursor = particles.AddComponent<ParticleSystem>();

@@ -81,9 +81,9 @@ public class DarkRepin : MonoBehaviour {
 
 		}
 
-		// If this double comes within 20 units of another double, both go back to their start
+		// If this double comes within 0.2 units of another double, both go back to their start
 		// tiles.
-		DarkRepin dr = LevelManager.instance.withinDarkRepin( transform.position , 20f , m_start_tile );
+		DarkRepin dr = LevelManager.instance.withinDarkRepin( transform.position , 0.2f , m_start_tile );
 
 		if ( dr != null ) {
 
@@ -92,11 +92,11 @@ public class DarkRepin : MonoBehaviour {
 
 		}
 
-		// Contact with the hero within 20 units sends the hero to this double's start tile, not
+		// Contact with the hero within 0.2 units sends the hero to this double's start tile, not
 		// its own.
 		float dist = Vector2.Distance( vec2Position() , new Vector2( GameObject.FindGameObjectWithTag("Repin").transform.position.x , GameObject.FindGameObjectWithTag("Repin").transform.position.y ) );
 
-		if ( dist < 20f ) {
+		if ( dist < 0.2f ) {
 
 			Repin.inst.repin_walk.m_repin_path.transportToTile( m_start_tile);
 

@@ -59,6 +59,18 @@ public class OSFManager
         m_osf_list.Add(new UndergroundGateRight(a_data, a_camera));
         m_osf_list.Add(new UndergroundBoxOSF(a_data, a_camera));
 
+        m_osf_list.Add(new WomanFaceOSF(a_data, a_camera));
+        m_osf_list.Add(new FeatherOSF(a_data, a_camera));
+        m_osf_list.Add(new FenceOSF(a_data, a_camera));
+        m_osf_list.Add(new FlowerOSF(a_data, a_camera));
+        m_osf_list.Add(new Painting1OSF(a_data, a_camera));
+        m_osf_list.Add(new Painting2OSF(a_data, a_camera));
+        m_osf_list.Add(new Painting3OSF(a_data, a_camera));
+        m_osf_list.Add(new ShrineOSF(a_data, a_camera));
+        m_osf_list.Add(new TestOSF(a_data, a_camera));
+        m_osf_list.Add(new WallSymbolOSF(a_data, a_camera));
+        m_osf_list.Add(new WolfOSF(a_data, a_camera));
+
 	}
 
     /// <summary>

@@ -63,6 +63,8 @@ public class LockerOSF : OnScreenFeedback
     public void end()
     {
         isPlaying = false;
+
+        base.end();
     }
 
     public override void destroy()

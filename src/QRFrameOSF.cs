@@ -78,7 +78,7 @@ public class QRFrameOSF : OnScreenFeedback
 
         isPlaying = true;
         LevelManager.instance.cameraLocked = true;
-        DOTween.To(() => qr_frame.color, x => qr_frame.color = x, LevelManager.spriteColor(qr_frame, true), 1f).SetEase(Ease.Linear);
+        DOTween.To(() => qr_frame.color, x => qr_frame.color = x, LevelManager.spriteColor(qr_frame, false), 1f).SetEase(Ease.Linear).OnComplete(openDrawer);
     }
 
     public void closeDrawer()
@@ -87,7 +87,7 @@ public class QRFrameOSF : OnScreenFeedback
 
         // end runs only after the 1 second fade finishes, so the object is not destroyed
         // mid-tween.
-        DOTween.To(() => qr_frame.color, x => qr_frame.color = x, LevelManager.spriteColor(qr_frame, false), 1f).SetEase(Ease.Linear).OnComplete(end);
+        DOTween.To(() => qr_frame.color, x => qr_frame.color = x, LevelManager.spriteColor(qr_frame, true), 1f).SetEase(Ease.Linear).OnComplete(end);
     }
 
     public void end()

@@ -100,8 +100,9 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity;
-		public Vector3 angularVelocity;
+		// Physics state, not serialized: a copy made by Instantiate starts at rest, as in Unity.
+		[System.NonSerialized] public Vector3 velocity;
+		[System.NonSerialized] public Vector3 angularVelocity;
 		public float mass = 1f;
 		public bool isKinematic;
 		public bool useGravity = true;

@@ -71,7 +71,7 @@ namespace Game.Tests
 			Assert.Equal("level_menu_img_28", s.level_image_first.CurrentSprite.name);
 			Assert.Equal("start", Save.GetString("door"));
 			Assert.Equal(-1, Save.GetInt("gateState", -1));
-			Assert.True(p.Logged("Unknown scene: a1_mansion_left"));
+			Assert.True(p.Logged("scene: a1_mansion_left"));	// its load was asked for
 		}
 
 		[Fact]
@@ -97,7 +97,7 @@ namespace Game.Tests
 			p.Do("tap Space", "frames 70");
 			Assert.Equal("startLeft", Save.GetString("door"));
 			Assert.Equal(1, Save.GetInt("gateState", -1));
-			Assert.True(p.Logged("Unknown scene: a1_mansion_entrance"));
+			Assert.True(p.Logged("scene: a1_mansion_entrance"));	// its load was asked for
 		}
 
 		[Fact]

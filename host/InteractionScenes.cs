@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Hosting;
+
+namespace Host
+{
+	/// <summary>
+	/// Level scenes for what the player does in a level (issue 12): bells and lamps
+	/// (a1_bell_room_first), a block with its ladder (a1_block_church_simple), switches, gates and tile
+	/// scripting (a1_heal_shrine). Each is the shared level rig plus the objects the code reads; the
+	/// cursor starts 2 units left of the camera.
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void RegisterInteractions()
+		{
+			Engine.AddScene("a1_bell_room_first", BuildBellRoom);
+			Engine.AddScene("a1_block_church_simple", BuildBlockChurch);
+			Engine.AddScene("a1_heal_shrine", BuildHealShrine);
+			RegisterInteractionPrefabs();
+		}
+
+		/// <summary>
+		/// One row of tiles: Repin walks over script tiles (setAbility, an unknown callback, changeLayer,
+		/// wait, goToTile "side", nextLevel = the isolated goal's link), the trigger "Center" opens gate1 (its
+		/// Switch and two-leaf DoorSwitch), the timed trigger "timed" opens gate2 for 3 s (TimedSwitch on
+		/// the wall and on the floor). Layer objects: "Hall" (startLayer) and "Roof" (roofLayer).
+		/// </summary>
+		static void BuildHealShrine()
+		{
+			BuildLevelRig("a1_heal_shrine", new[] { "church_bells_bgm" });
+			var coll = InteractionSprites();
+
+			var sw = new GameObject("Switch1");
+			sw.transform.position = new Vector3(1.2f, 0.5f, -5f);
+			var swc = sw.AddComponent<Switch>();
+			swc.door_id = "gate1";
+			swc.side_id = "Center";
+			for (int i = 0; i < 3; i++)
+				swc.sprites.Add(Sprite(sw, "SwitchSprite" + i, coll, "switch_on"));
+
+			var door = new GameObject("Door1");
+			door.transform.position = new Vector3(2.4f, -0.6f, -5f);
+			var dsc = door.AddComponent<DoorSwitch>();
+			dsc.door_id = "gate1";
+			dsc.center = Child(door, "Center");
+			dsc.switches.Add(swc);
+			var leafClips = tk2dSpriteAnimation.Create("DoorLeafClips",
+				new tk2dSpriteAnimationClip("DoorOpen", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6).SetEvent(-1, "doorOpen"));
+			dsc.m_left_side = DoorLeaf(door, "LeftLeaf", coll, leafClips);
+			dsc.m_right_side = DoorLeaf(door, "RightLeaf", coll, leafClips);
+
+			// The timed switch: the wall piece counts down, the floor piece by the trigger shows it.
+			var wall = new GameObject("TimedSwitchWall");
+			wall.transform.position = new Vector3(3.6f, 0.5f, -5f);
+			var wallSwitch = wall.AddComponent<TimedSwitch>();
+			wallSwitch.name = "gate2";
+			for (int i = 0; i < 3; i++)
+				wallSwitch.inner_sprites.Add(Sprite(wall, "TimedLight" + i, coll, "switch_on"));
+			var floor = new GameObject("TimedSwitchFloor");
+			floor.transform.position = new Vector3(3.6f, -1.8f, -5f);
+			var floorSwitch = floor.AddComponent<TimedSwitch>();
+			floorSwitch.name = "gate2";
+			floorSwitch.isFloor = true;
+			for (int i = 0; i < 3; i++)
+				floorSwitch.inner_sprites.Add(Sprite(floor, "TimedFloorLight" + i, coll, "switch_on"));
+
+			// Layer objects: the hall of the start layer, a roof shown on changeLayer:roofLayer.
+			foreach (var layer in new[] { "startLayer", "roofLayer" })
+			{
+				var go = new GameObject(layer == "startLayer" ? "Hall" : "Roof");
+				tk2dSprite.AddComponent(go, coll, 0);
+				go.AddComponent<DisableLayer>().myLayer = layer;
+			}
+		}
+
+		/// <summary>One leaf of a DoorSwitch: idle sprite, lock circles, the opening clip.</summary>
+		static DoorSwitchHalf DoorLeaf(GameObject door, string name, tk2dSpriteCollectionData coll, tk2dSpriteAnimation clips)
+		{
+			var go = Child(door, name);
+			tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName("switch_off"));
+			go.AddComponent<tk2dSpriteAnimator>().Library = clips;
+			var leaf = go.AddComponent<DoorSwitchHalf>();
+			leaf.idle.Add(Sprite(go, name + "Idle", coll, "switch_mid"));
+			leaf.outer_circle = Sprite(go, name + "Outer", coll, "switch_mid");
+			leaf.inner_circle = Sprite(go, name + "Inner", coll, "switch_mid");
+			return leaf;
+		}
+
+		/// <summary>
+		/// Ground of 8x7 tiles, Repin at "start" (7,0), a block with a left ladder on (5,2) (footprint
+		/// (3..5, 2..4)); ability "block". The cursor starts on the block's interaction point.
+		/// </summary>
+		static void BuildBlockChurch()
+		{
+			var rig = BuildLevelRig("a1_block_church_simple", new[] { "church_bells_bgm" }, null, new Vector2(6.2f, -0.82f));
+			rig.Manager.m_abilities.Add("block");
+		}
+
+		/// <summary>
+		/// Two rows of tiles, Repin at "start" (0,0). The cursor starts on Bell1 (calls Repin to
+		/// "bellTarget"); 2 units to the right lamp A (id "pair", off, its shadow over tile (4,0)), 2 more
+		/// Bell2 (covered by lamp A), 2 more lamp B (id "pair", on, shadow over tile (6,0)).
+		/// </summary>
+		static void BuildBellRoom()
+		{
+			var rig = BuildLevelRig("a1_bell_room_first", new[] { "church_bells_bgm" });
+			var coll = InteractionSprites();
+			NewBell("Bell1", coll, new Vector3(-0.5f, 0f, -5f), "bellTarget");
+			var lampA = NewLamp("LampA", coll, new Vector3(1.5f, -0.5f, -5f), InterTilePos(4, 0), 0.4f, "pair", false);
+			var bell2 = NewBell("Bell2", coll, new Vector3(3.5f, 0f, -5f), "bellTarget");
+			bell2.covering_lamp = lampA;
+			NewLamp("LampB", coll, new Vector3(5.5f, -0.5f, -5f), InterTilePos(6, 0), 0.4f, "pair", true);
+		}
+
+		/// <summary>World position of tile (ix, iy) (jobs.md 3.1).</summary>
+		public static Vector2 InterTilePos(int ix, int iy)
+		{
+			return new Vector2((ix + iy) * 0.6f, (iy - ix) * 0.3f);
+		}
+
+		static tk2dSpriteCollectionData InteractionSprites()
+		{
+			return tk2dSpriteCollectionData.Create("InteractionData", new Vector2(1f, 1f),
+				"placeholder", "bell", "bell_highlight", "lamp", "lamp_shadow", "shrine", "switch_off", "switch_mid", "switch_on");
+		}
+
+		/// <summary>A bell: sprite, highlight sprite child, Bell calling Repin to the tiles named target.</summary>
+		static Bell NewBell(string name, tk2dSpriteCollectionData coll, Vector3 position, string target)
+		{
+			var go = new GameObject(name);
+			go.transform.position = position;
+			tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName("bell"));
+			go.AddComponent<HighlightableObject>();
+			var bell = go.AddComponent<Bell>();
+			bell.linked_target = target;
+			bell.highlight_Sprite = Sprite(go, name + "Highlight", coll, "bell_highlight");
+			return bell;
+		}
+
+		/// <summary>
+		/// A lamp in its three levels: the clickable parent at position, the child with Lamp and the
+		/// shadow sprite, the grandchild sprite marking the shadow centre (over tiles).
+		/// </summary>
+		static Lamp NewLamp(string name, tk2dSpriteCollectionData coll, Vector3 position, Vector2 shadowCentre, float distance, string id, bool on)
+		{
+			var go = new GameObject(name);
+			go.transform.position = position;
+			tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName("lamp"));
+			go.AddComponent<HighlightableObject>();
+			var shadow = Child(go, name + "Shadow");
+			tk2dSprite.AddComponent(shadow, coll, coll.GetSpriteIdByName("lamp_shadow"));
+			var lamp = shadow.AddComponent<Lamp>();
+			lamp.distance = distance;
+			lamp.id = id;
+			lamp.isOn = on;
+			var centre = Child(shadow, name + "ShadowCentre");
+			centre.transform.position = new Vector3(shadowCentre.x, shadowCentre.y, -4f);
+			tk2dSprite.AddComponent(centre, coll, coll.GetSpriteIdByName("lamp_shadow"));
+			return lamp;
+		}
+
+		/// <summary>Prefabs the interaction code loads.</summary>
+		static void RegisterInteractionPrefabs()
+		{
+			// Block: smoke puffs when it moves, direction arrows (shown in eyetracker mode).
+			foreach (var name in new[] { "WhiteSmokeLeft", "WhiteSmokeRight" })
+			{
+				string n = name;
+				Engine.Prefabs[n] = () => { var go = new GameObject(n); go.AddComponent<ParticleSystem>(); return go; };
+			}
+			foreach (var name in new[] { "EyetrackerBlockUp", "EyetrackerBlockDown" })
+			{
+				string n = name;
+				Engine.Prefabs[n] = () =>
+				{
+					var go = new GameObject(n);
+					var coll = tk2dSpriteCollectionData.Create(n + "Data", new Vector2(1f, 1f), "arrow");
+					coll.transform.parent = go.transform;
+					tk2dSprite.AddComponent(go, coll, 0);
+					go.AddComponent<tk2dSpriteAnimator>();
+					return go;
+				};
+			}
+			Engine.Prefabs["BellAnimation"] = () =>
+			{
+				var go = new GameObject("BellAnimation");
+				var coll = tk2dSpriteCollectionData.Create("BellAnimationData", new Vector2(1f, 1f), "bell_swing");
+				coll.transform.parent = go.transform;
+				tk2dSprite.AddComponent(go, coll, 0);
+				go.AddComponent<tk2dSpriteAnimator>().Library = tk2dSpriteAnimation.Create("BellAnimationClips",
+					new tk2dSpriteAnimationClip("BellRing", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 8));
+				return go;
+			};
+		}
+	}
+}

@@ -1,0 +1,376 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Hosting;
+
+namespace Host
+{
+	/// <summary>
+	/// Water and the underground (jobs D15, D16): a water level with swim tiles and the water scenery,
+	/// the dark level with its way points and static lights, the dark doubles, the wolf, the den, the
+	/// mirror, the big gate and the energy-ball box; and the prefabs their code loads.
+	/// </summary>
+	public static partial class Scenes
+	{
+		static partial void RegisterUnderworld()
+		{
+			Engine.AddScene("a1_coast_second", BuildCoastSecond);
+			Engine.AddScene("a1_underground", BuildUnderground);
+			Engine.AddScene("a1_underground_prison_first", BuildUndergroundDoubles);
+			Engine.AddScene("a1_underground_prison_second", BuildUndergroundWolf);
+			Engine.AddScene("a1_underground_den", BuildUndergroundDen);
+			Engine.AddScene("a1_underground_exit", BuildUndergroundMirror);
+			Engine.AddScene("a1_underground_gate", BuildUndergroundGate);
+			RegisterUnderworldPrefabs();
+		}
+
+		// ---- D15 water ----
+
+		static void BuildCoastSecond()
+		{
+			var rig = BuildLevelRig("a1_coast_second", new[] { "water_ambience" });
+			var coll = UwCollection("WaterData");
+			// Splash steps on "water" tiles come from Repin's AnimationFactory.
+			var steps = rig.Repin.AddComponent<AnimationFactory>();
+			steps.prewarm = 2;
+			steps.animation_prefab_name = "WaterStep";
+
+			// Particles riding a two-curve spline, fading in and out each loop.
+			var particles = new GameObject("WaterParticles");
+			particles.transform.position = new Vector3(0f, 1f, 0f);
+			var spline = particles.AddComponent<BezierSpline>();
+			spline.points = new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0.5f, 0f), new Vector3(2f, 0.5f, 0f), new Vector3(3f, 0f, 0f),
+				new Vector3(4f, -0.5f, 0f), new Vector3(5f, -0.5f, 0f), new Vector3(6f, 0f, 0f) };
+			spline.invisible = new bool[spline.points.Length];
+			var spawner = particles.AddComponent<WaterParticleSpawner>();
+			spawner.max_patricles = 3;
+			spawner.min_time = 2f;
+			spawner.max_time = 3f;
+			spawner.fade_in = true;
+			spawner.fade_out = true;
+			spawner.fade_in_time = 0.5f;
+
+			// Foam: a strip of two parts bobbing.
+			var foam = new GameObject("WaterFoam");
+			foam.transform.position = new Vector3(2f, -1.5f, 0f);
+			var waterFoam = foam.AddComponent<WaterFoam>();
+			waterFoam.addPart();
+			waterFoam.addPart();
+
+			// A drip falling into a splash, a drop with its splash, a rain splash.
+			var dripGo = UwSprite(null, "WaterDrip", coll, 1f);
+			dripGo.transform.position = new Vector3(3f, -1f, 0f);
+			UwAnimator(dripGo, UwClips("DripClips", "Splash"));
+			var drip = dripGo.AddComponent<WaterDrip>();
+			drip.drip_height = 2f;
+			var dropGo = UwSprite(null, "Drip", coll, 1f);
+			dropGo.transform.position = new Vector3(4f, -1f, 0f);
+			var dropSplash = UwSprite(null, "DripSplash", coll, 0f);
+			dropGo.AddComponent<Drip>().splash_animation = UwAnimator(dropSplash, UwClips("DropClips", "Splash"));
+			var rain = UwSprite(null, "RainSplash", coll, 1f);
+			UwAnimator(rain, UwClips("RainClips", "RainSplash", "RainSplashGround"));
+			rain.AddComponent<RainSplash>();
+
+			// A waterfall sheet and a wave moving to their targets; a row of waves.
+			var fall = UwSprite(null, "Waterfall", coll, 1f);
+			UwAnimator(fall, UwClips("FallClips", "Waterfall"));
+			var waterfall = fall.AddComponent<Waterfall>();
+			waterfall.target = UwMarker(null, "WaterfallTo", new Vector3(0f, -3f, 0f));
+			waterfall.speed = 2f;
+			var waveGo = UwSprite(null, "WaterWave", coll, 0.8f);
+			waveGo.transform.position = new Vector3(5f, -2f, 0f);
+			UwAnimator(waveGo, UwClips("WaveClips", "Wave"));
+			var waterWave = waveGo.AddComponent<WaterWave>();
+			waterWave.target = UwMarker(null, "WaterWaveTo", new Vector3(6f, -2.5f, 0f));
+			var waves = new GameObject("WaterWaves");
+			waves.transform.position = new Vector3(1f, -2f, 0f);
+			waves.AddComponent<WaterWaves>();
+			for (int i = 0; i < 2; i++)
+			{
+				var w = UwSprite(waves, "Wave" + i, coll, 0f);
+				w.transform.localPosition = new Vector3(i, 0f, 0f);
+				UwSprite(w, "Foam", coll, 0f);
+				var wave = w.AddComponent<Wave>();
+				wave.to_position = new Vector2(i, 0.4f);
+				wave.leftover = UwSprite(waves, "Leftover" + i, coll, 0f).GetComponent<tk2dSprite>();
+			}
+
+			// The house carried off by the water (tile callback showWaterHouse).
+			var house = UwSprite(null, "HouseWater", coll, 1f);
+			house.transform.position = new Vector3(6f, 0f, 0f);
+			var houseWater = house.AddComponent<HouseWater>();
+			houseWater.house_to = UwMarker(null, "HouseTo", new Vector3(9f, 1f, 0f));
+			houseWater.water = UwSprite(house, "HouseWaterSurface", coll, 1f).GetComponent<tk2dSprite>();
+			houseWater.foregrounds.Add(UwSprite(null, "HouseForeground", coll, 1f).GetComponent<tk2dSprite>());
+		}
+
+		// ---- D16 dark and underground levels ----
+
+		static void BuildUnderground()
+		{
+			var rig = BuildLevelRig("a1_underground", new[] { "underground_ambience" });
+			rig.Manager.m_dark_level = true;
+			var coll = UwCollection("UndergroundData");
+			// Three static lights (own tile and the eight around it). The third is a serial lamp, dark
+			// until the energy-ball box before the first way point is solved ("lampsC").
+			UwStaticLight("LightA", TilePos(1, 0));
+			UwStaticLight("LightB", TilePos(4, 0));
+			var lampC = UwStaticLight("LightC", TilePos(7, 0)).gameObject;
+			tk2dSprite.AddComponent(lampC, coll, 0);
+			lampC.AddComponent<SerialLamp>().trigger_name = "lampsC";
+			// Scenery of the dark levels: a lit object with an underground light, a wall fading with
+			// Repin's distance, a room hidden while its LOD gate is inactive, hanging drops, a fuse box.
+			var lit = UwSprite(null, "UndergroundLight", coll, 1f);
+			UwAnimator(lit, UwClips("LitClips", "UndergroundLight"));
+			lit.AddComponent<UndergroundLight>();
+			var wall = UwSprite(null, "FadeWall", coll, 1f);
+			wall.transform.position = new Vector3(TilePos(4, 0).x, TilePos(4, 0).y, 0f);
+			var aod = wall.AddComponent<AlphaOnDistance>();
+			aod.to_object = rig.Repin;
+			aod.no_alpha_distance_above = 3f;
+			aod.alpha = true;
+			var gate = new GameObject("LodGate");
+			var lodGate = gate.AddComponent<LodGate>();
+			lodGate.id = "room";
+			lodGate.isActive = false;
+			var lod = new GameObject("LodRoom");
+			lod.AddComponent<LodObject>().connected_gates.Add("room");
+			UwSprite(lod, "LodRoomWall", coll, 1f);
+			var dropParent = UwSprite(null, "BlackDropParent", coll, 1f);
+			var dropAnim = UwAnimator(dropParent, UwClips("BlackDropClips", "BlackDrop"));
+			dropAnim.playAutomatically = true;
+			var drop = UwSprite(null, "HangingBlackDrop", coll, 0f);
+			var hanging = drop.AddComponent<HangingBlackDrop>();
+			hanging.parent_anim = dropAnim;
+			var fuse = UwSprite(null, "FuseBox", coll, 1f);
+			fuse.AddComponent<FuseBox>().id = "fuse";
+		}
+
+		static void BuildUndergroundDoubles()
+		{
+			var rig = BuildLevelRig("a1_underground_prison_first", new[] { "underground_ambience" });
+		}
+
+		static void BuildUndergroundWolf()
+		{
+			var rig = BuildLevelRig("a1_underground_prison_second", new[] { "underground_ambience" });
+			var coll = UwCollection("WolfData");
+			var wolf = UwSprite(null, "Wolf", coll, 1f);
+			wolf.transform.position = new Vector3(TilePos(4, 0).x, TilePos(4, 0).y + 1f, 0f);
+			UwAnimator(wolf, UwClips("WolfClips", "WolfHead", "Wolf"));
+			wolf.AddComponent<Wolf>();
+		}
+
+		static void BuildUndergroundDen()
+		{
+			var rig = BuildLevelRig("a1_underground_den", new[] { "underground_ambience" });
+			var coll = UwCollection("DenData");
+			var denGo = new GameObject("UndergroundDen");
+			var den = denGo.AddComponent<UndergroundDen>();
+			var woman = UwSprite(denGo, "Woman", coll, 1f);
+			var womanClips = tk2dSpriteAnimation.Create("WomanClips",
+				new tk2dSpriteAnimationClip("idleFront", 12f, tk2dSpriteAnimationClip.WrapMode.Loop, 4),
+				new tk2dSpriteAnimationClip("giveFlower", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 12).SetEvent(8, "gaveFlower"));
+			den.woman = UwAnimator(woman, womanClips);
+			den.camera_to = UwMarker(denGo, "DenCameraTo", new Vector3(2f, 0f, 0f));
+			den.pavilion = UwSprite(denGo, "Pavilion", coll, 1f).GetComponent<tk2dSprite>();
+			den.rose = UwSprite(denGo, "Rose", coll, 0f).GetComponent<tk2dSprite>();
+			den.rose_pedal = UwSprite(denGo, "RosePedal", coll, 0f).GetComponent<tk2dSprite>();
+			den.rose_pedal_to = UwMarker(denGo, "RosePedalTo", new Vector3(2f, 2f, 0f));
+			den.rose_highlight = UwSprite(denGo, "RoseHighlight", coll, 0f).GetComponent<tk2dSprite>();
+			den.rose_glows.Add(UwSprite(denGo, "RoseGlow", coll, 0f).GetComponent<tk2dSprite>());
+			var blackDrop = UwSprite(denGo, "DenBlackDrop", coll, 0f);
+			den.black_drop = UwAnimator(blackDrop, UwClips("DenDropClips", "BlackDrop"));
+			den.sun_wheel = UwSprite(denGo, "SunWheel", coll, 0f).GetComponent<tk2dSprite>();
+			den.pavilion_broken_to = UwMarker(denGo, "PavilionBrokenTo", new Vector3(2f, -3f, 0f));
+			den.pavilion_to_pos = UwMarker(denGo, "PavilionToPos", new Vector3(2f, 1f, 0f));
+			den.pavilion_to = UwSprite(denGo, "PavilionTo", coll, 1f).GetComponent<tk2dSprite>();
+			den.pavilion_base = UwSprite(denGo, "PavilionBase", coll, 1f).GetComponent<tk2dSprite>();
+			den.hole_darkness = UwSprite(denGo, "HoleDarkness", coll, 0f).GetComponent<tk2dSprite>();
+			for (int i = 0; i < 2; i++)
+				den.broken_pavilion.Add(UwSprite(denGo, "BrokenPavilion" + i, coll, 0f).GetComponent<tk2dSprite>());
+			den.change_z_to_cover_broken_pavilion.Add(UwSprite(denGo, "DenCover", coll, 1f).GetComponent<tk2dSprite>());
+			// Rose petals blown after the break (a spawner that waits to be fired).
+			var petals = new GameObject("RosePetals");
+			petals.transform.parent = denGo.transform;
+			var petalSpline = petals.AddComponent<BezierSpline>();
+			petalSpline.Reset();
+			var petalSpawner = petals.AddComponent<WaterParticleSpawner>();
+			petalSpawner.startOnWakeUp = false;
+			petalSpawner.max_patricles = 2;
+			petalSpawner.min_time = 2f;
+			petalSpawner.max_time = 3f;
+			den.rose_pedals.Add(petalSpawner);
+			// The visions shown further on (tile callback showVisions).
+			den.vision_cam_to = UwMarker(denGo, "VisionCameraTo", new Vector3(3f, 0f, 0f));
+			for (int i = 0; i < 2; i++)
+				den.visions.Add(UwSprite(denGo, "Vision" + i, coll, 0f).GetComponent<tk2dSprite>());
+		}
+
+		static void BuildUndergroundMirror()
+		{
+			var rig = BuildLevelRig("a1_underground_exit", new[] { "underground_ambience" });
+			var coll = UwCollection("MirrorData");
+			var mirrorGo = new GameObject("UndergroundPavilionMirror");
+			var mirror = mirrorGo.AddComponent<UndergroundPavilionMirror>();
+			var dark = UwSprite(mirrorGo, "MirrorDarkRepin", coll, 0f);
+			dark.transform.position = new Vector3(TilePos(2, 0).x, TilePos(2, 0).y + 1.5f, 0f);
+			mirror.dark_repin = UwAnimator(dark, UwClips("MirrorDarkClips", "RepinIdle", "RepinDiscoverPathDownShort", "DarkCharacterDisappears", "RunDown"));
+			var wolf = UwSprite(mirrorGo, "MirrorWolfHead", coll, 0f);
+			mirror.wolf_head = UwAnimator(wolf, UwClips("MirrorWolfClips", "WolfHead"));
+			mirror.dark_mirror = UwSprite(mirrorGo, "DarkMirror", coll, 0f).GetComponent<tk2dSprite>();
+			mirror.dark_mirror_fg = UwSprite(mirrorGo, "DarkMirrorFg", coll, 0f).GetComponent<tk2dSprite>();
+			mirror.fall_fg = UwSprite(mirrorGo, "FallFg", coll, 0f).GetComponent<tk2dSprite>();
+			mirror.wolf_to = UwMarker(mirrorGo, "WolfTo", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1f, 0f));
+			mirror.dark_repin_to_first = UwMarker(mirrorGo, "DarkRepinToFirst", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1.5f, 0f));
+			mirror.dark_repin_to = UwMarker(mirrorGo, "DarkRepinTo", new Vector3(TilePos(5, 0).x, TilePos(5, 0).y + 1.5f, 0f));
+			mirror.fall_to_tile = "fallTo";
+		}
+
+		static void BuildUndergroundGate()
+		{
+			var rig = BuildLevelRig("a1_underground_gate", new[] { "underground_ambience" });
+			var coll = UwCollection("GateData");
+			// The big door: its own sprite, two doors, walls and shadows; a SerialLamp (firstStage sets its alphaOverride).
+			var doorGo = UwSprite(null, "UndergroundGateBigDoor", coll, 1f);
+			doorGo.transform.position = new Vector3(TilePos(7, 0).x, TilePos(7, 0).y + 1f, -1f);
+			doorGo.AddComponent<SerialLamp>();
+			var door = doorGo.AddComponent<UndergroundGateBigDoor>();
+			door.inside = UwSprite(doorGo, "Inside", coll, 1f).GetComponent<tk2dSprite>();
+			door.left_wall = UwSprite(doorGo, "LeftWall", coll, 1f).GetComponent<tk2dSprite>();
+			door.right_wall = UwSprite(doorGo, "RightWall", coll, 1f).GetComponent<tk2dSprite>();
+			door.left_door = UwSprite(doorGo, "LeftDoor", coll, 1f).GetComponent<tk2dSprite>();
+			door.right_door = UwSprite(doorGo, "RightDoor", coll, 1f).GetComponent<tk2dSprite>();
+			door.left_door_fg = UwSprite(doorGo, "LeftDoorFg", coll, 1f).GetComponent<tk2dSprite>();
+			door.shadow_left_wall = UwSprite(doorGo, "ShadowLeftWall", coll, 0f).GetComponent<tk2dSprite>();
+			door.shadow_right_wall = UwSprite(doorGo, "ShadowRightWall", coll, 0f).GetComponent<tk2dSprite>();
+			// The hatch the energy ball opens.
+			var hatchGo = new GameObject("Hatch");
+			var hatch = hatchGo.AddComponent<Hatch>();
+			hatch.id = "gateHatch";
+			hatch.hatch_sprite = UwSprite(hatchGo, "HatchSprite", coll, 1f).GetComponent<tk2dSprite>();
+			hatch.hatch_sprite_lit = UwSprite(hatchGo, "HatchLit", coll, 0f).GetComponent<tk2dSprite>();
+		}
+
+		/// <summary>Prefabs the water and underground code loads by name.</summary>
+		static void RegisterUnderworldPrefabs()
+		{
+			Engine.Prefabs["WaterStep"] = () => UwPrefabAnim("WaterStep", UwClips("WaterStepClips", "WaterStep"));
+			Engine.Prefabs["WaterFoam"] = () => UwPrefabAnim("WaterFoam", null);
+			Engine.Prefabs["WaterDrip"] = () => UwPrefabAnim("WaterDrip", null);
+			Engine.Prefabs["WaterParticle"] = () =>
+			{
+				var go = UwPrefabAnim("WaterParticle", UwClips("ParticleClips", "Leaf"));
+				go.AddComponent<SplineWalker>().mode = SplineWalker.SplineWalkerMode.Loop;
+				return go;
+			};
+			Engine.Prefabs["darkRepin"] = () =>
+			{
+				var go = UwPrefabAnim("darkRepin", null);
+				var clips = RepinClipLibrary();
+				clips.transform.parent = go.transform;
+				go.GetComponent<tk2dSpriteAnimator>().Library = clips;
+				go.AddComponent<DarkRepin>();
+				return go;
+			};
+			// The energy-ball boxes (UndergroundBoxOSF loads one by the callback's argument); the dark
+			// level's box starts the serial lamps "lampsC" when solved.
+			Engine.Prefabs["UndergroundBox"] = () => UwEnergyBox("UndergroundBox", null);
+			Engine.Prefabs["UndergroundBoxLamps"] = () => UwEnergyBox("UndergroundBoxLamps", "lampsC");
+		}
+
+		/// <summary>A box with one energy ball on a one-curve spline from the cursor's start to the right, its close area and glow.</summary>
+		static GameObject UwEnergyBox(string name, string lamps)
+		{
+			var box = UwPrefabAnim(name, null);
+			box.AddComponent<BoxCollider2D>().size = new Vector2(30f, 30f);
+			var ballGo = new GameObject("EnergyBall");
+			ballGo.transform.parent = box.transform;
+			ballGo.transform.localPosition = new Vector3(-2f, -3f, 0f);
+			var coll = tk2dSpriteCollectionData.Create("BallData", new Vector2(0.5f, 0.5f), "ball", "underground_box_0000_LIGHT_glow");
+			coll.transform.parent = box.transform;
+			tk2dSprite.AddComponent(ballGo, coll, 0);
+			tk2dSprite.AddComponent(UwChild(ballGo, "BallGlow"), coll, 1);
+			ballGo.AddComponent<BoxCollider2D>().size = new Vector2(30f, 30f);
+			ballGo.AddComponent<SplineWalker>().mode = SplineWalker.SplineWalkerMode.PingPong;
+			var spline = UwChild(box, "BallSpline").AddComponent<BezierSpline>();
+			spline.points = new[] { new Vector3(-2f, -3f, 0f), new Vector3(-1f, -2.5f, 0f), new Vector3(0f, -2.5f, 0f), new Vector3(1f, -3f, 0f) };
+			var ball = ballGo.AddComponent<OSFEnergyBall>();
+			ball.splines.Add(spline);
+			ball.durations.Add(1f);
+			ball.glows = new List<tk2dSprite> { tk2dSprite.AddComponent(UwChild(box, "BallPathGlow"), coll, 1) };
+			ball.hatch_name = "gateHatch";
+			ball.disableTarget = false;
+			if (lamps != null) ball.start_lamps_on_complete.Add(lamps);
+			return box;
+		}
+
+		// ---- small builders (Uw: this file's own) ----
+
+		/// <summary>World position of tile (ix, iy) (jobs.md 3.1).</summary>
+		static Vector2 TilePos(int ix, int iy) { return new Vector2((ix + iy) * 0.6f, (iy - ix) * 0.3f); }
+
+		static tk2dSpriteCollectionData UwCollection(string name)
+		{
+			return tk2dSpriteCollectionData.Create(name, new Vector2(1f, 1f), "placeholder");
+		}
+
+		static GameObject UwChild(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			if (parent != null) go.transform.parent = parent.transform;
+			go.transform.localPosition = Vector3.zero;
+			return go;
+		}
+
+		/// <summary>An object with a sprite of alpha a.</summary>
+		static GameObject UwSprite(GameObject parent, string name, tk2dSpriteCollectionData coll, float a)
+		{
+			var go = UwChild(parent, name);
+			tk2dSprite.AddComponent(go, coll, 0).color = new Color(1f, 1f, 1f, a);
+			return go;
+		}
+
+		static GameObject UwMarker(GameObject parent, string name, Vector3 position)
+		{
+			var go = UwChild(parent, name);
+			go.transform.position = position;
+			return go;
+		}
+
+		/// <summary>Clips of 6 frames at 12 fps, the first looping when it is the only one, else all once.</summary>
+		static tk2dSpriteAnimation UwClips(string name, params string[] clips)
+		{
+			var list = new List<tk2dSpriteAnimationClip>();
+			foreach (var c in clips)
+				list.Add(new tk2dSpriteAnimationClip(c, 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6));
+			return tk2dSpriteAnimation.Create(name, list.ToArray());
+		}
+
+		static tk2dSpriteAnimator UwAnimator(GameObject go, tk2dSpriteAnimation lib)
+		{
+			var anim = go.AddComponent<tk2dSpriteAnimator>();
+			anim.Library = lib;
+			if (lib != null) lib.transform.parent = go.transform;
+			return anim;
+		}
+
+		/// <summary>A prefab root with a sprite and (with clips) an animator.</summary>
+		static GameObject UwPrefabAnim(string name, tk2dSpriteAnimation clips)
+		{
+			var go = new GameObject(name);
+			var coll = UwCollection(name + "Data");
+			coll.transform.parent = go.transform;
+			tk2dSprite.AddComponent(go, coll, 0);
+			UwAnimator(go, clips);
+			return go;
+		}
+
+		static StaticLight UwStaticLight(string name, Vector2 at)
+		{
+			var go = new GameObject(name);
+			go.transform.position = new Vector3(at.x, at.y, 0f);
+			go.AddComponent<Light>().intensity = 0f;
+			return go.AddComponent<StaticLight>();
+		}
+	}
+}

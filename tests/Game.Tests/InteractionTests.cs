@@ -1,0 +1,151 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Issue 12: bells, lamps, blocks, switches and gates, tile scripting, shrines (jobs D6-D10, D17),
+	/// played in the interaction level scenes from their start on host commands.
+	/// </summary>
+	public class InteractionTests
+	{
+		static Level Level => LevelManager.instance.getCurrentLevel();
+		static Tile TileAt(int x, int y, string layer = "layer0") => Level.tileFromIndex(x, y, layer);
+		static bool RepinOn(int x, int y) => Level.getRepinTile().xIndex() == x && Level.getRepinTile().yIndex() == y;
+
+		/// <summary>Runs frames until the text is logged (at most 40 s).</summary>
+		static void Until(Play p, string text)
+		{
+			for (int i = 0; i < 2400 && !p.Logged(text); i++) p.Do("frames 1");
+			Assert.True(p.Logged(text), "not logged: " + text);
+		}
+
+		// The cursor moves 2 units right in 14 frames of full stick.
+		static readonly string[] CursorRight2 = { "stick 1 0", "frames 14", "stick 0 0", "frames 2" };
+
+		[Fact]
+		public void D6_BellCallsRepinAroundTheShadow_CoveredBellDoesNothing()
+		{
+			var p = new Play("a1_bell_room_first").Do("frames 120");
+			Assert.True(RepinOn(0, 0));
+			p.Do("tap Return", "frames 400");
+			Assert.True(p.Logged("Sound: play bell"));
+			Assert.True(p.Logged("Walk to bell"));
+			// Lamp A is off: its shadow closes tile (4,0), so he went round by row 1 to "bellTarget".
+			Assert.True(TileAt(4, 0).DISABLED);
+			Assert.True(RepinOn(7, 0));
+
+			// Bell2 lies under the unlit lamp A: Activate there rings nothing.
+			int bells = p.Log.Count(l => l == "Sound: play bell");
+			p.Do(CursorRight2).Do(CursorRight2).Do("tap Return", "frames 30");
+			Assert.Equal(bells, p.Log.Count(l => l == "Sound: play bell"));
+			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
+		}
+
+		[Fact]
+		public void D7_LampSwitchesItsShadow_LampsSharingAnIdExcludeEachOther()
+		{
+			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2);
+			Assert.True(TileAt(4, 0).DISABLED);
+			Assert.False(TileAt(6, 0).DISABLED);
+
+			// Lamp A on: its tile opens; lamp B (same id "pair") goes off and closes its tile.
+			p.Do("tap Return", "frames 10");
+			Assert.True(p.Logged("Sound: play r_light_on"));
+			Assert.False(TileAt(4, 0).DISABLED);
+			Assert.True(TileAt(6, 0).DISABLED);
+			Assert.True(TileAt(6, 0).disabledByLamp.id == "pair");
+
+			// And off again.
+			p.Do("frames 30", "tap Return", "frames 10");
+			Assert.True(p.Logged("Sound: play r_light_off"));
+			Assert.True(TileAt(4, 0).DISABLED);
+			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
+		}
+
+		[Fact]
+		public void D8_BlockPickedMovedOneTileAndDropped_WithItsLadder()
+		{
+			var p = new Play("a1_block_church_simple").Do("frames 120");
+			var block = Object.FindObjectOfType<Block>();
+			Assert.Equal("bottomLadderLeft" + block.m_current_tile.index, TileAt(4, 1).tile_data.name);
+
+			p.Do("tap Return", "frames 60", "press UpArrow", "frames 3", "release UpArrow", "frames 60");
+			Assert.True(p.Logged("Sound: play block"));
+			Assert.Equal(new Vector2(5, 3), block.m_current_tile.tile_data.tile_index);
+			// The footprint moved with it: (3..5, 3..5) closed, row 2 open again; the ladder was rebuilt.
+			Assert.True(TileAt(3, 5).DISABLED);
+			Assert.False(TileAt(4, 2).DISABLED);
+			Assert.Equal("bottomLadderLeft" + block.m_current_tile.index, TileAt(4, 2).tile_data.name);
+			Assert.True(TileAt(3, 3, "blockLadder").tile_data.ladder);
+
+			// Up once more fits; the next would leave the ground: "can't move" keeps it there.
+			p.Do("press UpArrow", "frames 3", "release UpArrow", "frames 60", "press UpArrow", "frames 3", "release UpArrow", "frames 60");
+			Assert.Equal(new Vector2(5, 4), block.m_current_tile.tile_data.tile_index);
+
+			// Activate drops it: the arrows no longer move it.
+			p.Do("tap Return", "frames 30", "press LeftArrow", "frames 3", "release LeftArrow", "frames 60");
+			Assert.Equal(new Vector2(5, 4), block.m_current_tile.tile_data.tile_index);
+			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
+		}
+	
+		[Fact]
+		public void D9_TriggerTilesOpenTheirGates_TheTimedGateClosesAfterItsSeconds()
+		{
+			var p = new Play("a1_heal_shrine").Do("frames 30");
+			Assert.False(TileAt(4, 0).gate_open);
+			Assert.True(Level.checkDisable(TileAt(4, 0)));
+			Until(p, "Open gate gate1");
+			Assert.True(TileAt(4, 0).gate_open);
+
+			Until(p, "Open gate gate2");
+			Assert.True(p.Logged("Sound: play door"));                     // gate1's Switch turned
+			Assert.True(TileAt(7, 0).gate_open);
+			Assert.True(p.Logged("Sound: play light1"));                   // the timed switch starts
+			Until(p, "Reset visited");                                      // 3 s after he walked on
+			Assert.False(TileAt(7, 0).gate_open);
+			Assert.True(Level.getRepinTile().xIndex() > 7);                 // he was through in time
+			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
+		}
+
+		[Fact]
+		public void D10_TileCallbacksRunTheirEffects_AnUnknownOneIsHarmless()
+		{
+			DisableLayer.current_layer = "startLayer";
+			var p = new Play("a1_heal_shrine").Do("frames 30");
+			Assert.False(LevelManager.instance.ability_manager.hasAbility("block"));
+			Assert.False(GameObject.Find("Roof") != null);
+
+			// (1) setAbility:block=true, (3) an unknown callback, (5) changeLayer:roofLayer, (8) wait:1.
+			Until(p, "Keep same traverse after pause");
+			Assert.True(LevelManager.instance.ability_manager.hasAbility("block"));
+			Assert.Equal("roofLayer", DisableLayer.current_layer);
+			Assert.True(DisableLayer.layers["roofLayer"].Exists(d => d != null && d.gameObject.activeSelf));
+			Assert.False(DisableLayer.layers["startLayer"].Exists(d => d != null && d.gameObject.activeSelf));
+
+			// (9) goToTile:side takes him past his target t_end; (11,0) on the way runs nextLevel: the goal's link.
+			Until(p, "Saving data, next level a1_block_church_simple");
+			Assert.True(p.Logged("Saving last scene: a1_heal_shrine"));
+			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
+		}
+	
+		[Fact]
+		public void PathSearch_GoesRoundALampShadow_UnlessScaredOrUnchecked()
+		{
+			new Play("a1_bell_room_first").Do("frames 60");
+			Tile target = Level.tileFromName("bellTarget");
+			var round = Level.getPathTo(target, true, TileAt(0, 0));
+			Assert.DoesNotContain(round, n => n.owner == TileAt(4, 0));
+			Assert.Contains(round, n => n.owner.yIndex() == 1);
+			Assert.Contains(Level.getPathTo(target, false, TileAt(0, 0)), n => n.owner == TileAt(4, 0));
+
+			// A scared Repin runs through the shadow.
+			Repin.inst.scared = true;
+			Assert.False(Level.checkDisable(TileAt(4, 0)));
+			Repin.inst.scared = false;
+			// Only tiles strictly inside the shadow's distance close: (4,1) is 0.67 from its centre.
+			Assert.False(TileAt(4, 1).DISABLED);
+		}
+	}
+}

@@ -1,0 +1,221 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The story's objects and ends (jobs D11-D14, a1_end, end, the closing apartment).</summary>
+	public sealed class StoryTests : IDisposable
+	{
+		// The game's statics outlive a scene load (and a test's fresh world): start each test from none.
+		public StoryTests() { ResetStatics(); }
+		public void Dispose() { ResetStatics(); }
+
+		static void ResetStatics()
+		{
+			menuScript.startedThroughMenu = false;
+			LevelManager.firstTime = true;
+			MenuManager.isDemo = false;
+			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
+			Save.items.Clear();
+			Save.DeleteAll();
+			PavilionInput.Destroy();
+			MainMenuInput.Destroy();
+		}
+
+		static GameObject Go(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
+		static Tile RepinTile { get { return Repin.inst.onTile; } }
+
+		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception") && !l.StartsWith("Tween killed")); }
+
+		// Runs frames until a line is logged (at most `seconds`).
+		static void Until(Play p, string text, float seconds = 10f)
+		{
+			for (int i = 0; i < seconds * 60 && !p.Logged(text); i++) p.Do("frames 1");
+			Assert.True(p.Logged(text), "not logged: " + text);
+		}
+
+		[Fact]
+		public void D12_TheTelescopeViewOpens_TheStickPansIt_ActivateClosesItAndRepinWalksOn()
+		{
+			var p = new Play("a1_coast_first").Do("seconds 4");
+			var t = UnityEngine.Object.FindObjectOfType<Telescope>();
+			Assert.True(t.isActivated);                                  // Repin reached the telescope tile
+			Assert.Equal(1f, t.pavilion_sprite.color.a);
+			float x0 = t.pavilion_sprite.transform.position.x;
+			p.Do("stick -1 0", "seconds 0.5", "stick 0 0");
+			Assert.True(t.pavilion_sprite.transform.position.x > x0 + 0.5f);  // panned the other way, 2 units a second
+			p.Do("tap Space", "seconds 3");
+			Assert.False(t.isActivated);
+			Assert.Equal(0f, t.pavilion_sprite.color.a);
+			Assert.True(LevelManager.instance.getCurrentLevel().tileFromName("telescopeLink").tile_data.goal);
+			p.Do("seconds 4");
+			Assert.Equal("telescopeLink", RepinTile.tile_data.name);        // walked on past the sub-goal
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D14_TheMansionGate_LastStateOpensThePortal_CursorUpgraded_SavedAsA1End_LeadsToTheApartment()
+		{
+			// Second visit, entered by the left door: the state drops to the last one (1).
+			menuScript.startedThroughMenu = true;
+			Save.SetString("door", "startLeft");
+			Save.SetInt("gateState", 2);
+			var p = new Play("a1_mansion_entrance").Do("frames 2");
+			var mp = UnityEngine.Object.FindObjectOfType<MansionPortal>();
+			Assert.Equal(1, mp.gateState);
+			Assert.All(mp.darkness, d => Assert.True(d.activeSelf));
+			Until(p, "Sound: play BoxLightFire");                          // tile 3: callback mansionGate:right
+			Assert.Equal(1, Save.GetInt("gateState"));
+			Assert.Equal(1, Save.GetInt("mansionGateright"));
+			Assert.True(p.Logged("Saving data, next level a1_end") && p.Logged("Saving gate state: 1"));
+			Until(p, "Sound: play CursorCreation", 12f);                   // the gate's particles gathered
+			Assert.True(LevelManager.instance.m_cursor.upgrade_cursor.gameObject.activeSelf || p.Logged("thunder"));
+			Until(p, "Sound: fade furniture_drag");                        // the sides moved apart
+			Assert.False(UnityEngine.Object.FindObjectOfType<Spak>().isDone);   // and freed the lever
+			Until(p, "Loaded scene: a1_apartment", 25f);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D12_TheLeverFreedByTheMansionPortal_ActivateTakesIt_PushedPast80DegreesItOpensTheDoors()
+		{
+			menuScript.startedThroughMenu = true;
+			Save.SetString("door", "startLeft");
+			Save.SetInt("gateState", 2);
+			var p = new Play("a1_mansion_entrance").Do("frames 1");
+			UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<PortalGate>().gameObject);  // no level change meanwhile
+			var spak = UnityEngine.Object.FindObjectOfType<Spak>();
+			Until(p, "Sound: fade furniture_drag", 15f);
+			Assert.False(spak.isDone);
+			var left = Go("LeftDoor").transform;
+			float x0 = left.position.x;
+			p.Do("tap Space", "press RightArrow", "seconds 3");
+			Assert.True(left.position.x < x0);                             // the doors part as the lever turns
+			Until(p, "Sound: play pavilion_black_drop", 40f);
+			p.Do("release RightArrow", "seconds 2");
+			Assert.True(spak.isDone);
+			Assert.Equal(36.15f, left.position.x, 2);
+			Assert.Equal(41.51f, Go("RightDoor").transform.position.x, 2);
+			Assert.Equal(-112f, spak.transform.eulerAngles.z - 360f, 1);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D14_TheApartmentPortalOpensWhenTheRoomLightDies_RepinOnItsTileLeavesForToLevel()
+		{
+			var p = new Play("a1_apartment_first").Do("seconds 3");
+			Assert.Equal("portalGoal", RepinTile.tile_data.name);
+			var portal = UnityEngine.Object.FindObjectOfType<ApartmentPortal>();
+			Assert.False(portal.isStarting);
+			p.Do("stick 1 0", "seconds 0.5", "stick 0 0", "frames 2");  // the cursor sweeps over both lamps
+			Assert.Equal(0f, portal.main_light.intensity);                 // all lamps overloaded: the fuse blew
+			Assert.True(portal.isStarting);
+			Until(p, "Loaded scene: a1_coast_first", 10f);
+			Assert.Equal("start", Save.GetString("door"));
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D14_TheEndPortalTakesRepin_EndSwitchLoadsEnd_ThereActivateFadesTheMusicAndEscapeQuits()
+		{
+			var p = new Play("a1_end_portal").Do("frames 2");
+			Assert.True(p.Logged("Sound: play end_music"));               // keyed on the level's name
+			Until(p, "Loaded scene: end", 10f);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<end>());
+			p.Do("tap Space", "seconds 1.5");
+			Assert.True(p.Logged("Sound: fade end_music to 0 over 1s"));
+			Assert.True(p.Logged("Sound: stop end_music"));
+			p.Do("tap Escape");
+			Assert.True(Engine.QuitRequested);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void Ends_Act1EndFadesOutShowsTheTextsAndReturnsToTheMainMenu()
+		{
+			var p = new Play("a1_end").Do("seconds 4");
+			var end = UnityEngine.Object.FindObjectOfType<Act1End>();
+			Assert.Equal(0f, end.black.color.a, 2);                      // faded in from black
+			Assert.True(p.Logged("Achievement ACHIEVEMENT_ID_END"));
+			Assert.Equal(3, Save.GetInt("gateState"));
+			p.Do("seconds 7");
+			Assert.Equal(1f, end.black.color.a, 2);                      // black again, the first text up
+			Assert.Equal(1f, end.end_text_1.color.a, 2);
+			Until(p, "Loaded scene: main_menu", 15f);
+			Assert.True(p.Logged("Sound: fade apartment to 0 over 2s"));
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void Ends_TheClosingApartmentClearsTheSave_TurnsTheRooms_ThanksAndReturnsToTheMainMenu()
+		{
+			Save.doSave("a1_end");
+			var p = new Play("apartment_end").Do("frames 2");
+			Assert.False(Save.HasKey("pavilion_save"));
+			p.Do("seconds 10.5");
+			Assert.Equal(0f, Go("Room3").transform.localEulerAngles.z, 1);
+			Assert.True(Go("RepinFigure").transform.localScale.x < 0f);   // stood up and turned
+			Until(p, "Loaded scene: main_menu", 20f);
+			Assert.True(p.Logged("Sound: stop playlists"));                // toMenu let the audio go
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D13_TheBookShelfSlidesOneTileAStep_FreeingAndCoveringTiles()
+		{
+			var p = new Play("a1_apartment_first").Do("frames 30");
+			var shelf = UnityEngine.Object.FindObjectOfType<BookShelf>();
+			var level = LevelManager.instance.getCurrentLevel();
+			Assert.True(level.tileFromIndex(1, 2).DISABLED && level.tileFromIndex(3, 2).DISABLED);
+			p.Do("tap Space");
+			Assert.True(shelf.selected);
+			p.Do("stick 0 -1", "frames 3", "stick 0 0", "seconds 1");       // down-right on screen: +x
+			Assert.Equal(3f, shelf.current_tile.tile_data.tile_index.x);
+			Assert.False(level.tileFromIndex(1, 2).DISABLED);
+			Assert.True(level.tileFromIndex(4, 2).DISABLED);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D13_TheCursorHitsTheWindTreeAndOpensTheFlowerWhileInside()
+		{
+			var p = new Play("a1_coast_first").Do("frames 30");
+			var tree = Go("WindTree").transform;
+			var flower = UnityEngine.Object.FindObjectOfType<Flower>();
+			p.Do("stick 1 0", "frames 8", "stick 0 0", "seconds 0.3");      // over the tree
+			float z = tree.localEulerAngles.z;
+			Assert.True(Math.Abs(z > 180f ? z - 360f : z) > 20f, "tree at " + z);
+			Assert.False(flower.open);
+			p.Do("stick 1 0", "frames 12", "stick 0 0");                    // into the flower's circle
+			Assert.True(flower.open);
+			p.Do("stick 1 0", "frames 10", "stick 0 0");                    // and out again
+			Assert.False(flower.open);
+			Assert.Equal("FlowerOpenReverse", flower.GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D11_RepinBoardsTheCart_ActivateAndTheArrowsDriveItTileByTile_RepinGetsOffWhereItStops()
+		{
+			// Keyboard mode (entered through the menu): in gamepad mode Train.moveTrain refuses a step of its own.
+			menuScript.startedThroughMenu = true;
+			Save.SetInt("input_mode", 0);
+			var p = new Play("a1_train_station").Do("seconds 4");
+			var train = UnityEngine.Object.FindObjectOfType<Train>();
+			Assert.Same(train.transform, Repin.inst.repin_walk.transform.parent);   // boarded on the "train" tile
+			p.Do("tap Space");
+			Assert.Same(train, Train.current);
+			Assert.True(p.Logged("Sound: play train start") && p.Logged("Sound: play train running loop"));
+			p.Do("press UpArrow", "seconds 3", "release UpArrow", "seconds 1");
+			Assert.Equal(3f, train.current_tile.tile_data.tile_index.y);          // (2,0) to the track's end (2,3)
+			Assert.Null(Repin.inst.repin_walk.transform.parent);                   // got off there
+			Assert.True(train.locked);
+			Assert.Equal(new Vector2(2f, 3f), Repin.inst.onTile.tile_data.tile_index);
+			Assert.Equal("base_layer", Repin.inst.onTile.tile_data.layer);
+			Assert.True(NoException(p));
+		}
+	}
+}

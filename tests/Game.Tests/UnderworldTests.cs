@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Water (D15) and the dark and underground levels (D16).</summary>
+	public sealed class UnderworldTests
+	{
+		static GameObject Obj(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
+		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
+		static string RepinClip() { return Obj("Repin").GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
+
+		[Fact]
+		public void WaterParticlesFoamAndDripsRunAndRepinSwimsAcrossWater()
+		{
+			var p = new Play("a1_coast_second");
+			var clips = new HashSet<string>();
+			var walkers = new List<SplineWalker>();
+			var spline = Obj("WaterParticles").GetComponent<BezierSpline>();
+			float minAlpha = 1f, maxAlpha = 0f, minFoam = float.MaxValue, maxFoam = float.MinValue;
+			bool onSpline = true, dripShown = false;
+			for (int f = 0; f < 900; f++)
+			{
+				p.Do("frames 1");
+				clips.Add(RepinClip());
+				if (walkers.Count == 0) walkers = Engine.AllGameObjects().Select(g => g.GetComponent<SplineWalker>()).Where(w => w != null).ToList();
+				foreach (var w in walkers)
+				{
+					float a = w.GetComponent<tk2dSprite>().color.a;
+					minAlpha = Math.Min(minAlpha, a);
+					maxAlpha = Math.Max(maxAlpha, a);
+					// Every walker stays on the curve: its position is a point of the spline.
+					var pos = w.transform.position;
+					bool near = false;
+					for (int i = 0; i <= 200 && !near; i++) near = Vector3.Distance(spline.GetPoint(i / 200f), pos) < 0.1f;
+					onSpline &= near;
+				}
+				float y = Obj("WaterFoam").GetComponent<WaterFoam>().vertext_positions[0].y;
+				minFoam = Math.Min(minFoam, y);
+				maxFoam = Math.Max(maxFoam, y);
+				dripShown |= Obj("WaterDrip").GetComponent<tk2dSprite>().color.a > 0.5f;
+			}
+			Assert.True(NoException(p));
+			// Three particles ride the spline, fading in to 0.5 and out to 0.
+			Assert.Equal(3, walkers.Count);
+			Assert.True(onSpline);
+			Assert.Equal(0f, minAlpha);
+			Assert.True(maxAlpha > 0.4f && maxAlpha <= 0.5f, "alpha " + maxAlpha);
+			// The foam bobs by 0.05, a drop fell into its splash.
+			Assert.InRange(maxFoam - minFoam, 0.04f, 0.06f);
+			Assert.True(dripShown);
+			// Repin splashed on the water tile, swam the swim tiles and reached the far side, where the house drifted off.
+			Assert.True(p.Logged("Sound: play step_water"));
+			Assert.Contains("RepinSwim", clips);
+			Assert.Equal("t1", Repin.inst.onTile.tile_data.name);
+			Assert.True(p.Logged("Sound: play RumbleEnd"));
+		}
+			static Tile TileAt(int x) { return LevelManager.instance.getCurrentLevel().tileFromIndex(x, 0); }
+
+		// Runs frames until the condition holds (at most 30 s).
+		static void Until(Play p, Func<bool> done)
+		{
+			for (int i = 0; i < 1800 && !done(); i++) p.Do("frames 1");
+			Assert.True(done());
+		}
+
+		[Fact]
+		public void DarkLevel_OnlyLitTilesAreOpen_RepinFollowsTheWayPoints_ALampLightsOnceTheBoxIsSolved()
+		{
+			var p = new Play("a1_underground");
+			p.Do("frames 5");
+			var level = LevelManager.instance.getCurrentLevel();
+			// Lights A and B light tiles 0-5; lamp C (dark) would light 6-8.
+			Assert.False(TileAt(4).DISABLED);
+			Assert.True(TileAt(7).DISABLED);
+			Assert.Equal("subGoal1", level.current_underground_wp.tile_data.name);
+			// On the way to the first way point the energy-ball box comes down; Activate on the ball solves it.
+			Until(p, () => p.Logged("Sound: play drawer open"));
+			p.Do("frames 60", "tap Return");
+			Until(p, () => p.Logged("Sound: play drawer close"));
+			Assert.True(TileAt(7).DISABLED);
+			// Lamp C lights 1.5 s later, opening its tiles; Repin goes on to the second way point.
+			Until(p, () => p.Logged("Sound: play spotlight"));
+			Assert.Equal(16f, Obj("LightC").GetComponent<Light>().intensity);
+			Assert.False(TileAt(7).DISABLED);
+			Until(p, () => Repin.inst.onTile.tile_data.name == "subGoal2");
+			// The scenery: the drop stretched after its parent clip, the room behind the inactive LOD gate is hidden,
+			// the wall faded by Repin's distance.
+			Assert.Equal(2f, Obj("HangingBlackDrop").transform.localScale.y, 2);
+			Assert.False(Obj("LodRoomWall").activeSelf);
+			Assert.InRange(Obj("FadeWall").GetComponent<tk2dSprite>().color.a, 0f, 0.99f);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void DarkDoublesMirrorRepinsStepsAndVanishTogether_AWolfScaresHimIntoARun()
+		{
+			var p = new Play("a1_underground_prison_first");
+			p.Do("frames 2");
+			var doubles = LevelManager.instance.m_dark_repin.ToList();
+			Assert.Equal(2, doubles.Count);
+			var walker = doubles.First(d => d.m_start_tile.xIndex() == 0);
+			var seen = new List<int>();
+			Until(p, () =>
+			{
+				if (walker.isAlive && !seen.Contains(walker.m_current_tile.xIndex())) seen.Add(walker.m_current_tile.xIndex());
+				return Repin.inst.onTile.tile_data.name == "t1";
+			});
+			// The first double stepped right with Repin (0, 1, 2) until it met the second on tile 3, held at the wall: both gone.
+			Assert.Equal(new[] { 0, 1, 2 }, seen);
+			Assert.All(doubles, d => Assert.False(d.isAlive || d.gameObject.activeSelf));
+			Assert.True(NoException(p));
+
+			p = new Play("a1_underground_prison_second");
+			p.Do("frames 2");
+			var clips = new HashSet<string>();
+			Until(p, () => { clips.Add(RepinClip()); return Repin.inst.onTile.tile_data.name == "t1"; });
+			// One tile before the scare tile the wolf shows its head and howls; on it Repin runs scared two tiles right.
+			Assert.Equal("WolfHead", Obj("Wolf").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			Assert.True(p.Logged("Sound: play wolf"));
+			Assert.True(p.Logged("Run in direction right from tile (3.0, 0.0)"));
+			Assert.Contains("RepinRunScaredDown", clips);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void TheDenGivesTheRoseAndBreaksThePavilionOnActivate_TheMirrorDoubleDropsRepinToTheFallTile()
+		{
+			var p = new Play("a1_underground_den");
+			var den = Obj("UndergroundDen").GetComponent<UndergroundDen>();
+			Until(p, () => p.Logged("Sound: play pavilion_rose"));
+			p.Do("frames 70");
+			Assert.Equal(1f, den.rose.color.a, 2);
+			Assert.Equal(0, Repin.inst.onTile.xIndex() - 2);
+			p.Do("tap Return");
+			Until(p, () => p.Logged("Sound: play pavilion_after_down"));
+			// The petal flew off, the pieces fell, the drop played; after the visions Repin walks on to his target.
+			Assert.Equal(0f, den.rose_pedal.color.a, 2);
+			Assert.True(den.black_drop.Playing || den.black_drop.Sprite.color.a == 1f);
+			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			Assert.True(NoException(p));
+
+			p = new Play("a1_underground_exit");
+			Until(p, () => p.Logged("Fall to (6.0, 0.0)"));
+			// The double stepped out of the mirror, the wolf howled, Repin fell and then walked to his target.
+			Assert.Equal(Obj("DarkRepinToFirst").transform.position, Obj("MirrorDarkRepin").transform.position);
+			Assert.True(p.Logged("Sound: play wolf"));
+			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void TheGateOpens_TheEnergyBallBoxIsSolvedWithActivate_TheHatchOpens_TheCrackedDoorLetsRepinOut()
+		{
+			var p = new Play("a1_underground_gate");
+			var door = Obj("UndergroundGateBigDoor").GetComponent<UndergroundGateBigDoor>();
+			float doorX = door.left_door.transform.position.x;
+			Until(p, () => p.Logged("Sound: play drawer open"));
+			// The box came down: Activate on the ball sends it along its spline.
+			p.Do("frames 60", "tap Return");
+			Until(p, () => p.Logged("Sound: play drawer close"));
+			Assert.True(p.Logged("Ball Complete"));
+			// Meanwhile the first stage slid the doors 0.57 left.
+			p.Do("frames 60");
+			Assert.Equal(doorX - 0.57f, door.left_door.transform.position.x, 2);
+			Assert.Equal(0f, Obj("HatchSprite").GetComponent<tk2dSprite>().color.a, 2);
+			// Then the door cracks open and Repin walks through to the goal, into the next level.
+			Until(p, () => p.Logged("Loaded scene: a1_underground_den"));
+			Assert.True(NoException(p));
+		}
+	}
+}
