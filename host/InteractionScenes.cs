@@ -17,6 +17,7 @@ namespace Host
 			Engine.AddScene("a1_bell_room_first", BuildBellRoom);
 			Engine.AddScene("a1_block_church_simple", BuildBlockChurch);
 			Engine.AddScene("a1_heal_shrine", BuildHealShrine);
+			Engine.AddScene("a1_under_church_portal", BuildShrines);
 			RegisterInteractionPrefabs();
 		}
 
@@ -74,6 +75,52 @@ namespace Host
 			}
 		}
 
+		/// <summary>
+		/// One row of shrines: Repin is hurt on (1,0) (callback setHurt) and limps to "healShrine" (3,0),
+		/// whose highlight is where the cursor starts; then the block shrine (5,0) (he knocks: callback
+		/// playAnim:Knock) grants "block"; last the temporary upgrade tile (10,0) (message
+		/// tempUpgrade:light_block) with its shrine sprite (tag tmpUpgradeShrine).
+		/// </summary>
+		static void BuildShrines()
+		{
+			var rig = BuildLevelRig("a1_under_church_portal", new[] { "church_bells_bgm" });
+			var coll = InteractionSprites();
+			// The hurt walk clips (RepinAnimation.setHurt swaps RunUp/RunDown for them). The prayer at a
+			// shrine is a plain loop here: the rig's clip fires "RepinPrayLoop" (the ritual's cursor
+			// upgrade), which restarts the clip and upgrades the cursor again every cycle.
+			var clips = new List<tk2dSpriteAnimationClip>(rig.RepinClips.clips);
+			clips.RemoveAll(c => c.name == "RepinPrayLoop");
+			clips.Add(new tk2dSpriteAnimationClip("RepinPrayLoop", 12f, tk2dSpriteAnimationClip.WrapMode.Loop, 6));
+			foreach (var n in new[] { "WalkUpHurt", "WalkDownHurt" })
+				clips.Add(new tk2dSpriteAnimationClip(n, 12f, tk2dSpriteAnimationClip.WrapMode.Loop, 8).SetEvent(1, "sound:step").SetEvent(5, "sound:step"));
+			rig.RepinClips.clips = clips.ToArray();
+
+			var heal = new GameObject("HealShrine");
+			heal.transform.position = new Vector3(1.8f, -0.4f, -5f);
+			var hs = heal.AddComponent<HealingShrine>();
+			hs.tile_name = "healShrine";
+			hs.canActivateSprite = Sprite(heal, "CanActivate", coll, "shrine");
+			hs.highlight = Sprite(heal, "HealHighlight", coll, "shrine");
+			hs.highlight.transform.position = rig.Cursor.transform.position;
+			hs.triangle = Sprite(heal, "Triangle", coll, "heal_triangle_2");
+			hs.heal_sprites.Add(Sprite(heal, "HealLight", coll, "shrine"));
+			var smoke = Child(heal, "Smoke");
+			tk2dSprite.AddComponent(smoke, coll, 0);
+			hs.smoke_animation = smoke.AddComponent<tk2dSpriteAnimator>();
+
+			var block = new GameObject("BlockShrine") { tag = "blockShrine" };
+			block.transform.position = new Vector3(3f, -1f, -5f);
+			var bs = block.AddComponent<BlockShrine>();
+			bs.tile_name = "blockShrine";
+			bs.cursor_to_point = Child(block, "CursorPoint");
+			bs.highlight = Sprite(block, "BlockShrineHighlight", coll, "shrine");
+			bs.shrine_effects.Add(Sprite(block, "ShrineEffect", coll, "shrine"));
+
+			var tmp = new GameObject("TmpUpgradeShrine") { tag = "tmpUpgradeShrine" };
+			tmp.transform.position = new Vector3(3.6f, -0.7f, -5f);
+			tk2dSprite.AddComponent(tmp, coll, coll.GetSpriteIdByName("shrine")).color = new Color(1f, 1f, 1f, 0f);
+		}
+
 		/// <summary>One leaf of a DoorSwitch: idle sprite, lock circles, the opening clip.</summary>
 		static DoorSwitchHalf DoorLeaf(GameObject door, string name, tk2dSpriteCollectionData coll, tk2dSpriteAnimation clips)
 		{
@@ -89,12 +136,15 @@ namespace Host
 
 		/// <summary>
 		/// Ground of 8x7 tiles, Repin at "start" (7,0), a block with a left ladder on (5,2) (footprint
-		/// (3..5, 2..4)); ability "block". The cursor starts on the block's interaction point.
+		/// (3..5, 2..4)); ability "block"; a bell under the block. The cursor starts on the block's
+		/// interaction point.
 		/// </summary>
 		static void BuildBlockChurch()
 		{
 			var rig = BuildLevelRig("a1_block_church_simple", new[] { "church_bells_bgm" }, null, new Vector2(6.2f, -0.82f));
 			rig.Manager.m_abilities.Add("block");
+			// A bell under the block (its position inside the block's collider): covered, it does nothing.
+			NewBell("CoveredBell", InteractionSprites(), new Vector3(4.2f, -0.8f, -5f), "start").canBeCoveredByBlock = true;
 		}
 
 		/// <summary>
@@ -122,7 +172,8 @@ namespace Host
 		static tk2dSpriteCollectionData InteractionSprites()
 		{
 			return tk2dSpriteCollectionData.Create("InteractionData", new Vector2(1f, 1f),
-				"placeholder", "bell", "bell_highlight", "lamp", "lamp_shadow", "shrine", "switch_off", "switch_mid", "switch_on");
+				"placeholder", "bell", "bell_highlight", "lamp", "lamp_shadow", "shrine", "switch_off", "switch_mid", "switch_on",
+				"heal_triangle_2", "heal_triangle_3");
 		}
 
 		/// <summary>A bell: sprite, highlight sprite child, Bell calling Repin to the tiles named target.</summary>

@@ -24,6 +24,7 @@ namespace Host
 			Scenes.Register();
 			Engine.Reset(Path.Combine(RepoRoot(), "Assets"), persistentDataPath);
 			HostDevice.Reset();
+			DarkTonic.MasterAudio.MasterAudio.HostReset();
 		}
 
 		/// <summary>The folder holding Game.sln (Application.dataPath is its Assets/).</summary>

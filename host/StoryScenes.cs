@@ -238,7 +238,7 @@ namespace Host
 		/// <summary>
 		/// a1_train_station: a cart (Train) on trainLayer tile "trainStart" (2,0), its highlight point at the
 		/// cursor's start; Repin walks onto the cart's base tile (message "train") and boards; Activate on the
-		/// cart and the stick drive it along (2,0)..(2,3); where it stops Repin gets off and walks to goal2.
+		/// cart and the arrows drive it along (2,0)..(2,3); where it stops Repin gets off onto the base tile.
 		/// </summary>
 		static void BuildTrainStation()
 		{

@@ -10,7 +10,7 @@ namespace DG.Tweening.Core
 	{
 		static readonly List<Tween> tweens = new List<Tween>();
 		static bool hooked;
-		static int lastFrame = -1;
+		static int generation;
 
 		internal static void Add(Tween t)
 		{
@@ -19,17 +19,21 @@ namespace DG.Tweening.Core
 				hooked = true;
 				Engine.PostUpdate += Update;
 			}
-			if (Time.frameCount < lastFrame) // the world was reset since the last frame
-			{
-				DropAll();
-				lastFrame = Time.frameCount - 1; // this frame's Update must not drop the new tween again
-			}
+			DropOldWorld();
 			tweens.Add(t);
 		}
 
 		internal static void Remove(Tween t) => tweens.Remove(t);
 
 		internal static IEnumerable<Tween> All => tweens.ToArray();
+
+		// The host reset the world: its tweens go with it.
+		static void DropOldWorld()
+		{
+			if (generation == Engine.Generation) return;
+			generation = Engine.Generation;
+			DropAll();
+		}
 
 		static void DropAll()
 		{
@@ -39,10 +43,7 @@ namespace DG.Tweening.Core
 
 		static void Update()
 		{
-			// A frame count not moving on means the host reset the world: its tweens go with it.
-			int frame = Time.frameCount;
-			if (frame <= lastFrame) DropAll();
-			lastFrame = frame;
+			DropOldWorld();
 
 			float dt = Time.deltaTime;
 			// A copy: callbacks may create or kill tweens meanwhile.

@@ -129,7 +129,7 @@ namespace DarkTonic.MasterAudio
 		}
 
 		// For the host (a fresh world in tests): all volumes full, no fade in progress.
-		internal static void HostReset()
+		public static void HostReset()
 		{
 			groupVolumes.Clear();
 			busVolumes.Clear();

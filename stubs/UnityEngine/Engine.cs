@@ -35,8 +35,12 @@ namespace UnityEngine.Hosting
 
 		/// <summary>Fresh world (tests): destroys everything, clears time, input, prefs cache, prefab cache and
 		/// the loaded scene; keeps the registries.</summary>
+		/// <summary>Counts the fresh worlds Reset made, so that plug-ins can drop what an old world left.</summary>
+		public static int Generation { get; private set; }
+
 		public static void Reset(string dataPath, string persistentDataPath)
 		{
+			Generation++;
 			World.ResetAll();
 			Resources.ResetCache();
 			Time.Reset();

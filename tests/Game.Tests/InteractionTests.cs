@@ -69,11 +69,22 @@ namespace Game.Tests
 		{
 			var p = new Play("a1_block_church_simple").Do("frames 120");
 			var block = Object.FindObjectOfType<Block>();
+			var bell = Object.FindObjectOfType<Bell>();
 			Assert.Equal("bottomLadderLeft" + block.m_current_tile.index, TileAt(4, 1).tile_data.name);
+			Assert.Equal(block, bell.coveringBlock);
+
+			// Without the "block" ability (as callback setAbility:block=false takes it) the block stays put.
+			LevelManager.instance.ability_manager.setAbility("block", false);
+			p.Do("tap Return", "frames 60", "press UpArrow", "frames 3", "release UpArrow", "frames 60");
+			Assert.Equal(new Vector2(5, 2), block.m_current_tile.tile_data.tile_index);
+			LevelManager.instance.ability_manager.setAbility("block", true);
 
 			p.Do("tap Return", "frames 60", "press UpArrow", "frames 3", "release UpArrow", "frames 60");
 			Assert.True(p.Logged("Sound: play block"));
 			Assert.Equal(new Vector2(5, 3), block.m_current_tile.tile_data.tile_index);
+			// The bell it stood on rang at neither Activate; moved off, the block frees it.
+			Assert.False(p.Logged("Sound: play bell"));
+			Assert.Null(bell.coveringBlock);
 			// The footprint moved with it: (3..5, 3..5) closed, row 2 open again; the ladder was rebuilt.
 			Assert.True(TileAt(3, 5).DISABLED);
 			Assert.False(TileAt(4, 2).DISABLED);
@@ -124,12 +135,40 @@ namespace Game.Tests
 			Assert.True(DisableLayer.layers["roofLayer"].Exists(d => d != null && d.gameObject.activeSelf));
 			Assert.False(DisableLayer.layers["startLayer"].Exists(d => d != null && d.gameObject.activeSelf));
 
-			// (9) goToTile:side takes him past his target t_end; (11,0) on the way runs nextLevel: the goal's link.
-			Until(p, "Saving data, next level a1_block_church_simple");
+			// (9) goToTile:side takes him past his target t_end (closed behind him by (11,0)
+			// disableTileInstant:t_end); "side" runs nextLevel: the goal's link loads, once.
+			Until(p, "Loaded scene: a1_block_church_simple");
 			Assert.True(p.Logged("Saving last scene: a1_heal_shrine"));
+			Assert.Single(p.Log, l => l.StartsWith("Saving data, next level a1_block_church_simple"));
 			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
 		}
 	
+		[Fact]
+		public void D17_HurtRepinHealedAtTheShrine_BlockShrineGrantsItsAbility_TemporaryUpgrade()
+		{
+			var p = new Play("a1_under_church_portal").Do("frames 150");
+			// Hurt on (1,0), he limped to the heal shrine and crouches there; Activate (the cursor is on it) heals him.
+			Assert.True(Repin.inst.isHurt && RepinOn(3, 0));
+			Assert.Equal("RepinHurtHunch", Repin.inst.repin_walk.m_repin_animation.currentAnimation());
+			p.Do("tap Return");
+			Assert.True(p.Logged("Sound: play healshrine"));
+
+			// Healed, he runs to the block shrine, knocks; the cursor upgrades and "block" is granted.
+			Until(p, "Sound: play block_upgrade2");
+			Assert.False(Repin.inst.isHurt);
+			Assert.False(LevelManager.instance.ability_manager.hasAbility("block"));
+			Until(p, "Sound: play thunder");
+			// Meanwhile he reached the temporary upgrade tile: "light_block" holds while he stays.
+			Assert.True(RepinOn(5, 1));
+			Assert.True(LevelManager.instance.ability_manager.hasAbility("light_block"));
+			Until(p, "Sound: fade lastportal");
+			Assert.True(LevelManager.instance.ability_manager.hasAbility("block"));
+			// He walks on: the temporary upgrade ends.
+			p.Do("frames 60");
+			Assert.False(LevelManager.instance.ability_manager.hasAbility("light_block"));
+			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
+		}
+
 		[Fact]
 		public void PathSearch_GoesRoundALampShadow_UnlessScaredOrUnchecked()
 		{
