@@ -5,8 +5,10 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// The story's scenes (issue 14): the end portal (a1_end_portal: EndSwitch → end), the end of act one
-	/// (a1_end: Act1End), the closing scene "end" (end) and the closing apartment (apartment_end: Apartment).
+	/// The story's scenes (issue 14): the end portal (a1_end_portal: EndSwitch → end, FakeEndPortal), the end
+	/// of act one (a1_end: Act1End), the closing scene "end" (end), the closing apartment (apartment_end:
+	/// Apartment), the mansion gate, the apartments (ApartmentPortal, ApartmentManager, PortalApartment; the
+	/// entrance portal in a1_apartment_second), the coast's telescopes and the train station.
 	/// Levels are the shared rig plus the objects the code reads; the cursor starts 2 units left of the camera.
 	/// </summary>
 	public static partial class Scenes
@@ -21,6 +23,7 @@ namespace Host
 			Engine.AddScene("a1_apartment_first", BuildApartmentFirst);
 			Engine.AddScene("a1_coast_first", BuildCoastFirst);
 			Engine.AddScene("a1_train_station", BuildTrainStation);
+			Engine.AddScene("a1_apartment_second", BuildApartmentSecond);
 			Engine.Prefabs["CursorParticlePortal"] = () => new GameObject("CursorParticlePortal");
 			// A block's direction arrows in the mansion's darkness (Block.Start).
 			foreach (var side in new[] { "Left", "Right" })
@@ -94,6 +97,17 @@ namespace Host
 				Clip("EndportalOpenSpace", 4, true),
 				Clip("EndPortalClose", 4).SetEvent(-1, "endportalClose"));
 			portal.AddComponent<EndSwitch>();
+
+			// The fake end portal (FakeEndPortal): a figure that looks in (its clip plays at once) and a portal
+			// of its own (untagged); each finished clip starts the next: smudge, sucked in, open space, close.
+			var fakeRepin = StorySprite(null, "FakeRepin", coll, "figure", new Vector3(5f, 1f, -2f)).gameObject;
+			var fr = Animator(fakeRepin, coll, Clip("RepinInvestPortal", 6), Clip("RepinSuckedDimension", 6));
+			fr.playAutomatically = true;
+			var fakePortal = StorySprite(null, "FakePortal", coll, "portal", new Vector3(6f, 1f, -2f)).gameObject;
+			var fp = Animator(fakePortal, coll, Clip("EndportalSmudge", 4), Clip("EndportalOpenSpace", 4, true), Clip("EndPortalClose", 4));
+			var fake = new GameObject("FakeEndPortal").AddComponent<FakeEndPortal>();
+			fake.repin = fr;
+			fake.portal = fp;
 		}
 
 		/// <summary>
@@ -192,6 +206,42 @@ namespace Host
 			ap.goal_name = "portalGoal";
 			ap.to_level = "a1_coast_first";
 			ap.to_level_door = "start";
+			// A floating chair the portal lifts (furnitureOnActivation → Furniture.moveUp).
+			ap.furnitureOnActivation = true;
+			StorySprite(null, "FloatingChair", coll, "room", new Vector3(3.5f, 0.5f, -2f)).gameObject.AddComponent<Furniture>().moveOnStart = false;
+
+			// ApartmentManager on the level manager's object: tile (1,0) (callback:startApartment) shows the
+			// first visit's props and floats its book, or, entered at start_second, the second visit's.
+			var am = rig.Camera.AddComponent<ApartmentManager>();
+			am.m_first_time.Add(new GameObject("FirstTimeProps"));
+			am.m_second_time.Add(new GameObject("SecondTimeProps"));
+			am.m_first_time_books.Add(MakeBook(coll, "BookFirst", new Vector3(0f, 1.8f, -2f)));
+			am.m_second_time_books.Add(MakeBook(coll, "BookSecond", new Vector3(1f, 1.8f, -2f)));
+			StorySprite(null, "Radio", coll, "figure", new Vector3(-1f, 0.5f, -2f)).gameObject.AddComponent<ApartmentElectronic>();
+
+			// The aquarium (tiles "aquarium" (4,2), (5,2)): dims while the shelf half covers it; covered,
+			// it locks the shelf that covered it.
+			var aq = new GameObject("Aquarium").AddComponent<ApartmentAquarium>();
+			aq.id = "aquarium";
+			aq.light = Child(aq.gameObject, "AquariumLight").AddComponent<Light>();
+			aq.light.intensity = 1f;
+			aq.sprites.Add(StorySprite(aq.gameObject, "AquariumWater", coll, "glow", new Vector3(3.9f, -0.4f, -2f)));
+			aq.sprites.Add(StorySprite(aq.gameObject, "AquariumFish", coll, "figure", new Vector3(3.9f, -0.4f, -2.1f)));
+
+			// Second visit (door start_second): the ghost portal (PortalApartment). Repin's target tile
+			// "portalTarget" fades its last piece in (a Fade named by the tile's message); whole, the portal
+			// lifts Repin and after 10 s (+3) loads to_scene at to_scene_start.
+			var paGo = StorySprite(null, "PortalApartment", coll, "portal", new Vector3(0.6f, 1.8f, -2f)).gameObject;
+			var pa = paGo.AddComponent<PortalApartment>();
+			var piece = StorySprite(null, "PortalPiece", coll, "portal", new Vector3(1.2f, 1.8f, -2f), 0f);
+			piece.gameObject.AddComponent<Fade>().name = "portalPiece";
+			pa.portals.Add(piece);
+			pa.full_portal = StorySprite(paGo, "FullPortal", coll, "glow", paGo.transform.position, 0f);
+			for (int i = 0; i < 2; i++)
+				pa.ghosts.Add(Animator(StorySprite(paGo, "Ghost" + (i + 1), coll, "figure", paGo.transform.position).gameObject, coll, Clip("Ghost", 4, true)).gameObject);
+			pa.portal_tile_name = "portalTarget";
+			pa.to_scene = "a1_infront_church";
+			pa.to_scene_start = "bridge_start";
 
 			// The book shelf (D13): selected at the cursor's start, slides along its row (2,2) one tile a step.
 			var shelfGo = new GameObject("BookShelf");
@@ -203,6 +253,14 @@ namespace Host
 			shelf.highlight_goldbars = StorySprite(shelfGo, "ShelfGoldbars", coll, "highlight", shelfGo.transform.position, 0f);
 			shelf.up_dir = Animator(Child(shelfGo, "ShelfUp"), coll, Clip("Arrow", 4, true));
 			shelf.down_dir = Animator(Child(shelfGo, "ShelfDown"), coll, Clip("Arrow", 4, true));
+		}
+
+		/// <summary>A floating book (Book) with a shadow sprite below it.</summary>
+		static Book MakeBook(tk2dSpriteCollectionData coll, string name, Vector3 position)
+		{
+			var go = StorySprite(null, name, coll, "text", position).gameObject;
+			StorySprite(go, name + "Shadow", coll, "black", position + new Vector3(0f, -0.3f, 0.1f));
+			return go.AddComponent<Book>();
 		}
 
 		/// <summary>
@@ -233,12 +291,43 @@ namespace Host
 			Animator(flowerGo, coll, Clip("FlowerOpen", 6), Clip("FlowerOpenReverse", 6));
 			flowerGo.AddComponent<CircleCollider2D>().radius = 0.5f;
 			flowerGo.AddComponent<Flower>();
+
+			// Entered at "start_beam": on the target tile (callback:startBeam) Repin looks on and 2 s later
+			// the beam starts (MovingTelescope.startBeam); then the lever (highlight at the cursor's start)
+			// takes Activate and Right, turning the telescope so its aim passes the two door segments; the
+			// last opens the door (2 s) and makes "mansion_goal" a goal to a1_mansion_entrance.
+			var pivot = new Vector3(-4f, 1f, -2f);
+			var mtGo = new GameObject("MovingTelescope");
+			mtGo.transform.position = pivot;
+			var mt = mtGo.AddComponent<MovingTelescope>();
+			mt.aim = Child(mtGo, "Aim");
+			mt.aim.transform.localPosition = new Vector3(5f, 0f, 0f);
+			mt.spak = StorySprite(null, "BeamLever", coll, "lever", new Vector3(-0.5f, -0.5f, -3f));
+			mt.spak_highlight = StorySprite(mt.spak.gameObject, "BeamLeverHighlight", coll, "highlight", mt.spak.transform.position, 0f);
+			mt.spak_glow = StorySprite(mt.spak.gameObject, "BeamLeverGlow", coll, "glow", mt.spak.transform.position, 0f);
+			mt.spak_on = StorySprite(mt.spak.gameObject, "BeamLeverOn", coll, "lever", mt.spak.transform.position, 0f);
+			mt.spak_on_glow = StorySprite(mt.spak.gameObject, "BeamLeverOnGlow", coll, "glow", mt.spak.transform.position, 0f);
+			mt.spak_direction = Animator(Child(mt.spak.gameObject, "BeamLeverDirection"), coll, Clip("SpakDirection", 4, true));
+			mt.spak_head = Child(mt.spak.gameObject, "BeamLeverHead");
+			mt.camera_to = Child(mtGo, "BeamCamera");
+			mt.beam_sprites.Add(StorySprite(mtGo, "Beam", coll, "glow", pivot, 0f));
+			mt.door_full_highlight = StorySprite(null, "BeamDoorFull", coll, "highlight", new Vector3(1f, 1.5f, -2f), 0f);
+			mt.door_bg = StorySprite(null, "BeamDoorBack", coll, "door", new Vector3(1f, 1.5f, -1.9f));
+			mt.door_fg = StorySprite(null, "BeamDoorFront", coll, "door", new Vector3(1f, 1.5f, -2.1f));
+			foreach (float deg in new[] { 4f, 8f })
+			{
+				float r = deg * Mathf.Deg2Rad;
+				var seg = StorySprite(null, "BeamDoorSegment" + deg, coll, "highlight", pivot + new Vector3(5f * Mathf.Cos(r), 5f * Mathf.Sin(r), 0f), 0f);
+				seg.gameObject.AddComponent<CircleCollider2D>().radius = 0.2f;
+				mt.door_highlights.Add(seg);
+			}
 		}
 
 		/// <summary>
 		/// a1_train_station: a cart (Train) on trainLayer tile "trainStart" (2,0), its highlight point at the
 		/// cursor's start; Repin walks onto the cart's base tile (message "train") and boards; Activate on the
-		/// cart and the arrows drive it along (2,0)..(2,3); where it stops Repin gets off onto the base tile.
+		/// cart and the arrows drive it along (2,0)..(2,3); where it stops Repin gets off onto the base tile and
+		/// walks on to the goal (0,3), which leads to the route's next level, a1_underground.
 		/// </summary>
 		static void BuildTrainStation()
 		{
@@ -251,6 +340,93 @@ namespace Host
 			train.interactive_point.transform.position = new Vector3(-0.5f, -0.5f, -2f);
 			train.highlight_sprite = StorySprite(go, "TrainHighlight", coll, "highlight", go.transform.position, 0f);
 			train.highlight = StorySprite(go, "TrainSelected", coll, "highlight", go.transform.position, 0f);
+
+			// A broken cart (Train.broken, BrokenTrain) on its own track tile: no highlight, never driven.
+			var brokenGo = StorySprite(null, "BrokenCart", coll, "room", new Vector3(3f, -1.5f, -2f)).gameObject;
+			var broken = brokenGo.AddComponent<Train>();
+			broken.broken = true;
+			broken.start_tile_name = "brokenStart";
+			brokenGo.AddComponent<BrokenTrain>();
+
+			// D13: a wind tree by the track; the moving cart's circle knocks it down (WindTree.setDown) and
+			// it rises again behind the cart.
+			StorySprite(null, "TrackTree", coll, "figure", new Vector3(2.5f, -0.2f, -2f)).gameObject.AddComponent<WindTree>().hasPhysics = true;
+		}
+
+		/// <summary>
+		/// a1_apartment_second: Repin pushes a box on tile (1,0) (callback:pushBox:Box: the box runs its
+		/// waypoints), passes (3,0) (callback:setStuckTo:block_portal: the entrance portal's right side
+		/// lights, the left ball bobs, the portal furniture half glows) and stops on "repinPortal" (the left
+		/// side lights: the furniture is full); both on, the portal opens, Repin walks onto "portal" and the
+		/// level changes to to_level. Portal walls sparkle beside it.
+		/// </summary>
+		static void BuildApartmentSecond()
+		{
+			var rig = BuildLevelRig("a1_apartment_second", new[] { "apartment_bgm" });
+			AddRepinClips(rig, Clip("RepinPushBox", 6, true), Clip("RepinPushBoxDown", 6, true));
+			var coll = StorySprites();
+
+			var box = StorySprite(null, "Box", coll, "room", new Vector3(1f, -0.4f, -2f)).gameObject.AddComponent<Box>();
+			foreach (var wp in new[] { new Vector3(1.4f, -0.6f, -2f), new Vector3(1.8f, -0.7f, -2f) })
+			{
+				var w = new GameObject("BoxWaypoint");
+				w.transform.position = wp;
+				box.animation_waypoints.Add(w);
+				box.animation_waypoint_speed.Add(0.5f);
+			}
+
+			var go = new GameObject("EntrancePortal");
+			go.transform.position = new Vector3(3f, 0f, -2f);
+			var ep = go.AddComponent<ApartmentEntrancePortal>();
+			var sideClips = new[] { Clip("portal_left", 4), Clip("portal_left_back", 4), Clip("portal_right", 4), Clip("portal_right_back", 4) };
+			ep.portal_left = Animator(StorySprite(go, "PortalLeft", coll, "portal", go.transform.position + Vector3.left).gameObject, coll, sideClips);
+			ep.portal_right = Animator(StorySprite(go, "PortalRight", coll, "portal", go.transform.position + Vector3.right).gameObject, coll, sideClips);
+			ep.left_glow = StorySprite(go, "LeftGlow", coll, "glow", go.transform.position, 0f);
+			ep.right_glow = StorySprite(go, "RightGlow", coll, "glow", go.transform.position, 0f);
+			ep.left_connection = StorySprite(go, "LeftConnection", coll, "glow", go.transform.position, 0f);
+			ep.right_connection = StorySprite(go, "RightConnection", coll, "glow", go.transform.position, 0f);
+			ep.left_unlit = StorySprite(go, "LeftUnlit", coll, "portal", go.transform.position);
+			ep.right_unlit = StorySprite(go, "RightUnlit", coll, "portal", go.transform.position);
+			ep.portal_darkness = StorySprite(go, "PortalDarkness", coll, "black", go.transform.position, 0f);
+			ep.left_sprites.Add(StorySprite(go, "LeftLit", coll, "glow", go.transform.position, 0f));
+			ep.right_sprites.Add(StorySprite(go, "RightLit", coll, "glow", go.transform.position, 0f));
+			for (int i = 0; i < 3; i++)
+				ep.sunwheel.Add(StorySprite(null, "Sunwheel" + (i + 1), coll, "glow", new Vector3(3f, 1f, -2f), 0f));
+			ep.portal_ball_left = MakePortalBall(coll, "PortalBallLeft", new Vector3(2f, 1f, -2f));
+			ep.portal_ball_right = MakePortalBall(coll, "PortalBallRight", new Vector3(4f, 1f, -2f));
+			ep.to_level = "a1_infront_church";
+			ep.to_door = "bridge_start";
+			ep.end_delay = 0.5f;
+
+			// Portal furniture: base (hidden) and the pieces it finds by name.
+			var pf = StorySprite(null, "PortalChair", coll, "room", new Vector3(2f, -1.5f, -2f), 0f).gameObject;
+			foreach (var n in new[] { "Lit", "Pixel", "Blur", "Shadow" })
+				StorySprite(pf, n, coll, n == "Shadow" ? "black" : "glow", pf.transform.position, 0f);
+			ep.portal_furniture.Add(pf.AddComponent<PortalFurniture>());
+
+			// Portal walls: a sparkle runs along two waypoints (children) every 3-6 s.
+			var walls = new GameObject("PortalWalls");
+			walls.transform.position = new Vector3(4f, 1.5f, -2f);
+			for (int i = 0; i < 2; i++)
+				Child(walls, "WallPoint" + i).transform.position = new Vector3(4.5f + i, 1.5f, -2f);
+			var pw = walls.AddComponent<PortalWalls>();
+			pw.sparkle = Animator(StorySprite(null, "WallSparkle", coll, "glow", walls.transform.position, 0f).gameObject, coll, Clip("Sparkle", 4, true));
+			pw.beat_sprites.Add(StorySprite(walls, "WallBeat", coll, "glow", walls.transform.position, 0f));
+		}
+
+		/// <summary>A portal ball (PortalBall): idle sprite, lit/unlit/glow pieces and a curve for its walker.</summary>
+		static PortalBall MakePortalBall(tk2dSpriteCollectionData coll, string name, Vector3 position)
+		{
+			var go = StorySprite(null, name, coll, "crystal", position).gameObject;
+			var ball = go.AddComponent<PortalBall>();
+			ball.alt_gfx = StorySprite(go, name + "Alt", coll, "crystal", position, 0f);
+			ball.ball_off = StorySprite(go, name + "Off", coll, "crystal", position, 0.1f);
+			ball.ball_on = StorySprite(go, name + "On", coll, "crystal", position, 0f);
+			ball.ball_glow = StorySprite(go, name + "Glow", coll, "glow", position, 0f);
+			ball.curve = Child(go, name + "Curve").AddComponent<BezierSpline>();
+			ball.curve.points = new[] { Vector3.zero, new Vector3(0.5f, 0.5f, 0f), new Vector3(1f, 0.5f, 0f), new Vector3(1.5f, 0f, 0f) };
+			ball.curve_speed = 4f;
+			return ball;
 		}
 
 		// ---- The ends --------------------------------------------------------------------------------

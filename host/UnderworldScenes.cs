@@ -7,7 +7,9 @@ namespace Host
 	/// <summary>
 	/// Water and the underground (jobs D15, D16): a water level with swim tiles and the water scenery,
 	/// the dark level with its way points and static lights, the dark doubles, the wolf, the den, the
-	/// mirror, the big gate and the energy-ball box; and the prefabs their code loads.
+	/// mirror (with the fall into water), the big gate and the energy-ball box, the shaft (mirror
+	/// characters, the mirror Repin, layers, the smoke pillar), the start panel with timed lamps and a
+	/// light block lighting a wall; and the prefabs their code loads.
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -20,6 +22,8 @@ namespace Host
 			Engine.AddScene("a1_underground_den", BuildUndergroundDen);
 			Engine.AddScene("a1_underground_exit", BuildUndergroundMirror);
 			Engine.AddScene("a1_underground_gate", BuildUndergroundGate);
+			Engine.AddScene("a1_underground_shaft", BuildUndergroundShaft);
+			Engine.AddScene("a1_underground_cursor_upgrade", BuildUndergroundStartPanel);
 			RegisterUnderworldPrefabs();
 		}
 
@@ -224,6 +228,106 @@ namespace Host
 			mirror.dark_repin_to_first = UwMarker(mirrorGo, "DarkRepinToFirst", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1.5f, 0f));
 			mirror.dark_repin_to = UwMarker(mirrorGo, "DarkRepinTo", new Vector3(TilePos(5, 0).x, TilePos(5, 0).y + 1.5f, 0f));
 			mirror.fall_to_tile = "fallTo";
+			// The fall tile is water ("swim"): the splash (found by name) plays, then Repin climbs out and swims.
+			var splash = UwSprite(null, "Splash", coll, 0f);
+			splash.transform.position = new Vector3(TilePos(6, 0).x, TilePos(6, 0).y, 0f);
+			UwAnimator(splash, UwClips("SplashClips", "WaterSplash"));
+			for (int i = 0; i < 2; i++)
+				UwSprite(splash, "SplashDrop" + i, coll, 0f);
+		}
+
+		/// <summary>
+		/// The shaft: Repin's darkness light; two mirror characters following him, shown one at a time by
+		/// flipMirror (tiles 1, 4, 5); a mirror Repin walking its two way points (repinMirror, tile 2); a
+		/// layer change there and back (tiles 3 and 7); the smoke pillar (holeSmoke, tile 6) and the mist.
+		/// </summary>
+		static void BuildUndergroundShaft()
+		{
+			var rig = BuildLevelRig("a1_underground_shaft", new[] { "underground_ambience" });
+			var coll = UwCollection("ShaftData");
+			var light = UwChild(rig.Repin, "DarknessLight");
+			light.AddComponent<Light>().intensity = 1f;
+			light.AddComponent<RepinLight>();
+			for (int i = 0; i < 2; i++)
+			{
+				var mc = UwSprite(null, "MirrorCharacter" + i, coll, 0f);
+				UwAnimator(mc, UwClips("MirrorCharacterClips" + i, "RepinIdleBack", "RunDown", "RunUp"));
+				UwSprite(mc, "MirrorShadow" + i, coll, 0f);
+				mc.AddComponent<MirrorCharacter>().repin_offset = new Vector2(i == 0 ? -3f : 3f, 1.5f);
+			}
+			// The mirror Repin: turns, runs to the first way point and stops; runs on to the second and is gone.
+			var mirrorGo = new GameObject("RepinMirror");
+			var mirror = mirrorGo.AddComponent<RepinMirror>();
+			var mr = UwSprite(mirrorGo, "MirrorRepin", coll, 1f);
+			mr.transform.position = new Vector3(TilePos(2, 0).x, TilePos(2, 0).y + 2f, 0f);
+			mirror.repin = UwAnimator(mr, UwClips("MirrorRepinClips", "RepinIdle", "RepinTurn", "RepinRunSide", "RepinStop"));
+			for (int i = 0; i < 2; i++)
+			{
+				var at = TilePos(3 + 2 * i, 0);
+				var wp = UwMarker(mirrorGo, "MirrorWaypoint" + i, new Vector3(at.x, at.y + 2f, 0f)).AddComponent<RepinMirrorWaypoint>();
+				wp.delay = i == 0 ? 0.5f : 0f;
+				wp.start_animation = i == 0 ? "RepinTurn" : string.Empty;
+				wp.animation = "RepinRunSide";
+				wp.end_animation = i == 0 ? "RepinStop" : string.Empty;
+				wp.scale = new Vector2(i == 0 ? 1f : -1f, 1f);
+				mirror.waypoints.Add(wp);
+			}
+			// Layer objects: a wall of the start layer, a wall and a one-time sign of the shaft layer.
+			foreach (var l in new[] { "ShaftStartWall:startLayer", "ShaftWall:shaftLayer", "ShaftSign:shaftLayer" })
+			{
+				var parts = l.Split(':');
+				var dl = UwSprite(null, parts[0], coll, 1f).AddComponent<DisableLayer>();
+				dl.myLayer = parts[1];
+				dl.oneTime = parts[0] == "ShaftSign";
+			}
+			// The smoke pillar: two dark clouds that fade in and drift up; then the mist (a running
+			// spawner and a waiting one, tag Mist) turns black.
+			var pillar = new GameObject("SmokePillar");
+			pillar.transform.position = new Vector3(TilePos(6, 0).x, TilePos(6, 0).y + 1f, 0f);
+			for (int i = 0; i < 2; i++)
+				UwAnimator(UwSprite(pillar, "Smoke" + i, coll, 0f), UwClips("SmokeClips" + i, "Smoke"));
+			pillar.AddComponent<SmokePillar>().to_position = UwMarker(null, "SmokeTo", new Vector3(TilePos(6, 0).x, TilePos(6, 0).y + 4f, 0f));
+			for (int i = 0; i < 2; i++)
+			{
+				var mist = new GameObject("Mist" + i) { tag = "Mist" };
+				mist.transform.position = new Vector3(-1f, 1f + i, 0f);
+				mist.AddComponent<BezierSpline>().Reset();
+				var spawner = mist.AddComponent<WaterParticleSpawner>();
+				spawner.startOnWakeUp = i == 0;
+				spawner.max_patricles = 2;
+				spawner.min_time = 2f;
+				spawner.max_time = 3f;
+			}
+		}
+
+		/// <summary>
+		/// The start panel: Repin's walk over the switch tile k1 opens the panel (undergroundGateStart) and
+		/// its gate g1; its press starts the timers of the two lamps tagged layer0 (1 s and 3 s).
+		/// </summary>
+		static void BuildUndergroundStartPanel()
+		{
+			var rig = BuildLevelRig("a1_underground_cursor_upgrade", new[] { "underground_ambience" });
+			rig.Manager.m_osf_data = new List<tk2dSpriteCollectionData>
+			{
+				tk2dSpriteCollectionData.Create("PanelData", new Vector2(1.5f, 1.5f), "placeholder", "underground_gate_controller_0000_START",
+					"underground_gate_controller_0001_ON", "underground_gate_controller_0005_OFF", "underground_gate_controller_0006_Layer-0"),
+				UwCollection("PanelData1"), UwCollection("PanelData2"),
+			};
+			for (int i = 0; i < 2; i++)
+			{
+				var lamp = UwStaticLight("TimedLight" + i, TilePos(2 + i, 2));
+				lamp.gameObject.tag = "layer0";
+				lamp.startTimer = 1f + 2f * i;
+			}
+			// The cursor upgrade's light: a light block (sprite lighting) and a wall brightened by it while it is lit.
+			rig.Manager.m_abilities.Add("block");
+			rig.Manager.m_abilities.Add("light_block");
+			rig.Manager.m_using_sprite_lightning = true;
+			var wall = UwSprite(null, "LitWall", UwCollection("LitData"), 1f);
+			wall.transform.position = new Vector3(4.2f, 1.2f, 0f);
+			var lit = wall.AddComponent<LitByBlock>();
+			lit.block_distance = 4f;
+			lit.minimum = 0.2f;
 		}
 
 		static void BuildUndergroundGate()
@@ -274,6 +378,18 @@ namespace Host
 			};
 			// The energy-ball boxes (UndergroundBoxOSF loads one by the callback's argument); the dark
 			// level's box starts the serial lamps "lampsC" when solved.
+			// A light block's sprite light (the glow and its child) and its indicator.
+			Engine.Prefabs["BlockLightSprite"] = () =>
+			{
+				var go = UwPrefabAnim("BlockLightSprite", null);
+				go.GetComponent<tk2dSprite>().color = new Color(1f, 1f, 1f, 0f);
+				var light = go.AddComponent<BlockLight>();
+				light.isSprite = true;
+				light.child_sprite = tk2dSprite.AddComponent(UwChild(go, "BlockLightChild"), go.GetComponent<tk2dSprite>().Collection, 0);
+				light.child_sprite.color = new Color(1f, 1f, 1f, 0f);
+				return go;
+			};
+			Engine.Prefabs["LightCenter"] = () => UwPrefabAnim("LightCenter", null);
 			Engine.Prefabs["UndergroundBox"] = () => UwEnergyBox("UndergroundBox", null);
 			Engine.Prefabs["UndergroundBoxLamps"] = () => UwEnergyBox("UndergroundBoxLamps", "lampsC");
 		}

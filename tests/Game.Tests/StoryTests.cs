@@ -113,6 +113,9 @@ namespace Game.Tests
 			p.Do("stick 1 0", "seconds 0.5", "stick 0 0", "frames 2");  // the cursor sweeps over both lamps
 			Assert.Equal(0f, portal.main_light.intensity);                 // all lamps overloaded: the fuse blew
 			Assert.True(portal.isStarting);
+			float chairY = Go("FloatingChair").transform.position.y;
+			p.Do("seconds 1.3");
+			Assert.True(Go("FloatingChair").transform.position.y > chairY + 0.2f);  // the portal lifts the furniture
 			Until(p, "Loaded scene: a1_coast_first", 10f);
 			Assert.Equal("start", Save.GetString("door"));
 			Assert.True(NoException(p));
@@ -176,6 +179,12 @@ namespace Game.Tests
 			Assert.Equal(3f, shelf.current_tile.tile_data.tile_index.x);
 			Assert.False(level.tileFromIndex(1, 2).DISABLED);
 			Assert.True(level.tileFromIndex(4, 2).DISABLED);
+			var aquarium = UnityEngine.Object.FindObjectOfType<ApartmentAquarium>();
+			Assert.InRange(aquarium.sprites[0].color.a, 0.45f, 0.55f);             // half the aquarium covered: dimmed
+			p.Do("stick 0 -1", "frames 3", "stick 0 0", "seconds 1");               // covering all of it
+			Assert.Equal(4f, shelf.current_tile.tile_data.tile_index.x);
+			Assert.False(shelf.canMove);                                            // the aquarium locked the shelf
+			Assert.True(Math.Abs(aquarium.sprites[0].color.a - 0.5f) > 0.3f);      // covered: its sprites toggled from the dim look
 			Assert.True(NoException(p));
 		}
 
@@ -198,23 +207,131 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D11_RepinBoardsTheCart_ActivateAndTheArrowsDriveItTileByTile_RepinGetsOffWhereItStops()
+		public void D11_RepinBoardsTheCart_TheArrowsDriveItTileByTile_HeGetsOffWhereItStopsAndWalksOnToTheGoal()
 		{
 			// Keyboard mode (entered through the menu): in gamepad mode Train.moveTrain refuses a step of its own.
 			menuScript.startedThroughMenu = true;
 			Save.SetInt("input_mode", 0);
 			var p = new Play("a1_train_station").Do("seconds 4");
-			var train = UnityEngine.Object.FindObjectOfType<Train>();
+			var train = Go("Train").GetComponent<Train>();
+			var broken = Go("BrokenCart").GetComponent<Train>();
+			var tree = Go("TrackTree").transform;
 			Assert.Same(train.transform, Repin.inst.repin_walk.transform.parent);   // boarded on the "train" tile
 			p.Do("tap Space");
 			Assert.Same(train, Train.current);
 			Assert.True(p.Logged("Sound: play train start") && p.Logged("Sound: play train running loop"));
-			p.Do("press UpArrow", "seconds 3", "release UpArrow", "seconds 1");
+			p.Do("press UpArrow");
+			bool treeDown = false;
+			for (int i = 0; i < 240 && Repin.inst.repin_walk.transform.parent != null; i++)
+			{
+				p.Do("frames 1");
+				treeDown |= Math.Abs(tree.eulerAngles.z - 270f) < 0.5f;
+			}
+			p.Do("release UpArrow");
+			Assert.True(treeDown);                                                  // D13: the cart knocked the wind tree down
 			Assert.Equal(3f, train.current_tile.tile_data.tile_index.y);          // (2,0) to the track's end (2,3)
-			Assert.Null(Repin.inst.repin_walk.transform.parent);                   // got off there
-			Assert.True(train.locked);
+			Assert.True(train.locked);                                             // got off there
 			Assert.Equal(new Vector2(2f, 3f), Repin.inst.onTile.tile_data.tile_index);
 			Assert.Equal("base_layer", Repin.inst.onTile.tile_data.layer);
+			Assert.Equal(new Vector2(3f, -1.5f), (Vector2)broken.transform.position); // the broken cart: never driven, no highlight
+			Assert.Null(broken.GetComponent<HighlightInterface>());
+			p.Do("seconds 0.6");
+			Assert.Equal(0f, tree.eulerAngles.z, 1);                                // the tree rose behind the cart
+			Assert.True(NoException(p));
+			Until(p, "Loaded scene: a1_underground", 8f);                          // walked on to the goal
+			Assert.Equal("start", Save.GetString("door"));
+		}
+
+		[Fact]
+		public void Apartment_StartApartmentShowsTheVisitsProps_FirstTime_AndFloatsItsBook()
+		{
+			var p = new Play("a1_apartment_first").Do("frames 2");
+			Assert.NotNull(Go("Radio").GetComponent<HighlightableObject>());      // ApartmentElectronic
+			var book = Go("BookFirst").transform;
+			float y = book.position.y;
+			p.Do("seconds 3");                                                      // passed tile (1,0): callback:startApartment
+			Assert.True(Go("FirstTimeProps").activeSelf);
+			Assert.False(Go("SecondTimeProps").activeSelf);
+			Assert.True(book.position.y > y + 0.3f);
+			Assert.Equal(1.8f, Go("BookSecond").transform.position.y, 2);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D14_SecondVisit_TheGhostPortalWholeLiftsRepinAndLeadsToToScene()
+		{
+			menuScript.startedThroughMenu = true;
+			Save.SetString("door", "start_second");
+			var p = new Play("a1_apartment_first").Do("seconds 2");
+			Assert.False(Go("FirstTimeProps").activeSelf);                        // second visit's props
+			Assert.True(Go("SecondTimeProps").activeSelf);
+			Until(p, "Sound: play apartment_portal_start", 3f);                    // its last piece faded in on tile (2,5)
+			var portal = UnityEngine.Object.FindObjectOfType<PortalApartment>();
+			Assert.True(portal.started);
+			Assert.True(Repin.inst.repin_walk.dontUpdate);
+			Until(p, "Loaded scene: a1_infront_church", 20f);
+			Assert.Equal("bridge_start", Save.GetString("door"));
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D13_RepinPushesTheBoxAlongItsWaypoints()
+		{
+			var p = new Play("a1_apartment_second").Do("seconds 2");
+			Assert.True(p.Logged("Sound: play box_push"));
+			Assert.Equal(new Vector2(1.8f, -0.7f), (Vector2)UnityEngine.Object.FindObjectOfType<Box>().transform.position);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D14_TheEntrancePortal_BothSidesLit_OpensAndTakesRepinToTheNextLevel()
+		{
+			var p = new Play("a1_apartment_second");
+			var furniture = UnityEngine.Object.FindObjectOfType<PortalFurniture>();
+			var sparkle = Go("WallSparkle").transform;
+			bool sparkled = false;                                                  // the portal walls' sparkle runs (after 3-6 s)
+			for (int i = 0; i < 7 * 60 && !sparkled; i++) { p.Do("frames 1"); sparkled = sparkle.position.x > 4.1f; }
+			Assert.True(sparkled);
+			Until(p, "Sound: play portal_ball", 5f);                                // right side lit (setStuckTo): the left ball bobs
+			Until(p, "Sound: play ElectricityLoop", 5f);
+			p.Do("seconds 3");                                                      // left side lit too (Repin on repinPortal)
+			Assert.True(furniture.lit.color.a > 0.5f);                             // full furniture level
+			Until(p, "Sound: fade ElectricityLoop to 0 over 0.5s", 10f);           // opened; Repin on "portal"
+			Assert.Equal("portal", Repin.inst.onTile.tile_data.name);
+			Assert.True(NoException(p));
+			Until(p, "Loaded scene: a1_infront_church", 10f);
+			Assert.Equal("bridge_start", Save.GetString("door"));
+		}
+
+		[Fact]
+		public void D12_TheMovingTelescopesLever_TurnsItsAimOverTheDoor_OpensItAndMakesTheMansionGoal()
+		{
+			// Keyboard mode: the arrows move the cursor (onto the lever) and push the lever.
+			menuScript.startedThroughMenu = true;
+			Save.SetInt("input_mode", 0);
+			Save.SetString("door", "start_beam");
+			var p = new Play("a1_coast_first").Do("seconds 3");
+			Assert.True(p.Logged("Sound: play beam_loop"));                        // callback:startBeam, 2 s on
+			p.Do("press RightArrow", "frames 2", "release RightArrow", "seconds 0.5", "tap Space", "press RightArrow");
+			Until(p, "Sound: play beam_activate", 15f);                            // the aim reached the last door segment
+			p.Do("release RightArrow", "seconds 4");
+			Assert.True(UnityEngine.Object.FindObjectOfType<MovingTelescope>().transform.eulerAngles.z > 6f);
+			Assert.Equal(0f, Go("BeamDoorFront").GetComponent<tk2dSprite>().color.a, 2);
+			var goal = LevelManager.instance.getCurrentLevel().tileFromName("mansion_goal");
+			Assert.True(goal.tile_data.goal);
+			Assert.Equal("a1_mansion_entrance", goal.tile_data.link);
+			Assert.True(p.Logged("Achievement ACHIEVEMENT_ID_BEAM"));
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D14_TheFakeEndPortal_SmudgesPullsTheFigureInAndCloses()
+		{
+			var p = new Play("a1_end_portal").Do("seconds 2");
+			var repin = Go("FakeRepin");
+			Assert.Equal(new Vector2(-5f, 3f), (Vector2)repin.transform.position);   // pulled into the dimension (-10, +2)
+			Assert.Equal(0f, repin.GetComponent<tk2dSprite>().color.a);
+			Assert.Equal("EndPortalClose", Go("FakePortal").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
 			Assert.True(NoException(p));
 		}
 	}

@@ -68,6 +68,19 @@ namespace Game.Tests
 			Assert.True(done());
 		}
 
+		// Moves the cursor with the stick towards a point until the condition holds (at most 5 s), then lets go.
+		static void Steer(Play p, Transform to, Func<bool> done)
+		{
+			var cursor = Obj("Cursor").transform;
+			for (int i = 0; i < 300 && !done(); i++)
+			{
+				var d = ((Vector2)(to.position - cursor.position)).normalized;
+				p.Do("stick " + d.x + " " + d.y, "frames 1");
+			}
+			p.Do("stick 0 0", "frames 1");
+			Assert.True(done());
+		}
+
 		[Fact]
 		public void DarkLevel_OnlyLitTilesAreOpen_RepinFollowsTheWayPoints_ALampLightsOnceTheBoxIsSolved()
 		{
@@ -128,7 +141,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheDenGivesTheRoseAndBreaksThePavilionOnActivate_TheMirrorDoubleDropsRepinToTheFallTile()
+		public void TheDenGivesTheRoseAndBreaksThePavilionOnActivate_TheMirrorDoubleDropsRepinIntoWaterAndHeSwimsOut()
 		{
 			var p = new Play("a1_underground_den");
 			var den = Obj("UndergroundDen").GetComponent<UndergroundDen>();
@@ -146,10 +159,17 @@ namespace Game.Tests
 
 			p = new Play("a1_underground_exit");
 			Until(p, () => p.Logged("Fall to (6.0, 0.0)"));
-			// The double stepped out of the mirror, the wolf howled, Repin fell and then walked to his target.
+			// The double stepped out of the mirror, the wolf howled, Repin fell into the water.
 			Assert.Equal(Obj("DarkRepinToFirst").transform.position, Obj("MirrorDarkRepin").transform.position);
 			Assert.True(p.Logged("Sound: play wolf"));
-			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			Until(p, () => p.Logged("Sound: play splash_1"));
+			Assert.Equal("WaterSplash", Obj("Splash").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			// He climbs out, swims off the fall tile and walks to his target.
+			var clips = new HashSet<string>();
+			Until(p, () => { clips.Add(RepinClip()); return Repin.inst.onTile.tile_data.name == "t1"; });
+			Assert.Contains("RepinOutOfWater", clips);
+			Assert.Contains("RepinSwim", clips);
+			Assert.True(p.Logged("Sound: play swim"));
 			Assert.True(NoException(p));
 		}
 
@@ -170,6 +190,81 @@ namespace Game.Tests
 			Assert.Equal(0f, Obj("HatchSprite").GetComponent<tk2dSprite>().color.a, 2);
 			// Then the door cracks open and Repin walks through to the goal, into the next level.
 			Until(p, () => p.Logged("Loaded scene: a1_underground_den"));
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void TheStartPanelStartsTheLampTimers_ALitBlockLightsTheWallNearIt()
+		{
+			// Pressing the panel's START key starts the timers of the lamps tagged layer0; each lights when its own runs out.
+			var p = new Play("a1_underground_cursor_upgrade");
+			Func<int, float> lamp = i => Obj("TimedLight" + i).GetComponent<Light>().intensity;
+			Until(p, () => LevelManager.instance.osfManager().current()?.name == "undergroundGateStart");
+			p.Do("frames 90");
+			var key = Engine.AllGameObjects().Select(g => g.GetComponent<OSFHighlight>()).First(h => h != null);
+			Steer(p, key.transform, () => key.isActive);
+			p.Do("tap Return", "frames 30");
+			Assert.Equal(0f, lamp(0));
+			p.Do("seconds 0.6");
+			Assert.Equal(2f, lamp(0));
+			Assert.Equal(0f, lamp(1));
+			p.Do("seconds 2");
+			Assert.Equal(2f, lamp(1));
+			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			// With the cursor on the light block it lights, and the wall near it is lit to 1 - distance * 0.8 / 4;
+			// with the cursor away the block goes out and the wall fades to its minimum 0.2.
+			var block = UnityEngine.Object.FindObjectOfType<Block>();
+			var wall = Obj("LitWall").GetComponent<tk2dSprite>();
+			Steer(p, block.m_mid_go.transform, () => block.m_block_light.isOn);
+			p.Do("frames 30");
+			float dist = Vector2.Distance(wall.transform.position, block.m_mid_go.transform.position);
+			Assert.Equal(1f - dist * 0.2f, wall.color.a, 2);
+			Steer(p, Obj("Repin").transform, () => !block.m_block_light.isOn);
+			p.Do("seconds 2");
+			Assert.Equal(0.2f, wall.color.a, 2);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void MirrorCharactersFollowRepinOneAtATime_TheMirrorRepinWalksItsWayPoints_TheSmokePillarBlackensTheMist()
+		{
+			DisableLayer.current_layer = "startLayer";
+			var p = new Play("a1_underground_shaft");
+			var mirrors = LevelManager.instance.mirror_manager;
+			Func<int, float> alpha = i => Obj("MirrorCharacter" + i).GetComponent<tk2dSprite>().color.a;
+			p.Do("frames 2");
+			Assert.Equal(0f, Obj("DarknessLight").GetComponent<Light>().intensity);
+			// Tile 1 shows the first copy (shadow at half), which keeps its offset to Repin.
+			Until(p, () => mirrors.isActive);
+			p.Do("frames 2");
+			Assert.Equal(new[] { 1f, 0f }, new[] { alpha(0), alpha(1) });
+			Assert.Equal(0.5f, Obj("MirrorShadow0").GetComponent<tk2dSprite>().color.a);
+			Assert.InRange(Obj("MirrorCharacter0").transform.position.x - Obj("Repin").transform.position.x, -3.1f, -2.9f);
+			// Tile 4 hides it, tile 5 shows the second.
+			Until(p, () => !mirrors.isActive);
+			Until(p, () => mirrors.isActive);
+			p.Do("frames 2");
+			Assert.Equal(new[] { 0f, 1f }, new[] { alpha(0), alpha(1) });
+			// Tile 3 changed to the shaft layer.
+			Assert.False(Obj("ShaftStartWall").activeSelf);
+			Assert.True(Obj("ShaftWall").activeSelf && Obj("ShaftSign").activeSelf);
+			// Tile 6: Repin waits while the smoke fades in and drifts up; the mirror Repin went its two way points and is gone.
+			Until(p, () => Repin.inst.onTile.xIndex() == 6);
+			p.Do("seconds 4");
+			Assert.Equal(6, Repin.inst.onTile.xIndex());
+			Assert.Equal(1f, Obj("Smoke0").GetComponent<tk2dSprite>().color.a);
+			var mirrorRepin = Obj("MirrorRepin").transform;
+			Assert.Equal(Obj("MirrorWaypoint1").transform.position, mirrorRepin.position);
+			Assert.Equal(-1f, mirrorRepin.localScale.x);
+			Assert.Equal(0f, mirrorRepin.GetComponent<tk2dSprite>().color.a);
+			// At the top the mist turns black (the waiting spawner is fired) and Repin walks on, back to the start layer.
+			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			Assert.Equal(Obj("SmokeTo").transform.position, Obj("SmokePillar").transform.position);
+			Assert.All(new[] { "Mist0", "Mist1" }, m => Assert.Equal(new Color(0f, 0f, 0f), Obj(m).GetComponent<WaterParticleSpawner>().rgb_color));
+			Assert.Equal(4, Engine.AllGameObjects().Count(g => g.GetComponent<SplineWalker>() != null));
+			Assert.True(Obj("ShaftStartWall").activeSelf && !Obj("ShaftWall").activeSelf);
+			// The one-time sign stays.
+			Assert.True(Obj("ShaftSign").activeSelf);
 			Assert.True(NoException(p));
 		}
 	}
