@@ -8,26 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The decorative behaviours in a level, one test a group of jobs E, and the editor and debug tools (D31).</summary>
-	public sealed class DecorTests : IDisposable
+	public sealed class DecorTests : GameTest
 	{
-		public DecorTests() { ResetStatics(); }
-		public void Dispose() { ResetStatics(); }
-
-		// The game's statics outlive a scene load: start from none (the level's door is "start").
-		static void ResetStatics()
-		{
-			menuScript.startedThroughMenu = false;
-			LevelManager.firstTime = true;
-			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
-			Save.DeleteAll();
-			PavilionInput.Destroy();
-			OSFCamera.all_osf_camera.Clear();
-		}
-
-		static GameObject Go(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
-		static Vector3 Pos(string name) { return Go(name).transform.position; }
-		static float Alpha(string name) { return Go(name).GetComponent<tk2dSprite>().color.a; }
-		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
 
 		// Runs n frames, taking a sample after each.
 		static List<T> Sample<T>(Play p, int n, Func<T> f)

@@ -8,7 +8,7 @@ namespace Game.Tests
 	/// Issue 12: bells, lamps, blocks, switches and gates, tile scripting, shrines (jobs D6-D10, D17),
 	/// played in the interaction level scenes from their start on host commands.
 	/// </summary>
-	public class InteractionTests
+	public class InteractionTests : GameTest
 	{
 		static Level Level => LevelManager.instance.getCurrentLevel();
 		static Tile TileAt(int x, int y, string layer = "layer0") => Level.tileFromIndex(x, y, layer);

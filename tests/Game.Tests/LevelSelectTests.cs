@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Level select (level_menu, jobs C1-C3): Sephirot's ring, the cursor's side colliders, start and back.</summary>
-	public class LevelSelectTests
+	public class LevelSelectTests : GameTest
 	{
 		// The level menu with a saved level, written and read back the way the game does
 		// (LevelLoader's Save.doSave, the main menu's Save.loadSave) before the scene's first frame.
@@ -23,7 +23,6 @@ namespace Game.Tests
 
 		static Sephirot Ring() => Object.FindObjectOfType<Sephirot>();
 
-		static Vector3 Pos(string name) => Engine.AllGameObjects().First(g => g.name == name).transform.position;
 
 		[Fact]
 		public void C1_ArrowsTurnTheRingAndSwapThePreview_LevelsPastTheSavedOneDimmed()

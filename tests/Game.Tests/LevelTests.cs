@@ -11,32 +11,14 @@ namespace Game.Tests
 {
 	/// <summary>A level plays: the level rig and data, walking, cursor, camera, music, level changes, saves
 	/// and abilities (jobs D1-D5, D22, D24, D25, D30).</summary>
-	public sealed class LevelTests : IDisposable
+	public sealed class LevelTests : GameTest
 	{
-		// The game's statics outlive a scene load (and a test's fresh world): start each test from none.
-		public LevelTests() { ResetStatics(); }
-		public void Dispose() { ResetStatics(); }
-
-		static void ResetStatics()
-		{
-			menuScript.startedThroughMenu = false;
-			LevelManager.firstTime = true;
-			MenuManager.isDemo = false;
-			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
-			Save.items.Clear();
-			Save.DeleteAll();
-			PavilionInput.Destroy();
-			MainMenuInput.Destroy();
-		}
-
 		static string SaveXml { get { return Path.Combine(Application.dataPath, "Pavilion", "save_data.xml"); } }
 		static Level Level { get { return LevelManager.instance.getCurrentLevel(); } }
 		static Tile At(int x, int y) { return Level.tileFromIndex(x, y, "layer0"); }
-		static Vector3 Pos(string name) { return Engine.AllGameObjects().First(g => g.name == name).transform.position; }
 
 		// Exceptions in game code; a tween whose object went with the old scene is killed quietly, as the
 		// library's safe mode does.
-		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception") && !l.StartsWith("Tween killed")); }
 
 		// Runs frames until a line is logged (at most `seconds`).
 		static void Until(Play p, string text, float seconds = 10f)

@@ -9,29 +9,9 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Boot, main menu, menu router, intro and demo end (jobs A1-A6, B1-B12).</summary>
-	public sealed class MenuTests : IDisposable
+	public sealed class MenuTests : GameTest
 	{
-		// The game's statics outlive a scene load (and a test's fresh world): start each test from none.
-		public MenuTests() { ResetStatics(); }
-		public void Dispose() { ResetStatics(); }
-
-		static void ResetStatics()
-		{
-			Scenes.MenuBuildSettings = MenuManager.MISC_BUILD_SETTINGS.STEAM;
-			Scenes.MenuMouse = false;
-			Scenes.MenuControllerIntro = false;
-			MenuManager.isDemo = MenuManager.isEyetracking = false;
-			menuScript.startedThroughMenu = false;
-			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
-			Save.items.Clear();
-			Save.DeleteAll();
-			PavilionInput.Destroy();
-			MainMenuInput.Destroy();
-		}
-
-		static GameObject Obj(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
-		static MainMenu Page(string name) { return Obj(name).GetComponent<MainMenu>(); }
-		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
+		static MainMenu Page(string name) { return Go(name).GetComponent<MainMenu>(); }
 
 		// Runs frames until a line is logged (at most 5 s).
 		static void Until(Play p, string text)
@@ -63,7 +43,7 @@ namespace Game.Tests
 		{
 			var p = new Play("main_menu").Do("frames 40");
 			Assert.True(p.Logged("Sound: play end_music"));
-			Assert.Equal(0f, Obj("Fade").GetComponent<tk2dSprite>().color.a);
+			Assert.Equal(0f, Go("Fade").GetComponent<tk2dSprite>().color.a);
 			Engine.LoadScene("main_menu");
 			p.Do("frames 5");
 			foreach (var tag in new[] { "InControl", "Steamworks", "AudioManager" })
@@ -81,13 +61,13 @@ namespace Game.Tests
 			Assert.Equal(3, main.current_option);
 			p.Do("tap UpArrow", "tap UpArrow", "tap UpArrow", "frames 2");
 			Assert.Equal(5, main.current_option);                   // past the grey Continue to the last
-			Assert.Equal(1.2f, Obj("Quit").transform.localScale.x, 3);
-			Assert.Equal(1f, Obj("New Game").transform.localScale.x, 3);
+			Assert.Equal(1.2f, Go("Quit").transform.localScale.x, 3);
+			Assert.Equal(1f, Go("New Game").transform.localScale.x, 3);
 
 			Scenes.MenuMouse = true;
 			p = new Play("main_menu").Do("frames 40", "mouse 960 594", "frames 2");
 			Assert.Equal(2, Page("Main").current_option);
-			Assert.Equal(1.2f, Obj("Options").transform.localScale.x, 3);
+			Assert.Equal(1.2f, Go("Options").transform.localScale.x, 3);
 		}
 
 		[Fact]
@@ -150,15 +130,15 @@ namespace Game.Tests
 			var p = new Play("main_menu");
 			Save.SetInt("Volume", 99);
 			p.Do("frames 40", "tap DownArrow", "tap Return", "frames 2", "tap Return");
-			Assert.Equal("Sounds: Off", Obj("Sounds").GetComponent<tk2dTextMesh>().text);
+			Assert.Equal("Sounds: Off", Go("Sounds").GetComponent<tk2dTextMesh>().text);
 			Assert.Equal(1, Save.GetInt("Sounds"));
 			p.Do("tap Return");
 			Assert.Equal(0, PlayerPrefs.GetInt("Sounds", -1));
-			Assert.Equal("Resolution: 1920x1080", Obj("Resolution").GetComponent<tk2dTextMesh>().text);
+			Assert.Equal("Resolution: 1920x1080", Go("Resolution").GetComponent<tk2dTextMesh>().text);
 
 			// The counter: Activate over its right button, up to 100 and no further.
 			p.Do("tap DownArrow", "mouse 1284 702", "tap Return", "tap Return");
-			Assert.Equal("100", Obj("Volume").GetComponent<tk2dTextMesh>().text);
+			Assert.Equal("100", Go("Volume").GetComponent<tk2dTextMesh>().text);
 			Assert.Equal(100, Save.GetInt("Volume"));
 			p.Do("mouse 636 702", "tap Return");
 			Assert.Equal(99, PlayerPrefs.GetInt("Volume"));
@@ -168,8 +148,8 @@ namespace Game.Tests
 		public void B9_CreditSpritesFadeInOneASecondAndOutAgain()
 		{
 			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return", "seconds 0.4");
-			var c1 = Obj("Credits1").GetComponent<tk2dSprite>();
-			var c2 = Obj("Credits2").GetComponent<tk2dSprite>();
+			var c1 = Go("Credits1").GetComponent<tk2dSprite>();
+			var c2 = Go("Credits2").GetComponent<tk2dSprite>();
 			Assert.InRange(c1.color.a, 0.3f, 0.95f);
 			Assert.Equal(0f, c2.color.a);
 			p.Do("seconds 1.8");
@@ -186,11 +166,11 @@ namespace Game.Tests
 		public void B10_DeleteSaveMarksHideWithoutASave()
 		{
 			new Play("main_menu").Do("frames 2");
-			Assert.False(Obj("DeleteSave").activeSelf);
+			Assert.False(Go("DeleteSave").activeSelf);
 			var p = new Play("main_menu");
 			SaveGame("a1_infront_church");
 			p.Do("frames 2");
-			Assert.True(Obj("DeleteSave").activeSelf);
+			Assert.True(Go("DeleteSave").activeSelf);
 		}
 
 		[Fact]
@@ -198,7 +178,7 @@ namespace Game.Tests
 		{
 			Scenes.MenuBuildSettings |= MenuManager.MISC_BUILD_SETTINGS.EYETRACKING;
 			var p = new Play("main_menu").Do("frames 40");
-			Assert.False(Obj("Main").activeSelf);
+			Assert.False(Go("Main").activeSelf);
 			p.Do("tap Space", "frames 40");
 			Assert.True(p.Logged("Loaded scene: Menu"));
 
@@ -239,10 +219,10 @@ namespace Game.Tests
 		public void A3_IntroStartsTheFirstLevelAfterBothInputsAndTheFade_EscapeQuits()
 		{
 			var p = new Play("intro").Do("frames 5", "tap Space", "frames 30");
-			Assert.Equal(0f, Obj("Black").GetComponent<tk2dSprite>().color.a);
+			Assert.Equal(0f, Go("Black").GetComponent<tk2dSprite>().color.a);
 			p.Do("tap RightArrow", "seconds 3.5");
 			Assert.Equal("intro", Application.loadedLevelName);
-			Assert.InRange(Obj("Black").GetComponent<tk2dSprite>().color.a, 0.8f, 0.95f);
+			Assert.InRange(Go("Black").GetComponent<tk2dSprite>().color.a, 0.8f, 0.95f);
 			p.Do("seconds 1");
 			Assert.True(p.Logged("scene: " + Scenes.StartLevel));
 			Assert.Contains("0.9", p.Log);                           // the loader held ready until the fade ended
@@ -280,7 +260,7 @@ namespace Game.Tests
 			Assert.True(p.Logged("Sound: play BELL G"));
 			Assert.True(p.Logged("Sound: play BELL A"));
 			p.Do("seconds 10.2");
-			Assert.Equal(40f, Obj("MenuScript").transform.position.x, 2);
+			Assert.Equal(40f, Go("MenuScript").transform.position.x, 2);
 			Assert.True(p.Logged("Sound: play ElectricityEnd"));
 			p.Do("seconds 7");
 			Assert.True(p.Logged("Sound: fade end_music to 0 over 1s"));

@@ -7,21 +7,10 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Close-up overlays (OSF, job D20) in a1_inside_church and a1_church, and the overlay manager's rules.</summary>
-	public sealed class OverlayTests : IDisposable
+	public sealed class OverlayTests : GameTest
 	{
 		// Save and the menu flag outlive a scene load: start each test from none.
-		public OverlayTests() { ResetStatics(); }
-		public void Dispose() { ResetStatics(); }
-
-		static void ResetStatics()
-		{
-			menuScript.startedThroughMenu = false;
-			Save.items.Clear();
-			Save.DeleteAll();
-		}
-
 		static int Count(Play p, string text) { return p.Log.Count(l => l.Contains(text)); }
-		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
 		static Vector3 RepinAt() { return GameObject.FindWithTag("Repin").transform.position; }
 		static string Current() { return LevelManager.instance.osfManager().current()?.name; }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine.Hosting;
 using Xunit;
@@ -32,5 +33,37 @@ namespace Game.Tests
 		}
 
 		public bool Logged(string text) => Log.Exists(l => l.Contains(text));
+	}
+
+	/// <summary>
+	/// A test of the game: the game's statics outlive a scene load (and a test's fresh world), so each test
+	/// starts from none and leaves none; and the lookups the tests share.
+	/// </summary>
+	public abstract class GameTest : IDisposable
+	{
+		protected GameTest() { ResetStatics(); }
+		public void Dispose() { ResetStatics(); }
+
+		protected static void ResetStatics()
+		{
+			Host.Scenes.MenuBuildSettings = MenuManager.MISC_BUILD_SETTINGS.STEAM;
+			Host.Scenes.MenuMouse = Host.Scenes.MenuControllerIntro = Host.Scenes.SessionCameraRecord = false;
+			Host.Scenes.SessionInputMode = -1;
+			MenuManager.isDemo = MenuManager.isEyetracking = false;
+			menuScript.startedThroughMenu = false;
+			LevelManager.firstTime = true;
+			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
+			Save.items.Clear();
+			Save.DeleteAll();
+			PavilionInput.Destroy();
+			MainMenuInput.Destroy();
+			OSFCamera.all_osf_camera.Clear();
+			UnityEngine.Time.timeScale = 1f;
+		}
+
+		protected static UnityEngine.GameObject Go(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
+		protected static UnityEngine.Vector3 Pos(string name) { return Go(name).transform.position; }
+		protected static float Alpha(string name) { return Go(name).GetComponent<tk2dSprite>().color.a; }
+		protected static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
 	}
 }

@@ -10,29 +10,10 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Pause menu, weather, recording, input modes, platform services, console (jobs D21, D23, D26-D29).</summary>
-	public sealed class SessionTests : IDisposable
+	public sealed class SessionTests : GameTest
 	{
 		const string Room = "a1_bell_room_second";
 
-		// The game's statics outlive a scene load (and a test's fresh world): start each test from none.
-		public SessionTests() { ResetStatics(); }
-		public void Dispose() { ResetStatics(); }
-
-		static void ResetStatics()
-		{
-			Scenes.SessionInputMode = -1;
-			Scenes.SessionCameraRecord = false;
-			Scenes.MenuBuildSettings = MenuManager.MISC_BUILD_SETTINGS.STEAM;
-			MenuManager.isDemo = false;
-			menuScript.startedThroughMenu = false;
-			Save.DeleteAll();
-			PavilionInput.Destroy();
-			Time.timeScale = 1f;
-		}
-
-		static GameObject Obj(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
-		static Vector3 Pos(string name) { return Obj(name).transform.position; }
-		static float Alpha(string name) { return Obj(name).GetComponent<tk2dSprite>().color.a; }
 		static bool Paused { get { return LevelManager.instance.m_paused; } }
 
 		// Runs frames until a line is logged (at most 10 s).
@@ -54,7 +35,7 @@ namespace Game.Tests
 			p.Do("frames 30");
 			Assert.Equal(repin, Pos("Repin"));                        // Repin's walk stands still
 			p.Do("tap DownArrow", "frames 15", "tap DownArrow", "frames 15");
-			Assert.Equal(2, Obj("PauseMenu").GetComponent<Menu>().current_menu_id);
+			Assert.Equal(2, Go("PauseMenu").GetComponent<Menu>().current_menu_id);
 			p.Do("tap Return", "frames 60");
 			Assert.Equal("main_menu", Application.loadedLevelName);
 		}
@@ -121,7 +102,7 @@ namespace Game.Tests
 			var p = new Play(Room).Do("frames 3");
 			Assert.True(p.Logged("Playing recording " + Scenes.SessionRecording));
 			Assert.Equal(new Vector3(1.7f, -0.45f, -10f), Pos("TrailerCamera"));   // one entry a frame
-			var recorder = Obj("Recorder").GetComponent<PavilionRecorder>();
+			var recorder = Go("Recorder").GetComponent<PavilionRecorder>();
 			p.Do("seconds 1.2");
 			Assert.Equal("LampA", recorder.activate_lamp);
 			p.Do("seconds 1");
@@ -247,7 +228,7 @@ namespace Game.Tests
 		{
 			new Play(Room).Do("frames 1");
 			var field = typeof(PavilionConsoleCommands).GetField("console", BindingFlags.NonPublic | BindingFlags.Instance);
-			Assert.Same(ConsoleCommandsRepository.Instance, field.GetValue(Obj("Console").GetComponent<PavilionConsoleCommands>()));
+			Assert.Same(ConsoleCommandsRepository.Instance, field.GetValue(Go("Console").GetComponent<PavilionConsoleCommands>()));
 		}
 	}
 }

@@ -7,30 +7,12 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Secrets (D18), the later acts (a3_/a4_) and the ritual and church set pieces (D19).</summary>
-	public sealed class SetPieceTests : IDisposable
+	public sealed class SetPieceTests : GameTest
 	{
-		// The game's statics outlive a scene load (and a test's fresh world): start each test from none.
-		public SetPieceTests() { ResetStatics(); }
-		public void Dispose() { ResetStatics(); }
-
-		static void ResetStatics()
-		{
-			menuScript.startedThroughMenu = false;
-			LevelManager.firstTime = true;
-			MenuManager.isDemo = false;
-			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
-			Save.items.Clear();
-			Save.DeleteAll();
-			PavilionInput.Destroy();
-			MainMenuInput.Destroy();
-		}
-
-		static GameObject Go(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
 		static tk2dSprite Sprite(string name) { return Go(name).GetComponent<tk2dSprite>(); }
 		static Tile RepinTile { get { return Repin.inst.onTile; } }
 
 		// Exceptions in game code; a tween whose object went with the old scene is killed quietly.
-		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception") && !l.StartsWith("Tween killed")); }
 
 		// Runs frames until `done` holds (at most `seconds`).
 		static void Until(Play p, Func<bool> done, float seconds, string what)

@@ -7,28 +7,10 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The story's objects and ends (jobs D11-D14, a1_end, end, the closing apartment).</summary>
-	public sealed class StoryTests : IDisposable
+	public sealed class StoryTests : GameTest
 	{
-		// The game's statics outlive a scene load (and a test's fresh world): start each test from none.
-		public StoryTests() { ResetStatics(); }
-		public void Dispose() { ResetStatics(); }
-
-		static void ResetStatics()
-		{
-			menuScript.startedThroughMenu = false;
-			LevelManager.firstTime = true;
-			MenuManager.isDemo = false;
-			Save.level_name = Save.start_tile = Save.last_level_name = Save.last_level_start_tile = string.Empty;
-			Save.items.Clear();
-			Save.DeleteAll();
-			PavilionInput.Destroy();
-			MainMenuInput.Destroy();
-		}
-
-		static GameObject Go(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
 		static Tile RepinTile { get { return Repin.inst.onTile; } }
 
-		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception") && !l.StartsWith("Tween killed")); }
 
 		// Runs frames until a line is logged (at most `seconds`).
 		static void Until(Play p, string text, float seconds = 10f)

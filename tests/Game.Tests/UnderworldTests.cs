@@ -8,11 +8,9 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Water (D15) and the dark and underground levels (D16).</summary>
-	public sealed class UnderworldTests
+	public sealed class UnderworldTests : GameTest
 	{
-		static GameObject Obj(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
-		static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
-		static string RepinClip() { return Obj("Repin").GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
+		static string RepinClip() { return Go("Repin").GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
 
 		[Fact]
 		public void WaterParticlesFoamAndDripsRunAndRepinSwimsAcrossWater()
@@ -20,7 +18,7 @@ namespace Game.Tests
 			var p = new Play("a1_coast_second");
 			var clips = new HashSet<string>();
 			var walkers = new List<SplineWalker>();
-			var spline = Obj("WaterParticles").GetComponent<BezierSpline>();
+			var spline = Go("WaterParticles").GetComponent<BezierSpline>();
 			float minAlpha = 1f, maxAlpha = 0f, minFoam = float.MaxValue, maxFoam = float.MinValue;
 			bool onSpline = true, dripShown = false;
 			for (int f = 0; f < 900; f++)
@@ -39,10 +37,10 @@ namespace Game.Tests
 					for (int i = 0; i <= 200 && !near; i++) near = Vector3.Distance(spline.GetPoint(i / 200f), pos) < 0.1f;
 					onSpline &= near;
 				}
-				float y = Obj("WaterFoam").GetComponent<WaterFoam>().vertext_positions[0].y;
+				float y = Go("WaterFoam").GetComponent<WaterFoam>().vertext_positions[0].y;
 				minFoam = Math.Min(minFoam, y);
 				maxFoam = Math.Max(maxFoam, y);
-				dripShown |= Obj("WaterDrip").GetComponent<tk2dSprite>().color.a > 0.5f;
+				dripShown |= Go("WaterDrip").GetComponent<tk2dSprite>().color.a > 0.5f;
 			}
 			Assert.True(NoException(p));
 			// Three particles ride the spline, fading in to 0.5 and out to 0.
@@ -71,7 +69,7 @@ namespace Game.Tests
 		// Moves the cursor with the stick towards a point until the condition holds (at most 5 s), then lets go.
 		static void Steer(Play p, Transform to, Func<bool> done)
 		{
-			var cursor = Obj("Cursor").transform;
+			var cursor = Go("Cursor").transform;
 			for (int i = 0; i < 300 && !done(); i++)
 			{
 				var d = ((Vector2)(to.position - cursor.position)).normalized;
@@ -98,14 +96,14 @@ namespace Game.Tests
 			Assert.True(TileAt(7).DISABLED);
 			// Lamp C lights 1.5 s later, opening its tiles; Repin goes on to the second way point.
 			Until(p, () => p.Logged("Sound: play spotlight"));
-			Assert.Equal(16f, Obj("LightC").GetComponent<Light>().intensity);
+			Assert.Equal(16f, Go("LightC").GetComponent<Light>().intensity);
 			Assert.False(TileAt(7).DISABLED);
 			Until(p, () => Repin.inst.onTile.tile_data.name == "subGoal2");
 			// The scenery: the drop stretched after its parent clip, the room behind the inactive LOD gate is hidden,
 			// the wall faded by Repin's distance.
-			Assert.Equal(2f, Obj("HangingBlackDrop").transform.localScale.y, 2);
-			Assert.False(Obj("LodRoomWall").activeSelf);
-			Assert.InRange(Obj("FadeWall").GetComponent<tk2dSprite>().color.a, 0f, 0.99f);
+			Assert.Equal(2f, Go("HangingBlackDrop").transform.localScale.y, 2);
+			Assert.False(Go("LodRoomWall").activeSelf);
+			Assert.InRange(Go("FadeWall").GetComponent<tk2dSprite>().color.a, 0f, 0.99f);
 			Assert.True(NoException(p));
 		}
 
@@ -133,7 +131,7 @@ namespace Game.Tests
 			var clips = new HashSet<string>();
 			Until(p, () => { clips.Add(RepinClip()); return Repin.inst.onTile.tile_data.name == "t1"; });
 			// One tile before the scare tile the wolf shows its head and howls; on it Repin runs scared two tiles right.
-			Assert.Equal("WolfHead", Obj("Wolf").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			Assert.Equal("WolfHead", Go("Wolf").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
 			Assert.True(p.Logged("Sound: play wolf"));
 			Assert.True(p.Logged("Run in direction right from tile (3.0, 0.0)"));
 			Assert.Contains("RepinRunScaredDown", clips);
@@ -144,7 +142,7 @@ namespace Game.Tests
 		public void TheDenGivesTheRoseAndBreaksThePavilionOnActivate_TheMirrorDoubleDropsRepinIntoWaterAndHeSwimsOut()
 		{
 			var p = new Play("a1_underground_den");
-			var den = Obj("UndergroundDen").GetComponent<UndergroundDen>();
+			var den = Go("UndergroundDen").GetComponent<UndergroundDen>();
 			Until(p, () => p.Logged("Sound: play pavilion_rose"));
 			p.Do("frames 70");
 			Assert.Equal(1f, den.rose.color.a, 2);
@@ -160,10 +158,10 @@ namespace Game.Tests
 			p = new Play("a1_underground_exit");
 			Until(p, () => p.Logged("Fall to (6.0, 0.0)"));
 			// The double stepped out of the mirror, the wolf howled, Repin fell into the water.
-			Assert.Equal(Obj("DarkRepinToFirst").transform.position, Obj("MirrorDarkRepin").transform.position);
+			Assert.Equal(Go("DarkRepinToFirst").transform.position, Go("MirrorDarkRepin").transform.position);
 			Assert.True(p.Logged("Sound: play wolf"));
 			Until(p, () => p.Logged("Sound: play splash_1"));
-			Assert.Equal("WaterSplash", Obj("Splash").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			Assert.Equal("WaterSplash", Go("Splash").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
 			// He climbs out, swims off the fall tile and walks to his target.
 			var clips = new HashSet<string>();
 			Until(p, () => { clips.Add(RepinClip()); return Repin.inst.onTile.tile_data.name == "t1"; });
@@ -177,7 +175,7 @@ namespace Game.Tests
 		public void TheGateOpens_TheEnergyBallBoxIsSolvedWithActivate_TheHatchOpens_TheCrackedDoorLetsRepinOut()
 		{
 			var p = new Play("a1_underground_gate");
-			var door = Obj("UndergroundGateBigDoor").GetComponent<UndergroundGateBigDoor>();
+			var door = Go("UndergroundGateBigDoor").GetComponent<UndergroundGateBigDoor>();
 			float doorX = door.left_door.transform.position.x;
 			Until(p, () => p.Logged("Sound: play drawer open"));
 			// The box came down: Activate on the ball sends it along its spline.
@@ -187,7 +185,7 @@ namespace Game.Tests
 			// Meanwhile the first stage slid the doors 0.57 left.
 			p.Do("frames 60");
 			Assert.Equal(doorX - 0.57f, door.left_door.transform.position.x, 2);
-			Assert.Equal(0f, Obj("HatchSprite").GetComponent<tk2dSprite>().color.a, 2);
+			Assert.Equal(0f, Go("HatchSprite").GetComponent<tk2dSprite>().color.a, 2);
 			// Then the door cracks open and Repin walks through to the goal, into the next level.
 			Until(p, () => p.Logged("Loaded scene: a1_underground_den"));
 			Assert.True(NoException(p));
@@ -198,7 +196,7 @@ namespace Game.Tests
 		{
 			// Pressing the panel's START key starts the timers of the lamps tagged layer0; each lights when its own runs out.
 			var p = new Play("a1_underground_cursor_upgrade");
-			Func<int, float> lamp = i => Obj("TimedLight" + i).GetComponent<Light>().intensity;
+			Func<int, float> lamp = i => Go("TimedLight" + i).GetComponent<Light>().intensity;
 			Until(p, () => LevelManager.instance.osfManager().current()?.name == "undergroundGateStart");
 			p.Do("frames 90");
 			var key = Engine.AllGameObjects().Select(g => g.GetComponent<OSFHighlight>()).First(h => h != null);
@@ -214,12 +212,12 @@ namespace Game.Tests
 			// With the cursor on the light block it lights, and the wall near it is lit to 1 - distance * 0.8 / 4;
 			// with the cursor away the block goes out and the wall fades to its minimum 0.2.
 			var block = UnityEngine.Object.FindObjectOfType<Block>();
-			var wall = Obj("LitWall").GetComponent<tk2dSprite>();
+			var wall = Go("LitWall").GetComponent<tk2dSprite>();
 			Steer(p, block.m_mid_go.transform, () => block.m_block_light.isOn);
 			p.Do("frames 30");
 			float dist = Vector2.Distance(wall.transform.position, block.m_mid_go.transform.position);
 			Assert.Equal(1f - dist * 0.2f, wall.color.a, 2);
-			Steer(p, Obj("Repin").transform, () => !block.m_block_light.isOn);
+			Steer(p, Go("Repin").transform, () => !block.m_block_light.isOn);
 			p.Do("seconds 2");
 			Assert.Equal(0.2f, wall.color.a, 2);
 			Assert.True(NoException(p));
@@ -231,40 +229,40 @@ namespace Game.Tests
 			DisableLayer.current_layer = "startLayer";
 			var p = new Play("a1_underground_shaft");
 			var mirrors = LevelManager.instance.mirror_manager;
-			Func<int, float> alpha = i => Obj("MirrorCharacter" + i).GetComponent<tk2dSprite>().color.a;
+			Func<int, float> alpha = i => Go("MirrorCharacter" + i).GetComponent<tk2dSprite>().color.a;
 			p.Do("frames 2");
-			Assert.Equal(0f, Obj("DarknessLight").GetComponent<Light>().intensity);
+			Assert.Equal(0f, Go("DarknessLight").GetComponent<Light>().intensity);
 			// Tile 1 shows the first copy (shadow at half), which keeps its offset to Repin.
 			Until(p, () => mirrors.isActive);
 			p.Do("frames 2");
 			Assert.Equal(new[] { 1f, 0f }, new[] { alpha(0), alpha(1) });
-			Assert.Equal(0.5f, Obj("MirrorShadow0").GetComponent<tk2dSprite>().color.a);
-			Assert.InRange(Obj("MirrorCharacter0").transform.position.x - Obj("Repin").transform.position.x, -3.1f, -2.9f);
+			Assert.Equal(0.5f, Go("MirrorShadow0").GetComponent<tk2dSprite>().color.a);
+			Assert.InRange(Go("MirrorCharacter0").transform.position.x - Go("Repin").transform.position.x, -3.1f, -2.9f);
 			// Tile 4 hides it, tile 5 shows the second.
 			Until(p, () => !mirrors.isActive);
 			Until(p, () => mirrors.isActive);
 			p.Do("frames 2");
 			Assert.Equal(new[] { 0f, 1f }, new[] { alpha(0), alpha(1) });
 			// Tile 3 changed to the shaft layer.
-			Assert.False(Obj("ShaftStartWall").activeSelf);
-			Assert.True(Obj("ShaftWall").activeSelf && Obj("ShaftSign").activeSelf);
+			Assert.False(Go("ShaftStartWall").activeSelf);
+			Assert.True(Go("ShaftWall").activeSelf && Go("ShaftSign").activeSelf);
 			// Tile 6: Repin waits while the smoke fades in and drifts up; the mirror Repin went its two way points and is gone.
 			Until(p, () => Repin.inst.onTile.xIndex() == 6);
 			p.Do("seconds 4");
 			Assert.Equal(6, Repin.inst.onTile.xIndex());
-			Assert.Equal(1f, Obj("Smoke0").GetComponent<tk2dSprite>().color.a);
-			var mirrorRepin = Obj("MirrorRepin").transform;
-			Assert.Equal(Obj("MirrorWaypoint1").transform.position, mirrorRepin.position);
+			Assert.Equal(1f, Go("Smoke0").GetComponent<tk2dSprite>().color.a);
+			var mirrorRepin = Go("MirrorRepin").transform;
+			Assert.Equal(Go("MirrorWaypoint1").transform.position, mirrorRepin.position);
 			Assert.Equal(-1f, mirrorRepin.localScale.x);
 			Assert.Equal(0f, mirrorRepin.GetComponent<tk2dSprite>().color.a);
 			// At the top the mist turns black (the waiting spawner is fired) and Repin walks on, back to the start layer.
 			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
-			Assert.Equal(Obj("SmokeTo").transform.position, Obj("SmokePillar").transform.position);
-			Assert.All(new[] { "Mist0", "Mist1" }, m => Assert.Equal(new Color(0f, 0f, 0f), Obj(m).GetComponent<WaterParticleSpawner>().rgb_color));
+			Assert.Equal(Go("SmokeTo").transform.position, Go("SmokePillar").transform.position);
+			Assert.All(new[] { "Mist0", "Mist1" }, m => Assert.Equal(new Color(0f, 0f, 0f), Go(m).GetComponent<WaterParticleSpawner>().rgb_color));
 			Assert.Equal(4, Engine.AllGameObjects().Count(g => g.GetComponent<SplineWalker>() != null));
-			Assert.True(Obj("ShaftStartWall").activeSelf && !Obj("ShaftWall").activeSelf);
+			Assert.True(Go("ShaftStartWall").activeSelf && !Go("ShaftWall").activeSelf);
 			// The one-time sign stays.
-			Assert.True(Obj("ShaftSign").activeSelf);
+			Assert.True(Go("ShaftSign").activeSelf);
 			Assert.True(NoException(p));
 		}
 	}
