@@ -11,11 +11,12 @@ public static class PavilionInput
 		// input mode used to pick the default bindings
 		public static int input_mode = 1;
 
-		// values of input_mode (Save key "input_mode"): 0 keyboard, 1 gamepad, 2 touch, 3 eye tracker
-		public static class InputMode { public const int Gamepad = 1, touch_mode = 2, eyetracker_mode = 3; }
-		public static class INPUT_MODE { public const int GAMEPAD = InputMode.Gamepad; }
+		// values of input_mode (Save key "input_mode"): 0 keyboard, 1 keyboard and gamepad (what the menus
+		// write), 2 touch, 3 eye tracker; a gamepad-only mode (its carts step on their own) no menu writes
+		public static class InputMode { public const int Gamepad = 4, touch_mode = 2, eyetracker_mode = 3; }
+		public static class INPUT_MODE { public const int GAMEPAD = 1; }
 		// the main menu creates the bindings in gamepad mode so both gamepad and keyboard work there
-		public static class CONTROL_LOC { public const int MENU = InputMode.Gamepad; }
+		public static class CONTROL_LOC { public const int MENU = INPUT_MODE.GAMEPAD; }
 
 		public static bool has_input = false;
 

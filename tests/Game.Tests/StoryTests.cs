@@ -191,9 +191,8 @@ namespace Game.Tests
 		[Fact]
 		public void D11_RepinBoardsTheCart_TheArrowsDriveItTileByTile_HeGetsOffWhereItStopsAndWalksOnToTheGoal()
 		{
-			// Keyboard mode (entered through the menu): in gamepad mode Train.moveTrain refuses a step of its own.
-			menuScript.startedThroughMenu = true;
-			Save.SetInt("input_mode", 0);
+			menuScript.startedThroughMenu = true;	// as the menu leaves it: input mode 1
+			Save.SetInt("input_mode", 1);
 			var p = new Play("a1_train_station").Do("seconds 4");
 			var train = Go("Train").GetComponent<Train>();
 			var broken = Go("BrokenCart").GetComponent<Train>();
@@ -288,9 +287,9 @@ namespace Game.Tests
 		[Fact]
 		public void D12_TheMovingTelescopesLever_TurnsItsAimOverTheDoor_OpensItAndMakesTheMansionGoal()
 		{
-			// Keyboard mode: the arrows move the cursor (onto the lever) and push the lever.
+			// The arrows move the cursor (onto the lever) and push the lever.
 			menuScript.startedThroughMenu = true;
-			Save.SetInt("input_mode", 0);
+			Save.SetInt("input_mode", 1);
 			Save.SetString("door", "start_beam");
 			var p = new Play("a1_coast_first").Do("seconds 3");
 			Assert.True(p.Logged("Sound: play beam_loop"));                        // callback:startBeam, 2 s on
