@@ -1,6 +1,6 @@
 // Stand-in for the Google Play Games plug-in for Unity (PlayGamesPlatform, PlayGamesClientConfiguration,
 // IEventsClient; sign-in service, not rebuilt): there is no client here. Activation and configuration
-// are kept; an incremented event is logged.
+// are accepted (nothing uses them); an incremented event is logged.
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Events;
 using UnityEngine.Hosting;
@@ -10,7 +10,6 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform
 	{
 		static PlayGamesPlatform instance;
-		static PlayGamesClientConfiguration configuration;
 
 		public static bool DebugLogEnabled { get; set; }
 
@@ -24,18 +23,14 @@ namespace GooglePlayGames
 			}
 		}
 
-		static bool activated;
-
 		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
 		{
-			PlayGamesPlatform.configuration = configuration;
 			instance = new PlayGamesPlatform();
 		}
 
 		// Makes this platform the one Social uses; there is no service behind it here.
 		public static PlayGamesPlatform Activate()
 		{
-			activated = true;
 			if (DebugLogEnabled)
 				Engine.Log("PlayGamesPlatform: activated (no sign-in service here)");
 			return Instance;

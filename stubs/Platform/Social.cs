@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms.ILocalUser/IUserProfile (Unity's
+// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms.ILocalUser (Unity's
 // social API; sign-in service, not rebuilt): there is no service here, so authentication answers
 // false and an achievement report is logged and answers false.
 using System;
@@ -30,16 +30,6 @@ namespace UnityEngine
 				get { return false; }
 			}
 
-			public string userName
-			{
-				get { return string.Empty; }
-			}
-
-			public string id
-			{
-				get { return string.Empty; }
-			}
-
 			public void Authenticate(Action<bool> callback)
 			{
 				Engine.Log("Social: sign-in failed (no service here)");
@@ -52,13 +42,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);

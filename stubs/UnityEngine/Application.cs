@@ -89,7 +89,6 @@ namespace UnityEngine
 			s_PendingAsync.RemoveAt(0);
 			Engine.LoadScene(op.m_Scene);
 			op.m_Progress = 1f;
-			op.m_IsDone = true;
 		}
 
 		/// <summary>Ends the run: OnApplicationQuit on the live scripts, prefs saved, Engine.QuitRequested.</summary>
@@ -118,12 +117,10 @@ namespace UnityEngine
 	{
 		internal readonly string m_Scene;
 		internal float m_Progress;
-		internal bool m_IsDone;
 
 		internal AsyncOperation(string scene) { m_Scene = scene; }
 
 		public bool allowSceneActivation { get; set; } = true;
 		public float progress { get { return m_Progress; } }
-		public bool isDone { get { return m_IsDone; } }
 	}
 }

@@ -42,18 +42,8 @@ namespace UnityEngine
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
 		public float GetFloat(string propertyName) { float v; return floats.TryGetValue(propertyName, out v) ? v : 0f; }
-		public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
-		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
-		public void SetTexture(string propertyName, Texture value) { textures[propertyName] = value; }
-		public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
-		public bool HasProperty(string propertyName)
-		{
-			return floats.ContainsKey(propertyName) || colors.ContainsKey(propertyName) || textures.ContainsKey(propertyName);
-		}
 	}
 
 	public class Texture : Object
@@ -84,23 +74,6 @@ namespace UnityEngine
 			uv = (Vector2[])source.uv.Clone();
 			colors = (Color[])source.colors.Clone();
 		}
-
-		public int vertexCount { get { return vertices.Length; } }
-
-		public Bounds bounds
-		{
-			get
-			{
-				if (vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
-				Bounds b = new Bounds(vertices[0], Vector3.zero);
-				foreach (Vector3 v in vertices) b.Encapsulate(v);
-				return b;
-			}
-		}
-
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
-		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
 	}
 
 	public class MeshFilter : Component
@@ -137,7 +110,6 @@ namespace UnityEngine
 		public TextAsset(string text) { m_Text = text ?? ""; }
 
 		public string text { get { return m_Text; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
 
 		public override string ToString() { return m_Text; }
 	}

@@ -18,19 +18,6 @@ namespace UnityEngine
 		public DepthTextureMode depthTextureMode;
 		private Rect m_PixelRect = new Rect(0f, 0f, -1f, -1f);
 
-		// The first enabled, active camera tagged "MainCamera", or null.
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in Object.FindObjectsOfType<Camera>())
-				{
-					if (c != null && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera") return c;
-				}
-				return null;
-			}
-		}
-
 		// The whole screen unless set.
 		public Rect pixelRect
 		{
@@ -58,28 +45,6 @@ namespace UnityEngine
 			Vector3 cam = transform.position;
 			float k = UnitsPerPixel;
 			return new Vector3(r.center.x + (position.x - cam.x) / k, r.center.y + (position.y - cam.y) / k, position.z - cam.z);
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			return ScreenToWorldPoint(ViewportToScreenPoint(position));
-		}
-
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			return ScreenToViewportPoint(WorldToScreenPoint(position));
-		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-		}
-
-		public Vector3 ScreenToViewportPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
 		}
 
 		// Orthographic: the ray starts on the near plane under the screen point and looks along +z.

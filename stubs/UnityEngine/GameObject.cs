@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal bool m_IsAsset;   // made by a prefab builder: not in the scene, gets no messages
 		internal bool m_Keep;      // DontDestroyOnLoad
 		internal bool m_Dying;     // being destroyed (messages running)
-		internal long m_Serial;
 		string m_Tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
@@ -23,14 +22,8 @@ namespace UnityEngine
 		public GameObject(string name)
 		{
 			m_Name = name;
-			m_Serial = World.NextSerial();
 			World.RegisterObject(this);
 			m_Transform = (Transform)World.CreateComponent(this, typeof(Transform));
-		}
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
 		}
 
 		public GameObject gameObject { get { return this; } }
@@ -38,8 +31,6 @@ namespace UnityEngine
 
 		public string tag { get { return m_Tag; } set { m_Tag = value ?? "Untagged"; } }
 		public int layer { get; set; }
-
-		public bool CompareTag(string tag) { return m_Tag == tag; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
@@ -155,17 +146,6 @@ namespace UnityEngine
 				if (found != null) return found;
 			}
 			return default(T);
-		}
-
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var list = new List<T>();
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-				if (includeInactive || t.m_GameObject.activeInHierarchy)
-					list.AddRange(t.m_GameObject.GetComponents<T>());
-			return list.ToArray();
 		}
 
 		// ---- finding ----

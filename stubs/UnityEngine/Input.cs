@@ -23,30 +23,13 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key) && !s_PrevKeys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !s_Keys.Contains(key) && s_PrevKeys.Contains(key); }
-
-		public static bool GetMouseButton(int button) { return Valid(button) && s_Buttons[button]; }
 		public static bool GetMouseButtonDown(int button) { return Valid(button) && s_Buttons[button] && !s_PrevButtons[button]; }
-		public static bool GetMouseButtonUp(int button) { return Valid(button) && !s_Buttons[button] && s_PrevButtons[button]; }
 
 		static bool Valid(int button) { return button >= 0 && button < 3; }
 
 		public static Vector3 mousePosition { get { return s_Mouse; } }
 
 		public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
-		public static int touchCount { get { return s_Touches.Length; } }
-		public static Touch GetTouch(int index) { return s_Touches[index]; }
-
-		public static bool anyKey { get { return s_Keys.Count > 0 || s_Buttons[0] || s_Buttons[1] || s_Buttons[2]; } }
-
-		public static bool anyKeyDown
-		{
-			get
-			{
-				foreach (var k in s_Keys) if (!s_PrevKeys.Contains(k)) return true;
-				for (int i = 0; i < 3; i++) if (s_Buttons[i] && !s_PrevButtons[i]) return true;
-				return false;
-			}
-		}
 
 		/// <summary>Start of a frame: the host's state becomes this frame's; the last one gives the edges.</summary>
 		internal static void BeginFrame()

@@ -12,15 +12,10 @@ namespace UnityEngine
 			{ "Foreground", 8 }, { "NoLight", 9 }, { "OSF", 10 },
 		};
 
-		public int value;
-
 		public static int NameToLayer(string layerName)
 		{
 			int layer;
 			return layerName != null && s_Layers.TryGetValue(layerName, out layer) ? layer : -1;
 		}
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 	}
 }

@@ -69,8 +69,6 @@ namespace UnityEngine
 			return Cloner.Clone(original, true, position, rotation);
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
@@ -106,8 +104,6 @@ namespace UnityEngine
 			foreach (var o in World.FindObjects(type)) return o;
 			return null;
 		}
-
-		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(World.FindObjects(type)).ToArray(); }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 

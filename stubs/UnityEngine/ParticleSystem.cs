@@ -18,10 +18,8 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public bool enableEmission = true;
 		public int maxParticles = 1000;
-		private bool m_Controlled;  // Play/Stop/Pause called at least once
+		private bool m_Controlled;  // Play/Stop called at least once
 		private bool m_PlayingFlag;
-		private bool m_Paused;
-		private int m_Emitted;
 
 		private bool m_Playing
 		{
@@ -29,40 +27,24 @@ namespace UnityEngine
 			set { m_Controlled = true; m_PlayingFlag = value; }
 		}
 
-		public bool isPlaying { get { return m_Playing && !m_Paused; } }
-		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { return !m_Playing && !m_Paused; } }
+		public bool isPlaying { get { return m_Playing; } }
+		public bool isPaused { get { return false; } }
+		public bool isStopped { get { return !m_Playing; } }
 		public bool isEmitting { get { return isPlaying && enableEmission; } }
-		// Particles emitted by Emit since the last Clear (a count only).
-		public int particleCount { get { return m_Emitted; } }
+		// No particles are emitted here.
+		public int particleCount { get { return 0; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
-			foreach (ParticleSystem p in Targets(withChildren)) { p.m_Playing = true; p.m_Paused = false; }
+			foreach (ParticleSystem p in Targets(withChildren)) p.m_Playing = true;
 		}
 
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren)
 		{
-			foreach (ParticleSystem p in Targets(withChildren)) { p.m_Playing = false; p.m_Paused = false; }
+			foreach (ParticleSystem p in Targets(withChildren)) p.m_Playing = false;
 		}
-
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren)
-		{
-			foreach (ParticleSystem p in Targets(withChildren)) if (p.m_Playing) { p.m_Playing = true; p.m_Paused = true; }
-		}
-
-		public void Clear() { Clear(true); }
-		public void Clear(bool withChildren)
-		{
-			foreach (ParticleSystem p in Targets(withChildren)) p.m_Emitted = 0;
-		}
-
-		public void Emit(int count) { m_Emitted += count; }
-
-		public bool IsAlive() { return m_Playing; }
 
 		private ParticleSystem[] Targets(bool withChildren)
 		{

@@ -60,10 +60,8 @@ namespace UnityEngine
 		}
 
 		public int numPositions { get { return positionCount; } set { positionCount = value; } }
-		public void SetVertexCount(int count) { positionCount = count; }
 
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 
 		// Out-of-range indices are reported and ignored, as Unity does.
 		public void SetPosition(int index, Vector3 position)
@@ -74,13 +72,6 @@ namespace UnityEngine
 				return;
 			}
 			m_Positions[index] = position;
-		}
-
-		public Vector3 GetPosition(int index) { return m_Positions[index]; }
-
-		public void SetPositions(Vector3[] positions)
-		{
-			for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i];
 		}
 	}
 }

@@ -8,17 +8,15 @@ namespace UnityEngine.SceneManagement
 
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return Application.LoadLevelAsync(sceneName); }
 
-		public static Scene GetActiveScene() { return new Scene(Application.loadedLevelName, Application.loadedLevel); }
+		public static Scene GetActiveScene() { return new Scene(Application.loadedLevelName); }
 	}
 
 	public struct Scene
 	{
 		readonly string m_Name;
-		readonly int m_BuildIndex;
 
-		internal Scene(string name, int buildIndex) { m_Name = name; m_BuildIndex = buildIndex; }
+		internal Scene(string name) { m_Name = name; }
 
 		public string name { get { return m_Name; } }
-		public int buildIndex { get { return m_BuildIndex; } }
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; } = FrameStep;
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float time { get { return (float)s_Time; } }
-		public static float unscaledTime { get { return (float)s_Unscaled; } }
 		public static float realtimeSinceStartup { get { return (float)s_Real; } }
 		public static float timeSinceLevelLoad { get { return (float)s_SinceLevel; } }
 		public static int frameCount { get; private set; }

@@ -23,8 +23,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(parent, m_Parent)) return;
@@ -67,21 +65,6 @@ namespace UnityEngine
 		public int childCount { get { return m_Children.Count; } }
 
 		public Transform GetChild(int index) { return m_Children[index]; }
-
-		/// <summary>A child by name, or a path "a/b" below this transform (inactive ones too).</summary>
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (var part in name.Split('/'))
-			{
-				Transform next = null;
-				foreach (var c in t.m_Children)
-					if (c.m_GameObject.m_Name == part) { next = c; break; }
-				if ((object)next == null) return null;
-				t = next;
-			}
-			return t;
-		}
 
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
 
@@ -139,9 +122,6 @@ namespace UnityEngine
 		}
 
 		// ---- moving ----
-
-		/// <summary>Moves along the object's own axes.</summary>
-		public void Translate(Vector3 translation) { position = position + rotation * translation; }
 
 		/// <summary>Rotates by Euler angles about the object's own axes.</summary>
 		public void Rotate(Vector3 eulerAngles) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulerAngles); }

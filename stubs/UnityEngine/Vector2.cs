@@ -12,18 +12,8 @@ namespace UnityEngine
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-		public float this[int index]
-		{
-			get { switch (index) { case 0: return x; case 1: return y; default: throw new IndexOutOfRangeException("Invalid Vector2 index"); } }
-			set { switch (index) { case 0: x = value; break; case 1: y = value; break; default: throw new IndexOutOfRangeException("Invalid Vector2 index"); } }
-		}
-
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 		public static Vector2 one { get { return new Vector2(1f, 1f); } }
-		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		public void Set(float newX, float newY) { x = newX; y = newY; }
 
@@ -42,48 +32,11 @@ namespace UnityEngine
 			if (m > 1e-5f) { x /= m; y /= m; }
 			else { x = 0f; y = 0f; }
 		}
-
-		public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
-
-		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-		public static float SqrMagnitude(Vector2 a) { return a.x * a.x + a.y * a.y; }
-
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-		}
-
-		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t)
-		{
-			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-		}
-
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 d = target - current;
-			float m = d.magnitude;
-			if (m <= maxDistanceDelta || m == 0f) return target;
-			return current + d / m * maxDistanceDelta;
-		}
-
-		public static float Angle(Vector2 from, Vector2 to)
-		{
-			float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-			if (den < 1e-15f) return 0f;
-			float dot = Mathf.Clamp(Dot(from, to) / den, -1f, 1f);
-			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
 		// Unity compares vectors approximately (squared distance below 1e-10).
 		public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < 9.99999944E-11f; }
@@ -99,11 +52,6 @@ namespace UnityEngine
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
-		}
-
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ")";
 		}
 	}
 }

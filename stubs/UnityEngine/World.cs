@@ -328,13 +328,6 @@ namespace UnityEngine
 			s_Invokes.RemoveAll(e => e.cancelled);
 		}
 
-		internal static bool IsInvoking(MonoBehaviour mb, string method)
-		{
-			foreach (var e in s_Invokes)
-				if (ReferenceEquals(e.target, mb) && !e.cancelled && (method == null || e.method == method)) return true;
-			return false;
-		}
-
 		/// <summary>Calls the invokes that are due (each at most once this frame).</summary>
 		internal static void RunInvokes()
 		{
@@ -498,12 +491,6 @@ namespace UnityEngine
 			var c3 = c as Collider;
 			if ((object)c3 != null) return c3.enabled;
 			return ((Behaviour)c).m_Enabled;
-		}
-
-		static bool IsTrigger(Component c)
-		{
-			var c3 = c as Collider;
-			return (object)c3 != null ? c3.isTrigger : ((Collider2D)c).isTrigger;
 		}
 
 		/// <summary>OnTriggerEnter/Exit (and the 2D ones) between overlapping colliders, one of them a trigger.</summary>

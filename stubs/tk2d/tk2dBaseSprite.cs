@@ -99,12 +99,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		SetSprite(newSpriteId);
 	}
 
-	public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
-	{
-		collection = newCollection;
-		return SetSprite(spriteName);
-	}
-
 	public int GetSpriteIdByName(string name)
 	{
 		return collection != null ? collection.GetSpriteIdByName(name) : 0;
@@ -118,9 +112,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		return new Bounds(new Vector3(c.x * _scale.x, c.y * _scale.y, c.z * _scale.z),
 			new Vector3(Math.Abs(s.x * _scale.x), Math.Abs(s.y * _scale.y), Math.Abs(s.z * _scale.z)));
 	}
-
-	// Placeholders are never trimmed, so this is GetBounds.
-	public Bounds GetUntrimmedBounds() { return GetBounds(); }
 
 	// Adds the MeshFilter (with a mesh of the quad) and MeshRenderer a sprite object has in Unity.
 	internal void EnsureRenderer()

@@ -74,14 +74,6 @@ public class tk2dSpriteAnimationClip
 		for (int i = 0; i < frames.Length; i++) frames[i] = new tk2dSpriteAnimationFrame();
 	}
 
-	// Host helper: one frame per sprite name of `collection`.
-	public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, tk2dSpriteCollectionData collection, params string[] spriteNames)
-		: this(name, fps, wrapMode, new tk2dSpriteAnimationFrame[0])
-	{
-		frames = new tk2dSpriteAnimationFrame[spriteNames == null ? 0 : spriteNames.Length];
-		for (int i = 0; i < frames.Length; i++) frames[i] = new tk2dSpriteAnimationFrame(collection, collection.GetSpriteIdByName(spriteNames[i]));
-	}
-
 	// Host helper: puts an event on a frame (negative index counts from the end: -1 = last frame).
 	public tk2dSpriteAnimationClip SetEvent(int frame, string eventInfo, int eventInt = 0, float eventFloat = 0f)
 	{
@@ -109,10 +101,4 @@ public class tk2dSpriteAnimationFrame
 	public float eventFloat;
 
 	public tk2dSpriteAnimationFrame() { }
-
-	public tk2dSpriteAnimationFrame(tk2dSpriteCollectionData spriteCollection, int spriteId)
-	{
-		this.spriteCollection = spriteCollection;
-		this.spriteId = spriteId;
-	}
 }

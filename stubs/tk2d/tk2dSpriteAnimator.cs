@@ -93,8 +93,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	public bool IsPlaying(string name) { return playing && currentClip != null && currentClip.name == name; }
 
-	public bool IsPlaying(tk2dSpriteAnimationClip clip) { return playing && clip != null && currentClip == clip; }
-
 	// Restarts the current clip (the default clip if none was played).
 	public void Play() { Begin(CurrentClip, 0); }
 
@@ -110,13 +108,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	// The current clip from a frame (clamped to the clip).
 	public void PlayFromFrame(int frame) { Begin(CurrentClip, frame); }
 
-	public void PlayFromFrame(string name, int frame)
-	{
-		tk2dSpriteAnimationClip clip = GetClipByName(name);
-		if (clip == null) { LogOnce("tk2d: no clip '" + name + "' in the library of '" + this.name + "'"); return; }
-		Begin(clip, frame);
-	}
-
 	public void Stop()
 	{
 		playing = false;
@@ -125,8 +116,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	}
 
 	public void Pause() { paused = true; }
-
-	public void Resume() { paused = false; }
 
 	// Jumps to a frame (clamped) of the current clip; playing goes on from there.
 	public void SetFrame(int currFrame)

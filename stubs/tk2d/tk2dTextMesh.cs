@@ -19,7 +19,4 @@ public class tk2dTextMesh : MonoBehaviour
 		get { return _color; }
 		set { _color = value; }
 	}
-
-	// Applies pending changes to the mesh; there is no mesh here.
-	public void Commit() { }
 }
