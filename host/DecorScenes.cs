@@ -27,8 +27,7 @@ namespace Host
 
 		static tk2dSprite DecorSprite(GameObject parent, string name, tk2dSpriteCollectionData coll, float x, float y)
 		{
-			var go = parent == null ? new GameObject(name) : Child(parent, name);
-			go.transform.position = new Vector3(x, y, 0f);
+			var go = Marker(parent, name, new Vector3(x, y, 0f));
 			return tk2dSprite.AddComponent(go, coll, 0);
 		}
 

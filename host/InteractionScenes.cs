@@ -157,18 +157,13 @@ namespace Host
 			var rig = BuildLevelRig("a1_bell_room_first", new[] { "church_bells_bgm" });
 			var coll = InteractionSprites();
 			NewBell("Bell1", coll, new Vector3(-0.5f, 0f, -5f), "bellTarget");
-			var lampA = NewLamp("LampA", coll, new Vector3(1.5f, -0.5f, -5f), InterTilePos(4, 0), 0.4f, "pair", false);
+			var lampA = NewLamp("LampA", coll, new Vector3(1.5f, -0.5f, -5f), TilePos(4, 0), 0.4f, "pair", false);
 			var bell2 = NewBell("Bell2", coll, new Vector3(3.5f, 0f, -5f), "bellTarget");
 			bell2.covering_lamp = lampA;
-			NewLamp("LampB", coll, new Vector3(5.5f, -0.5f, -5f), InterTilePos(6, 0), 0.4f, "pair", true);
+			NewLamp("LampB", coll, new Vector3(5.5f, -0.5f, -5f), TilePos(6, 0), 0.4f, "pair", true);
 		}
 
 		/// <summary>World position of tile (ix, iy) (jobs.md 3.1).</summary>
-		public static Vector2 InterTilePos(int ix, int iy)
-		{
-			return new Vector2((ix + iy) * 0.6f, (iy - ix) * 0.3f);
-		}
-
 		static tk2dSpriteCollectionData InteractionSprites()
 		{
 			return tk2dSpriteCollectionData.Create("InteractionData", new Vector2(1f, 1f),

@@ -254,12 +254,27 @@ namespace Host
 			return tk2dSpriteAnimation.Create("RepinClips", clips.ToArray());
 		}
 
+		/// <summary>An object under parent (a root object when parent is null), at the parent's origin.</summary>
 		static GameObject Child(GameObject parent, string name)
 		{
 			var go = new GameObject(name);
-			go.transform.parent = parent.transform;
+			if (parent != null) go.transform.parent = parent.transform;
 			go.transform.localPosition = Vector3.zero;
 			return go;
+		}
+
+		/// <summary>An empty object at a world position (a way point, a target, an anchor).</summary>
+		static GameObject Marker(GameObject parent, string name, Vector3 position)
+		{
+			var go = Child(parent, name);
+			go.transform.position = position;
+			return go;
+		}
+
+		/// <summary>The world position of tile (ix, iy) in the shipped level files' layout.</summary>
+		public static Vector2 TilePos(int ix, int iy)
+		{
+			return new Vector2((ix + iy) * 0.6f, (iy - ix) * 0.3f);
 		}
 
 		static GameObject Wall(GameObject parent, string tag, Vector3 position)
@@ -273,7 +288,7 @@ namespace Host
 		/// <summary>A transparent sprite (an overlay that fades in when used).</summary>
 		static tk2dSprite Sprite(GameObject parent, string name, tk2dSpriteCollectionData coll, string sprite)
 		{
-			var go = parent == null ? new GameObject(name) : Child(parent, name);
+			var go = Child(parent, name);
 			var s = tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName(sprite));
 			s.color = new Color(1f, 1f, 1f, 0f);
 			return s;

@@ -90,10 +90,10 @@ namespace Host
 
 				// Camera bounds just outside the view (16:9, half-height 5).
 				var bounds = new GameObject("Bounds");
-				Bound(bounds, "cameraBoundsTop", 0f, 5.5f);
-				Bound(bounds, "cameraBoundsDown", 0f, -5.5f);
-				Bound(bounds, "cameraBoundsLeft", -9.5f, 0f);
-				Bound(bounds, "cameraBoundsRight", 9.5f, 0f);
+				Wall(bounds, "cameraBoundsTop", new Vector3(0f, 5.5f, 0f));
+				Wall(bounds, "cameraBoundsDown", new Vector3(0f, -5.5f, 0f));
+				Wall(bounds, "cameraBoundsLeft", new Vector3(-9.5f, 0f, 0f));
+				Wall(bounds, "cameraBoundsRight", new Vector3(9.5f, 0f, 0f));
 
 				// Black over everything: Sephirot fades it out at Start and in before a scene change.
 				var fade = Sprite(coll, "level_menu_fade", "Fade", null, new Vector3(0f, 0f, -5f)).GetComponent<tk2dSprite>();
@@ -132,13 +132,6 @@ namespace Host
 				Sprite(coll, "level_menu_arrow", name + "Icon", go.transform, go.transform.position);
 				Sprite(coll, "level_menu_arrow_glow", name + "Glow", go.transform, go.transform.position).GetComponent<tk2dSprite>().color = new Color(1f, 1f, 1f, 0f);
 				return collider;
-			}
-
-			static void Bound(GameObject parent, string tag, float x, float y)
-			{
-				var go = new GameObject(tag) { tag = tag };
-				go.transform.parent = parent.transform;
-				go.transform.position = new Vector3(x, y, 0f);
 			}
 		}
 	}

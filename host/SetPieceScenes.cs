@@ -129,20 +129,12 @@ namespace Host
 		/// <summary>An object with a sprite and an animator on the set-piece clips (defaultClip: what Play() plays).</summary>
 		static tk2dSpriteAnimator SpAnimator(GameObject parent, string name, tk2dSpriteCollectionData coll, tk2dSpriteAnimation clips, Vector3 position, string defaultClip = null)
 		{
-			var go = parent == null ? new GameObject(name) : Child(parent, name);
-			go.transform.position = position;
+			var go = Marker(parent, name, position);
 			tk2dSprite.AddComponent(go, coll, 0).color = new Color(1f, 1f, 1f, 0f);
 			var anim = go.AddComponent<tk2dSpriteAnimator>();
 			anim.Library = clips;
 			if (defaultClip != null) anim.DefaultClipId = clips.GetClipIdByName(defaultClip);
 			return anim;
-		}
-
-		static GameObject SpMarker(GameObject parent, string name, Vector3 position)
-		{
-			var go = parent == null ? new GameObject(name) : Child(parent, name);
-			go.transform.position = position;
-			return go;
 		}
 
 		static void BuildChurchPieces()
@@ -168,14 +160,14 @@ namespace Host
 			wife.wife = SpAnimator(null, "Wife", rig.Data, clips, new Vector3(3f, 0f, 0f));
 			for (int i = 0; i < 5; i++)
 			{
-				wife.waypoints.Add(SpMarker(wifeTrigger, "WifeWaypoint" + i, new Vector3(3f + 0.6f * i, 0.3f * i, 0f)));
+				wife.waypoints.Add(Marker(wifeTrigger, "WifeWaypoint" + i, new Vector3(3f + 0.6f * i, 0.3f * i, 0f)));
 				wife.waypoint_time.Add(0.5f);
 			}
 
 			// The white knight: walks to its point, fades into its overlay, lights the mirrors.
 			var knight = SpAnimator(null, "WhiteKnight", rig.Data, clips, new Vector3(6f, -1f, 0f));
 			var wk = knight.gameObject.AddComponent<WhiteKnight>();
-			wk.to_point = SpMarker(null, "KnightPoint", new Vector3(5f, -1.5f, 0f));
+			wk.to_point = Marker(null, "KnightPoint", new Vector3(5f, -1.5f, 0f));
 			wk.overlay_anim = SpAnimator(knight.gameObject, "KnightOverlay", rig.Data, clips, new Vector3(5f, -1f, 0f), "Overlay");
 			for (int i = 0; i < 3; i++)
 			{

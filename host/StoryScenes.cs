@@ -47,8 +47,7 @@ namespace Host
 		/// <summary>A sprite of the story collection at a world position (alpha as given).</summary>
 		static tk2dSprite StorySprite(GameObject parent, string name, tk2dSpriteCollectionData coll, string sprite, Vector3 position, float alpha = 1f)
 		{
-			var go = parent == null ? new GameObject(name) : Child(parent, name);
-			go.transform.position = position;
+			var go = Marker(parent, name, position);
 			var s = tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName(sprite));
 			s.color = new Color(1f, 1f, 1f, alpha);
 			return s;

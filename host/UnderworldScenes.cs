@@ -78,13 +78,13 @@ namespace Host
 			var fall = UwSprite(null, "Waterfall", coll, 1f);
 			UwAnimator(fall, UwClips("FallClips", "Waterfall"));
 			var waterfall = fall.AddComponent<Waterfall>();
-			waterfall.target = UwMarker(null, "WaterfallTo", new Vector3(0f, -3f, 0f));
+			waterfall.target = Marker(null, "WaterfallTo", new Vector3(0f, -3f, 0f));
 			waterfall.speed = 2f;
 			var waveGo = UwSprite(null, "WaterWave", coll, 0.8f);
 			waveGo.transform.position = new Vector3(5f, -2f, 0f);
 			UwAnimator(waveGo, UwClips("WaveClips", "Wave"));
 			var waterWave = waveGo.AddComponent<WaterWave>();
-			waterWave.target = UwMarker(null, "WaterWaveTo", new Vector3(6f, -2.5f, 0f));
+			waterWave.target = Marker(null, "WaterWaveTo", new Vector3(6f, -2.5f, 0f));
 			var waves = new GameObject("WaterWaves");
 			waves.transform.position = new Vector3(1f, -2f, 0f);
 			waves.AddComponent<WaterWaves>();
@@ -102,7 +102,7 @@ namespace Host
 			var house = UwSprite(null, "HouseWater", coll, 1f);
 			house.transform.position = new Vector3(6f, 0f, 0f);
 			var houseWater = house.AddComponent<HouseWater>();
-			houseWater.house_to = UwMarker(null, "HouseTo", new Vector3(9f, 1f, 0f));
+			houseWater.house_to = Marker(null, "HouseTo", new Vector3(9f, 1f, 0f));
 			houseWater.water = UwSprite(house, "HouseWaterSurface", coll, 1f).GetComponent<tk2dSprite>();
 			houseWater.foregrounds.Add(UwSprite(null, "HouseForeground", coll, 1f).GetComponent<tk2dSprite>());
 		}
@@ -175,18 +175,18 @@ namespace Host
 				new tk2dSpriteAnimationClip("idleFront", 12f, tk2dSpriteAnimationClip.WrapMode.Loop, 4),
 				new tk2dSpriteAnimationClip("giveFlower", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 12).SetEvent(8, "gaveFlower"));
 			den.woman = UwAnimator(woman, womanClips);
-			den.camera_to = UwMarker(denGo, "DenCameraTo", new Vector3(2f, 0f, 0f));
+			den.camera_to = Marker(denGo, "DenCameraTo", new Vector3(2f, 0f, 0f));
 			den.pavilion = UwSprite(denGo, "Pavilion", coll, 1f).GetComponent<tk2dSprite>();
 			den.rose = UwSprite(denGo, "Rose", coll, 0f).GetComponent<tk2dSprite>();
 			den.rose_pedal = UwSprite(denGo, "RosePedal", coll, 0f).GetComponent<tk2dSprite>();
-			den.rose_pedal_to = UwMarker(denGo, "RosePedalTo", new Vector3(2f, 2f, 0f));
+			den.rose_pedal_to = Marker(denGo, "RosePedalTo", new Vector3(2f, 2f, 0f));
 			den.rose_highlight = UwSprite(denGo, "RoseHighlight", coll, 0f).GetComponent<tk2dSprite>();
 			den.rose_glows.Add(UwSprite(denGo, "RoseGlow", coll, 0f).GetComponent<tk2dSprite>());
 			var blackDrop = UwSprite(denGo, "DenBlackDrop", coll, 0f);
 			den.black_drop = UwAnimator(blackDrop, UwClips("DenDropClips", "BlackDrop"));
 			den.sun_wheel = UwSprite(denGo, "SunWheel", coll, 0f).GetComponent<tk2dSprite>();
-			den.pavilion_broken_to = UwMarker(denGo, "PavilionBrokenTo", new Vector3(2f, -3f, 0f));
-			den.pavilion_to_pos = UwMarker(denGo, "PavilionToPos", new Vector3(2f, 1f, 0f));
+			den.pavilion_broken_to = Marker(denGo, "PavilionBrokenTo", new Vector3(2f, -3f, 0f));
+			den.pavilion_to_pos = Marker(denGo, "PavilionToPos", new Vector3(2f, 1f, 0f));
 			den.pavilion_to = UwSprite(denGo, "PavilionTo", coll, 1f).GetComponent<tk2dSprite>();
 			den.pavilion_base = UwSprite(denGo, "PavilionBase", coll, 1f).GetComponent<tk2dSprite>();
 			den.hole_darkness = UwSprite(denGo, "HoleDarkness", coll, 0f).GetComponent<tk2dSprite>();
@@ -205,7 +205,7 @@ namespace Host
 			petalSpawner.max_time = 3f;
 			den.rose_pedals.Add(petalSpawner);
 			// The visions shown further on (tile callback showVisions).
-			den.vision_cam_to = UwMarker(denGo, "VisionCameraTo", new Vector3(3f, 0f, 0f));
+			den.vision_cam_to = Marker(denGo, "VisionCameraTo", new Vector3(3f, 0f, 0f));
 			for (int i = 0; i < 2; i++)
 				den.visions.Add(UwSprite(denGo, "Vision" + i, coll, 0f).GetComponent<tk2dSprite>());
 		}
@@ -224,9 +224,9 @@ namespace Host
 			mirror.dark_mirror = UwSprite(mirrorGo, "DarkMirror", coll, 0f).GetComponent<tk2dSprite>();
 			mirror.dark_mirror_fg = UwSprite(mirrorGo, "DarkMirrorFg", coll, 0f).GetComponent<tk2dSprite>();
 			mirror.fall_fg = UwSprite(mirrorGo, "FallFg", coll, 0f).GetComponent<tk2dSprite>();
-			mirror.wolf_to = UwMarker(mirrorGo, "WolfTo", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1f, 0f));
-			mirror.dark_repin_to_first = UwMarker(mirrorGo, "DarkRepinToFirst", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1.5f, 0f));
-			mirror.dark_repin_to = UwMarker(mirrorGo, "DarkRepinTo", new Vector3(TilePos(5, 0).x, TilePos(5, 0).y + 1.5f, 0f));
+			mirror.wolf_to = Marker(mirrorGo, "WolfTo", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1f, 0f));
+			mirror.dark_repin_to_first = Marker(mirrorGo, "DarkRepinToFirst", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1.5f, 0f));
+			mirror.dark_repin_to = Marker(mirrorGo, "DarkRepinTo", new Vector3(TilePos(5, 0).x, TilePos(5, 0).y + 1.5f, 0f));
 			mirror.fall_to_tile = "fallTo";
 			// The fall tile is water ("swim"): the splash (found by name) plays, then Repin climbs out and swims.
 			var splash = UwSprite(null, "Splash", coll, 0f);
@@ -245,7 +245,7 @@ namespace Host
 		{
 			var rig = BuildLevelRig("a1_underground_shaft", new[] { "underground_ambience" });
 			var coll = UwCollection("ShaftData");
-			var light = UwChild(rig.Repin, "DarknessLight");
+			var light = Child(rig.Repin, "DarknessLight");
 			light.AddComponent<Light>().intensity = 1f;
 			light.AddComponent<RepinLight>();
 			for (int i = 0; i < 2; i++)
@@ -264,7 +264,7 @@ namespace Host
 			for (int i = 0; i < 2; i++)
 			{
 				var at = TilePos(3 + 2 * i, 0);
-				var wp = UwMarker(mirrorGo, "MirrorWaypoint" + i, new Vector3(at.x, at.y + 2f, 0f)).AddComponent<RepinMirrorWaypoint>();
+				var wp = Marker(mirrorGo, "MirrorWaypoint" + i, new Vector3(at.x, at.y + 2f, 0f)).AddComponent<RepinMirrorWaypoint>();
 				wp.delay = i == 0 ? 0.5f : 0f;
 				wp.start_animation = i == 0 ? "RepinTurn" : string.Empty;
 				wp.animation = "RepinRunSide";
@@ -286,7 +286,7 @@ namespace Host
 			pillar.transform.position = new Vector3(TilePos(6, 0).x, TilePos(6, 0).y + 1f, 0f);
 			for (int i = 0; i < 2; i++)
 				UwAnimator(UwSprite(pillar, "Smoke" + i, coll, 0f), UwClips("SmokeClips" + i, "Smoke"));
-			pillar.AddComponent<SmokePillar>().to_position = UwMarker(null, "SmokeTo", new Vector3(TilePos(6, 0).x, TilePos(6, 0).y + 4f, 0f));
+			pillar.AddComponent<SmokePillar>().to_position = Marker(null, "SmokeTo", new Vector3(TilePos(6, 0).x, TilePos(6, 0).y + 4f, 0f));
 			for (int i = 0; i < 2; i++)
 			{
 				var mist = new GameObject("Mist" + i) { tag = "Mist" };
@@ -385,7 +385,7 @@ namespace Host
 				go.GetComponent<tk2dSprite>().color = new Color(1f, 1f, 1f, 0f);
 				var light = go.AddComponent<BlockLight>();
 				light.isSprite = true;
-				light.child_sprite = tk2dSprite.AddComponent(UwChild(go, "BlockLightChild"), go.GetComponent<tk2dSprite>().Collection, 0);
+				light.child_sprite = tk2dSprite.AddComponent(Child(go, "BlockLightChild"), go.GetComponent<tk2dSprite>().Collection, 0);
 				light.child_sprite.color = new Color(1f, 1f, 1f, 0f);
 				return go;
 			};
@@ -405,15 +405,15 @@ namespace Host
 			var coll = tk2dSpriteCollectionData.Create("BallData", new Vector2(0.5f, 0.5f), "ball", "underground_box_0000_LIGHT_glow");
 			coll.transform.parent = box.transform;
 			tk2dSprite.AddComponent(ballGo, coll, 0);
-			tk2dSprite.AddComponent(UwChild(ballGo, "BallGlow"), coll, 1);
+			tk2dSprite.AddComponent(Child(ballGo, "BallGlow"), coll, 1);
 			ballGo.AddComponent<BoxCollider2D>().size = new Vector2(30f, 30f);
 			ballGo.AddComponent<SplineWalker>().mode = SplineWalker.SplineWalkerMode.PingPong;
-			var spline = UwChild(box, "BallSpline").AddComponent<BezierSpline>();
+			var spline = Child(box, "BallSpline").AddComponent<BezierSpline>();
 			spline.points = new[] { new Vector3(-2f, -3f, 0f), new Vector3(-1f, -2.5f, 0f), new Vector3(0f, -2.5f, 0f), new Vector3(1f, -3f, 0f) };
 			var ball = ballGo.AddComponent<OSFEnergyBall>();
 			ball.splines.Add(spline);
 			ball.durations.Add(1f);
-			ball.glows = new List<tk2dSprite> { tk2dSprite.AddComponent(UwChild(box, "BallPathGlow"), coll, 1) };
+			ball.glows = new List<tk2dSprite> { tk2dSprite.AddComponent(Child(box, "BallPathGlow"), coll, 1) };
 			ball.hatch_name = "gateHatch";
 			ball.disableTarget = false;
 			if (lamps != null) ball.start_lamps_on_complete.Add(lamps);
@@ -423,33 +423,17 @@ namespace Host
 		// ---- small builders (Uw: this file's own) ----
 
 		/// <summary>World position of tile (ix, iy) (jobs.md 3.1).</summary>
-		static Vector2 TilePos(int ix, int iy) { return new Vector2((ix + iy) * 0.6f, (iy - ix) * 0.3f); }
 
 		static tk2dSpriteCollectionData UwCollection(string name)
 		{
 			return tk2dSpriteCollectionData.Create(name, new Vector2(1f, 1f), "placeholder");
 		}
 
-		static GameObject UwChild(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			if (parent != null) go.transform.parent = parent.transform;
-			go.transform.localPosition = Vector3.zero;
-			return go;
-		}
-
 		/// <summary>An object with a sprite of alpha a.</summary>
 		static GameObject UwSprite(GameObject parent, string name, tk2dSpriteCollectionData coll, float a)
 		{
-			var go = UwChild(parent, name);
+			var go = Child(parent, name);
 			tk2dSprite.AddComponent(go, coll, 0).color = new Color(1f, 1f, 1f, a);
-			return go;
-		}
-
-		static GameObject UwMarker(GameObject parent, string name, Vector3 position)
-		{
-			var go = UwChild(parent, name);
-			go.transform.position = position;
 			return go;
 		}
 
