@@ -14,13 +14,6 @@ namespace Game.Tests
 		static Tile TileAt(int x, int y, string layer = "layer0") => Level.tileFromIndex(x, y, layer);
 		static bool RepinOn(int x, int y) => Level.getRepinTile().xIndex() == x && Level.getRepinTile().yIndex() == y;
 
-		/// <summary>Runs frames until the text is logged (at most 40 s).</summary>
-		static void Until(Play p, string text)
-		{
-			for (int i = 0; i < 2400 && !p.Logged(text); i++) p.Do("frames 1");
-			Assert.True(p.Logged(text), "not logged: " + text);
-		}
-
 		// The cursor moves 2 units right in 14 frames of full stick.
 		static readonly string[] CursorRight2 = { "stick 1 0", "frames 14", "stick 0 0", "frames 2" };
 
@@ -107,14 +100,14 @@ namespace Game.Tests
 			var p = new Play("a1_heal_shrine").Do("frames 30");
 			Assert.False(TileAt(4, 0).gate_open);
 			Assert.True(Level.checkDisable(TileAt(4, 0)));
-			Until(p, "Open gate gate1");
+			Until(p, "Open gate gate1", 40f);
 			Assert.True(TileAt(4, 0).gate_open);
 
-			Until(p, "Open gate gate2");
+			Until(p, "Open gate gate2", 40f);
 			Assert.True(p.Logged("Sound: play door"));                     // gate1's Switch turned
 			Assert.True(TileAt(7, 0).gate_open);
 			Assert.True(p.Logged("Sound: play light1"));                   // the timed switch starts
-			Until(p, "Reset visited");                                      // 3 s after he walked on
+			Until(p, "Reset visited", 40f);                                      // 3 s after he walked on
 			Assert.False(TileAt(7, 0).gate_open);
 			Assert.True(Level.getRepinTile().xIndex() > 7);                 // he was through in time
 			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
@@ -129,7 +122,7 @@ namespace Game.Tests
 			Assert.False(GameObject.Find("Roof") != null);
 
 			// (1) setAbility:block=true, (3) an unknown callback, (5) changeLayer:roofLayer, (8) wait:1.
-			Until(p, "Keep same traverse after pause");
+			Until(p, "Keep same traverse after pause", 40f);
 			Assert.True(LevelManager.instance.ability_manager.hasAbility("block"));
 			Assert.Equal("roofLayer", DisableLayer.current_layer);
 			Assert.True(DisableLayer.layers["roofLayer"].Exists(d => d != null && d.gameObject.activeSelf));
@@ -137,7 +130,7 @@ namespace Game.Tests
 
 			// (9) goToTile:side takes him past his target t_end (closed behind him by (11,0)
 			// disableTileInstant:t_end); "side" runs nextLevel: the goal's link loads, once.
-			Until(p, "Loaded scene: a1_block_church_simple");
+			Until(p, "Loaded scene: a1_block_church_simple", 40f);
 			Assert.True(p.Logged("Saving last scene: a1_heal_shrine"));
 			Assert.Single(p.Log, l => l.StartsWith("Saving data, next level a1_block_church_simple"));
 			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
@@ -154,14 +147,14 @@ namespace Game.Tests
 			Assert.True(p.Logged("Sound: play healshrine"));
 
 			// Healed, he runs to the block shrine, knocks; the cursor upgrades and "block" is granted.
-			Until(p, "Sound: play block_upgrade2");
+			Until(p, "Sound: play block_upgrade2", 40f);
 			Assert.False(Repin.inst.isHurt);
 			Assert.False(LevelManager.instance.ability_manager.hasAbility("block"));
-			Until(p, "Sound: play thunder");
+			Until(p, "Sound: play thunder", 40f);
 			// Meanwhile he reached the temporary upgrade tile: "light_block" holds while he stays.
 			Assert.True(RepinOn(5, 1));
 			Assert.True(LevelManager.instance.ability_manager.hasAbility("light_block"));
-			Until(p, "Sound: fade lastportal");
+			Until(p, "Sound: fade lastportal", 40f);
 			Assert.True(LevelManager.instance.ability_manager.hasAbility("block"));
 			// He walks on: the temporary upgrade ends.
 			p.Do("frames 60");

@@ -17,16 +17,6 @@ namespace Game.Tests
 		static Level Level { get { return LevelManager.instance.getCurrentLevel(); } }
 		static Tile At(int x, int y) { return Level.tileFromIndex(x, y, "layer0"); }
 
-		// Exceptions in game code; a tween whose object went with the old scene is killed quietly, as the
-		// library's safe mode does.
-
-		// Runs frames until a line is logged (at most `seconds`).
-		static void Until(Play p, string text, float seconds = 10f)
-		{
-			for (int i = 0; i < seconds * 60 && !p.Logged(text); i++) p.Do("frames 1");
-			Assert.True(p.Logged(text), "not logged: " + text);
-		}
-
 		[Fact]
 		public void D1_D2_TheLevelIsBuiltFromItsFileAndTheSessionSetUp()
 		{

@@ -13,13 +13,6 @@ namespace Game.Tests
 	{
 		static MainMenu Page(string name) { return Go(name).GetComponent<MainMenu>(); }
 
-		// Runs frames until a line is logged (at most 5 s).
-		static void Until(Play p, string text)
-		{
-			for (int i = 0; i < 300 && !p.Logged(text); i++) p.Do("frames 1");
-			Assert.True(p.Logged(text));
-		}
-
 		// A saved game, as a level's exit writes it (door kept in the file only).
 		static void SaveGame(string level, string door = "start")
 		{
@@ -243,7 +236,7 @@ namespace Game.Tests
 			p = new Play("main_menu");
 			SaveGame("a1_infront_church", "gate2");
 			p.Do("frames 40", "tap Return");
-			Until(p, "scene: a1_infront_church");                    // the level's own Start not run yet
+			Until(p, "scene: a1_infront_church", 5f);                    // the level's own Start not run yet
 			Assert.True(p.Logged("Loaded scene: menu"));
 			Assert.Equal("gate2", Save.GetString("door"));
 			Assert.Equal(0, PlayerPrefs.GetInt("isDemo", -1));

@@ -64,6 +64,13 @@ namespace Game.Tests
 		protected static UnityEngine.GameObject Go(string name) { return Engine.AllGameObjects().First(g => g.name == name); }
 		protected static UnityEngine.Vector3 Pos(string name) { return Go(name).transform.position; }
 		protected static float Alpha(string name) { return Go(name).GetComponent<tk2dSprite>().color.a; }
+		/// <summary>Runs frames until the text is logged, at most `seconds`.</summary>
+		protected static void Until(Play p, string text, float seconds = 10f)
+		{
+			for (int i = 0; i < seconds * 60 && !p.Logged(text); i++) p.Do("frames 1");
+			Assert.True(p.Logged(text), "not logged: " + text);
+		}
+
 		protected static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }
 	}
 }

@@ -16,13 +16,6 @@ namespace Game.Tests
 
 		static bool Paused { get { return LevelManager.instance.m_paused; } }
 
-		// Runs frames until a line is logged (at most 10 s).
-		static void Until(Play p, string text)
-		{
-			for (int i = 0; i < 600 && !p.Logged(text); i++) p.Do("frames 1");
-			Assert.True(p.Logged(text), "not logged: " + text);
-		}
-
 		// ---- D23 pause menu ----
 
 		[Fact]

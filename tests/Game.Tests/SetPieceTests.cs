@@ -12,8 +12,6 @@ namespace Game.Tests
 		static tk2dSprite Sprite(string name) { return Go(name).GetComponent<tk2dSprite>(); }
 		static Tile RepinTile { get { return Repin.inst.onTile; } }
 
-		// Exceptions in game code; a tween whose object went with the old scene is killed quietly.
-
 		// Runs frames until `done` holds (at most `seconds`).
 		static void Until(Play p, Func<bool> done, float seconds, string what)
 		{

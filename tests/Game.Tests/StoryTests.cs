@@ -11,14 +11,6 @@ namespace Game.Tests
 	{
 		static Tile RepinTile { get { return Repin.inst.onTile; } }
 
-
-		// Runs frames until a line is logged (at most `seconds`).
-		static void Until(Play p, string text, float seconds = 10f)
-		{
-			for (int i = 0; i < seconds * 60 && !p.Logged(text); i++) p.Do("frames 1");
-			Assert.True(p.Logged(text), "not logged: " + text);
-		}
-
 		[Fact]
 		public void D12_TheTelescopeViewOpens_TheStickPansIt_ActivateClosesItAndRepinWalksOn()
 		{
