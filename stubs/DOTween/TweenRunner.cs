@@ -32,11 +32,6 @@ namespace DG.Tweening.Core
 		{
 			if (generation == Engine.Generation) return;
 			generation = Engine.Generation;
-			DropAll();
-		}
-
-		static void DropAll()
-		{
 			foreach (Tween t in tweens) { t.active = false; t.playing = false; }
 			tweens.Clear();
 		}

@@ -33,11 +33,11 @@ namespace UnityEngine.Hosting
 
 		public static void AddScene(string name, Action builder) { Scenes[name] = builder; }
 
-		/// <summary>Fresh world (tests): destroys everything, clears time, input, prefs cache, prefab cache and
-		/// the loaded scene; keeps the registries.</summary>
 		/// <summary>Counts the fresh worlds Reset made, so that plug-ins can drop what an old world left.</summary>
 		public static int Generation { get; private set; }
 
+		/// <summary>Fresh world (tests): destroys everything, clears time, input, prefs cache, prefab cache and
+		/// the loaded scene; keeps the registries.</summary>
 		public static void Reset(string dataPath, string persistentDataPath)
 		{
 			Generation++;
