@@ -92,10 +92,7 @@ namespace Host
 
 		static void DumpTree(System.Text.StringBuilder sb, Transform t, int depth)
 		{
-			var p = t.position;
-			sb.Append(new string(' ', depth * 2)).Append(t.gameObject.name).Append(" [").Append(t.gameObject.tag).Append("] ")
-				.Append(t.gameObject.activeInHierarchy ? "active" : "inactive")
-				.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.###}, {1:0.###}, {2:0.###})\n", p.x, p.y, p.z));
+			sb.Append(new string(' ', depth * 2)).Append(Header(t.gameObject)).Append('\n');
 			for (int i = 0; i < t.childCount; i++)
 				DumpTree(sb, t.GetChild(i), depth + 1);
 		}
@@ -106,9 +103,7 @@ namespace Host
 			var go = Engine.AllGameObjects().FirstOrDefault(g => g.name == name);
 			if (go == null) return "No object named " + name;
 			var sb = new System.Text.StringBuilder();
-			var p = go.transform.position;
-			sb.Append(go.name).Append(" [").Append(go.tag).Append("] ").Append(go.activeInHierarchy ? "active" : "inactive")
-				.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.###}, {1:0.###}, {2:0.###})\n", p.x, p.y, p.z));
+			sb.Append(Header(go)).Append('\n');
 			foreach (var c in go.GetComponents<Component>())
 			{
 				sb.Append("  ").Append(c.GetType().Name).Append('\n');
@@ -121,6 +116,14 @@ namespace Host
 							sb.Append("    ").Append(pr.Name).Append(" = ").Append(Show(pr.GetValue(c))).Append('\n');
 			}
 			return sb.ToString().TrimEnd();
+		}
+
+		// name [tag] active|inactive (x, y, z)
+		static string Header(GameObject go)
+		{
+			var p = go.transform.position;
+			return go.name + " [" + go.tag + "] " + (go.activeInHierarchy ? "active" : "inactive")
+				+ string.Format(CultureInfo.InvariantCulture, " ({0:0.###}, {1:0.###}, {2:0.###})", p.x, p.y, p.z);
 		}
 
 		static string Show(object v)
