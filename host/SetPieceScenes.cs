@@ -109,7 +109,7 @@ namespace Host
 		{
 			const tk2dSpriteAnimationClip.WrapMode Loop = tk2dSpriteAnimationClip.WrapMode.Loop, Once = tk2dSpriteAnimationClip.WrapMode.Once;
 			return tk2dSpriteAnimation.Create("SetPieceClips",
-				new tk2dSpriteAnimationClip("Glass", 12f, Once, 12).SetEvent(-1, "churchGlass"),
+				new tk2dSpriteAnimationClip("Glass", 12f, Once, 36).SetEvent(-1, "churchGlass"),
 				new tk2dSpriteAnimationClip("GodFlower", 12f, Once, 6),
 				new tk2dSpriteAnimationClip("GodFlowerSmall", 12f, Once, 6),
 				new tk2dSpriteAnimationClip("RepinIdle", 12f, Loop, 6),

@@ -42,7 +42,7 @@ public class WomanFaceOSF : OnScreenFeedback {
 			face = tk2dSpriteAnimator.AddComponent(gameObject, LevelManager.instance.m_osf_animation, LevelManager.instance.m_osf_animation.GetClipIdByName("WomanFace"));
 			face.Sprite.scale = new Vector3(scale, scale, 1);
 			face.Sprite.color = new Color(face.Sprite.color.r, face.Sprite.color.g, face.Sprite.color.b, 0);
-			// When the clip finishes, the manager blurs the cue out rather than ending it here.
+			// When the clip finishes, the cue ends.
 			face.AnimationCompleted = endAnimation;
 		}
 	}
@@ -68,10 +68,11 @@ public class WomanFaceOSF : OnScreenFeedback {
 		base.play ();
 		isPlaying = true;
 		LevelManager.instance.cameraLocked = true;
+		animate ();
 	}
 
 	public void endAnimation(tk2dSpriteAnimator sprite, tk2dSpriteAnimationClip clip){
-		LevelManager.instance.osfManager ().blurOut ();
+		end ();
 	}
 
 	public void end(){

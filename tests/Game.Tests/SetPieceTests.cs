@@ -73,6 +73,14 @@ namespace Game.Tests
 			// Idle there: the level light narrows.
 			p.Do("seconds 2");
 			Assert.True(Go("LevelLight").GetComponent<Light>().spotAngle < 2000f);
+			// Each time the cursor moves away (4 units), he follows it again.
+			foreach (var key in new[] { "LeftArrow", "RightArrow" })
+			{
+				p.Do("press " + key, "seconds 0.5", "release " + key, "seconds 0.5");
+				Tile next = Level0().closestAvailableTile(Go("Cursor").transform.position, "base_layer");
+				Assert.NotEqual(RepinTile, next);
+				Until(p, () => RepinTile == next, 10f, "after the cursor");
+			}
 			Assert.True(NoException(p));
 		}
 
@@ -132,9 +140,18 @@ namespace Game.Tests
 			// The wife runs her waypoints and holds the key on the fourth.
 			Until(p, () => Go("WifeTrigger").GetComponent<WifeTrigger>().play_counter == 2, 10f, "the wife's run");
 			Assert.Equal(Go("WifeWaypoint3").transform.position, Go("Wife").transform.position);
-			// The church window: its glass clip sends Repin on to the goal.
+			// The church window: its close-up face plays and ends, freeing the camera; then the glass clip
+			// sends Repin on to the goal.
 			var glass = Go("ChurchWindow").GetComponent<tk2dSpriteAnimator>();
 			Until(p, () => glass.CurrentClip != null && glass.CurrentClip.name == "Glass", 10f, "the window plays");
+			var face = Go("OSF").GetComponent<tk2dSpriteAnimator>();
+			Assert.Equal("WomanFace", face.CurrentClip.name);
+			Assert.True(LevelManager.instance.cameraLocked);
+			var waiting = Pos("Repin");
+			Until(p, () => !face.Playing, 3f, "the face clip ends");
+			Assert.False(LevelManager.instance.cameraLocked);
+			Assert.False(LevelManager.instance.osfManager().isPlayingOsf());
+			Assert.Equal(waiting, Pos("Repin"));
 			Until(p, () => p.Logged("Loaded scene: a3_tower"), 15f, "on to the goal");
 			Assert.True(NoException(p));
 		}
