@@ -71,6 +71,7 @@ public class LevelManager : MonoBehaviour
     }
 
     private bool m_cam_lock = true;
+    [HideInInspector]
     public bool cameraLocked
     {
         get { return m_cam_lock; }
