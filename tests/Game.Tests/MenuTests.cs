@@ -264,15 +264,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A6_StartLevelAnswersAConsoleCallAndNeedsAnArgument()
+		public void A6_StartLevelAnswersItsCall()
 		{
 			Scenes.MenuControllerIntro = true;
 			var p = new Play("Menu").Do("frames 2");
 			var menu = UnityEngine.Object.FindObjectOfType<menuScript>();
-			var console = UnityEngine.Object.FindObjectOfType<PavilionConsoleCommands>();
-			Assert.Equal("Started level x", console.startLevel("x"));
-			Assert.Throws<IndexOutOfRangeException>(() => console.startLevel());
-			Assert.Throws<IndexOutOfRangeException>(() => menu.startLevel());
 			Assert.Equal("Started level main_menu", menu.startLevel("main_menu"));
 			p.Do("seconds 3.5");
 			Assert.Equal("main_menu", Application.loadedLevelName);

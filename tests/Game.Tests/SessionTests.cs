@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.Hosting;
@@ -217,11 +216,10 @@ namespace Game.Tests
 		// ---- D29 console ----
 
 		[Fact]
-		public void D29_ConsoleCommandsTakeTheRepositoryAtStart()
+		public void D29_ATypedConsoleLineRunsTheCommandTheGameRegistered()
 		{
-			new Play(Room).Do("frames 1");
-			var field = typeof(PavilionConsoleCommands).GetField("console", BindingFlags.NonPublic | BindingFlags.Instance);
-			Assert.Same(ConsoleCommandsRepository.Instance, field.GetValue(Go("Console").GetComponent<PavilionConsoleCommands>()));
+			var p = new Play(Room).Do("frames 1", "console startLevel a1_coast");
+			Assert.True(p.Logged("Started level a1_coast"));
 		}
 	}
 }
