@@ -12,7 +12,7 @@ namespace Host
 {
 	/// <summary>
 	/// Runs the game on the engine stand-in: sets up the registries and reads the host's commands
-	/// (frames, seconds, press, release, tap, stick, button, unbutton, mouse, click, touch, untouch, dump, quit).
+	/// (frames, seconds, press, release, tap, stick, button, unbutton, mouse, click, touch, untouch, dump, console, quit).
 	/// </summary>
 	public class Runner
 	{
@@ -57,6 +57,18 @@ namespace Host
 			if (hash >= 0) line = line.Substring(0, hash);
 			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0 || Ended) return;
+			try
+			{
+				Run(w, line.Trim());
+			}
+			catch (Exception e)
+			{
+				Engine.Log("Bad command '" + line.Trim() + "': " + e.Message);
+			}
+		}
+
+		void Run(string[] w, string line)
+		{
 			switch (w[0])
 			{
 				case "frames": Frames(int.Parse(w[1])); break;
@@ -72,8 +84,9 @@ namespace Host
 				case "touch": HostInput.SetTouches(new UnityEngine.Touch { fingerId = 0, position = new Vector2(F(w[1]), F(w[2])), phase = TouchPhase.Began }); break;
 				case "untouch": HostInput.SetTouches(); break;
 				case "dump": Engine.Log(w.Length > 1 ? DumpObject(string.Join(" ", w.Skip(1))) : DumpScene()); break;
+				case "console": Engine.Log(ConsoleCommandsRepository.Instance.ExecuteCommand(string.Join(" ", w.Skip(1)))); break;
 				case "quit": Application.Quit(); Ended = true; break;
-				default: Engine.Log("Unknown command: " + line.Trim()); break;
+				default: Engine.Log("Unknown command: " + line); break;
 			}
 		}
 
@@ -113,7 +126,7 @@ namespace Host
 				for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 					foreach (var pr in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 						if (pr.CanRead && pr.GetIndexParameters().Length == 0 && pr.Name != "material" && pr.Name != "mesh")
-							sb.Append("    ").Append(pr.Name).Append(" = ").Append(Show(pr.GetValue(c))).Append('\n');
+							sb.Append("    ").Append(pr.Name).Append(" = ").Append(Property(pr, c)).Append('\n');
 			}
 			return sb.ToString().TrimEnd();
 		}
@@ -124,6 +137,12 @@ namespace Host
 			var p = go.transform.position;
 			return go.name + " [" + go.tag + "] " + (go.activeInHierarchy ? "active" : "inactive")
 				+ string.Format(CultureInfo.InvariantCulture, " ({0:0.###}, {1:0.###}, {2:0.###})", p.x, p.y, p.z);
+		}
+
+		static string Property(PropertyInfo pr, object c)
+		{
+			try { return Show(pr.GetValue(c)); }
+			catch (TargetInvocationException e) { return "(throws " + e.InnerException.GetType().Name + ": " + e.InnerException.Message + ")"; }
 		}
 
 		static string Show(object v)

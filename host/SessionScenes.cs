@@ -39,17 +39,6 @@ namespace Host
 			// so it runs first (a project's script execution order).
 			Engine.ExecutionOrder[typeof(PavilionRecorder)] = -40;
 			Engine.AddScene("a1_bell_room_second", BuildSessionRoom);
-			// The bell's swing (the interactions' scenes register the same prefab first).
-			if (!Engine.Prefabs.ContainsKey("BellAnimation"))
-				Engine.Prefabs["BellAnimation"] = () =>
-				{
-					var go = new GameObject("BellAnimation");
-					var coll = tk2dSpriteCollectionData.Create("BellSwingData", Vector2.one, "bell_swing");
-					coll.transform.parent = go.transform;
-					tk2dSprite.AddComponent(go, coll, 0);
-					go.AddComponent<tk2dSpriteAnimator>();
-					return go;
-				};
 		}
 
 		static void BuildSessionRoom()
