@@ -137,10 +137,12 @@ namespace Game.Tests
 			// A click in the scene view marks the nearest tile of the current layer.
 			p.Do("mouse 960 540", "click");
 			Assert.Equal(new Vector2(0f, 3f), grid.m_marked_tile.tile_index);
-			Assert.True(p.Logged("Grid: marked tile (0, 3) at (1.8, 0.9) on base_layer"));
-			p.Do("tap L", "tap K", "tap K");
+			Assert.Equal(new Vector2(1.8f, 0.9f), grid.m_marked_tile.position);
+			// A layer added, then removed; the last layer stays.
+			p.Do("tap L");
+			Assert.Equal(new[] { "base_layer", "layer1" }, grid.getLayerNames());
+			p.Do("tap K", "tap K");
 			Assert.Equal(new[] { "base_layer" }, grid.getLayerNames());
-			Assert.True(p.Logged("Grid: kept the last layer"));
 			// The tiler lays its prefab out a sprite's size apart, and clears it.
 			p.Do("tap P");
 			var tiler = Go("Tiler").transform;

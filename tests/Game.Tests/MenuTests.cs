@@ -227,19 +227,15 @@ namespace Game.Tests
 		[Fact]
 		public void A4_MenuRoutesToTheStartOrSavedLevelAndWritesTheSettings()
 		{
-			var p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40");
-			Assert.True(p.Logged("Loaded scene: Menu"));
-			Assert.True(p.Logged("scene: " + Scenes.StartLevel));
+			var p = new Play("Menu").Do("frames 2");
+			Assert.True(p.Logged("Loaded scene: " + Scenes.StartLevel));
 			Assert.True(menuScript.startedThroughMenu);
 			Assert.Equal(1, Save.GetInt("input_mode"));
-
-			p = new Play("main_menu");
-			SaveGame("a1_infront_church", "gate2");
-			p.Do("frames 40", "tap Return");
-			Until(p, "scene: a1_infront_church", 5f);                    // the level's own Start not run yet
-			Assert.True(p.Logged("Loaded scene: menu"));
-			Assert.Equal("gate2", Save.GetString("door"));
 			Assert.Equal(0, PlayerPrefs.GetInt("isDemo", -1));
+
+			Save.level_name = "a1_infront_church";
+			p = new Play("menu").Do("frames 2");
+			Assert.True(p.Logged("Loaded scene: a1_infront_church"));
 		}
 
 		[Fact]

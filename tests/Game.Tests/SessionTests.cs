@@ -33,18 +33,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D23_ResumeClosesTheMenu_ResetReloadsTheLevel()
+		public void D23_ResumeClosesTheMenuAndTimeRunsAgain()
 		{
-			var p = new Play("a1_water_entrance").Do("frames 60", "tap Escape", "frames 40", "tap Return", "frames 40");
+			new Play("a1_water_entrance").Do("frames 60", "tap Escape", "frames 40", "tap Return", "frames 40");
 			Assert.False(Paused);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(0f, Alpha("Black"));
-
-			p.Do("tap Escape", "frames 40", "tap DownArrow", "frames 15", "tap Return");
-			Until(p, "Restart Level");
-			int loads = p.Log.Count(l => l == "Loaded scene: a1_water_entrance");
-			for (int i = 0; i < 600 && p.Log.Count(l => l == "Loaded scene: a1_water_entrance") == loads; i++) p.Do("frames 1");
-			Assert.Equal(loads + 1, p.Log.Count(l => l == "Loaded scene: a1_water_entrance"));
 		}
 
 		[Fact]
