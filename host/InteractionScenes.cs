@@ -25,7 +25,9 @@ namespace Host
 		/// One row of tiles: Repin walks over script tiles (setAbility, an unknown callback, changeLayer,
 		/// wait, goToTile "side", nextLevel = the isolated goal's link), the trigger "Center" opens gate1 (its
 		/// Switch and two-leaf DoorSwitch), the timed trigger "timed" opens gate2 for 3 s (TimedSwitch on
-		/// the wall and on the floor). Layer objects: "Hall" (startLayer) and "Roof" (roofLayer).
+		/// the wall and on the floor) and raises its fence. The gate1 arch and the plate on "Center" (Door)
+		/// start with hidden glows, a light over gate1 flashes as it opens, the goal's Exit marker starts
+		/// hidden. Layer objects: "Hall" (startLayer) and "Roof" (roofLayer).
 		/// </summary>
 		static void BuildHealShrine()
 		{
@@ -65,6 +67,46 @@ namespace Host
 			floorSwitch.isFloor = true;
 			for (int i = 0; i < 3; i++)
 				floorSwitch.inner_sprites.Add(Sprite(floor, "TimedFloorLight" + i, coll, "switch_on"));
+
+			// gate1's scenery: the arch (Door) and the plate on "Center" (Door, trigger) start with their
+			// glows hidden; the light over the gate (DrawerFeedback) flashes and rises when a trigger names it.
+			var arch = new GameObject("GateArch");
+			arch.transform.position = new Vector3(2.4f, -0.9f, -5f);
+			tk2dSprite.AddComponent(arch, coll, coll.GetSpriteIdByName("switch_off"));
+			arch.AddComponent<tk2dSpriteAnimator>();
+			var archDoor = arch.AddComponent<Door>();
+			archDoor.door = true;
+			archDoor.door_glow = Sprite(arch, "GateArchGlow", coll, "switch_on");
+			archDoor.door_glow.color = Color.white;
+			var plate = new GameObject("SwitchPlate");
+			plate.transform.position = new Vector3(1.2f, -0.6f, -5f);
+			tk2dSprite.AddComponent(plate, coll, coll.GetSpriteIdByName("switch_off"));
+			var plateDoor = plate.AddComponent<Door>();
+			plateDoor.trigger = true;
+			plateDoor.circle_glow = Sprite(plate, "SwitchPlateGlow", coll, "switch_on");
+			plateDoor.circle_glow.color = Color.white;
+			var gateLight = Sprite(null, "GateLight", coll, "switch_on");
+			gateLight.transform.position = new Vector3(2.4f, -0.6f, -5f);
+			gateLight.gameObject.AddComponent<DrawerFeedback>().door_name = "gate1";
+
+			// gate2's fence (TimedSwitchFence) rises while the gate is open and drops when it closes.
+			var fence = new GameObject("TimedFence");
+			fence.transform.position = new Vector3(4.2f, -1.8f, -5f);
+			tk2dSprite.AddComponent(fence, coll, coll.GetSpriteIdByName("switch_off"));
+			fence.AddComponent<tk2dSpriteAnimator>().Library = tk2dSpriteAnimation.Create("TimedFenceClips",
+				new tk2dSpriteAnimationClip("timedDoorOpen", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6),
+				new tk2dSpriteAnimationClip("timedDoorClose", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6));
+			var fenceScript = fence.AddComponent<TimedSwitchFence>();
+			fenceScript.name = "gate2";
+			fenceScript.move_height = 1.2f;
+			fenceScript.complete_sprite = Sprite(fence, "TimedFenceComplete", coll, "switch_on");
+			fenceScript.complete_light = Sprite(fence, "TimedFenceLight", coll, "switch_on");
+
+			// The exit's marker on the goal starts hidden (Exit without fade_out).
+			var exit = new GameObject("Exit");
+			exit.transform.position = new Vector3(2.4f, 1.2f, -5f);
+			tk2dSprite.AddComponent(exit, coll, coll.GetSpriteIdByName("switch_on"));
+			exit.AddComponent<Exit>().fade_out = false;
 
 			// Layer objects: the hall of the start layer, a roof shown on changeLayer:roofLayer.
 			foreach (var layer in new[] { "startLayer", "roofLayer" })
@@ -137,7 +179,7 @@ namespace Host
 		/// <summary>
 		/// Ground of 8x7 tiles, Repin at "start" (7,0), a block with a left ladder on (5,2) (footprint
 		/// (3..5, 2..4)); ability "block"; a bell under the block. The cursor starts on the block's
-		/// interaction point.
+		/// interaction point, with its two sparks.
 		/// </summary>
 		static void BuildBlockChurch()
 		{
@@ -145,6 +187,14 @@ namespace Host
 			rig.Manager.m_abilities.Add("block");
 			// A bell under the block (its position inside the block's collider): covered, it does nothing.
 			NewBell("CoveredBell", InteractionSprites(), new Vector3(4.2f, -0.8f, -5f), "start").canBeCoveredByBlock = true;
+			// Two sparks of the cursor (CursorChild), half a unit either side of it: they circle what the
+			// cursor rests on and trail it as it moves.
+			for (int i = 0; i < 2; i++)
+			{
+				var spark = Sprite(null, "CursorSpark" + i, rig.Data, "placeholder");
+				spark.transform.position = rig.Cursor.transform.position + new Vector3(i == 0 ? 0.5f : -0.5f, 0f, 0f);
+				spark.gameObject.AddComponent<CursorChild>();
+			}
 		}
 
 		/// <summary>

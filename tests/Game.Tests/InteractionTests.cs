@@ -114,6 +114,50 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D9_GateSceneryFollowsItsGates_TheLightOverGate1Flashes_Gate2sFenceRisesAndDropsAgain()
+		{
+			var p = new Play("a1_heal_shrine").Do("frames 2");
+			// The arch's glow, the plate on "Center" and its glow, the goal's exit marker start hidden.
+			Assert.Equal(new[] { 0f, 0f, 0f, 0f }, new[] { Alpha("GateArchGlow"), Alpha("SwitchPlate"), Alpha("SwitchPlateGlow"), Alpha("Exit") });
+			float lightY = Pos("GateLight").y, fenceY = Pos("TimedFence").y;
+
+			Until(p, "Open gate gate1", 40f);
+			p.Do("frames 30");
+			Assert.Equal(1f, Alpha("GateLight"));                            // lit as gate1 opened, rising
+			Assert.InRange(Pos("GateLight").y, lightY + 0.1f, lightY + 0.4f);
+
+			Until(p, "Open gate gate2", 40f);
+			p.Do("seconds 1.1");
+			Assert.True(p.Logged("Sound: play timed_door_open"));
+			Assert.Equal(fenceY + 1.2f, Pos("TimedFence").y, 3);            // the fence is up, its glow on
+			Assert.Equal(1f, Alpha("TimedFenceComplete"), 3);
+			Until(p, "Reset visited", 40f);                                  // the 3 s ran out
+			p.Do("seconds 1.6");
+			Assert.Equal(fenceY, Pos("TimedFence").y, 3);                   // down again, glow off
+			Assert.Equal(0f, Alpha("TimedFenceComplete"), 3);
+			Assert.Equal(lightY + 0.5f, Pos("GateLight").y, 3);             // the light rose half a unit and faded
+			Assert.Equal(0f, Alpha("GateLight"));
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void D4_CursorSparksCircleWhatTheCursorRestsOn_AndTrailItAsItMoves()
+		{
+			var p = new Play("a1_block_church_simple").Do("frames 10");
+			Transform spark = Go("CursorSpark0").transform, cursor = Go("Cursor").transform;
+			Vector2 before = spark.position;
+			// The cursor rests on the block's point: the spark turns round it half a unit out.
+			p.Do("frames 20");
+			Assert.Equal(0.5f, Vector2.Distance(spark.position, cursor.position), 3);
+			Assert.True(Vector2.Distance(before, spark.position) > 0.2f);
+			// The stick moves the cursor: the spark leaves the circle for its place 50 units above the cursor.
+			p.Do("stick 1 0", "frames 10");
+			Assert.True(Vector2.Distance(spark.position, (Vector2)cursor.position + new Vector2(0f, 50f)) < 21f);
+			Assert.True(spark.position.y > 20f);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
 		public void D10_TileCallbacksRunTheirEffects_AnUnknownOneIsHarmless()
 		{
 			DisableLayer.current_layer = "startLayer";
