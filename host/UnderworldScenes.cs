@@ -9,7 +9,8 @@ namespace Host
 	/// the dark level with its way points and static lights, the dark doubles, the wolf, the den, the
 	/// mirror (with the fall into water), the big gate and the energy-ball box, the shaft (mirror
 	/// characters, the mirror Repin, layers, the smoke pillar), the start panel with timed lamps and a
-	/// light block lighting a wall; and the prefabs their code loads.
+	/// light block lighting a wall; and the prefabs their code loads. Also the water level's flood gate
+	/// and the lift (a1_underground_elevator).
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -24,11 +25,16 @@ namespace Host
 			Engine.AddScene("a1_underground_gate", BuildUndergroundGate);
 			Engine.AddScene("a1_underground_shaft", BuildUndergroundShaft);
 			Engine.AddScene("a1_underground_cursor_upgrade", BuildUndergroundStartPanel);
+			Engine.AddScene("a1_underground_elevator", BuildUndergroundElevator);
 			RegisterUnderworldPrefabs();
 		}
 
 		// ---- D15 water ----
 
+		/// <summary>
+		/// One row: Repin wades in at (2,0), swims (3..5,0), sets the house adrift at (7,0) and stops on t1
+		/// (9,0), the switch of the flood gate on (10,0); the water scenery around.
+		/// </summary>
 		static void BuildCoastSecond()
 		{
 			var rig = BuildLevelRig("a1_coast_second", new[] { "water_ambience" });
@@ -105,6 +111,16 @@ namespace Host
 			houseWater.house_to = Marker(null, "HouseTo", new Vector3(9f, 1f, 0f));
 			houseWater.water = UwSprite(house, "HouseWaterSurface", coll, 1f).GetComponent<tk2dSprite>();
 			houseWater.foregrounds.Add(UwSprite(null, "HouseForeground", coll, 1f).GetComponent<tk2dSprite>());
+
+			// The flood gate on gate tile "floodGate" (10,0): its hatch rises when Repin reaches t1, its switch.
+			var flood = new GameObject("FloodGate");
+			flood.transform.position = new Vector3(TilePos(10, 0).x, TilePos(10, 0).y + 0.5f, 0f);
+			var floodGate = flood.AddComponent<FloodGate>();
+			floodGate.gate_name = "floodGate";
+			floodGate.hatch = Child(flood, "Hatch");
+			tk2dSprite.AddComponent(floodGate.hatch, coll, 0);
+			floodGate.hatch_open_height = 1f;
+			floodGate.lights = Sprite(flood, "FloodLights", coll, "placeholder");
 		}
 
 		// ---- D16 dark and underground levels ----
@@ -302,7 +318,9 @@ namespace Host
 
 		/// <summary>
 		/// The start panel: Repin's walk over the switch tile k1 opens the panel (undergroundGateStart) and
-		/// its gate g1; its press starts the timers of the two lamps tagged layer0 (1 s and 3 s).
+		/// its gate g1, whose fence swings open as he first walks through; its press starts the timers of
+		/// the two lamps tagged layer0 (1 s and 3 s). The light block's tile "block" has its layers listed
+		/// in BlockData.
 		/// </summary>
 		static void BuildUndergroundStartPanel()
 		{
@@ -328,6 +346,40 @@ namespace Host
 			var lit = wall.AddComponent<LitByBlock>();
 			lit.block_distance = 4f;
 			lit.minimum = 0.2f;
+			// The light block's layers, by its tile's name (BlockData).
+			new GameObject("BlockData").AddComponent<BlockData>().block_layer_id.Add("block:layer0");
+			// The fence on gate g1 (tag fence): it swings open as Repin first walks through the gate.
+			var fence = new GameObject("Fence") { tag = "fence" };
+			fence.transform.position = new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 0.5f, 0f);
+			var fenceColl = UwCollection("FenceData");
+			tk2dSprite.AddComponent(fence, fenceColl, 0);
+			fence.AddComponent<tk2dSpriteAnimator>().Library = tk2dSpriteAnimation.Create("FenceClips",
+				new tk2dSpriteAnimationClip("FenceOpen", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6));
+			fence.AddComponent<Fence>();
+		}
+
+		/// <summary>
+		/// The lift: Repin starts in it (a vertical Train on trainLayer (3,0), his start tile marked "train");
+		/// the up arrow carries it two tiles up to (1,2), where he gets off and walks on to t1 (1,7). On
+		/// the way (1,3) makes the lift rumble (callback rumbleTrain) and (1,4) makes it crash down while
+		/// he jumps to "ledge" (1,6) (callback crashTrain).
+		/// </summary>
+		static void BuildUndergroundElevator()
+		{
+			BuildLevelRig("a1_underground_elevator", new[] { "underground_ambience" });
+			var lift = new GameObject("Lift");
+			lift.transform.position = new Vector3(TilePos(3, 0).x, TilePos(3, 0).y, 0f);
+			var coll = UwCollection("LiftData");
+			tk2dSprite.AddComponent(lift, coll, 0);
+			var train = lift.AddComponent<Train>();
+			train.vertical = true;
+			train.repin_start_tile = "start";
+			train.interactive_point = Marker(lift, "LiftPoint", lift.transform.position + new Vector3(0f, 0.5f, 0f));
+			train.highlight_sprite = Sprite(lift, "LiftHighlight", coll, "placeholder");
+			train.highlight = Sprite(lift, "LiftSelected", coll, "placeholder");
+			// Its arrows, shown while it goes: 0 up, 1 down.
+			foreach (var arrow in new[] { "LiftArrowUp", "LiftArrowDown" })
+				train.move_feedback.Add(Sprite(lift, arrow, coll, "placeholder").gameObject.AddComponent<tk2dSpriteAnimator>());
 		}
 
 		static void BuildUndergroundGate()

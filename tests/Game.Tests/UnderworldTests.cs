@@ -192,7 +192,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheStartPanelStartsTheLampTimers_ALitBlockLightsTheWallNearIt()
+		public void TheStartPanelStartsTheLampTimers_TheGateFenceSwingsOpen_ALitBlockLightsTheWallNearIt()
 		{
 			// Pressing the panel's START key starts the timers of the lamps tagged layer0; each lights when its own runs out.
 			var p = new Play("a1_underground_cursor_upgrade");
@@ -209,9 +209,13 @@ namespace Game.Tests
 			p.Do("seconds 2");
 			Assert.Equal(2f, lamp(1));
 			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			// On his way through g1 its fence swung open, once.
+			Assert.Single(p.Log, l => l == "Sound: play fence_unlock");
+			Assert.Single(p.Log, l => l == "Sound: play gate");
 			// With the cursor on the light block it lights, and the wall near it is lit to 1 - distance * 0.8 / 4;
 			// with the cursor away the block goes out and the wall fades to its minimum 0.2.
 			var block = UnityEngine.Object.FindObjectOfType<Block>();
+			Assert.Equal(new[] { "layer0" }, block.block_data.layerFromId("block"));   // the level's BlockData, by its tile's name
 			var wall = Go("LitWall").GetComponent<tk2dSprite>();
 			Steer(p, block.m_mid_go.transform, () => block.m_block_light.isOn);
 			p.Do("frames 30");
@@ -220,6 +224,54 @@ namespace Game.Tests
 			Steer(p, Go("Repin").transform, () => !block.m_block_light.isOn);
 			p.Do("seconds 2");
 			Assert.Equal(0.2f, wall.color.a, 2);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void TheFloodGateOpensWhenRepinReachesItsSwitch()
+		{
+			var p = new Play("a1_coast_second");
+			float hatchY = Pos("Hatch").y;
+			Until(p, () => p.Logged("Open gate floodGate"));
+			p.Do("frames 1");
+			Assert.Equal("t1", Repin.inst.onTile.tile_data.name);
+			Assert.True(LevelManager.instance.getCurrentLevel().tileFromName("floodGate").gate_open);
+			Assert.Equal("RepinInvestOneHandAlt", RepinClip());
+			// The hatch rises a unit after 1.25 s, with its sound, and stays up.
+			Until(p, () => p.Logged("Sound: play watergate_end"));
+			Assert.True(p.Logged("Sound: play watergate"));
+			p.Do("seconds 2");
+			Assert.Equal(hatchY + 1f, Pos("Hatch").y, 3);
+			Assert.Single(p.Log, l => l == "Open gate floodGate");
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void TheLiftCarriesRepinUp_ItRumblesAsHePasses_ThenCrashesDownAsHeJumpsOff()
+		{
+			var p = new Play("a1_underground_elevator").Do("frames 60");
+			var lift = Go("Lift").GetComponent<Train>();
+			var repin = Go("Repin").transform;
+			// He starts in the lift, which is driven at once; the up arrow carries it up to (1,2), where he gets off.
+			Assert.Same(lift.transform, repin.parent);
+			Assert.True(p.Logged("Sound: play elevator running loop"));
+			p.Do("press UpArrow");
+			Until(p, () => repin.parent == null);
+			p.Do("release UpArrow");
+			Assert.Equal(new Vector2(1f, 2f), lift.current_tile.tile_data.tile_index);
+			Assert.Equal(0.3f, lift.transform.position.y, 3);
+			Assert.Equal(new Vector2(1f, 2f), Repin.inst.onTile.tile_data.tile_index);
+			Assert.True(p.Logged("Sound: play elevator_going_down_short"));
+			// (1,3): the lift shakes and he waits before walking on.
+			Until(p, () => p.Logged("Sound: play elevator_metal_swoop"));
+			Assert.True(p.Logged("Sound: play elevator_down_start"));
+			Assert.Equal(new Vector2(1f, 3f), Repin.inst.onTile.tile_data.tile_index);
+			// (1,4): he jumps to the ledge while the lift tilts and falls 5 units; then he walks on to t1.
+			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			p.Do("seconds 3");
+			Assert.True(p.Log.Contains("Sound: play elevator_going_down"));
+			Assert.Equal(0.3f - 5f, lift.transform.position.y, 3);
+			Assert.Equal(340f, lift.transform.eulerAngles.z, 1);
 			Assert.True(NoException(p));
 		}
 
