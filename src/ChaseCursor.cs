@@ -62,9 +62,9 @@ public class ChaseCursor
 		Vector2 cur_pos = new Vector2(LevelManager.instance.m_cursor.transform.position.x, LevelManager.instance.m_cursor.transform.position.y);
 		float dist = Vector2.Distance(cur_pos, last_cursor_pos);
 
-		// The cursor must have moved more than 200 units since the last successful chase to
-		// trigger a new one.
-		if(dist> 200f)
+		// The cursor must have moved more than 2 units (200 pixels) since the last successful chase
+		// to trigger a new one.
+		if(dist> 2f)
 		{
 			hasMoved = true;
 		}
