@@ -95,7 +95,7 @@ public class Cursor : MonoBehaviour
         }
 
         LevelManager.instance.m_cursor = this;
-        float offset = 50.0f;
+        float offset = 0.5f;
         m_cursor_child_pos.Add(new Vector2(0f, offset));
         m_cursor_child_pos.Add(new Vector2(offset, offset));
         m_cursor_child_pos.Add(new Vector2(offset, 0f));
@@ -168,7 +168,7 @@ public class Cursor : MonoBehaviour
 
     /// <summary>
     /// The children take the eight compass offsets in registration order, starting at north and
-    /// going clockwise, each 50 units out. A ninth child would index past the end of the list.
+    /// going clockwise, each half a unit out. A ninth child would index past the end of the list.
     /// </summary>
     public void registreChild(CursorChild a_child)
     {

@@ -7,7 +7,7 @@ public class CursorChild : MonoBehaviour {
 	private GameObject m_cursor;
 	public Vector2 offset = new Vector2(0,0);
 	public Vector2 center = new Vector2(0,0);
-	float speed = 800f;
+	float speed = 8f;
 
 	private Tweener m_end_tween;
 
@@ -149,20 +149,20 @@ public class CursorChild : MonoBehaviour {
 
 
 		Vector2 dv = cv - sv;
-		// Normalizing first keeps the step at 800 units per second whatever the distance; at 60
-		// fps that is about 13.3 units per frame.
+		// Normalizing first keeps the step at 8 units per second whatever the distance; at 60
+		// fps that is about 0.13 units per frame.
 		Vector2 movement_v = (cv - sv ).normalized;
 
 
 		movement_v = movement_v * Time.deltaTime * speed;
 
-		// Jitter of up to 300 units per second on each axis, about 5 units per frame at 60 fps.
-		float rx =  UnityEngine.Random.Range(-300f,300f) * Time.deltaTime;
-		float ry =  UnityEngine.Random.Range(-300f,300f) * Time.deltaTime;
+		// Jitter of up to 3 units per second on each axis, about 0.05 units per frame at 60 fps.
+		float rx =  UnityEngine.Random.Range(-3f,3f) * Time.deltaTime;
+		float ry =  UnityEngine.Random.Range(-3f,3f) * Time.deltaTime;
 
-		// Moves only when more than 20 units away and there is stick input; keyboardValue is
+		// Moves only when more than 0.2 units away and there is stick input; keyboardValue is
 		// always zero here, so the stick alone decides.
-		if ( dv.magnitude  > 20f && ( (stickValue.magnitude  > 0f) || (keyboardValue.magnitude > 0f ) ) ) {
+		if ( dv.magnitude  > 0.2f && ( (stickValue.magnitude  > 0f) || (keyboardValue.magnitude > 0f ) ) ) {
 				
 			if ( m_end_tween != null ) {
 				m_end_tween.Kill(false);

@@ -150,10 +150,11 @@ namespace Game.Tests
 			p.Do("frames 20");
 			Assert.Equal(0.5f, Vector2.Distance(spark.position, cursor.position), 3);
 			Assert.True(Vector2.Distance(before, spark.position) > 0.2f);
-			// The stick moves the cursor: the spark leaves the circle for its place 50 units above the cursor.
-			p.Do("stick 1 0", "frames 10");
-			Assert.True(Vector2.Distance(spark.position, (Vector2)cursor.position + new Vector2(0f, 50f)) < 21f);
-			Assert.True(spark.position.y > 20f);
+			// The stick moves the cursor: the spark leaves the circle and trails it to its place half a unit above.
+			Vector2 start = cursor.position;
+			p.Do("stick 1 0", "frames 30");
+			Assert.True(Vector2.Distance(start, cursor.position) > 4f);
+			Assert.InRange(Vector2.Distance(spark.position, (Vector2)cursor.position + new Vector2(0f, 0.5f)), 0f, 0.75f);
 			Assert.True(NoException(p));
 		}
 
