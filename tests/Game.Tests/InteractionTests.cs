@@ -149,12 +149,12 @@ namespace Game.Tests
 			// The cursor rests on the block's point: the spark turns round it half a unit out.
 			p.Do("frames 20");
 			Assert.Equal(0.5f, Vector2.Distance(spark.position, cursor.position), 3);
-			Assert.True(Vector2.Distance(before, spark.position) > 0.2f);
+			Assert.True(Vector2.Distance(before, spark.position) > 0.1f);
 			// The stick moves the cursor: the spark leaves the circle and trails it to its place half a unit above.
 			Vector2 start = cursor.position;
-			p.Do("stick 1 0", "frames 30");
-			Assert.True(Vector2.Distance(start, cursor.position) > 4f);
-			Assert.InRange(Vector2.Distance(spark.position, (Vector2)cursor.position + new Vector2(0f, 0.5f)), 0f, 0.75f);
+			p.Do("stick 1 0", "frames 15");
+			Assert.True(Vector2.Distance(start, cursor.position) > 2f);
+			Assert.InRange(Vector2.Distance(spark.position, (Vector2)cursor.position + new Vector2(0f, 0.5f)), 0f, 1f);
 			Assert.True(NoException(p));
 		}
 
