@@ -25,7 +25,9 @@ namespace Host
 		/// One row of tiles: Repin walks over script tiles (setAbility, an unknown callback, changeLayer,
 		/// wait, goToTile "side", nextLevel = the isolated goal's link), the trigger "Center" opens gate1 (its
 		/// Switch and two-leaf DoorSwitch), the timed trigger "timed" opens gate2 for 3 s (TimedSwitch on
-		/// the wall and on the floor). Layer objects: "Hall" (startLayer) and "Roof" (roofLayer).
+		/// the wall and on the floor). Layer objects: "Hall" (startLayer) and "Roof" (roofLayer). 2.5 units
+		/// below the cursor's start a bell switch with its light: on, it calls Repin to "switchTarget"
+		/// (0,1), off again it lets him go his way.
 		/// </summary>
 		static void BuildHealShrine()
 		{
@@ -66,6 +68,10 @@ namespace Host
 			for (int i = 0; i < 3; i++)
 				floorSwitch.inner_sprites.Add(Sprite(floor, "TimedFloorLight" + i, coll, "switch_on"));
 
+			var bellSwitch = NewBell("BellSwitch", coll, new Vector3(-0.5f, -2.5f, -5f), "switchTarget");
+			bellSwitch.isBell = false;
+			bellSwitch.on_off_sprite = Sprite(bellSwitch.gameObject, "BellSwitchLight", coll, "switch_on");
+
 			// Layer objects: the hall of the start layer, a roof shown on changeLayer:roofLayer.
 			foreach (var layer in new[] { "startLayer", "roofLayer" })
 			{
@@ -79,7 +85,9 @@ namespace Host
 		/// One row of shrines: Repin is hurt on (1,0) (callback setHurt) and limps to "healShrine" (3,0),
 		/// whose highlight is where the cursor starts; then the block shrine (5,0) (he knocks: callback
 		/// playAnim:Knock) grants "block"; last the temporary upgrade tile (10,0) (message
-		/// tempUpgrade:light_block) with its shrine sprite (tag tmpUpgradeShrine).
+		/// tempUpgrade:light_block) with its shrine sprite (tag tmpUpgradeShrine). Above them the portal
+		/// lamp: lit, with the black portal shown and the second background hidden; its stopper tile
+		/// "portalStopper" (2,1) is closed until the lamp is first switched.
 		/// </summary>
 		static void BuildShrines()
 		{
@@ -119,6 +127,19 @@ namespace Host
 			var tmp = new GameObject("TmpUpgradeShrine") { tag = "tmpUpgradeShrine" };
 			tmp.transform.position = new Vector3(3.6f, -0.7f, -5f);
 			tk2dSprite.AddComponent(tmp, coll, coll.GetSpriteIdByName("shrine")).color = new Color(1f, 1f, 1f, 0f);
+
+			var portal = new GameObject("PortalLamp");
+			portal.transform.position = new Vector3(4.8f, 1f, -5f);
+			tk2dSprite.AddComponent(portal, coll, coll.GetSpriteIdByName("lamp"));
+			var pl = portal.AddComponent<PortalLamp>();
+			pl.portal_collision = Child(portal, "PortalCollision");
+			pl.portal_highlight = Child(portal, "PortalHighlight");
+			pl.portal_highlight.AddComponent<HighlightableObject>();
+			pl.portal_highlight.AddComponent<HighlightInterface>();
+			pl.portal_black = Sprite(portal, "PortalBlack", coll, "placeholder").gameObject;
+			pl.portal_black.GetComponent<tk2dSprite>().color = Color.black;
+			pl.second_background = Child(null, "SecondBackground");
+			pl.second_background.SetActive(false);
 		}
 
 		/// <summary>One leaf of a DoorSwitch: idle sprite, lock circles, the opening clip.</summary>
@@ -149,8 +170,11 @@ namespace Host
 
 		/// <summary>
 		/// Two rows of tiles, Repin at "start" (0,0). The cursor starts on Bell1 (calls Repin to
-		/// "bellTarget"); 2 units to the right lamp A (id "pair", off, its shadow over tile (4,0)), 2 more
-		/// Bell2 (covered by lamp A), 2 more lamp B (id "pair", on, shadow over tile (6,0)).
+		/// "bellTarget", where a bell point glows until he is there); 2 units to the right lamp A (id
+		/// "pair", off, its shadow over tile (4,0), its glow sprite lit with it), 2 more Bell2 (covered by
+		/// lamp A; rung, it reports the secret bell), 2 more lamp B (id "pair", on, shadow over tile
+		/// (6,0)). Below lamp A, 2.5 units down, a bell behind a closed door: its trigger tile "BellDoor"
+		/// (4,-1) is reached only over (4,0), so through lamp A's light.
 		/// </summary>
 		static void BuildBellRoom()
 		{
@@ -158,9 +182,41 @@ namespace Host
 			var coll = InteractionSprites();
 			NewBell("Bell1", coll, new Vector3(-0.5f, 0f, -5f), "bellTarget");
 			var lampA = NewLamp("LampA", coll, new Vector3(1.5f, -0.5f, -5f), TilePos(4, 0), 0.4f, "pair", false);
+			var glow = Sprite(null, "LampAGlow", coll, "lamp");
+			glow.transform.position = new Vector3(1.5f, -0.5f, -5.1f);
+			glow.gameObject.AddComponent<LampSprite>().lamp = lampA;
 			var bell2 = NewBell("Bell2", coll, new Vector3(3.5f, 0f, -5f), "bellTarget");
 			bell2.covering_lamp = lampA;
+			bell2.callback_on_interaction = "callback:achievement:secret_bell";
 			NewLamp("LampB", coll, new Vector3(5.5f, -0.5f, -5f), TilePos(6, 0), 0.4f, "pair", true);
+
+			// The bell point over "bellTarget": its base sprite and the glow shown while Repin is called there.
+			var point = new GameObject("BellPoint");
+			point.transform.position = new Vector3(TilePos(7, 0).x, TilePos(7, 0).y, -4f);
+			var bp = point.AddComponent<BellPoint>();
+			bp.name = "bellTarget";
+			bp.sprites.Add(Sprite(point, "BellPointBase", coll, "bell_highlight"));
+			bp.sprites[0].color = Color.white;
+			bp.sprites.Add(Sprite(point, "BellPointGlow", coll, "bell_highlight"));
+
+			// The bell behind the door (named like its trigger tile), unusable until the door opens.
+			var doorBell = NewBell("BellDoor", coll, new Vector3(1.5f, -2.5f, -5f), "bellTarget");
+			doorBell.m_can_use = false;
+			var bd = doorBell.gameObject.AddComponent<BellDoor>();
+			var doorClips = tk2dSpriteAnimation.Create("BellDoorClips",
+				new tk2dSpriteAnimationClip("DoorOpen", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6).SetEvent(-1, "doorOpen"));
+			foreach (var side in new[] { "Left", "Right" })
+			{
+				var leaf = Child(doorBell.gameObject, "BellDoor" + side);
+				tk2dSprite.AddComponent(leaf, coll, coll.GetSpriteIdByName("switch_off"));
+				var anim = leaf.AddComponent<tk2dSpriteAnimator>();
+				anim.Library = doorClips;
+				if (side == "Left") bd.door_left = anim; else bd.door_right = anim;
+			}
+			bd.door_idle_left = Sprite(doorBell.gameObject, "BellDoorIdleLeft", coll, "switch_mid");
+			bd.door_idle_right = Sprite(doorBell.gameObject, "BellDoorIdleRight", coll, "switch_mid");
+			bd.switch_idle = Sprite(doorBell.gameObject, "BellDoorSwitchIdle", coll, "switch_off");
+			bd.switch_complete = Sprite(doorBell.gameObject, "BellDoorSwitchComplete", coll, "switch_on");
 		}
 
 		/// <summary>World position of tile (ix, iy) (jobs.md 3.1).</summary>

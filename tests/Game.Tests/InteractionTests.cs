@@ -58,6 +58,86 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D6_BellPointGlowsWhileRepinIsCalledThere()
+		{
+			var p = new Play("a1_bell_room_first").Do("frames 120", "tap Return", "frames 70");
+			Assert.Equal(1f, Alpha("BellPointGlow"));
+			p.Do("frames 400");
+			Assert.True(RepinOn(7, 0));
+			Assert.Equal(0f, Alpha("BellPointGlow"));
+		}
+
+		[Fact]
+		public void D6_TheBellUnderTheLampRunsItsCallbackWhenRung()
+		{
+			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2).Do("tap Return", "frames 30").Do(CursorRight2).Do("tap Return", "frames 10");
+			Assert.True(p.Logged("Sound: play bell"));
+			Assert.True(p.Logged("Social: achievement ACHIEVEMENT_ID_SECRET_BELL"));
+		}
+
+		[Fact]
+		public void D6_LampLightLetsRepinReachTheBellDoorsTile_TheDoorOpensAndItsBellCallsHim()
+		{
+			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2);
+			var bell = Go("BellDoor").GetComponent<Bell>();
+			Assert.False(bell.canUse());
+			// Lamp A lit opens (4,0): Repin walks on to the door's tile (4,-1).
+			p.Do("tap Return");
+			Until(p, "Sound: play door", 20f);
+			Assert.True(RepinOn(4, -1));
+			Assert.True(Go("BellDoor").GetComponent<BellDoor>().isOpen);
+			p.Do("frames 120");
+			Assert.Equal(0f, Alpha("BellDoorLeft"));
+			Assert.True(bell.canUse());
+			p.Do("stick 0 -1", "frames 19", "stick 0 0", "frames 2", "tap Return", "frames 400");
+			Assert.True(p.Logged("Sound: play bell"));
+			Assert.True(RepinOn(7, 0));
+			Assert.Single(p.Log, l => l == "Sound: play door");
+		}
+
+		[Fact]
+		public void D7_LampSpriteShowsWhileItsLampIsLit()
+		{
+			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2);
+			Assert.Equal(0f, Alpha("LampAGlow"));
+			p.Do("tap Return", "frames 2");
+			Assert.Equal(1f, Alpha("LampAGlow"));
+			p.Do("frames 30", "tap Return", "frames 2");
+			Assert.Equal(0f, Alpha("LampAGlow"));
+		}
+
+		[Fact]
+		public void D6_BellSwitchOnCallsRepin_OffAgainHeGoesHisWay()
+		{
+			var p = new Play("a1_heal_shrine").Do("frames 20", "stick 0 -1", "frames 19", "stick 0 0", "frames 2", "tap Return", "frames 20");
+			Assert.Equal(1f, Alpha("BellSwitchLight"));
+			Assert.Equal("switchTarget", Repin.inst.target.tile_data.name);
+			p.Do("tap Return", "frames 2");
+			Assert.Equal(0f, Alpha("BellSwitchLight"));
+			Assert.Equal("Center", Level.m_current_path.Last().owner.tile_data.name);
+			for (int i = 0; i < 600 && !p.Logged("Open gate gate1"); i++) { p.Do("frames 1"); Assert.False(RepinOn(0, 1)); }
+			Assert.True(p.Logged("Open gate gate1"));
+		}
+
+		[Fact]
+		public void D7_PortalLampSwitchedOpensItsStopper_OnATargetItShowsTheBlackPortal_ThenTheSecondBackground()
+		{
+			var p = new Play("a1_under_church_portal").Do("frames 1");
+			Assert.True(Level.tileFromName("portalStopper").DISABLED);
+			p.Do("frames 30", "tap Return", "frames 2");
+			Assert.Equal(0f, Alpha("PortalLamp"));
+			Assert.False(Level.tileFromName("portalStopper").DISABLED);
+			// At the heal shrine (a target tile) the next Activate lights it with the black portal, the one after opens it.
+			p.Do("frames 120", "tap Return", "frames 2");
+			Assert.True(RepinOn(3, 0));
+			Assert.Equal(1f, Alpha("PortalLamp"));
+			p.Do("tap Return", "frames 2");
+			Assert.True(Go("SecondBackground").activeSelf);
+			Assert.False(Go("PortalBlack").activeSelf);
+			Assert.Equal(0f, Alpha("PortalLamp"));
+		}
+
+		[Fact]
 		public void D8_BlockPickedMovedOneTileAndDropped_WithItsLadder()
 		{
 			var p = new Play("a1_block_church_simple").Do("frames 120");
