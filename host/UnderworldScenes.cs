@@ -147,6 +147,23 @@ namespace Host
 			hanging.parent_anim = dropAnim;
 			var fuse = UwSprite(null, "FuseBox", coll, 1f);
 			fuse.AddComponent<FuseBox>().id = "fuse";
+			// Lamp C's control box, pulsing until its trigger fires.
+			var machine = Sprite(null, "SerialLampMachine", coll, "placeholder");
+			machine.color = new Color(1f, 1f, 1f, 0.5f);
+			var slm = machine.gameObject.AddComponent<SerialLampMachine>();
+			slm.id = "lampsC";
+			slm.activate_sprites.Add(machine);
+			// Past the second way point, in the dark: a light block lit under the stick, its light
+			// (radius 0.5 between tiles 9 and 10) opening the way to "subGoal3" (10,0).
+			rig.Manager.m_abilities.Add("light_block");
+			var block = Sprite(null, "LightBlockStatic", coll, "placeholder").gameObject;
+			block.transform.position = new Vector3(5.7f, -1.35f, 0f);
+			block.AddComponent<LightBlockStatic>();
+			var blockLight = Child(block, "LightBlockLight");
+			blockLight.transform.position = new Vector3(5.7f, -2.85f, 0f);
+			blockLight.AddComponent<Light>().intensity = 0f;
+			blockLight.AddComponent<CircleCollider2D>().radius = 0.5f;
+			blockLight.AddComponent<StaticLight>();
 		}
 
 		static void BuildUndergroundDoubles()
@@ -328,6 +345,17 @@ namespace Host
 			var lit = wall.AddComponent<LitByBlock>();
 			lit.block_distance = 4f;
 			lit.minimum = 0.2f;
+			// A lamp-bell right of the rows: the cursor brought onto it with the stick lights it, calls
+			// Repin to "lampTarget" (4,1) and, held there, flickers until it overloads.
+			var lampColl = tk2dSpriteCollectionData.Create("AutoLampData", new Vector2(1f, 1f), "placeholder", "lamp_OFF", "lamp_ON", "lamp_GLOW", "lamp_SUPERGLOW");
+			var lampBell = new GameObject("BellAutomatic");
+			lampBell.transform.position = new Vector3(6f, 0.5f, 0f);
+			// Tinted dark (under the 0.2 it dims to once it has been lit).
+			tk2dSprite.AddComponent(lampBell, lampColl, lampColl.GetSpriteIdByName("lamp_ON")).color = new Color(0.15f, 0.15f, 0.15f, 1f);
+			lampBell.AddComponent<CircleCollider2D>().radius = 0.5f;
+			var auto = lampBell.AddComponent<BellAutomatic>();
+			auto.targets.Add("lampTarget");
+			auto.overload_sprites.Add(Sprite(lampBell, "LampOverload", lampColl, "lamp_SUPERGLOW"));
 		}
 
 		static void BuildUndergroundGate()

@@ -108,6 +108,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LampCsControlBoxPulsesUntilItsTriggerFires_ALightBlockLitUnderTheStickLightsTheWayOn()
+		{
+			var p = new Play("a1_underground");
+			var box = Go("SerialLampMachine").GetComponent<tk2dSprite>();
+			float low = 1f, high = 0f;
+			for (int i = 0; i < 120; i++) { p.Do("frames 1"); low = Math.Min(low, box.color.a); high = Math.Max(high, box.color.a); }
+			Assert.Equal(0.5f, low, 2);
+			Assert.Equal(1f, high, 2);
+			Until(p, () => p.Logged("Sound: play drawer open"));
+			p.Do("frames 60", "tap Return");
+			var lampC = Go("LightC").GetComponent<SerialLamp>();
+			Until(p, () => lampC.shouldActivate);
+			Assert.Equal(Go("SerialLampMachine").GetComponent<SerialLampMachine>(), LevelManager.instance.m_serial_lamps.Single(t => t.id == "lampsC").machine);
+			p.Do("frames 12");
+			Assert.Equal(1f, box.color.a, 2);
+
+			// At the second way point Repin waits: the third lies in the dark until the stick brings the cursor onto the light block.
+			Until(p, () => Repin.inst.onTile.tile_data.name == "subGoal2");
+			p.Do("seconds 2");
+			Assert.True(TileAt(10).DISABLED);
+			Assert.Equal("subGoal2", Repin.inst.onTile.tile_data.name);
+			var block = Go("LightBlockStatic").GetComponent<LightBlockStatic>();
+			Steer(p, block.transform, () => block.isOn);
+			Assert.True(p.Logged("Sound: play light_block_1"));
+			Assert.False(TileAt(9).DISABLED || TileAt(10).DISABLED);
+			Until(p, () => Repin.inst.onTile.tile_data.name == "subGoal3");
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
 		public void DarkDoublesMirrorRepinsStepsAndVanishTogether_AWolfScaresHimIntoARun()
 		{
 			var p = new Play("a1_underground_prison_first");
@@ -220,6 +250,28 @@ namespace Game.Tests
 			Steer(p, Go("Repin").transform, () => !block.m_block_light.isOn);
 			p.Do("seconds 2");
 			Assert.Equal(0.2f, wall.color.a, 2);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void ALampBellLitUnderTheStickCallsRepin_HeldThereItFlickersIntoOverload()
+		{
+			var p = new Play("a1_underground_cursor_upgrade");
+			Until(p, () => LevelManager.instance.osfManager().current()?.name == "undergroundGateStart");
+			p.Do("frames 90");
+			var key = Engine.AllGameObjects().Select(g => g.GetComponent<OSFHighlight>()).First(h => h != null);
+			Steer(p, key.transform, () => key.isActive);
+			p.Do("tap Return");
+			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			p.Do("seconds 1");
+			var lamp = Go("BellAutomatic");
+			var sprite = lamp.GetComponent<tk2dSprite>();
+			Steer(p, lamp.transform, () => sprite.color.r > 0.15f);
+			Assert.Equal(lamp.GetComponent<BellAutomatic>(), Repin.inst.to_auto_bell);
+			Until(p, () => Repin.inst.onTile.tile_data.name == "lampTarget");
+			Until(p, () => p.Logged("Sound: play lamp_overload_2"));
+			Assert.True(p.Logged("Sound: play lamp_spark"));
+			Assert.Equal(1f, Alpha("LampOverload"));
 			Assert.True(NoException(p));
 		}
 
