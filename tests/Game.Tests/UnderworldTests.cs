@@ -110,6 +110,7 @@ namespace Game.Tests
 		[Fact]
 		public void LampCsControlBoxPulsesUntilItsTriggerFires_ALightBlockLitUnderTheStickLightsTheWayOn()
 		{
+			// Lamp C's control box pulses between half and full; the box solved, its trigger (the machine's) brightens it at once.
 			var p = new Play("a1_underground");
 			var box = Go("SerialLampMachine").GetComponent<tk2dSprite>();
 			float low = 1f, high = 0f;
@@ -132,7 +133,8 @@ namespace Game.Tests
 			var block = Go("LightBlockStatic").GetComponent<LightBlockStatic>();
 			Steer(p, block.transform, () => block.isOn);
 			Assert.True(p.Logged("Sound: play light_block_1"));
-			Assert.False(TileAt(9).DISABLED || TileAt(10).DISABLED);
+			Assert.False(TileAt(9).DISABLED);
+			Assert.False(TileAt(10).DISABLED);
 			Until(p, () => Repin.inst.onTile.tile_data.name == "subGoal3");
 			Assert.True(NoException(p));
 		}
@@ -263,6 +265,7 @@ namespace Game.Tests
 			Steer(p, key.transform, () => key.isActive);
 			p.Do("tap Return");
 			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			// Repin idle at t1: the lamp lit under the cursor calls him to its tile; held, it sparks and overloads.
 			p.Do("seconds 1");
 			var lamp = Go("BellAutomatic");
 			var sprite = lamp.GetComponent<tk2dSprite>();
