@@ -108,6 +108,38 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LampCsControlBoxPulsesUntilItsTriggerFires_ALightBlockLitUnderTheStickLightsTheWayOn()
+		{
+			// Lamp C's control box pulses between half and full; the box solved, its trigger (the machine's) brightens it at once.
+			var p = new Play("a1_underground");
+			var box = Go("SerialLampMachine").GetComponent<tk2dSprite>();
+			float low = 1f, high = 0f;
+			for (int i = 0; i < 120; i++) { p.Do("frames 1"); low = Math.Min(low, box.color.a); high = Math.Max(high, box.color.a); }
+			Assert.Equal(0.5f, low, 2);
+			Assert.Equal(1f, high, 2);
+			Until(p, () => p.Logged("Sound: play drawer open"));
+			p.Do("frames 60", "tap Return");
+			var lampC = Go("LightC").GetComponent<SerialLamp>();
+			Until(p, () => lampC.shouldActivate);
+			Assert.Equal(Go("SerialLampMachine").GetComponent<SerialLampMachine>(), LevelManager.instance.m_serial_lamps.Single(t => t.id == "lampsC").machine);
+			p.Do("frames 12");
+			Assert.Equal(1f, box.color.a, 2);
+
+			// At the second way point Repin waits: the third lies in the dark until the stick brings the cursor onto the light block.
+			Until(p, () => Repin.inst.onTile.tile_data.name == "subGoal2");
+			p.Do("seconds 2");
+			Assert.True(TileAt(10).DISABLED);
+			Assert.Equal("subGoal2", Repin.inst.onTile.tile_data.name);
+			var block = Go("LightBlockStatic").GetComponent<LightBlockStatic>();
+			Steer(p, block.transform, () => block.isOn);
+			Assert.True(p.Logged("Sound: play light_block_1"));
+			Assert.False(TileAt(9).DISABLED);
+			Assert.False(TileAt(10).DISABLED);
+			Until(p, () => Repin.inst.onTile.tile_data.name == "subGoal3");
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
 		public void DarkDoublesMirrorRepinsStepsAndVanishTogether_AWolfScaresHimIntoARun()
 		{
 			var p = new Play("a1_underground_prison_first");
@@ -272,6 +304,29 @@ namespace Game.Tests
 			Assert.True(p.Log.Contains("Sound: play elevator_going_down"));
 			Assert.Equal(0.3f - 5f, lift.transform.position.y, 3);
 			Assert.Equal(340f, lift.transform.eulerAngles.z, 1);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void ALampBellLitUnderTheStickCallsRepin_HeldThereItFlickersIntoOverload()
+		{
+			var p = new Play("a1_underground_cursor_upgrade");
+			Until(p, () => LevelManager.instance.osfManager().current()?.name == "undergroundGateStart");
+			p.Do("frames 90");
+			var key = Engine.AllGameObjects().Select(g => g.GetComponent<OSFHighlight>()).First(h => h != null);
+			Steer(p, key.transform, () => key.isActive);
+			p.Do("tap Return");
+			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
+			// Repin idle at t1: the lamp lit under the cursor calls him to its tile; held, it sparks and overloads.
+			p.Do("seconds 1");
+			var lamp = Go("BellAutomatic");
+			var sprite = lamp.GetComponent<tk2dSprite>();
+			Steer(p, lamp.transform, () => sprite.color.r > 0.15f);
+			Assert.Equal(lamp.GetComponent<BellAutomatic>(), Repin.inst.to_auto_bell);
+			Until(p, () => Repin.inst.onTile.tile_data.name == "lampTarget");
+			Until(p, () => p.Logged("Sound: play lamp_overload_2"));
+			Assert.True(p.Logged("Sound: play lamp_spark"));
+			Assert.Equal(1f, Alpha("LampOverload"));
 			Assert.True(NoException(p));
 		}
 
