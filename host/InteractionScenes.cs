@@ -171,7 +171,7 @@ namespace Host
 			tk2dSprite.AddComponent(tmp, coll, coll.GetSpriteIdByName("shrine")).color = new Color(1f, 1f, 1f, 0f);
 
 			var portal = new GameObject("PortalLamp");
-			portal.transform.position = new Vector3(4.8f, 1f, -5f);
+			portal.transform.position = new Vector3(2.5f, 1.5f, -5f);
 			tk2dSprite.AddComponent(portal, coll, coll.GetSpriteIdByName("lamp"));
 			var pl = portal.AddComponent<PortalLamp>();
 			pl.portal_collision = Child(portal, "PortalCollision");

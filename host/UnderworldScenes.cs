@@ -378,8 +378,8 @@ namespace Host
 			var lampColl = tk2dSpriteCollectionData.Create("AutoLampData", new Vector2(1f, 1f), "placeholder", "lamp_OFF", "lamp_ON", "lamp_GLOW", "lamp_SUPERGLOW");
 			var lampBell = new GameObject("BellAutomatic");
 			lampBell.transform.position = new Vector3(6f, 0.5f, 0f);
-			// Tinted dark (under the 0.2 it dims to once it has been lit).
-			tk2dSprite.AddComponent(lampBell, lampColl, lampColl.GetSpriteIdByName("lamp_ON")).color = new Color(0.15f, 0.15f, 0.15f, 1f);
+			// The lamp's sprite starts dim, as it dims again when it goes out; it brightens to full when lit.
+			tk2dSprite.AddComponent(lampBell, lampColl, lampColl.GetSpriteIdByName("lamp_ON")).color = new Color(0.2f, 0.2f, 0.2f, 1f);
 			lampBell.AddComponent<CircleCollider2D>().radius = 0.5f;
 			var auto = lampBell.AddComponent<BellAutomatic>();
 			auto.targets.Add("lampTarget");

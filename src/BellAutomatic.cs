@@ -459,8 +459,8 @@ public class BellAutomatic : MonoBehaviour
 				}
 			}
 			float brightness = (!color) ? sprite.color.a : sprite.color.r;
-			// Fades in at 4 per second, so about 0.25 s from 0 to full. Overshooting 1 marks the
-			// lamp as fully on and starts the flicker loop once.
+			// Fades in at 4 per second, so about 0.25 s from 0 to full. Reaching 1 marks the lamp
+			// as fully on and starts the flicker loop once.
 			if (isOn && !constOn && brightness < 1f)
 			{
 				float newBrightness = brightness + Time.deltaTime * 4f;
@@ -472,7 +472,7 @@ public class BellAutomatic : MonoBehaviour
 				{
 					sprite.color = new Color(1f, 1f, 1f, newBrightness);
 				}
-				if (newBrightness > 1f)
+				if (newBrightness >= 1f)
 				{
 					constOn = true;
 					newBrightness = 1f;

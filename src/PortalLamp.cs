@@ -17,7 +17,7 @@ public class PortalLamp : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        // The 220 radius matches the distance check in Update.
+        // The 220 radius (2.2 world units once scaled by 0.01) matches the distance check in Update.
         LevelManager.instance.addInteractList(new KeyValuePair<GameObject, float>(portal_collision, 220f), portal_highlight);
 
         if (GetComponent<Collider>() == null) {
@@ -44,7 +44,7 @@ public class PortalLamp : MonoBehaviour {
             Vector2 position2 = new Vector2(cursor.transform.position.x, cursor.transform.position.y);
             float distance = Mathf.Abs(Vector2.Distance(position1, position2));
 
-            if (distance > 220f) {
+            if (distance > 220f * 0.01f) {
                 return;
             }
 

@@ -124,7 +124,12 @@ namespace Game.Tests
 		{
 			var p = new Play("a1_under_church_portal").Do("frames 1");
 			Assert.True(Level.tileFromName("portalStopper").DISABLED);
+			// Activate away from the lamp leaves it; over it, it goes out and opens the stopper.
 			p.Do("frames 30", "tap Return", "frames 2");
+			Assert.Equal(1f, Alpha("PortalLamp"));
+			var collision = Go("PortalCollision").transform;
+			Steer(p, collision, () => Vector2.Distance(collision.position, Pos("Cursor")) < 0.5f);
+			p.Do("tap Return", "frames 2");
 			Assert.Equal(0f, Alpha("PortalLamp"));
 			Assert.False(Level.tileFromName("portalStopper").DISABLED);
 			// At the heal shrine (a target tile) the next Activate lights it with the black portal, the one after opens it.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
+using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
 
@@ -69,6 +70,19 @@ namespace Game.Tests
 		{
 			for (int i = 0; i < seconds * 60 && !p.Logged(text); i++) p.Do("frames 1");
 			Assert.True(p.Logged(text), "not logged: " + text);
+		}
+
+		/// <summary>Moves the cursor with the stick towards `to` until `done` holds (at most 5 s), then lets go.</summary>
+		protected static void Steer(Play p, Transform to, Func<bool> done)
+		{
+			var cursor = Go("Cursor").transform;
+			for (int i = 0; i < 300 && !done(); i++)
+			{
+				var d = ((Vector2)(to.position - cursor.position)).normalized;
+				p.Do("stick " + d.x + " " + d.y, "frames 1");
+			}
+			p.Do("stick 0 0", "frames 1");
+			Assert.True(done());
 		}
 
 		protected static bool NoException(Play p) { return !p.Log.Exists(l => l.Contains("Exception")); }

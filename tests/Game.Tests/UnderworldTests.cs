@@ -66,19 +66,6 @@ namespace Game.Tests
 			Assert.True(done());
 		}
 
-		// Moves the cursor with the stick towards a point until the condition holds (at most 5 s), then lets go.
-		static void Steer(Play p, Transform to, Func<bool> done)
-		{
-			var cursor = Go("Cursor").transform;
-			for (int i = 0; i < 300 && !done(); i++)
-			{
-				var d = ((Vector2)(to.position - cursor.position)).normalized;
-				p.Do("stick " + d.x + " " + d.y, "frames 1");
-			}
-			p.Do("stick 0 0", "frames 1");
-			Assert.True(done());
-		}
-
 		[Fact]
 		public void DarkLevel_OnlyLitTilesAreOpen_RepinFollowsTheWayPoints_ALampLightsOnceTheBoxIsSolved()
 		{
@@ -321,7 +308,7 @@ namespace Game.Tests
 			p.Do("seconds 1");
 			var lamp = Go("BellAutomatic");
 			var sprite = lamp.GetComponent<tk2dSprite>();
-			Steer(p, lamp.transform, () => sprite.color.r > 0.15f);
+			Steer(p, lamp.transform, () => sprite.color.r > 0.2f);
 			Assert.Equal(lamp.GetComponent<BellAutomatic>(), Repin.inst.to_auto_bell);
 			Until(p, () => Repin.inst.onTile.tile_data.name == "lampTarget");
 			Until(p, () => p.Logged("Sound: play lamp_overload_2"));
