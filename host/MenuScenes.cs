@@ -105,7 +105,8 @@ namespace Host
 			o.loadSave = true; o.toMenu = "Continue"; o.delete_save.Add(saveMark);
 			MenuEntry(coll, main, "New Game", 1.5f).toMenu = "New Game";
 			MenuEntry(coll, main, "Options", 0.5f).toMenu = "Options";
-			MenuEntry(coll, main, "Level Select", -0.5f).toScene = "level_menu";
+			o = MenuEntry(coll, main, "Level Select", -0.5f);
+			o.loadSave = true; o.toScene = "level_menu";
 			MenuEntry(coll, main, "Credits", -1.5f).show_sprites.AddRange(credits);
 			MenuEntry(coll, main, "Quit", -2.5f).toMenu = "Quit";
 

@@ -51,7 +51,7 @@ namespace Game.Tests
 			var main = Page("Main");
 			Assert.Equal(1, main.current_option);                   // Continue is grey without a save
 			p.Do("tap DownArrow", "stick 0 -1", "frames 1", "stick 0 0", "frames 20");
-			Assert.Equal(3, main.current_option);
+			Assert.Equal(4, main.current_option);                   // past the grey Level Select
 			p.Do("tap UpArrow", "tap UpArrow", "tap UpArrow", "frames 2");
 			Assert.Equal(5, main.current_option);                   // past the grey Continue to the last
 			Assert.Equal(1.2f, Go("Quit").transform.localScale.x, 3);
@@ -92,7 +92,7 @@ namespace Game.Tests
 		[Fact]
 		public void B5_QuitEndsTheRun()
 		{
-			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return");
+			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return");
 			Assert.True(p.Runner.Ended);
 			Assert.True(p.Logged("Application quit"));
 		}
@@ -110,11 +110,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B7_LevelSelectLoadsTheLevelMenu()
+		public void B7_LevelSelectIsGreyWithoutASave_WithOneItLoadsTheLevelMenu()
 		{
-			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap Return", "frames 40");
+			new Play("main_menu").Do("frames 40");
+			Assert.Equal(Color.grey, Go("Level Select").GetComponent<MenuOption>().current_color);
+
+			var p = new Play("main_menu");
+			SaveGame("a1_infront_church");
+			p.Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return", "frames 40");
 			Assert.True(p.Logged("Sound: fade bus BackgroundBus"));
-			Assert.True(p.Logged("scene: level_menu"));
+			Assert.True(p.Logged("Loaded scene: level_menu"));
+			p.Do("frames 70", "tap RightArrow", "frames 70", "tap Return", "frames 5");
+			Assert.Equal("start", Save.GetString("door"));
+			Assert.True(NoException(p));
 		}
 
 		[Fact]
@@ -140,7 +148,7 @@ namespace Game.Tests
 		[Fact]
 		public void B9_CreditSpritesFadeInOneASecondAndOutAgain()
 		{
-			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return", "seconds 0.4");
+			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap Return", "seconds 0.4");
 			var c1 = Go("Credits1").GetComponent<tk2dSprite>();
 			var c2 = Go("Credits2").GetComponent<tk2dSprite>();
 			Assert.InRange(c1.color.a, 0.3f, 0.95f);
