@@ -326,7 +326,9 @@ namespace Host
 		/// a1_train_station: a cart (Train) on trainLayer tile "trainStart" (2,0), its highlight point at the
 		/// cursor's start; Repin walks onto the cart's base tile (message "train") and boards; Activate on the
 		/// cart and the arrows drive it along (2,0)..(2,3); where it stops Repin gets off onto the base tile and
-		/// walks on to the goal (0,3), which leads to the route's next level, a1_underground.
+		/// walks on to the goal (0,3), which leads to the route's next level, a1_underground. The boarding tile
+		/// and the next, (2,1), are named "trainOn" (Train.Start disables them): the track is walkable only
+		/// past the cart, and (2,1) only while the cart stands on it.
 		/// </summary>
 		static void BuildTrainStation()
 		{

@@ -216,6 +216,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D11_StoppedAfterOneTile_RepinGetsOffThereAndWalksOnToTheGoal()
+		{
+			var p = new Play("a1_train_station").Do("seconds 4", "tap Space", "press UpArrow", "frames 30", "release UpArrow", "seconds 1");
+			Assert.Equal(1f, Go("Train").GetComponent<Train>().current_tile.tile_data.tile_index.y);
+			Assert.Null(Repin.inst.repin_walk.transform.parent);                    // got off at (2,1)
+			Until(p, "Loaded scene: a1_underground", 8f);
+		}
+
+		[Fact]
 		public void Apartment_StartApartmentShowsTheVisitsProps_FirstTime_AndFloatsItsBook()
 		{
 			var p = new Play("a1_apartment_first").Do("frames 2");
