@@ -115,7 +115,8 @@ namespace Host
 		/// and darkness; tile 3 (callback:mansionGate:right) opens the right side; on the last state the full
 		/// portal opens, frees the lever (Spak) and PortalGate (direct start: gathers its particles into a
 		/// cursor upgrade; on the portal's end fades in and loads a1_apartment). The lever's highlight is at
-		/// the cursor's start; pushing it past 80 degrees opens the doors and moves the block to blockInDarkness.
+		/// the cursor's start; pushing it past 80 degrees opens the doors, moves the block to blockInDarkness
+		/// and drops Repin into the darkness.
 		/// </summary>
 		static void BuildMansionEntrance()
 		{
@@ -144,10 +145,14 @@ namespace Host
 			mp.disable_on_full.Add(Child(go, "Roses"));
 			mp.portal_fg = StorySprite(go, "PortalFg", coll, "portal", go.transform.position, 0f);
 
-			// The lever: highlight at the cursor's start, doors either side, direction arrow, head.
-			var spakGo = new GameObject("Spak");
-			spakGo.transform.position = new Vector3(-0.5f, -0.5f, -3f);
+			// The lever: highlight at the cursor's start, doors either side, direction arrow, head. It stands
+			// in the last darkness, so it is there only on the full portal's visit, and free from the start
+			// (isDone off, as the full portal leaves it): the 80 degrees take longer than the portal's way to
+			// the next level. When turned, Repin falls to "repinInDarkness".
+			var spakGo = Marker(mp.darkness[2], "Spak", new Vector3(-0.5f, -0.5f, -3f));
 			var spak = spakGo.AddComponent<Spak>();
+			spak.isDone = false;
+			spak.fall_to_tile = "repinInDarkness";
 			spak.highlight_Sprite = StorySprite(spakGo, "SpakHighlight", coll, "highlight", spakGo.transform.position, 0f);
 			spak.camera_to = Child(spakGo, "SpakCamera");
 			spak.spak_head = Child(spakGo, "SpakHead");

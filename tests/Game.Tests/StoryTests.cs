@@ -48,32 +48,34 @@ namespace Game.Tests
 			Until(p, "Sound: play CursorCreation", 12f);                   // the gate's particles gathered
 			Assert.True(LevelManager.instance.m_cursor.upgrade_cursor.gameObject.activeSelf || p.Logged("thunder"));
 			Until(p, "Sound: fade furniture_drag");                        // the sides moved apart
-			Assert.False(UnityEngine.Object.FindObjectOfType<Spak>().isDone);   // and freed the lever
 			Until(p, "Loaded scene: a1_apartment", 25f);
 			Assert.True(NoException(p));
 		}
 
 		[Fact]
-		public void D12_TheLeverFreedByTheMansionPortal_ActivateTakesIt_PushedPast80DegreesItOpensTheDoors()
+		public void D12_TheLeverStandsInTheFullDarkness_TurnedPast80DegreesItOpensTheDoorsBeforeThePortalLeaves()
 		{
+			Save.SetString("door", "start");                                 // the first visit: no lever
+			new Play("a1_mansion_entrance").Do("frames 2");
+			Assert.False(Go("Spak").activeInHierarchy);
+
 			menuScript.startedThroughMenu = true;
-			Save.SetString("door", "startLeft");
+			Save.SetString("door", "startLeft");                             // back from a1_mansion_left: the last state
 			Save.SetInt("gateState", 2);
-			var p = new Play("a1_mansion_entrance").Do("frames 1");
-			UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<PortalGate>().gameObject);  // no level change meanwhile
+			var p = new Play("a1_mansion_entrance").Do("frames 2");
 			var spak = UnityEngine.Object.FindObjectOfType<Spak>();
-			Until(p, "Sound: fade furniture_drag", 15f);
-			Assert.False(spak.isDone);
 			var left = Go("LeftDoor").transform;
 			float x0 = left.position.x;
 			p.Do("tap Space", "press RightArrow", "seconds 3");
 			Assert.True(left.position.x < x0);                             // the doors part as the lever turns
-			Until(p, "Sound: play pavilion_black_drop", 40f);
-			p.Do("release RightArrow", "seconds 2");
+			Until(p, "Sound: play pavilion_black_drop", 25f);
+			p.Do("release RightArrow", "seconds 4");
 			Assert.True(spak.isDone);
 			Assert.Equal(36.15f, left.position.x, 2);
 			Assert.Equal(41.51f, Go("RightDoor").transform.position.x, 2);
 			Assert.Equal(-112f, spak.transform.eulerAngles.z - 360f, 1);
+			Assert.Equal("repinInDarkness", RepinTile.tile_data.name);     // Repin fell into the darkness
+			Until(p, "Loaded scene: a1_apartment", 10f);                   // and the portal still leads on
 			Assert.True(NoException(p));
 		}
 
