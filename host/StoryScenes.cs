@@ -296,8 +296,9 @@ namespace Host
 			flowerGo.AddComponent<CircleCollider2D>().radius = 0.5f;
 			flowerGo.AddComponent<Flower>();
 
-			// Entered at "start_beam": on the target tile (callback:startBeam) Repin looks on and 2 s later
-			// the beam starts (MovingTelescope.startBeam); then the lever (highlight at the cursor's start)
+			// Entered at "start_beam" (by a1_infront_church's "mansionGoal", the bridge's way on): on the target
+			// tile (callback:startBeam) Repin looks on and 2 s later the beam starts (MovingTelescope.startBeam);
+			// then the lever (highlight at the cursor's start)
 			// takes Activate and Right, turning the telescope so its aim passes the two door segments; the
 			// last opens the door (2 s) and makes "mansion_goal" a goal to a1_mansion_entrance.
 			var pivot = new Vector3(-4f, 1f, -2f);

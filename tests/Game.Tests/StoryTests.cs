@@ -288,6 +288,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D12_FromTheBridgeRepinGoesToTheCoastByTheBeamsDoor_WhereTheBeamStarts()
+		{
+			LevelManager.firstTime = false;	// a later level of the session keeps the door
+			Save.SetString("door", "bridge_start");
+			var p = new Play("a1_infront_church");
+			Until(p, "Loaded scene: a1_coast_first", 15f);
+			Assert.Equal("start_beam", Save.GetString("door"));
+			Until(p, "Sound: play beam_loop", 6f);                                  // callback:startBeam, next to that door
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
 		public void D12_TheMovingTelescopesLever_TurnsItsAimOverTheDoor_OpensItAndMakesTheMansionGoal()
 		{
 			// The arrows move the cursor (onto the lever) and push the lever.
