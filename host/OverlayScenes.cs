@@ -5,7 +5,7 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// The close-up overlay (OSF) levels: a1_inside_church (letters, shoes, the drawer) and a1_church
+	/// The close-up overlay (OSF) levels: a1_inside_church (letters, shoes) and a1_church
 	/// (drawer locket and its key, the key drawers, the locket, the underground gate panels, the QR
 	/// frame). Each is one row of tiles that Repin walks along; the tiles' messages and trigger items
 	/// open the overlays on the way. Both carry the OSF sprite collections and the objects the

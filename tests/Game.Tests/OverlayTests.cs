@@ -25,7 +25,7 @@ namespace Game.Tests
 		static string[] Stick(string xy, int frames) { return new[] { "stick " + xy, "frames " + frames, "stick 0 0", "frames 2" }; }
 
 		[Fact]
-		public void LettersAreTakenAndCombinedThenShoesAndTheDrawerOpen()
+		public void LettersAreTakenAndCombinedThenShoes_ThenRepinWalksOnToHisTarget()
 		{
 			var p = new Play("a1_inside_church");
 			// letter_left fades in over Repin's head; the cursor meets its highlight, Activate puts it away.
@@ -42,11 +42,10 @@ namespace Game.Tests
 			// Repin walks on to the shoes, each closed with Activate.
 			p.Do("tap Space", "frames 400", "tap Space", "frames 600");
 			Assert.Equal(2, Count(p, "Sound: play shoe"));
-			// The drawer opens but has no highlight and nothing that lets it close: Repin stays beside it.
-			Assert.True(p.Logged("Sound: play drawer_open"));
-			Assert.Equal("drawer", Current());
-			Assert.True(LevelManager.instance.isOsfPlaying());
-			Assert.Equal(6f, RepinAt().x, 2);
+			// No drawer on the way (DrawerOSF has no highlight and nothing closes it): he walks on to t1.
+			Assert.False(p.Logged("Sound: play drawer_open"));
+			Assert.False(LevelManager.instance.isOsfPlaying());
+			Assert.Equal(new Vector2(7.2f, -3.6f), (Vector2)RepinAt());
 			Assert.True(NoException(p));
 		}
 
