@@ -6,7 +6,8 @@ namespace Host
 {
 	/// <summary>
 	/// The decorative behaviours (jobs E) on the objects of one level, "a1_coast" (its target tile runs
-	/// the coastScene callback that fades the sun wheels in), and the editor and debug tools (D31): the
+	/// the coastScene callback that fades the sun wheels in; Static and MoveUpDown stand with what starts
+	/// them, in a1_apartment_second and a1_coast_first), and the editor and debug tools (D31): the
 	/// "editor_tools" scene (Grid, Tiler, the OSF editor classes, BlurControl, Slider, ScrollingTest,
 	/// ReadSceneNames) and "a1_coast_debug" (the same level with LevelManager's debug tiles and FPS label).
 	/// </summary>
@@ -60,8 +61,6 @@ namespace Host
 			DecorSprite(lamp, "LampLight", coll, -4f, 3f);
 			DecorSprite(lamp, "LampGlow", coll, -4f, 3f);
 			lamp.AddComponent<LampFlicker>();
-			var stat = DecorSprite(null, "Static", coll, -3f, 3f).gameObject.AddComponent<Static>();
-			stat.move();   // what ApartmentEntrancePortal does to its static_anim when its portal opens
 			var randomFrame = DecorSprite(null, "RandomFrame", coll, -2f, 3f).gameObject;
 			randomFrame.AddComponent<StartAtRandomFrame>();
 			DecorAnimator(randomFrame, clips, true);
@@ -92,9 +91,6 @@ namespace Host
 			lightFeedback.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
 
 			// Movers.
-			var updown = DecorSprite(null, "MoveUpDown", coll, -6f, 1f).gameObject.AddComponent<MoveUpDown>();
-			updown.move = 0.2f;
-			updown.doMove();   // what Telescope.realActivate does to its side fog
 			var loop = new GameObject("MoveLoop").AddComponent<MoveLoop>();
 			loop.time = 2f;
 			loop.relative_move = new Vector2(1f, 0f);

@@ -269,7 +269,8 @@ namespace Host
 
 		/// <summary>
 		/// a1_coast_first: the telescope on tile 2 (message "telescope"): black cover, the look-out view
-		/// (pavilion sprite with a child, one parallax layer, the telescope frame), its bounds around the camera.
+		/// (pavilion sprite with a child, one parallax layer, the telescope frame, side fog), its bounds around
+		/// the camera.
 		/// </summary>
 		static void BuildCoastFirst()
 		{
@@ -286,6 +287,12 @@ namespace Host
 			t.bottom = Child(go, "Bottom").transform; t.bottom.position = new Vector3(1.5f, -2.5f, 0f);
 			t.left = Child(go, "Left").transform; t.left.position = new Vector3(-1.5f, -0.5f, 0f);
 			t.right = Child(go, "Right").transform; t.right.position = new Vector3(4.5f, -0.5f, 0f);
+			// Side fog (MoveUpDown) that bobs while the view is open and goes back when it closes.
+			var fog = Sprite(null, "SideFog", coll, "glow");
+			fog.transform.position = new Vector3(-1f, -0.5f, -37f);
+			var bob = fog.gameObject.AddComponent<MoveUpDown>();
+			bob.move = 0.2f;
+			t.side_fog.Add(bob);
 
 			// D13 props on the cursor's way right: a wind tree (hit by the cursor's foot) and a flower
 			// (opens while the cursor is inside its circle, closes with the "Reverse" clip).
@@ -365,7 +372,7 @@ namespace Host
 		/// waypoints), passes (3,0) (callback:setStuckTo:block_portal: the entrance portal's right side
 		/// lights, the left ball bobs, the portal furniture half glows) and stops on "repinPortal" (the left
 		/// side lights: the furniture is full); both on, the portal opens, Repin walks onto "portal" and the
-		/// level changes to to_level. Portal walls sparkle beside it.
+		/// level changes to to_level; static drifts over the open portal. Portal walls sparkle beside it.
 		/// </summary>
 		static void BuildApartmentSecond()
 		{
@@ -401,6 +408,10 @@ namespace Host
 				ep.sunwheel.Add(StorySprite(null, "Sunwheel" + (i + 1), coll, "glow", new Vector3(3f, 1f, -2f), 0f));
 			ep.portal_ball_left = MakePortalBall(coll, "PortalBallLeft", new Vector3(2f, 1f, -2f));
 			ep.portal_ball_right = MakePortalBall(coll, "PortalBallRight", new Vector3(4f, 1f, -2f));
+			// Static over the portal: drifts up and fades, over and over, from the portal's opening.
+			var stat = Sprite(null, "PortalStatic", coll, "glow");
+			stat.transform.position = go.transform.position + Vector3.up;
+			ep.static_anim.Add(stat.gameObject.AddComponent<Static>());
 			ep.to_level = "a1_infront_church";
 			ep.to_door = "bridge_start";
 			ep.end_delay = 0.5f;

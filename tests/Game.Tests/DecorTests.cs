@@ -31,7 +31,6 @@ namespace Game.Tests
 			Assert.True(flicker.Distinct().Count() > 20);
 			Assert.Equal(Alpha("FireFlicker"), Alpha("FireFlickerGlow"), 2);
 			Assert.True(Sample(p, 60, () => Alpha("LampLight")).Distinct().Count() > 10);
-			Assert.Contains(Sample(p, 300, () => Pos("Static").y), y => y > 3.5f);  // drifts up, then back
 			Assert.InRange(Go("RandomScale").transform.localScale.x, 0.965f, 1.035f);
 			Assert.NotEqual(1f, Go("RandomScale").transform.localScale.x);
 			Assert.False(Go("DarkCorners").activeSelf);                         // the level turns them off
@@ -51,9 +50,8 @@ namespace Game.Tests
 		{
 			var p = new Play("a1_coast").Do("frames 2");
 			var start = new Dictionary<string, Vector3>();
-			foreach (var n in new[] { "MoveUpDown", "Fish", "Butterfly", "PortalSparkle", "RotateAround" }) start[n] = Pos(n);
+			foreach (var n in new[] { "Fish", "Butterfly", "PortalSparkle", "RotateAround" }) start[n] = Pos(n);
 			p.Do("mouse 960 540", "seconds 8");
-			Assert.NotEqual(start["MoveUpDown"].y, Pos("MoveUpDown").y);
 			Assert.Equal(start["Fish"].x - 2f, Pos("Fish").x, 1);               // 0.5 left every 2 s
 			Assert.NotEqual(start["Butterfly"], Pos("Butterfly"));
 			Assert.True(Go("ButterflyArea").GetComponent<CircleCollider2D>().OverlapPoint(Pos("Butterfly")));
@@ -74,6 +72,26 @@ namespace Game.Tests
 			Assert.Equal(Pos("LevelCamera"), Pos("FollowCamera"));
 			Assert.True(Pos("FixedPosition").x > 5f);
 			Assert.Equal(2.5f, Pos("FixedPosition").y, 3);
+			Assert.True(NoException(p));
+		}
+
+		[Fact]
+		public void E_StaticAndSideFogMoveOnlyOnceTheirPortalOrTelescopeStartsThem()
+		{
+			// The telescope's side fog bobs while its view is open and goes back when it closes.
+			var p = new Play("a1_coast_first").Do("frames 2");
+			float fogY = Pos("SideFog").y;
+			p.Do("seconds 4");                                                  // Repin at the telescope: the view opened
+			Assert.NotEqual(fogY, Pos("SideFog").y);
+			p.Do("tap Space", "seconds 3");
+			Assert.Equal(fogY, Pos("SideFog").y, 3);
+
+			// The static over the entrance portal stays put until the portal opens, then drifts up.
+			p = new Play("a1_apartment_second").Do("frames 2");
+			float staticY = Pos("PortalStatic").y;
+			Until(p, "Sound: play ElectricityStart", 20f);                   // both sides lit: the portal opens
+			Assert.Equal(staticY, Pos("PortalStatic").y);
+			Assert.Contains(Sample(p, 360, () => Pos("PortalStatic").y), y => y > staticY + 0.5f);
 			Assert.True(NoException(p));
 		}
 
