@@ -47,6 +47,9 @@ namespace Host
 			var rig = BuildLevelRig("secret_bush", new[] { "secret_ambience" });
 			rig.Manager.secret_bush_name = "sign1";
 			rig.Data.AddSprite("sign");
+			// The prayer at the secret thing (a 4 s pause): its "RepinPrayLoop" event upgrades the cursor and
+			// starts the clip over, so at 1.5 fps it comes once in the pause.
+			rig.RepinClips.GetClipByName("RepinPrayLoop").fps = 1.5f;
 
 			// The bush: three sign sprites (hidden until found) and the bobbing thing.
 			var bushGo = new GameObject("SecretBush");

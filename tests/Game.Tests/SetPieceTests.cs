@@ -34,6 +34,7 @@ namespace Game.Tests
 			Until(p, () => Sprite("sign1").color.a == 1f, 3f, "sign1 fades in");
 			Until(p, () => Go("SecretSign").GetComponent<SecretSign>().isOn, 10f, "sign turned on");
 			Until(p, () => Count(p, "Loaded scene: secret_bush") == 2, 20f, "the secret goal leads back in");
+			Assert.Equal(1, Count(p, "Sound: play CursorCreation"));            // the prayer there upgraded the cursor once
 
 			// Second visit, from the right: flipped, the sign shown at once, the secret goal gone.
 			p.Do("frames 1");
