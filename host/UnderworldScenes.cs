@@ -323,6 +323,7 @@ namespace Host
 			rig.Manager.m_abilities.Add("block");
 			rig.Manager.m_abilities.Add("light_block");
 			rig.Manager.m_using_sprite_lightning = true;
+			rig.Data.AddSprite("light_block_lit");	// the light block's sprite while lit (Block.Start)
 			var wall = UwSprite(null, "LitWall", UwCollection("LitData"), 1f);
 			wall.transform.position = new Vector3(4.2f, 1.2f, 0f);
 			var lit = wall.AddComponent<LitByBlock>();

@@ -212,6 +212,7 @@ namespace Game.Tests
 			// With the cursor on the light block it lights, and the wall near it is lit to 1 - distance * 0.8 / 4;
 			// with the cursor away the block goes out and the wall fades to its minimum 0.2.
 			var block = UnityEngine.Object.FindObjectOfType<Block>();
+			Assert.Equal("light_block_lit", block.GetComponent<tk2dSprite>().CurrentSprite.name);   // from the level's collection
 			var wall = Go("LitWall").GetComponent<tk2dSprite>();
 			Steer(p, block.m_mid_go.transform, () => block.m_block_light.isOn);
 			p.Do("frames 30");
