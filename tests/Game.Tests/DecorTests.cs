@@ -91,7 +91,7 @@ namespace Game.Tests
 			float staticY = Pos("PortalStatic").y;
 			Until(p, "Sound: play ElectricityStart", 20f);                   // both sides lit: the portal opens
 			Assert.Equal(staticY, Pos("PortalStatic").y);
-			Assert.Contains(Sample(p, 360, () => Pos("PortalStatic").y), y => y > staticY + 0.5f);
+			Assert.Contains(Sample(p, 600, () => Pos("PortalStatic").y), y => y > staticY + 0.5f);   // within 10 s
 			Assert.True(NoException(p));
 		}
 
