@@ -115,7 +115,8 @@ namespace Host
 		/// and darkness; tile 3 (callback:mansionGate:right) opens the right side; on the last state the full
 		/// portal opens, frees the lever (Spak) and PortalGate (direct start: gathers its particles into a
 		/// cursor upgrade; on the portal's end fades in and loads a1_apartment). The lever's highlight is at
-		/// the cursor's start; pushing it past 80 degrees opens the doors and moves the block to blockInDarkness.
+		/// the cursor's start; pushing it past 80 degrees opens the doors, moves the block to blockInDarkness
+		/// and drops Repin into the darkness.
 		/// </summary>
 		static void BuildMansionEntrance()
 		{
@@ -144,10 +145,14 @@ namespace Host
 			mp.disable_on_full.Add(Child(go, "Roses"));
 			mp.portal_fg = StorySprite(go, "PortalFg", coll, "portal", go.transform.position, 0f);
 
-			// The lever: highlight at the cursor's start, doors either side, direction arrow, head.
-			var spakGo = new GameObject("Spak");
-			spakGo.transform.position = new Vector3(-0.5f, -0.5f, -3f);
+			// The lever: highlight at the cursor's start, doors either side, direction arrow, head. It stands
+			// in the last darkness, so it is there only on the full portal's visit, and free from the start
+			// (isDone off, as the full portal leaves it): the 80 degrees take longer than the portal's way to
+			// the next level. When turned, Repin falls to "repinInDarkness".
+			var spakGo = Marker(mp.darkness[2], "Spak", new Vector3(-0.5f, -0.5f, -3f));
 			var spak = spakGo.AddComponent<Spak>();
+			spak.isDone = false;
+			spak.fall_to_tile = "repinInDarkness";
 			spak.highlight_Sprite = StorySprite(spakGo, "SpakHighlight", coll, "highlight", spakGo.transform.position, 0f);
 			spak.camera_to = Child(spakGo, "SpakCamera");
 			spak.spak_head = Child(spakGo, "SpakHead");
@@ -264,7 +269,8 @@ namespace Host
 
 		/// <summary>
 		/// a1_coast_first: the telescope on tile 2 (message "telescope"): black cover, the look-out view
-		/// (pavilion sprite with a child, one parallax layer, the telescope frame), its bounds around the camera.
+		/// (pavilion sprite with a child, one parallax layer, the telescope frame, side fog), its bounds around
+		/// the camera.
 		/// </summary>
 		static void BuildCoastFirst()
 		{
@@ -281,6 +287,12 @@ namespace Host
 			t.bottom = Child(go, "Bottom").transform; t.bottom.position = new Vector3(1.5f, -2.5f, 0f);
 			t.left = Child(go, "Left").transform; t.left.position = new Vector3(-1.5f, -0.5f, 0f);
 			t.right = Child(go, "Right").transform; t.right.position = new Vector3(4.5f, -0.5f, 0f);
+			// Side fog (MoveUpDown) that bobs while the view is open and goes back when it closes.
+			var fog = Sprite(null, "SideFog", coll, "glow");
+			fog.transform.position = new Vector3(-1f, -0.5f, -37f);
+			var bob = fog.gameObject.AddComponent<MoveUpDown>();
+			bob.move = 0.2f;
+			t.side_fog.Add(bob);
 
 			// D13 props on the cursor's way right: a wind tree (hit by the cursor's foot) and a flower
 			// (opens while the cursor is inside its circle, closes with the "Reverse" clip).
@@ -291,8 +303,9 @@ namespace Host
 			flowerGo.AddComponent<CircleCollider2D>().radius = 0.5f;
 			flowerGo.AddComponent<Flower>();
 
-			// Entered at "start_beam": on the target tile (callback:startBeam) Repin looks on and 2 s later
-			// the beam starts (MovingTelescope.startBeam); then the lever (highlight at the cursor's start)
+			// Entered at "start_beam" (by a1_infront_church's "mansionGoal", the bridge's way on): on the target
+			// tile (callback:startBeam) Repin looks on and 2 s later the beam starts (MovingTelescope.startBeam);
+			// then the lever (highlight at the cursor's start)
 			// takes Activate and Right, turning the telescope so its aim passes the two door segments; the
 			// last opens the door (2 s) and makes "mansion_goal" a goal to a1_mansion_entrance.
 			var pivot = new Vector3(-4f, 1f, -2f);
@@ -326,7 +339,9 @@ namespace Host
 		/// a1_train_station: a cart (Train) on trainLayer tile "trainStart" (2,0), its highlight point at the
 		/// cursor's start; Repin walks onto the cart's base tile (message "train") and boards; Activate on the
 		/// cart and the arrows drive it along (2,0)..(2,3); where it stops Repin gets off onto the base tile and
-		/// walks on to the goal (0,3), which leads to the route's next level, a1_underground.
+		/// walks on to the goal (0,3), which leads to the route's next level, a1_underground. The boarding tile
+		/// and the next, (2,1), are named "trainOn" (Train.Start disables them): the track is walkable only
+		/// past the cart, and (2,1) only while the cart stands on it.
 		/// </summary>
 		static void BuildTrainStation()
 		{
@@ -357,7 +372,7 @@ namespace Host
 		/// waypoints), passes (3,0) (callback:setStuckTo:block_portal: the entrance portal's right side
 		/// lights, the left ball bobs, the portal furniture half glows) and stops on "repinPortal" (the left
 		/// side lights: the furniture is full); both on, the portal opens, Repin walks onto "portal" and the
-		/// level changes to to_level. Portal walls sparkle beside it.
+		/// level changes to to_level; static drifts over the open portal. Portal walls sparkle beside it.
 		/// </summary>
 		static void BuildApartmentSecond()
 		{
@@ -393,6 +408,10 @@ namespace Host
 				ep.sunwheel.Add(StorySprite(null, "Sunwheel" + (i + 1), coll, "glow", new Vector3(3f, 1f, -2f), 0f));
 			ep.portal_ball_left = MakePortalBall(coll, "PortalBallLeft", new Vector3(2f, 1f, -2f));
 			ep.portal_ball_right = MakePortalBall(coll, "PortalBallRight", new Vector3(4f, 1f, -2f));
+			// Static over the portal: drifts up and fades, over and over, from the portal's opening.
+			var stat = Sprite(null, "PortalStatic", coll, "glow");
+			stat.transform.position = go.transform.position + Vector3.up;
+			ep.static_anim.Add(stat.gameObject.AddComponent<Static>());
 			ep.to_level = "a1_infront_church";
 			ep.to_door = "bridge_start";
 			ep.end_delay = 0.5f;

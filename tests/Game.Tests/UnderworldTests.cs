@@ -235,6 +235,7 @@ namespace Game.Tests
 			// with the cursor away the block goes out and the wall fades to its minimum 0.2.
 			var block = UnityEngine.Object.FindObjectOfType<Block>();
 			Assert.Equal(new[] { "layer0" }, block.block_data.layerFromId("block"));   // the level's BlockData, by its tile's name
+			Assert.Equal("light_block_lit", block.GetComponent<tk2dSprite>().CurrentSprite.name);   // from the level's collection
 			var wall = Go("LitWall").GetComponent<tk2dSprite>();
 			Steer(p, block.m_mid_go.transform, () => block.m_block_light.isOn);
 			p.Do("frames 30");
