@@ -23,46 +23,25 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
-		public Texture mainTexture;
-		public int renderQueue = -1;
 		private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-		private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : "Material"; }
-
-		public Material(Material source)
-		{
-			name = source.name;
-			shader = source.shader;
-			mainTexture = source.mainTexture;
-			renderQueue = source.renderQueue;
-			floats = new Dictionary<string, float>(source.floats);
-			colors = new Dictionary<string, Color>(source.colors);
-			textures = new Dictionary<string, Texture>(source.textures);
-		}
 
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
 		public float GetFloat(string propertyName) { float v; return floats.TryGetValue(propertyName, out v) ? v : 0f; }
 	}
 
-	public class Texture : Object
-	{
-		public int width;
-		public int height;
-	}
+	public class Texture : Object { }
 
+	// The pixels are not kept: nothing reads them.
 	public class Texture2D : Texture
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 	}
 
 	public class Mesh : Object
 	{
 		public Vector3[] vertices = new Vector3[0];
-		public int[] triangles = new int[0];
-		public Vector2[] uv = new Vector2[0];
-		public Color[] colors = new Color[0];
 
 		public Mesh() { }
 
@@ -70,9 +49,6 @@ namespace UnityEngine
 		{
 			name = source.name;
 			vertices = (Vector3[])source.vertices.Clone();
-			triangles = (int[])source.triangles.Clone();
-			uv = (Vector2[])source.uv.Clone();
-			colors = (Color[])source.colors.Clone();
 		}
 	}
 
@@ -110,7 +86,5 @@ namespace UnityEngine
 		public TextAsset(string text) { m_Text = text ?? ""; }
 
 		public string text { get { return m_Text; } }
-
-		public override string ToString() { return m_Text; }
 	}
 }

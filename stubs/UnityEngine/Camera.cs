@@ -7,14 +7,8 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float depth;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float fieldOfView = 60f;
-		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
-		public int cullingMask = -1;
 		public DepthTextureMode depthTextureMode;
 		private Rect m_PixelRect = new Rect(0f, 0f, -1f, -1f);
 

@@ -102,8 +102,6 @@ namespace UnityEngine
 	{
 		// Physics state, not serialized: a copy made by Instantiate starts at rest, as in Unity.
 		[System.NonSerialized] public Vector3 velocity;
-		[System.NonSerialized] public Vector3 angularVelocity;
-		public float mass = 1f;
 		public bool isKinematic;
 		public bool useGravity = true;
 	}

@@ -1,30 +1,20 @@
 // Stand-in for small UnityEngine enums (Unity engine): TextAnchor, DepthTextureMode,
-// FullScreenMovieControlMode.
-using System;
-
+// FullScreenMovieControlMode, with the values the game's scripts name.
 namespace UnityEngine
 {
 	public enum TextAnchor
 	{
-		UpperLeft = 0, UpperCenter = 1, UpperRight = 2,
-		MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5,
-		LowerLeft = 6, LowerCenter = 7, LowerRight = 8
+		UpperLeft
 	}
 
-	[Flags]
 	public enum DepthTextureMode
 	{
-		None = 0,
-		Depth = 1,
-		DepthNormals = 2,
-		MotionVectors = 4
+		None,
+		Depth
 	}
 
 	public enum FullScreenMovieControlMode
 	{
-		Full = 0,
-		Minimal = 1,
-		CancelOnInput = 2,
-		Hidden = 3
+		Hidden
 	}
 }

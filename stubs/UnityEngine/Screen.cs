@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
-		public static bool fullScreen { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
 		public static Resolution currentResolution { get { return Mode(width, height); } }
@@ -32,7 +31,6 @@ namespace UnityEngine
 		{
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
 			Engine.Log("Screen set to " + width + "x" + height + (fullscreen ? " fullscreen" : " windowed"));
 		}
 
@@ -40,7 +38,6 @@ namespace UnityEngine
 		{
 			width = 1920;
 			height = 1080;
-			fullScreen = true;
 			sleepTimeout = SleepTimeout.SystemSetting;
 		}
 	}

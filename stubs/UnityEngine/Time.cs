@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static float time { get { return (float)s_Time; } }
 		public static float realtimeSinceStartup { get { return (float)s_Real; } }
 		public static float timeSinceLevelLoad { get { return (float)s_SinceLevel; } }
-		public static int frameCount { get; private set; }
 
 		public static float timeScale
 		{
@@ -28,7 +27,6 @@ namespace UnityEngine
 		/// <summary>Start of a frame: one step of real time, scaled for game time.</summary>
 		internal static void Advance()
 		{
-			frameCount++;
 			unscaledDeltaTime = FrameStep;
 			deltaTime = FrameStep * s_TimeScale;
 			s_Unscaled += FrameStep;
@@ -44,7 +42,6 @@ namespace UnityEngine
 			s_Time = s_Unscaled = s_Real = s_SinceLevel = 0;
 			s_TimeScale = 1f;
 			deltaTime = unscaledDeltaTime = FrameStep;
-			frameCount = 0;
 		}
 	}
 }

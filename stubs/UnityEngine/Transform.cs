@@ -2,12 +2,11 @@
 // and scale, and the world values composed through the parents (TRS applied child to root).
 // Setting parent keeps the world position, rotation and scale, as Unity does.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Vector3 m_LocalPosition;
 		internal Quaternion m_LocalRotation = new Quaternion(0f, 0f, 0f, 1f);
@@ -52,21 +51,9 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.m_Parent != null) t = t.m_Parent;
-				return t;
-			}
-		}
-
 		public int childCount { get { return m_Children.Count; } }
 
 		public Transform GetChild(int index) { return m_Children[index]; }
-
-		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
 
 		// ---- local values ----
 
