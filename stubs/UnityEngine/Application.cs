@@ -17,21 +17,8 @@ namespace UnityEngine
 		static string s_PendingLoad;
 		static readonly List<AsyncOperation> s_PendingAsync = new List<AsyncOperation>();
 
-		/// <summary>The repository's Assets/ folder unless the host set another.</summary>
-		public static string dataPath
-		{
-			get
-			{
-				if (s_DataPath == null)
-				{
-					string root = Directory.GetCurrentDirectory();
-					for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-						if (File.Exists(Path.Combine(dir.FullName, "Game.sln"))) { root = dir.FullName; break; }
-					s_DataPath = Path.Combine(root, "Assets");
-				}
-				return s_DataPath;
-			}
-		}
+		/// <summary>The host sets it (the repository's Assets/ folder).</summary>
+		public static string dataPath { get { return s_DataPath; } }
 
 		public static string persistentDataPath
 		{
