@@ -47,6 +47,7 @@ namespace UnityEngine.Hosting
 			Input.Reset();
 			Screen.Reset();
 			Cursor.visible = true;
+			GUI.ClearLabels();
 			Application.Reset(dataPath, persistentDataPath);
 			PlayerPrefs.Reset();
 			QuitRequested = false;
@@ -68,6 +69,7 @@ namespace UnityEngine.Hosting
 			Application.s_LoadedLevelName = name;
 			Application.s_LoadedLevel = index;
 			Time.LevelLoaded();
+			GUI.ClearLabels();
 			int mark = World.BeginDefer();
 			try { builder(); }
 			finally { World.EndDefer(mark); }
