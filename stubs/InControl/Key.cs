@@ -6,7 +6,7 @@ namespace InControl
 {
 	public enum Key
 	{
-		None, Space, Return, Escape, UpArrow, DownArrow, LeftArrow, RightArrow
+		Space, Return, Escape, UpArrow, DownArrow, LeftArrow, RightArrow
 	}
 
 	static class KeyMap
@@ -28,7 +28,7 @@ namespace InControl
 
 		public static bool IsHeld(Key key)
 		{
-			return key != Key.None && Input.GetKey(ToKeyCode(key));
+			return Input.GetKey(ToKeyCode(key));
 		}
 	}
 }

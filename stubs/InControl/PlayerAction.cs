@@ -1,4 +1,4 @@
-// Stand-in for InControl.PlayerAction (InControl plug-in): a named action of a PlayerActionSet, bound
+// Stand-in for InControl.PlayerAction (InControl plug-in): an action of a PlayerActionSet, bound
 // to keys (read from UnityEngine.Input) and to controls of the one device the host drives
 // (HostDevice). Its value each frame is the largest of its bindings' values.
 using System;
@@ -11,13 +11,11 @@ namespace InControl
 		readonly List<Key[]> keyBindings = new List<Key[]>();
 		readonly List<InputControlType> controlBindings = new List<InputControlType>();
 
-		public string Name { get; private set; }
-		public PlayerActionSet Owner { get; private set; }
+		readonly PlayerActionSet owner;
 
-		internal PlayerAction(string name, PlayerActionSet owner)
+		internal PlayerAction(PlayerActionSet owner)
 		{
-			Name = name;
-			Owner = owner;
+			this.owner = owner;
 		}
 
 		// A device control binding; the same control twice counts once.
@@ -38,7 +36,7 @@ namespace InControl
 		// The bindings' value this frame, 0 while the set is disabled.
 		internal float ReadBindings()
 		{
-			if (!Owner.Enabled)
+			if (!owner.Enabled)
 				return 0f;
 
 			float value = 0f;

@@ -23,7 +23,7 @@ namespace InControl
 
 		public PlayerAction CreatePlayerAction(string name)
 		{
-			PlayerAction action = new PlayerAction(name, this);
+			PlayerAction action = new PlayerAction(this);
 			actions.Add(action);
 			return action;
 		}

@@ -7,9 +7,7 @@ namespace InControl
 {
 	public class TwoAxisInputControl
 	{
-		public float X { get; private set; }
-		public float Y { get; private set; }
-		public Vector2 Value { get { return new Vector2(X, Y); } }
+		public Vector2 Value { get; private set; }
 
 		public OneAxisInputControl Up { get; } = new OneAxisInputControl();
 		public OneAxisInputControl Down { get; } = new OneAxisInputControl();
@@ -25,8 +23,7 @@ namespace InControl
 				x /= length;
 				y /= length;
 			}
-			X = x;
-			Y = y;
+			Value = new Vector2(x, y);
 			Up.UpdateWithValue(Math.Max(0f, y));
 			Down.UpdateWithValue(Math.Max(0f, -y));
 			Left.UpdateWithValue(Math.Max(0f, -x));
@@ -35,7 +32,7 @@ namespace InControl
 
 		internal void ClearInputState()
 		{
-			X = Y = 0f;
+			Value = Vector2.zero;
 			Up.ClearInputState();
 			Down.ClearInputState();
 			Left.ClearInputState();
