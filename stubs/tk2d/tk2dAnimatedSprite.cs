@@ -6,31 +6,25 @@ using UnityEngine;
 public class tk2dAnimatedSprite : tk2dSprite
 {
 	public tk2dSpriteAnimation anim;
-	public int clipId;
-	public bool playAutomatically;
 
 	private tk2dSpriteAnimator animator;
 
 	protected override void Awake()
 	{
 		base.Awake();
-		Animator.playAutomatically = playAutomatically;
+		Animator();
 	}
 
-	// The animator doing the work (made on first use), kept on this sprite's library and clip.
-	private tk2dSpriteAnimator Animator
+	// The animator doing the work (made on first use), kept on this sprite's library.
+	private tk2dSpriteAnimator Animator()
 	{
-		get
-		{
-			if (animator == null) animator = GetComponent<tk2dSpriteAnimator>();
-			if (animator == null) animator = gameObject.AddComponent<tk2dSpriteAnimator>();
-			animator.Library = anim;
-			animator.DefaultClipId = clipId;
-			return animator;
-		}
+		if (animator == null) animator = GetComponent<tk2dSpriteAnimator>();
+		if (animator == null) animator = gameObject.AddComponent<tk2dSpriteAnimator>();
+		animator.Library = anim;
+		return animator;
 	}
 
-	public void Play(string name) { Animator.Play(name); }
+	public void Play(string name) { Animator().Play(name); }
 
-	public tk2dSpriteAnimationClip CurrentClip { get { return Animator.CurrentClip; } }
+	public tk2dSpriteAnimationClip CurrentClip { get { return Animator().CurrentClip; } }
 }

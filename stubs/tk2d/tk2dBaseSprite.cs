@@ -9,9 +9,7 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 {
 	public enum Anchor
 	{
-		UpperLeft, UpperCenter, UpperRight,
-		MiddleLeft, MiddleCenter, MiddleRight,
-		LowerLeft, LowerCenter, LowerRight
+		UpperLeft, UpperRight, LowerLeft, LowerRight
 	}
 
 	private static tk2dSpriteDefinition noCollectionDefinition;
@@ -37,12 +35,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 	{
 		get { return _scale; }
 		set { _scale = value; UpdateRendererBounds(); }
-	}
-
-	public int spriteId
-	{
-		get { return _spriteId; }
-		set { SetSprite(value); }
 	}
 
 	public tk2dSpriteCollectionData Collection

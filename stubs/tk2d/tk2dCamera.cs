@@ -3,8 +3,8 @@
 // half-height at zoom 1 (`orthographicSize`, taken from the Camera when left 0, or from the camera
 // given as InheritConfig) divided by ZoomFactor. ScreenExtents is the visible area in camera-local
 // world units (origin at the lower-left corner), with the screen's aspect. Instance is the
-// tk2dCamera enabled last that is still enabled. tk2dCameraAnchor puts its object at a corner,
-// edge middle or the centre of a camera's view.
+// tk2dCamera enabled last that is still enabled. tk2dCameraAnchor puts its object at a corner of a
+// camera's view.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -137,9 +137,10 @@ public class tk2dCameraAnchor : MonoBehaviour
 		if (cam == null) return;
 		float h = cam.orthographicSize;
 		float w = h * cam.aspect;
-		int i = (int)anchorPoint;
-		float dx = (i % 3 - 1) * w;       // Left, Center, Right
-		float dy = (1 - i / 3) * h;       // Upper, Middle, Lower
+		bool left = anchorPoint == tk2dBaseSprite.Anchor.UpperLeft || anchorPoint == tk2dBaseSprite.Anchor.LowerLeft;
+		bool upper = anchorPoint == tk2dBaseSprite.Anchor.UpperLeft || anchorPoint == tk2dBaseSprite.Anchor.UpperRight;
+		float dx = left ? -w : w;
+		float dy = upper ? h : -h;
 		Vector3 c = cam.transform.position;
 		transform.position = new Vector3(c.x + dx, c.y + dy, transform.position.z);
 	}

@@ -1,7 +1,7 @@
 // Stand-in for tk2dSpriteAnimation, tk2dSpriteAnimationClip and tk2dSpriteAnimationFrame (2D Toolkit
 // plug-in): a clip library is a list of clips; a clip is a named list of frames with an fps and a
-// wrap mode; a frame names a sprite (collection + id) and may carry an event. The host builds
-// libraries in code (Create, the clip constructors, SetEvent).
+// wrap mode; a frame names no sprite (the art is not here) and may carry an event. The host builds
+// libraries in code (Create, the clip constructor, SetEvent).
 using System;
 using UnityEngine;
 
@@ -46,42 +46,30 @@ public class tk2dSpriteAnimation : MonoBehaviour
 [Serializable]
 public class tk2dSpriteAnimationClip
 {
-	// Loop: 0..n-1 again and again. LoopSection: 0..n-1, then loopStart..n-1 again and again.
-	// Once: 0..n-1, then the clip completes. PingPong: 0..n-1..1 again and again.
-	public enum WrapMode { Loop, LoopSection, Once, PingPong }
+	// Loop: 0..n-1 again and again. Once: 0..n-1, then the clip completes.
+	public enum WrapMode { Loop, Once }
 
 	public string name = "";
 	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
 	public float fps = 30f;
-	public int loopStart;
 	public WrapMode wrapMode = WrapMode.Loop;
 
-	public tk2dSpriteAnimationClip() { }
-
-	public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, params tk2dSpriteAnimationFrame[] frames)
+	// Host helper: a clip of `frameCount` frames.
+	public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, int frameCount)
 	{
 		this.name = name;
 		this.fps = fps;
 		this.wrapMode = wrapMode;
-		this.frames = frames ?? new tk2dSpriteAnimationFrame[0];
-	}
-
-	// Host helper: `frameCount` frames that name no sprite (playing them leaves the sprite as it is).
-	public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, int frameCount)
-		: this(name, fps, wrapMode, new tk2dSpriteAnimationFrame[0])
-	{
 		frames = new tk2dSpriteAnimationFrame[Math.Max(0, frameCount)];
 		for (int i = 0; i < frames.Length; i++) frames[i] = new tk2dSpriteAnimationFrame();
 	}
 
 	// Host helper: puts an event on a frame (negative index counts from the end: -1 = last frame).
-	public tk2dSpriteAnimationClip SetEvent(int frame, string eventInfo, int eventInt = 0, float eventFloat = 0f)
+	public tk2dSpriteAnimationClip SetEvent(int frame, string eventInfo)
 	{
 		tk2dSpriteAnimationFrame f = frames[frame < 0 ? frames.Length + frame : frame];
 		f.triggerEvent = true;
 		f.eventInfo = eventInfo ?? "";
-		f.eventInt = eventInt;
-		f.eventFloat = eventFloat;
 		return this;
 	}
 
@@ -91,14 +79,8 @@ public class tk2dSpriteAnimationClip
 [Serializable]
 public class tk2dSpriteAnimationFrame
 {
-	// Null: the frame names no sprite and the animated sprite is left as it is.
-	public tk2dSpriteCollectionData spriteCollection;
-	public int spriteId;
 	// Only frames with triggerEvent raise AnimationEventTriggered.
 	public bool triggerEvent;
 	public string eventInfo = "";
 	public int eventInt;
-	public float eventFloat;
-
-	public tk2dSpriteAnimationFrame() { }
 }

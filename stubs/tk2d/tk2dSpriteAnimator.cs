@@ -1,6 +1,7 @@
-// Stand-in for tk2dSpriteAnimator (2D Toolkit plug-in): plays the clips of a clip library on the
-// sprite of its object. Each Update advances the clip by Time.deltaTime * fps frames; entering a
-// frame shows its sprite and, when the frame carries an event, raises AnimationEventTriggered.
+// Stand-in for tk2dSpriteAnimator (2D Toolkit plug-in): plays the clips of a clip library for the
+// sprite of its object (frames name no art, so the sprite is left as it is). Each Update advances the
+// clip by Time.deltaTime * fps frames; entering a frame makes it the current frame and, when the
+// frame carries an event, raises AnimationEventTriggered.
 // A Once clip completes (AnimationCompleted) when its time reaches frames.Length / fps.
 // The event of the frame a clip starts on (Play, PlayFromFrame, SetFrame) is raised on the next
 // Update, so Play never calls back into the caller. A callback that plays, stops or sets a frame
@@ -32,22 +33,19 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	private int generation;        // changes on every Play/Stop/SetFrame
 	private tk2dBaseSprite sprite;
 
-	// Adds an animator of `anim` (default clip `clipId`) to `go`, and a sprite if it has none;
-	// the sprite shows the first frame of that clip.
+	// Adds an animator of `anim` (default clip `clipId`) to `go`, and a sprite if it has none.
 	public static tk2dSpriteAnimator AddComponent(GameObject go, tk2dSpriteAnimation anim, int clipId)
 	{
 		if (go.GetComponent<tk2dBaseSprite>() == null) go.AddComponent<tk2dSprite>();
 		tk2dSpriteAnimator a = go.AddComponent<tk2dSpriteAnimator>();
 		a.Library = anim;
 		a.DefaultClipId = clipId;
-		tk2dSpriteAnimationClip clip = a.DefaultClip;
-		if (clip != null && clip.frames != null && clip.frames.Length > 0) a.ShowFrame(clip, 0);
 		return a;
 	}
 
 	void Start()
 	{
-		if (playAutomatically && currentClip == null && DefaultClip != null) Play(DefaultClip);
+		if (playAutomatically && currentClip == null) Begin(DefaultClip, 0);
 	}
 
 	public tk2dBaseSprite Sprite
@@ -103,8 +101,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		Begin(clip, 0);
 	}
 
-	public void Play(tk2dSpriteAnimationClip clip) { Begin(clip, 0); }
-
 	// The current clip from a frame (clamped to the clip).
 	public void PlayFromFrame(int frame) { Begin(CurrentClip, frame); }
 
@@ -127,7 +123,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		generation++;
 		step = f;
 		position = f;
-		ShowFrame(clip, f);
+		currentFrame = f;
 		pendingEvent = HasEvent(clip, f) ? f : -1;
 	}
 
@@ -153,7 +149,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		playing = true;
 		step = f;
 		position = f;
-		ShowFrame(clip, f);
+		currentFrame = f;
 		if (HasEvent(clip, f)) pendingEvent = f;
 	}
 
@@ -188,7 +184,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 				if (AnimationCompleted != null) AnimationCompleted(this, clip);
 				return;
 			}
-			ShowFrame(clip, f);
+			currentFrame = f;
 			if (HasEvent(clip, f))
 			{
 				Raise(clip, f);
@@ -201,21 +197,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	private static int FrameOfStep(tk2dSpriteAnimationClip clip, int s, int n)
 	{
 		if (s < n) return s;
-		switch (clip.wrapMode)
-		{
-			case tk2dSpriteAnimationClip.WrapMode.Once:
-				return -1;
-			case tk2dSpriteAnimationClip.WrapMode.LoopSection:
-				int start = Math.Max(0, Math.Min(clip.loopStart, n - 1));
-				return start + (s - n) % (n - start);
-			case tk2dSpriteAnimationClip.WrapMode.PingPong:
-				if (n == 1) return 0;
-				int period = 2 * n - 2;
-				int r = s % period;
-				return r < n ? r : period - r;
-			default:
-				return s % n;
-		}
+		return clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once ? -1 : s % n;
 	}
 
 	private static bool HasEvent(tk2dSpriteAnimationClip clip, int f)
@@ -227,15 +209,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	private void Raise(tk2dSpriteAnimationClip clip, int f)
 	{
 		if (AnimationEventTriggered != null) AnimationEventTriggered(this, clip, f);
-	}
-
-	// Shows a frame's sprite (a frame without a collection leaves the sprite as it is).
-	private void ShowFrame(tk2dSpriteAnimationClip clip, int f)
-	{
-		currentFrame = f;
-		tk2dSpriteAnimationFrame frame = clip.frames[f];
-		tk2dBaseSprite s = Sprite;
-		if (frame != null && frame.spriteCollection != null && s != null) s.SetSprite(frame.spriteCollection, frame.spriteId);
 	}
 
 	private static void LogOnce(string text)

@@ -14,8 +14,6 @@ public class tk2dSpriteDefinition
 	public Vector3[] positions;
 	public Vector3[] boundsData;
 
-	public tk2dSpriteDefinition() : this("", Vector2.one) { }
-
 	public tk2dSpriteDefinition(string name, Vector2 size)
 	{
 		this.name = name ?? "";
@@ -48,12 +46,10 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 		return c;
 	}
 
-	// Host helpers: appends a sprite and gives its id.
-	public int AddSprite(string name) { return AddSprite(name, unitSize); }
-
-	public int AddSprite(string name, Vector2 size)
+	// Host helper: appends a sprite of size unitSize and gives its id.
+	public int AddSprite(string name)
 	{
-		spriteDefinitions.Add(new tk2dSpriteDefinition(name, size));
+		spriteDefinitions.Add(new tk2dSpriteDefinition(name, unitSize));
 		return spriteDefinitions.Count - 1;
 	}
 
