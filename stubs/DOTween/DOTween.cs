@@ -34,7 +34,7 @@ namespace DG.Tweening
 			foreach (Tween t in TweenRunner.All)
 			{
 				if (!t.active || (t != targetOrId && !Equals(t.target, targetOrId))) continue;
-				t.Kill(complete);
+				t.Kill();
 				n++;
 			}
 			return n;

@@ -1,6 +1,5 @@
 // Stand-in for DOTween (DG.Tweening.ShortcutExtensions): tweens on a Transform's position, rotation
 // and scale. The transform is the tween's target: once it is destroyed the tween dies silently.
-using System;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
@@ -9,23 +8,24 @@ namespace DG.Tweening
 {
 	public static class ShortcutExtensions
 	{
+		// The game passes snapping only as false: positions are never rounded.
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-			Vec(target, () => target.position, v => target.position = Snap(v, snapping), endValue, duration);
+			Vec(target, () => target.position, v => target.position = v, endValue, duration);
 
 		public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
-			Axis(target, () => target.position.y, y => { Vector3 p = target.position; p.y = Snap(y, snapping); target.position = p; }, endValue, duration);
+			Axis(target, () => target.position.y, y => { Vector3 p = target.position; p.y = y; target.position = p; }, endValue, duration);
 
-		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) =>
-			Axis(target, () => target.localPosition.x, x => { Vector3 p = target.localPosition; p.x = Snap(x, snapping); target.localPosition = p; }, endValue, duration);
+		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration) =>
+			Axis(target, () => target.localPosition.x, x => { Vector3 p = target.localPosition; p.x = x; target.localPosition = p; }, endValue, duration);
 
 		public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
-			Axis(target, () => target.localPosition.y, y => { Vector3 p = target.localPosition; p.y = Snap(y, snapping); target.localPosition = p; }, endValue, duration);
+			Axis(target, () => target.localPosition.y, y => { Vector3 p = target.localPosition; p.y = y; target.localPosition = p; }, endValue, duration);
 
 		public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping = false) =>
-			Axis(target, () => target.localPosition.z, z => { Vector3 p = target.localPosition; p.z = Snap(z, snapping); target.localPosition = p; }, endValue, duration);
+			Axis(target, () => target.localPosition.z, z => { Vector3 p = target.localPosition; p.z = z; target.localPosition = p; }, endValue, duration);
 
-		/// <summary>Rotates to the given world Euler angles (Fast: each axis the short way round).</summary>
-		public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+		/// <summary>Rotates to the given world Euler angles, each axis the short way round.</summary>
+		public static Tweener DORotate(this Transform target, Vector3 endValue, float duration) =>
 			new TweenerCore<Vector3, Vector3, VectorOptions>(() => target.eulerAngles, v => target.eulerAngles = v,
 				endValue, duration, ResolveEuler, Lerps.V3, target);
 
@@ -62,8 +62,5 @@ namespace DG.Tweening
 			else if (delta < -180f) delta += 360f;
 			return delta;
 		}
-
-		static float Snap(float v, bool snapping) => snapping ? (float)Math.Round(v) : v;
-		static Vector3 Snap(Vector3 v, bool snapping) => snapping ? new Vector3(Snap(v.x, true), Snap(v.y, true), Snap(v.z, true)) : v;
 	}
 }

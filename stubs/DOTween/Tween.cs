@@ -56,21 +56,6 @@ namespace DG.Tweening
 			Remove();
 		}
 
-		/// <summary>Jumps to the end and calls OnComplete (Kill(true)).</summary>
-		internal void Finish()
-		{
-			if (!started)
-			{
-				started = true;
-				if (!Guard(Startup)) return;
-			}
-			position = duration;
-			if (!Guard(() => Apply(1f))) return;
-			completed = true;
-			playing = false;
-			Call(onComplete);
-		}
-
 		internal void Remove()
 		{
 			active = false;

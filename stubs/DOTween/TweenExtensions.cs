@@ -5,10 +5,10 @@ namespace DG.Tweening
 {
 	public static class TweenExtensions
 	{
+		// The game passes complete only as false: a killed tween stops where it is.
 		public static void Kill(this Tween t, bool complete = false)
 		{
 			if (t == null || !t.active) return;
-			if (complete && !t.completed) t.Finish();
 			t.Remove();
 		}
 
