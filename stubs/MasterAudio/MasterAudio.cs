@@ -31,7 +31,7 @@ namespace DarkTonic.MasterAudio
 			public Func<float> get;
 			public Action<float> set;
 			public float from, to, duration, elapsed;
-			public Action done;         // run when the fade ends (stops, resets, user callback)
+			public Action done;         // run when the fade ends (a stop or the caller's callback)
 		}
 
 		static readonly List<Fade> fades = new List<Fade>();
@@ -39,15 +39,12 @@ namespace DarkTonic.MasterAudio
 
 		// ---- sounds ----
 
-		public static PlaySoundResult PlaySound(string sType, float volumePercentage = 1, float? pitch = null,
-			float delaySoundTime = 0, string variationName = null, bool isChaining = false,
-			bool isSingleSubscribedPlay = false)
+		public static PlaySoundResult PlaySound(string sType, float volumePercentage = 1)
 		{
 			string line = "Sound: play " + sType;
 			if (volumePercentage != 1f) line += " volume " + Num(volumePercentage);
-			if (delaySoundTime > 0f) line += " delay " + Num(delaySoundTime) + "s";
 			Engine.Log(line);
-			return new PlaySoundResult { SoundPlayed = delaySoundTime <= 0f, SoundScheduled = delaySoundTime > 0f };
+			return new PlaySoundResult();
 		}
 
 		public static void StopAllOfSound(string sType)
@@ -76,32 +73,18 @@ namespace DarkTonic.MasterAudio
 			groupVolumes[sGroupName] = volumeLevel;
 		}
 
-		public static void FadeSoundGroupToVolume(string sType, float newVolume, float fadeTime,
-			Action completionCallback = null, bool willStopAfterFade = false, bool willResetVolumeAfterFade = false)
+		public static void FadeSoundGroupToVolume(string sType, float newVolume, float fadeTime, Action completionCallback = null)
 		{
 			Engine.Log("Sound: fade " + sType + " to " + Num(newVolume) + " over " + Num(fadeTime) + "s");
-			float original = GetGroupVolume(sType);
-			StartFade("group:" + sType, () => GetGroupVolume(sType), v => groupVolumes[sType] = v, newVolume, fadeTime, () =>
-			{
-				if (willStopAfterFade) StopAllOfSound(sType);
-				if (willResetVolumeAfterFade) groupVolumes[sType] = original;
-				if (completionCallback != null) completionCallback();
-			});
+			StartFade("group:" + sType, () => GetGroupVolume(sType), v => groupVolumes[sType] = v, newVolume, fadeTime, completionCallback);
 		}
 
 		// ---- buses ----
 
-		public static void FadeBusToVolume(string busName, float newVolume, float fadeTime,
-			Action completionCallback = null, bool willStopAfterFade = false, bool willResetVolumeAfterFade = false)
+		public static void FadeBusToVolume(string busName, float newVolume, float fadeTime, Action completionCallback = null)
 		{
 			Engine.Log("Sound: fade bus " + busName + " to " + Num(newVolume) + " over " + Num(fadeTime) + "s");
-			float original = GetBusVolume(busName);
-			StartFade("bus:" + busName, () => GetBusVolume(busName), v => busVolumes[busName] = v, newVolume, fadeTime, () =>
-			{
-				if (willStopAfterFade) StopBus(busName);
-				if (willResetVolumeAfterFade) busVolumes[busName] = original;
-				if (completionCallback != null) completionCallback();
-			});
+			StartFade("bus:" + busName, () => GetBusVolume(busName), v => busVolumes[busName] = v, newVolume, fadeTime, completionCallback);
 		}
 
 		public static void StopBus(string busName)

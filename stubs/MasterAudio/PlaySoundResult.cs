@@ -1,10 +1,8 @@
 // Stand-in for DarkTonic.MasterAudio.PlaySoundResult (MasterAudio plug-in): what PlaySound answers.
-// The game only passes it on; it says whether the sound started now or was scheduled with a delay.
+// The game only passes it on, so it carries nothing.
 namespace DarkTonic.MasterAudio
 {
 	public class PlaySoundResult
 	{
-		public bool SoundPlayed { get; set; }
-		public bool SoundScheduled { get; set; }
 	}
 }
