@@ -1,6 +1,6 @@
 // Stand-in for the Highlighting System's HighlightingEffect and HighlightableObject (outline glow;
-// renderer parts, not rebuilt): the camera effect keeps its blur settings, the object keeps its
-// highlight state and colour. Nothing is drawn.
+// renderer parts, not rebuilt): the camera effect keeps its blur settings; the object takes the
+// highlight calls. Nothing is drawn.
 using UnityEngine;
 
 public class HighlightingEffect : MonoBehaviour
@@ -14,46 +14,16 @@ public class HighlightingEffect : MonoBehaviour
 
 public class HighlightableObject : MonoBehaviour
 {
-	// One-shot highlight (On/Off) and constant highlight (ConstantOn/ConstantOff), each with its colour.
-	public bool highlighted;
-	public Color highlightColor;
-	public bool constant;
-	public Color constantColor;
-	// Set by ReinitMaterials: the renderer's materials would be gathered again here.
-	public int materialReinits;
-
-	public void On(Color color)
-	{
-		highlighted = true;
-		highlightColor = color;
-	}
-
-	public void Off()
-	{
-		highlighted = false;
-	}
-
-	public void ConstantOn(Color color)
-	{
-		constant = true;
-		constantColor = color;
-	}
-
-	public void ConstantOff()
-	{
-		constant = false;
-	}
+	// Nothing reads a highlight back, so the calls keep no state.
+	public void On(Color color) { }
+	public void Off() { }
+	public void ConstantOn(Color color) { }
+	public void ConstantOff() { }
+	public void ReinitMaterials() { }
 
 	// Turns every highlight off and removes the component.
 	public void Die()
 	{
-		highlighted = false;
-		constant = false;
 		Destroy(this);
-	}
-
-	public void ReinitMaterials()
-	{
-		materialReinits++;
 	}
 }

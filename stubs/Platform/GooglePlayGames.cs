@@ -55,25 +55,19 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi
 {
+	// Nothing reads a configuration back, so the builder's settings are not kept.
 	public struct PlayGamesClientConfiguration
 	{
-		public bool RequireGooglePlus { get; private set; }
-
 		public class Builder
 		{
-			bool requireGooglePlus;
-
 			public Builder RequireGooglePlus()
 			{
-				requireGooglePlus = true;
 				return this;
 			}
 
 			public PlayGamesClientConfiguration Build()
 			{
-				PlayGamesClientConfiguration config = new PlayGamesClientConfiguration();
-				config.RequireGooglePlus = requireGooglePlus;
-				return config;
+				return new PlayGamesClientConfiguration();
 			}
 		}
 	}
