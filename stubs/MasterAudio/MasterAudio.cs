@@ -28,7 +28,6 @@ namespace DarkTonic.MasterAudio
 		class Fade
 		{
 			public string key;          // what it fades ("group:x", "bus:x", "playlists", "out:x")
-			public Func<float> get;
 			public Action<float> set;
 			public float from, to, duration, elapsed;
 			public Action done;         // run when the fade ends (a stop or the caller's callback)
@@ -138,7 +137,7 @@ namespace DarkTonic.MasterAudio
 				if (done != null) done();
 				return;
 			}
-			fades.Add(new Fade { key = key, get = get, set = set, from = get(), to = to, duration = duration, done = done });
+			fades.Add(new Fade { key = key, set = set, from = get(), to = to, duration = duration, done = done });
 		}
 
 		// Audio runs on real time: a fade keeps going while the game is paused (Time.timeScale 0),

@@ -52,25 +52,14 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
-			if (!ColliderMath.Live(this, enabled)) return false;
 			float d;
-			Vector3 point, normal;
-			if (!RaycastShape(ray, out d, out point, out normal) || d > maxDistance) return false;
-			hitInfo.point = point;
-			hitInfo.normal = normal;
-			hitInfo.distance = d;
-			hitInfo.collider = this;
-			return true;
+			return ColliderMath.Live(this, enabled) && RaycastShape(ray, out d) && d <= maxDistance;
 		}
 
-		// Default shape: the world bounds.
-		internal virtual bool RaycastShape(Ray ray, out float distance, out Vector3 point, out Vector3 normal)
+		// Default shape: the world bounds. The distance is along the ray to where it enters.
+		internal virtual bool RaycastShape(Ray ray, out float distance)
 		{
-			normal = -ray.direction;
-			point = Vector3.zero;
-			if (!bounds.IntersectRay(ray, out distance)) return false;
-			point = ray.GetPoint(distance);
-			return true;
+			return bounds.IntersectRay(ray, out distance);
 		}
 	}
 
@@ -82,17 +71,16 @@ namespace UnityEngine
 		public override Bounds bounds { get { return ColliderMath.WorldBox(transform, center, size); } }
 
 		// Ray tested in the box's local frame, so rotation and scale count.
-		internal override bool RaycastShape(Ray ray, out float distance, out Vector3 point, out Vector3 normal)
+		internal override bool RaycastShape(Ray ray, out float distance)
 		{
-			distance = 0f; point = Vector3.zero; normal = -ray.direction;
+			distance = 0f;
 			Transform t = transform;
 			Vector3 o, end;
 			if (!ColliderMath.ToLocal(t, ray.origin, out o) || !ColliderMath.ToLocal(t, ray.origin + ray.direction, out end)) return false;
 			Ray local = new Ray(o, end - o);
 			float ld;
 			if (!new Bounds(center, size).IntersectRay(local, out ld)) return false;
-			Vector3 lp = local.GetPoint(ld);
-			point = t.position + t.rotation * Vector3.Scale(lp, t.lossyScale);
+			Vector3 point = t.position + t.rotation * Vector3.Scale(local.GetPoint(ld), t.lossyScale);
 			distance = Vector3.Distance(ray.origin, point);
 			return true;
 		}

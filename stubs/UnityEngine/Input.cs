@@ -56,12 +56,8 @@ namespace UnityEngine
 				Touch t = h;
 				seen.Add(t.fingerId);
 				int prev = System.Array.FindIndex(last, p => p.fingerId == h.fingerId && p.phase != TouchPhase.Ended && p.phase != TouchPhase.Canceled);
-				t.deltaTime = Time.unscaledDeltaTime;
-				if (t.tapCount == 0) t.tapCount = 1;
-				if (prev < 0) t.deltaPosition = Vector2.zero;
-				else t.deltaPosition = t.position - last[prev].position;
 				if (h.phase != TouchPhase.Ended && h.phase != TouchPhase.Canceled)
-					t.phase = prev < 0 ? TouchPhase.Began : t.deltaPosition != Vector2.zero ? TouchPhase.Moved : TouchPhase.Stationary;
+					t.phase = prev < 0 ? TouchPhase.Began : t.position != last[prev].position ? TouchPhase.Moved : TouchPhase.Stationary;
 				now.Add(t);
 			}
 			foreach (var p in last)
@@ -69,7 +65,6 @@ namespace UnityEngine
 				{
 					Touch t = p;
 					t.phase = TouchPhase.Ended;
-					t.deltaPosition = Vector2.zero;
 					now.Add(t);
 				}
 			return now.ToArray();

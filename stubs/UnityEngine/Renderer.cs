@@ -1,12 +1,12 @@
 // Stand-in for UnityEngine.Renderer, MeshRenderer and LineRenderer (Unity engine): nothing is drawn;
-// they keep the state the code sets (enabled, material, sorting, line points and colours) so it can
-// be read back. Renderer.bounds is localBounds placed by the object's transform.
+// they keep the state the code reads back (enabled, material). Renderer.bounds is localBounds placed
+// by the object's transform. A line renderer has two points and keeps neither them nor its colours:
+// nothing reads them back.
 namespace UnityEngine
 {
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public int sortingOrder;
 		// Size of what is drawn, in the object's local space (plug-in renderers such as sprites set it).
 		public Bounds localBounds = new Bounds(Vector3.zero, Vector3.zero);
 		private Material m_Material;
@@ -29,21 +29,15 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public Color startColor = Color.white;
-		public Color endColor = Color.white;
-		private Vector3[] m_Positions = new Vector3[2];
+		const int PositionCount = 2;
 
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+		public void SetColors(Color start, Color end) { }
 
-		// Out-of-range indices are reported and ignored, as Unity does.
+		// Out-of-range indices are reported, as Unity does.
 		public void SetPosition(int index, Vector3 position)
 		{
-			if (index < 0 || index >= m_Positions.Length)
-			{
-				Debug.LogError("LineRenderer.SetPosition index out of bounds: " + index + " (count " + m_Positions.Length + ")");
-				return;
-			}
-			m_Positions[index] = position;
+			if (index < 0 || index >= PositionCount)
+				Debug.LogError("LineRenderer.SetPosition index out of bounds: " + index + " (count " + PositionCount + ")");
 		}
 	}
 }

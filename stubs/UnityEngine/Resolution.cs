@@ -1,12 +1,9 @@
-// Stand-in for UnityEngine.Resolution (Unity engine): a screen mode (width, height, refresh rate).
+// Stand-in for UnityEngine.Resolution (Unity engine): a screen mode (width and height).
 namespace UnityEngine
 {
 	public struct Resolution
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
-
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 }

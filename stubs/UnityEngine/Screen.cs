@@ -25,7 +25,7 @@ namespace UnityEngine
 			}
 		}
 
-		static Resolution Mode(int w, int h) { return new Resolution { width = w, height = h, refreshRate = 60 }; }
+		static Resolution Mode(int w, int h) { return new Resolution { width = w, height = h }; }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{

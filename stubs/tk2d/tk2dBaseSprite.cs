@@ -46,12 +46,7 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 	public int SortingOrder
 	{
 		get { return _sortingOrder; }
-		set
-		{
-			_sortingOrder = value;
-			Renderer r = GetComponent<Renderer>();
-			if (r != null) r.sortingOrder = value;
-		}
+		set { _sortingOrder = value; }
 	}
 
 	// The definition shown; a blank one when there is no collection or the id is not in it.
