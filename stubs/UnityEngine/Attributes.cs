@@ -1,5 +1,5 @@
-// Stand-in for the UnityEngine inspector/editor attributes (Unity engine): markers only, nothing
-// reads them here.
+// Stand-in for the UnityEngine inspector/editor attributes (Unity engine): markers; only
+// RequireComponent is read (AddComponent adds the component it names).
 using System;
 
 namespace UnityEngine
@@ -17,8 +17,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		internal readonly Type m_Required;
+		public RequireComponent(Type requiredComponent) { m_Required = requiredComponent; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]

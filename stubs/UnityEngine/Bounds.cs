@@ -1,28 +1,23 @@
 // Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box (center and extents) with
 // containment, intersection and ray tests.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-	public struct Bounds : IEquatable<Bounds>
+	public struct Bounds
 	{
-		private Vector3 m_Center;
-		private Vector3 m_Extents;
-
-		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
-
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
-
-		public void SetMinMax(Vector3 min, Vector3 max)
+		public Bounds(Vector3 center, Vector3 size)
 		{
-			m_Extents = (max - min) * 0.5f;
-			m_Center = min + m_Extents;
+			this.center = center;
+			extents = size * 0.5f;
 		}
+
+		public Vector3 center { get; set; }
+		// Half the size on each axis.
+		public Vector3 extents { get; set; }
+		public Vector3 size { get { return extents * 2f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
 
 		public bool Contains(Vector3 point)
 		{
@@ -36,7 +31,13 @@ namespace UnityEngine
 			return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z;
 		}
 
-		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
+		// Grows the box just enough to take in the point.
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 low = Vector3.Min(min, point), high = Vector3.Max(max, point);
+			center = (low + high) * 0.5f;
+			extents = (high - low) * 0.5f;
+		}
 
 		// Slab test; distance is where the ray enters the box (0 when it starts inside).
 		public bool IntersectRay(Ray ray, out float distance)
@@ -61,13 +62,11 @@ namespace UnityEngine
 			distance = Math.Max(tmin, 0f);
 			return true;
 		}
-		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
-		public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
-		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
 
+		// The host's dump prints bounds.
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
+			return min + " to " + max;
 		}
 	}
 }

@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine.Color (Unity engine): an RGBA float colour with public fields r, g, b, a,
-// the named colours, comparison and the Vector4 conversions the game's scripts and the stand-ins use.
-using System;
+// the named colours, comparison and the Vector4 conversion the game's scripts use.
 using System.Globalization;
 
 namespace UnityEngine
 {
-	public struct Color : IEquatable<Color>
+	public struct Color
 	{
 		public float r;
 		public float g;
@@ -20,27 +19,27 @@ namespace UnityEngine
 		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+		public static Color yellow { get { return new Color(1f, 0.92f, 0.016f, 1f); } }
 		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
 		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-		// Unity compares colours approximately, as Vector4s.
-		public static bool operator ==(Color lhs, Color rhs) { return (Vector4)lhs == (Vector4)rhs; }
+		// Colours this close (squared differences summed below 1e-10) count as equal, as in the engine.
+		public static bool operator ==(Color lhs, Color rhs)
+		{
+			float dr = lhs.r - rhs.r, dg = lhs.g - rhs.g, db = lhs.b - rhs.b, da = lhs.a - rhs.a;
+			return dr * dr + dg * dg + db * db + da * da < 1e-10f;
+		}
 		public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 
-		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
 		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 
-		public bool Equals(Color o) { return r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a); }
-		public override bool Equals(object other) { return other is Color && Equals((Color)other); }
-		public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
-
+		// The host's dump prints colours.
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+			return string.Format(CultureInfo.InvariantCulture, "({0:0.###}, {1:0.###}, {2:0.###}, {3:0.###})", r, g, b, a);
 		}
 	}
 }

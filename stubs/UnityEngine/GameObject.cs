@@ -68,7 +68,7 @@ namespace UnityEngine
 			}
 			if (componentType == typeof(Transform)) return m_Transform;
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+				if (req.m_Required != null && GetComponent(req.m_Required) == null) AddComponent(req.m_Required);
 			Component c = World.CreateComponent(this, componentType);
 			if (!m_IsAsset && activeInHierarchy) World.Activate(c);
 			return c;

@@ -43,21 +43,20 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			if (other != null && !(other is Object)) return false;
-			return CompareBaseObjects(this, (Object)other);
+			return (other == null || other is Object) && Same(this, (Object)other);
 		}
 
-		// Null and destroyed objects are equal to each other; live objects by reference.
-		static bool CompareBaseObjects(Object a, Object b)
+		// Compared with null, a destroyed object counts as null; two objects are the same only when
+		// they are one object.
+		static bool Same(Object x, Object y)
 		{
-			bool aNull = (object)a == null || a.m_Destroyed;
-			bool bNull = (object)b == null || b.m_Destroyed;
-			if ((object)a == null || (object)b == null) return aNull && bNull;
-			return ReferenceEquals(a, b);
+			if ((object)x == null) return !y;
+			if ((object)y == null) return !x;
+			return ReferenceEquals(x, y);
 		}
 
-		public static bool operator ==(Object x, Object y) { return CompareBaseObjects(x, y); }
-		public static bool operator !=(Object x, Object y) { return !CompareBaseObjects(x, y); }
+		public static bool operator ==(Object x, Object y) { return Same(x, y); }
+		public static bool operator !=(Object x, Object y) { return !Same(x, y); }
 		public static implicit operator bool(Object exists) { return (object)exists != null && !exists.m_Destroyed; }
 
 		// ---- Instantiate ----

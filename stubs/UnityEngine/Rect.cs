@@ -5,26 +5,31 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public struct Rect : IEquatable<Rect>
+	public struct Rect
 	{
-		private float m_x, m_y, m_width, m_height;
-
-		public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_width = width; m_height = height; }
-
-		public float x { get { return m_x; } set { m_x = value; } }
-		public float y { get { return m_y; } set { m_y = value; } }
-		public float width { get { return m_width; } set { m_width = value; } }
-		public float height { get { return m_height; } set { m_height = value; } }
-		public Vector2 center
+		public Rect(float x, float y, float width, float height)
 		{
-			get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); }
-			set { m_x = value.x - m_width / 2f; m_y = value.y - m_height / 2f; }
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
 		}
 
-		public float xMin { get { return Math.Min(m_x, m_x + m_width); } set { float old = xMax; m_x = value; m_width = old - m_x; } }
-		public float yMin { get { return Math.Min(m_y, m_y + m_height); } set { float old = yMax; m_y = value; m_height = old - m_y; } }
-		public float xMax { get { return Math.Max(m_x, m_x + m_width); } set { m_width = value - m_x; } }
-		public float yMax { get { return Math.Max(m_y, m_y + m_height); } set { m_height = value - m_y; } }
+		public float x { get; set; }
+		public float y { get; set; }
+		public float width { get; set; }
+		public float height { get; set; }
+
+		public Vector2 center
+		{
+			get { return new Vector2(x + width / 2f, y + height / 2f); }
+			set { x = value.x - width / 2f; y = value.y - height / 2f; }
+		}
+
+		public float xMin { get { return Math.Min(x, x + width); } set { float right = xMax; x = value; width = right - x; } }
+		public float yMin { get { return Math.Min(y, y + height); } set { float top = yMax; y = value; height = top - y; } }
+		public float xMax { get { return Math.Max(x, x + width); } set { width = value - x; } }
+		public float yMax { get { return Math.Max(y, y + height); } set { height = value - y; } }
 
 		// Inclusive of the min edges, exclusive of the max edges.
 		public bool Contains(Vector2 point)
@@ -32,15 +37,10 @@ namespace UnityEngine
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		}
 
-		public static bool operator ==(Rect a, Rect b) { return a.m_x == b.m_x && a.m_y == b.m_y && a.m_width == b.m_width && a.m_height == b.m_height; }
-		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
-		public bool Equals(Rect other) { return this == other; }
-		public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
-		public override int GetHashCode() { return m_x.GetHashCode() ^ (m_width.GetHashCode() << 2) ^ (m_y.GetHashCode() >> 2) ^ (m_height.GetHashCode() >> 1); }
-
+		// Position, then size (the host's dump prints camera rectangles).
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_width, m_height);
+			return string.Format(CultureInfo.InvariantCulture, "({0:0.###}, {1:0.###}) {2:0.###} x {3:0.###}", x, y, width, height);
 		}
 	}
 }

@@ -21,33 +21,30 @@ namespace UnityEngine
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public float SqrMagnitude() { return x * x + y * y; }
 
+		// A vector too short to have a direction gives zero.
 		public Vector2 normalized
 		{
-			get { Vector2 v = this; v.Normalize(); return v; }
+			get
+			{
+				float m = magnitude;
+				return m > 1e-5f ? new Vector2(x / m, y / m) : zero;
+			}
 		}
 
-		public void Normalize()
-		{
-			float m = magnitude;
-			if (m > 1e-5f) { x /= m; y /= m; }
-			else { x = 0f; y = 0f; }
-		}
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 
-		// Unity compares vectors approximately (squared distance below 1e-10).
-		public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < 9.99999944E-11f; }
+		// Vectors this close (squared distance below 1e-10) count as equal, as in the engine.
+		public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < 1e-10f; }
 		public static bool operator !=(Vector2 lhs, Vector2 rhs) { return !(lhs == rhs); }
 
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
 
 		public bool Equals(Vector2 other) { return x.Equals(other.x) && y.Equals(other.y); }
-		public override bool Equals(object other) { return other is Vector2 && Equals((Vector2)other); }
-		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
 
 		public override string ToString()
 		{
