@@ -9,9 +9,7 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 {
 	public enum Anchor
 	{
-		UpperLeft, UpperCenter, UpperRight,
-		MiddleLeft, MiddleCenter, MiddleRight,
-		LowerLeft, LowerCenter, LowerRight
+		UpperLeft, UpperRight, LowerLeft, LowerRight
 	}
 
 	private static tk2dSpriteDefinition noCollectionDefinition;
@@ -39,12 +37,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		set { _scale = value; UpdateRendererBounds(); }
 	}
 
-	public int spriteId
-	{
-		get { return _spriteId; }
-		set { SetSprite(value); }
-	}
-
 	public tk2dSpriteCollectionData Collection
 	{
 		get { return collection; }
@@ -54,12 +46,7 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 	public int SortingOrder
 	{
 		get { return _sortingOrder; }
-		set
-		{
-			_sortingOrder = value;
-			Renderer r = GetComponent<Renderer>();
-			if (r != null) r.sortingOrder = value;
-		}
+		set { _sortingOrder = value; }
 	}
 
 	// The definition shown; a blank one when there is no collection or the id is not in it.
