@@ -44,6 +44,7 @@ namespace UnityEngine.Hosting
 			World.ResetAll();
 			Resources.ResetCache();
 			Time.Reset();
+			Random.Reset();
 			Input.Reset();
 			Screen.Reset();
 			Cursor.visible = true;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Random (Unity engine): a seeded pseudo-random source. It starts from a fixed
-// seed so runs repeat.
+// seed at each host reset, so runs (and each test, whatever ran before it) repeat.
 using System;
 
 namespace UnityEngine
@@ -7,6 +7,8 @@ namespace UnityEngine
 	public static class Random
 	{
 		private static System.Random rng = new System.Random(12345);
+
+		internal static void Reset() { rng = new System.Random(12345); }
 
 		// Float range includes both ends.
 		public static float Range(float min, float max)
