@@ -197,7 +197,8 @@ namespace Game.Tests
 			Assert.True(MenuManager.isDemo);
 			Assert.Equal(1, Page("Main").current_option);           // Continue grey: no saves in the demo
 			Assert.False(p.Logged("PlayGamesPlatform"));
-			Assert.True(NoException(p));                              // OnGUI's demo label ran each frame
+			Assert.Single(p.Log, l => l.StartsWith("Label: ") && l.Contains(" on twitter for more info"));   // OnGUI's demo label, shown once
+			Assert.True(NoException(p));
 		}
 
 		[Fact]
