@@ -7,7 +7,7 @@ namespace Host
 	/// <summary>
 	/// The decorative behaviours (jobs E) on the objects of one level, "a1_coast" (its target tile runs
 	/// the coastScene callback that fades the sun wheels in; Static and MoveUpDown stand with what starts
-	/// them, in a1_apartment_second and a1_coast_first), and the editor and debug tools (D31): the
+	/// them, in a1_apartment_second and a1_coast_first), and the editor and debug tools: the
 	/// "editor_tools" scene (Grid, Tiler, the OSF editor classes, BlurControl, Slider, ScrollingTest,
 	/// ReadSceneNames) and "a1_coast_debug" (the same level with LevelManager's debug tiles and FPS label).
 	/// </summary>
@@ -26,20 +26,6 @@ namespace Host
 			RegisterDecorPrefabs();
 		}
 
-		static tk2dSprite DecorSprite(GameObject parent, string name, tk2dSpriteCollectionData coll, float x, float y)
-		{
-			var go = Marker(parent, name, new Vector3(x, y, 0f));
-			return tk2dSprite.AddComponent(go, coll, 0);
-		}
-
-		static tk2dSpriteAnimator DecorAnimator(GameObject go, tk2dSpriteAnimation lib, bool auto)
-		{
-			var anim = go.AddComponent<tk2dSpriteAnimator>();
-			anim.Library = lib;
-			anim.playAutomatically = auto;
-			return anim;
-		}
-
 		// ---- E: the decorative behaviours in one level ----
 
 		static void BuildCoast()
@@ -54,17 +40,17 @@ namespace Host
 				new tk2dSpriteAnimationClip("firePedestalExpand", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 4).SetEvent(-1, "fireExpanded"));
 
 			// Sprite pulses and fades.
-			DecorSprite(null, "Pulse", coll, -6f, 3f).gameObject.AddComponent<Pulse>();
-			var flicker = DecorSprite(null, "FireFlicker", coll, -5f, 3f).gameObject.AddComponent<FireFlicker>();
-			flicker.m_sprite_2 = DecorSprite(flicker.gameObject, "FireFlickerGlow", coll, -5f, 3f);
+			Sprite(null, "Pulse", coll, null, 1f, new Vector3(-6f, 3f, 0f)).gameObject.AddComponent<Pulse>();
+			var flicker = Sprite(null, "FireFlicker", coll, null, 1f, new Vector3(-5f, 3f, 0f)).gameObject.AddComponent<FireFlicker>();
+			flicker.m_sprite_2 = Sprite(flicker.gameObject, "FireFlickerGlow", coll, null, 1f, new Vector3(-5f, 3f, 0f));
 			var lamp = new GameObject("LampFlicker");
-			DecorSprite(lamp, "LampLight", coll, -4f, 3f);
-			DecorSprite(lamp, "LampGlow", coll, -4f, 3f);
+			Sprite(lamp, "LampLight", coll, null, 1f, new Vector3(-4f, 3f, 0f));
+			Sprite(lamp, "LampGlow", coll, null, 1f, new Vector3(-4f, 3f, 0f));
 			lamp.AddComponent<LampFlicker>();
-			var randomFrame = DecorSprite(null, "RandomFrame", coll, -2f, 3f).gameObject;
+			var randomFrame = Sprite(null, "RandomFrame", coll, null, 1f, new Vector3(-2f, 3f, 0f)).gameObject;
 			randomFrame.AddComponent<StartAtRandomFrame>();
-			DecorAnimator(randomFrame, clips, true);
-			DecorSprite(null, "RandomScale", coll, -1f, 3f).gameObject.AddComponent<RandomScale>();
+			Animator(randomFrame, clips).playAutomatically = true;
+			Sprite(null, "RandomScale", coll, null, 1f, new Vector3(-1f, 3f, 0f)).gameObject.AddComponent<RandomScale>();
 			var grade = new GameObject("ColorGrade").AddComponent<ColorGradeTween>();
 			grade.start = new GameObject("GradeStart");
 			grade.start.transform.position = new Vector3(-8.5f, -0.5f, 0f);
@@ -72,21 +58,21 @@ namespace Host
 			grade.end.transform.position = new Vector3(11.5f, -0.5f, 0f);
 			var corners = new GameObject("DarkCorners");
 			foreach (var n in new[] { "LowerLeft", "LowerRight", "UpperRight", "UpperLeft" })
-				DecorSprite(corners, n, coll, 0f, 0f);
+				Sprite(corners, n, coll, null, 1f, new Vector3(0f, 0f, 0f));
 			corners.AddComponent<DarkCorners>();
 			var feedback = new GameObject("CameraMoveFeedback");
 			foreach (var n in new[] { "FeedbackDown", "FeedbackUp", "FeedbackRight", "FeedbackLeft" })
-				DecorSprite(feedback, n, coll, 0f, 0f).color = new Color(1f, 1f, 1f, 0f);
+				Sprite(feedback, n, coll, null, 1f, new Vector3(0f, 0f, 0f)).color = new Color(1f, 1f, 1f, 0f);
 			feedback.AddComponent<CameraMoveFeedback>();
-			var light = DecorSprite(null, "StaticLight", coll, 5f, 3f).gameObject;
+			var light = Sprite(null, "StaticLight", coll, null, 1f, new Vector3(5f, 3f, 0f)).gameObject;
 			light.AddComponent<CircleCollider2D>().radius = 1f;
 			var lightFeedback = new GameObject("StaticLightFeedback");
 			lightFeedback.transform.position = new Vector3(5f, 3f, 0f);
 			var slf = lightFeedback.AddComponent<StaticLightFeedback>();
-			slf.glow = DecorSprite(lightFeedback, "Glow", coll, 5f, 3f);
-			slf.circ_1 = DecorSprite(lightFeedback, "Circle1", coll, 5f, 3f);
-			slf.circ_2 = DecorSprite(lightFeedback, "Circle2", coll, 5f, 3f);
-			slf.circ_3 = DecorSprite(lightFeedback, "Circle3", coll, 5f, 3f);
+			slf.glow = Sprite(lightFeedback, "Glow", coll, null, 1f, new Vector3(5f, 3f, 0f));
+			slf.circ_1 = Sprite(lightFeedback, "Circle1", coll, null, 1f, new Vector3(5f, 3f, 0f));
+			slf.circ_2 = Sprite(lightFeedback, "Circle2", coll, null, 1f, new Vector3(5f, 3f, 0f));
+			slf.circ_3 = Sprite(lightFeedback, "Circle3", coll, null, 1f, new Vector3(5f, 3f, 0f));
 			slf.lbs = light;
 			lightFeedback.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
 
@@ -94,51 +80,52 @@ namespace Host
 			var loop = new GameObject("MoveLoop").AddComponent<MoveLoop>();
 			loop.time = 2f;
 			loop.relative_move = new Vector2(1f, 0f);
-			DecorSprite(null, "Rotation", coll, -5f, 1f).gameObject.AddComponent<Rotation>();
+			Sprite(null, "Rotation", coll, null, 1f, new Vector3(-5f, 1f, 0f)).gameObject.AddComponent<Rotation>();
 			var centre = new GameObject("OrbitCentre");
 			centre.transform.position = new Vector3(-4f, 1f, 0f);
-			DecorSprite(null, "RotateAround", coll, -3f, 1f).gameObject.AddComponent<RotateAround>().rotate_around = centre;
-			var fixedPos = DecorSprite(null, "FixedPosition", coll, -2f, 1f).gameObject.AddComponent<FixedPosition>();
+			Sprite(null, "RotateAround", coll, null, 1f, new Vector3(-3f, 1f, 0f)).gameObject.AddComponent<RotateAround>().rotate_around = centre;
+			var fixedPos = Sprite(null, "FixedPosition", coll, null, 1f, new Vector3(-2f, 1f, 0f)).gameObject.AddComponent<FixedPosition>();
 			fixedPos.follow_position = rig.Cursor;
 			fixedPos.fixed_y = true;
 			fixedPos.offset = true;
-			DecorSprite(null, "FollowCamera", coll, 0f, 0f).gameObject.AddComponent<FollowCamera>();
-			DecorSprite(null, "FollowRepin", coll, 0f, 0f).gameObject.AddComponent<FollowRepin>();
-			var onTop = DecorSprite(null, "OnTopOf", coll, 0f, -0.5f).gameObject.AddComponent<OnTopOf>();
+			Sprite(null, "FollowCamera", coll, null, 1f, new Vector3(0f, 0f, 0f)).gameObject.AddComponent<FollowCamera>();
+			Sprite(null, "FollowRepin", coll, null, 1f, new Vector3(0f, 0f, 0f)).gameObject.AddComponent<FollowRepin>();
+			var onTop = Sprite(null, "OnTopOf", coll, null, 1f, new Vector3(0f, -0.5f, 0f)).gameObject.AddComponent<OnTopOf>();
 			onTop.on_top_object = rig.Repin;
 			onTop.on_top_value = -0.5f;
-			DecorSprite(null, "MaskMovement", coll, 0f, 0f).gameObject.AddComponent<MaskMovement>();
-			DecorSprite(null, "DustCloud", coll, -1f, -3f).gameObject.AddComponent<DustCloud>();
+			Sprite(null, "MaskMovement", coll, null, 1f, new Vector3(0f, 0f, 0f)).gameObject.AddComponent<MaskMovement>();
+			Sprite(null, "DustCloud", coll, null, 1f, new Vector3(-1f, -3f, 0f)).gameObject.AddComponent<DustCloud>();
 			var area = new GameObject("ButterflyArea");
 			area.transform.position = new Vector3(6f, 1f, 0f);
-			var butterfly = DecorSprite(null, "Butterfly", coll, 6f, 1f).gameObject;
-			DecorAnimator(butterfly, clips, false);
+			var butterfly = Sprite(null, "Butterfly", coll, null, 1f, new Vector3(6f, 1f, 0f)).gameObject;
+			Animator(butterfly, clips);
 			var b = butterfly.AddComponent<Butterfly>();
 			b.area = area.AddComponent<CircleCollider2D>();
 			b.area.radius = 1f;
-			DecorSprite(null, "Fish", coll, 7f, -3f).gameObject.AddComponent<Fish>();
-			var wheel = DecorSprite(null, "SunWheel", coll, -6f, -2f);
+			Sprite(null, "Fish", coll, null, 1f, new Vector3(7f, -3f, 0f)).gameObject.AddComponent<Fish>();
+			var wheel = Sprite(null, "SunWheel", coll, null, 1f, new Vector3(-6f, -2f, 0f));
 			wheel.gameObject.tag = "SunWheel";
 			wheel.color = new Color(1f, 1f, 1f, 0f);
 			var sun = wheel.gameObject.AddComponent<SunWheel>();
-			sun.inner = DecorSprite(wheel.gameObject, "SunWheelInner", coll, -6f, -2f);
-			sun.outer = DecorSprite(wheel.gameObject, "SunWheelOuter", coll, -6f, -2f);
+			sun.inner = Sprite(wheel.gameObject, "SunWheelInner", coll, null, 1f, new Vector3(-6f, -2f, 0f));
+			sun.outer = Sprite(wheel.gameObject, "SunWheelOuter", coll, null, 1f, new Vector3(-6f, -2f, 0f));
 			var walls = new GameObject("PortalWalls");
 			walls.transform.position = new Vector3(-3f, -2f, 0f);
 			for (int i = 0; i < 3; i++)
 				Child(walls, "Waypoint" + i).transform.position = new Vector3(-3f + i, -2f + 0.5f * i, 0f);
 			var pw = walls.AddComponent<PortalWalls>();
-			var sparkle = DecorSprite(null, "PortalSparkle", coll, -4f, -2f);
+			var sparkle = Sprite(null, "PortalSparkle", coll, null, 1f, new Vector3(-4f, -2f, 0f));
 			sparkle.color = new Color(1f, 1f, 1f, 0f);
-			pw.sparkle = DecorAnimator(sparkle.gameObject, clips, true);
-			pw.beat_sprites.Add(DecorSprite(null, "PortalBeat", coll, -2f, -2f));
+			pw.sparkle = Animator(sparkle.gameObject, clips);
+			pw.sparkle.playAutomatically = true;
+			pw.beat_sprites.Add(Sprite(null, "PortalBeat", coll, null, 1f, new Vector3(-2f, -2f, 0f)));
 			pw.beat_sprites[0].color = new Color(1f, 1f, 1f, 0f);
-			DecorSprite(null, "CursorBeginning", coll, 1f, 0f).gameObject.AddComponent<CursorBeginning>();
+			Sprite(null, "CursorBeginning", coll, null, 1f, new Vector3(1f, 0f, 0f)).gameObject.AddComponent<CursorBeginning>();
 
 			// Particles and fire.
-			DecorSprite(null, "Fire", coll, 3f, 2f).gameObject.AddComponent<Fire>().num_sparks = 3;
-			var pedestal = DecorSprite(null, "FireRandom", coll, 4f, 2f).gameObject;
-			DecorAnimator(pedestal, clips, true);
+			Sprite(null, "Fire", coll, null, 1f, new Vector3(3f, 2f, 0f)).gameObject.AddComponent<Fire>().num_sparks = 3;
+			var pedestal = Sprite(null, "FireRandom", coll, null, 1f, new Vector3(4f, 2f, 0f)).gameObject;
+			Animator(pedestal, clips).playAutomatically = true;
 			pedestal.AddComponent<FireRandom>();
 			var factory = new GameObject("AnimationFactory").AddComponent<AnimationFactory>();
 			factory.prewarm = 2;
@@ -156,7 +143,7 @@ namespace Host
 			blurCam.AddComponent<tk2dCamera>();
 			blurCam.AddComponent<MotionBlurCamera>();
 			blurCam.AddComponent<EnableCameraDepthInForward>();
-			var trail = DecorSprite(null, "MotionBlur", coll, 2f, -3f).gameObject;
+			var trail = Sprite(null, "MotionBlur", coll, null, 1f, new Vector3(2f, -3f, 0f)).gameObject;
 			var body = trail.AddComponent<Rigidbody>();
 			body.useGravity = false;
 			body.velocity = new Vector3(1f, 0f, 0f);   // a body in flight (nothing here runs physics)
@@ -168,7 +155,7 @@ namespace Host
 			realtime.sprite_name = "decor";
 			realtime.from_data = coll;
 			realtime.on_key = "coastSprite";
-			DecorSprite(null, "Paralax", coll, 0f, 4f).gameObject.AddComponent<Paralax>().paralax_rate = new Vector2(0.5f, 0.5f);
+			Sprite(null, "Paralax", coll, null, 1f, new Vector3(0f, 4f, 0f)).gameObject.AddComponent<Paralax>().paralax_rate = new Vector2(0.5f, 0.5f);
 			new GameObject("RuiContainer").AddComponent<RuiContainer>();
 			new GameObject("GazePoint").AddComponent<GazePoint>();
 
@@ -224,7 +211,7 @@ namespace Host
 			};
 		}
 
-		// ---- D31: the editor and debug tools ----
+		// ---- the editor and debug tools ----
 
 		static void BuildEditorTools()
 		{

@@ -5,7 +5,7 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// Level scenes for what the player does in a level (issue 12): bells and lamps
+	/// Level scenes for what the player does in a level: bells and lamps
 	/// (a1_bell_room_first), a block with its ladder (a1_block_church_simple), switches, gates and tile
 	/// scripting (a1_heal_shrine). Each is the shared level rig plus the objects the code reads; the
 	/// cursor starts 2 units left of the camera.
@@ -228,7 +228,7 @@ namespace Host
 		/// </summary>
 		static void BuildBellRoom()
 		{
-			var rig = BuildLevelRig("a1_bell_room_first", new[] { "church_bells_bgm" });
+			BuildLevelRig("a1_bell_room_first", new[] { "church_bells_bgm" });
 			var coll = InteractionSprites();
 			NewBell("Bell1", coll, new Vector3(-0.5f, 0f, -5f), "bellTarget");
 			var lampA = NewLamp("LampA", coll, new Vector3(1.5f, -0.5f, -5f), TilePos(4, 0), 0.4f, "pair", false);
@@ -269,7 +269,7 @@ namespace Host
 			bd.switch_complete = Sprite(doorBell.gameObject, "BellDoorSwitchComplete", coll, "switch_on");
 		}
 
-		/// <summary>World position of tile (ix, iy) (jobs.md 3.1).</summary>
+		/// <summary>The sprites of the interaction objects (a placeholder first).</summary>
 		static tk2dSpriteCollectionData InteractionSprites()
 		{
 			return tk2dSpriteCollectionData.Create("InteractionData", new Vector2(1f, 1f),

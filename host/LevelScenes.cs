@@ -124,8 +124,8 @@ namespace Host
 			upgrade.SetActive(false);
 			var cursorClips = tk2dSpriteAnimation.Create("CursorClips",
 				new tk2dSpriteAnimationClip("CursorUpgrade", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6));
-			rig.CursorScript.cursorAnimations = CursorAnimator(rig.Cursor, "CursorAnimation", cursorClips, repinSprites);
-			rig.CursorScript.cursorAnimation2 = CursorAnimator(rig.Cursor, "CursorAnimation2", cursorClips, repinSprites);
+			rig.CursorScript.cursorAnimations = Animator(Sprite(rig.Cursor, "CursorAnimation", repinSprites, null).gameObject, cursorClips);
+			rig.CursorScript.cursorAnimation2 = Animator(Sprite(rig.Cursor, "CursorAnimation2", repinSprites, null).gameObject, cursorClips);
 
 			// Pause menu (InGameMenu): six sprites, the three options with a child sprite each.
 			var pause = new GameObject("PauseMenu");
@@ -200,7 +200,7 @@ namespace Host
 			};
 		}
 
-		/// <summary>Every clip the Repin code plays (jobs.md 4.6, and "Aware"), with the frame events the walk waits on.</summary>
+		/// <summary>Every clip the Repin code plays (and "Aware"), with the frame events the walk waits on.</summary>
 		static tk2dSpriteAnimation RepinClipLibrary()
 		{
 			var clips = new List<tk2dSpriteAnimationClip>();
@@ -285,21 +285,30 @@ namespace Host
 			return go;
 		}
 
-		/// <summary>A transparent sprite (an overlay that fades in when used).</summary>
-		static tk2dSprite Sprite(GameObject parent, string name, tk2dSpriteCollectionData coll, string sprite)
+		/// <summary>
+		/// A sprite of coll (the sprite named, or the collection's first) on a new object under parent (a
+		/// root object when parent is null), at the parent's origin or at a world position; white, and
+		/// transparent unless an alpha is given.
+		/// </summary>
+		static tk2dSprite Sprite(GameObject parent, string name, tk2dSpriteCollectionData coll, string sprite, float alpha = 0f, Vector3? position = null)
 		{
 			var go = Child(parent, name);
-			var s = tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName(sprite));
-			s.color = new Color(1f, 1f, 1f, 0f);
+			if (position.HasValue) go.transform.position = position.Value;
+			var s = tk2dSprite.AddComponent(go, coll, sprite == null ? 0 : coll.GetSpriteIdByName(sprite));
+			s.color = new Color(1f, 1f, 1f, alpha);
 			return s;
 		}
 
-		static tk2dSpriteAnimator CursorAnimator(GameObject cursor, string name, tk2dSpriteAnimation clips, tk2dSpriteCollectionData coll)
+		/// <summary>
+		/// An animator on go playing lib (defaultClip: what Play() plays); with coll, go first gets a sprite of
+		/// coll when it has none.
+		/// </summary>
+		static tk2dSpriteAnimator Animator(GameObject go, tk2dSpriteAnimation lib, tk2dSpriteCollectionData coll = null, string defaultClip = null)
 		{
-			var go = Child(cursor, name);
-			tk2dSprite.AddComponent(go, coll, 0).color = new Color(1f, 1f, 1f, 0f);
+			if (coll != null && go.GetComponent<tk2dSprite>() == null) tk2dSprite.AddComponent(go, coll, 0);
 			var anim = go.AddComponent<tk2dSpriteAnimator>();
-			anim.Library = clips;
+			anim.Library = lib;
+			if (defaultClip != null) anim.DefaultClipId = lib.GetClipIdByName(defaultClip);
 			return anim;
 		}
 

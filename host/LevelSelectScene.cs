@@ -47,7 +47,7 @@ namespace Host
 				LevelMenuSelection previous = null;
 				for (int i = 0; i < nodes.Length; i++)
 				{
-					var node = Sprite(coll, "level_menu_node", "Node_" + i, tree.transform, new Vector3(nodes[i].x, nodes[i].y, 3f));
+					var node = Sprite(tree, "Node_" + i, coll, "level_menu_node", 1f, new Vector3(nodes[i].x, nodes[i].y, 3f)).gameObject;
 					node.AddComponent<LineRenderer>();
 					var selection = node.AddComponent<LevelMenuSelection>();
 					if (previous != null) previous.next_level = node;
@@ -55,8 +55,8 @@ namespace Host
 				}
 
 				// Preview of the selected level: two sprites, the shown one and the one fading in next.
-				var first = Sprite(coll, "level_menu_img_1", "LevelImageFirst", null, new Vector3(0f, 0f, 1f)).GetComponent<tk2dSprite>();
-				var second = Sprite(coll, "level_menu_img_1", "LevelImageSecond", null, new Vector3(0f, 0f, 1f)).GetComponent<tk2dSprite>();
+				var first = Sprite(null, "LevelImageFirst", coll, "level_menu_img_1", 1f, new Vector3(0f, 0f, 1f));
+				var second = Sprite(null, "LevelImageSecond", coll, "level_menu_img_1", 1f, new Vector3(0f, 0f, 1f));
 				second.color = new Color(1f, 1f, 1f, 0f);
 
 				// The ring: circle i clockwise from the top, where the selected entry's circle sits.
@@ -65,13 +65,13 @@ namespace Host
 				for (int i = 0; i < LevelCount; i++)
 				{
 					float a = (90f - i * 360f / LevelCount) * Mathf.Deg2Rad;
-					var circle = Sprite(coll, "level_menu_node", "Circle_" + (i + 1), sephirotGo.transform, new Vector3(4f * Mathf.Cos(a), 4f * Mathf.Sin(a), 0f));
+					var circle = Sprite(sephirotGo, "Circle_" + (i + 1), coll, "level_menu_node", 1f, new Vector3(4f * Mathf.Cos(a), 4f * Mathf.Sin(a), 0f)).gameObject;
 					circle.AddComponent<LevelMenuCircle>().sprite_data = coll;
 					sephirot.level_circles.Add(circle.GetComponent<tk2dSprite>());
 				}
 				sephirot.level_image_first = first;
 				sephirot.level_image_second = second;
-				sephirot.active_circ = Sprite(coll, "level_menu_active", "ActiveCircle", null, new Vector3(0f, 4f, -0.5f)).GetComponent<tk2dSprite>();
+				sephirot.active_circ = Sprite(null, "ActiveCircle", coll, "level_menu_active", 1f, new Vector3(0f, 4f, -0.5f));
 				sephirot.left_en = Arrow(coll, "LeftEnabled", -6.5f);
 				sephirot.right_en = Arrow(coll, "RightEnabled", 6.5f);
 
@@ -79,10 +79,10 @@ namespace Host
 				var left = SideCollider(coll, "LeftCollider", -6.5f);
 				var right = SideCollider(coll, "RightCollider", 6.5f);
 
-				var cursorGo = Sprite(coll, "level_menu_cursor", "LevelMenuCursor", null, new Vector3(0f, 0f, -1f));
+				var cursorGo = Sprite(null, "LevelMenuCursor", coll, "level_menu_cursor", 1f, new Vector3(0f, 0f, -1f)).gameObject;
 				var cursor = cursorGo.AddComponent<LevelMenuCursor>();
 				cursor.white = cursorGo.GetComponent<tk2dSprite>();
-				cursor.black = Sprite(coll, "level_menu_cursor", "CursorBlack", cursorGo.transform, cursorGo.transform.position).GetComponent<tk2dSprite>();
+				cursor.black = Sprite(cursorGo, "CursorBlack", coll, "level_menu_cursor", 1f, cursorGo.transform.position);
 				cursor.black.color = Color.black;
 				cursor.left_collider = left;
 				cursor.right_collder = right;
@@ -96,7 +96,7 @@ namespace Host
 				Wall(bounds, "cameraBoundsRight", new Vector3(9.5f, 0f, 0f));
 
 				// Black over everything: Sephirot fades it out at Start and in before a scene change.
-				var fade = Sprite(coll, "level_menu_fade", "Fade", null, new Vector3(0f, 0f, -5f)).GetComponent<tk2dSprite>();
+				var fade = Sprite(null, "Fade", coll, "level_menu_fade", 1f, new Vector3(0f, 0f, -5f));
 				fade.scale = new Vector3(20f, 12f, 1f);
 				sephirot.fadeout = fade;
 
@@ -107,18 +107,9 @@ namespace Host
 				cam.AddComponent<tk2dCamera>();
 			}
 
-			static GameObject Sprite(tk2dSpriteCollectionData coll, string sprite, string name, Transform parent, Vector3 position)
-			{
-				var go = new GameObject(name);
-				if (parent != null) go.transform.parent = parent;
-				go.transform.position = position;
-				tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName(sprite));
-				return go;
-			}
-
 			static tk2dSpriteAnimator Arrow(tk2dSpriteCollectionData coll, string name, float x)
 			{
-				var go = Sprite(coll, "level_menu_arrow_glow", name, null, new Vector3(x, 0f, -0.5f));
+				var go = Sprite(null, name, coll, "level_menu_arrow_glow", 1f, new Vector3(x, 0f, -0.5f)).gameObject;
 				go.GetComponent<tk2dSprite>().color = new Color(1f, 1f, 1f, 0f);
 				return go.AddComponent<tk2dSpriteAnimator>();
 			}
@@ -129,8 +120,8 @@ namespace Host
 				go.transform.position = new Vector3(x, 0f, -0.5f);
 				var collider = go.AddComponent<CircleCollider2D>();
 				collider.radius = 1f;
-				Sprite(coll, "level_menu_arrow", name + "Icon", go.transform, go.transform.position);
-				Sprite(coll, "level_menu_arrow_glow", name + "Glow", go.transform, go.transform.position).GetComponent<tk2dSprite>().color = new Color(1f, 1f, 1f, 0f);
+				Sprite(go, name + "Icon", coll, "level_menu_arrow", 1f, go.transform.position);
+				Sprite(go, name + "Glow", coll, "level_menu_arrow_glow", 1f, go.transform.position).color = new Color(1f, 1f, 1f, 0f);
 				return collider;
 			}
 		}

@@ -43,17 +43,6 @@ namespace Host
 
 		// ---- helpers ----
 
-		static tk2dSprite MenuSprite(tk2dSpriteCollectionData coll, string name, Transform parent, Vector3 pos, Color color)
-		{
-			var go = new GameObject(name);
-			go.transform.parent = parent;
-			go.transform.position = pos;
-			var s = tk2dSprite.AddComponent(go, coll, 0);
-			s.color = color;
-			return s;
-		}
-
-		static readonly Color Clear = new Color(1f, 1f, 1f, 0f);
 		static readonly Color Black = new Color(0f, 0f, 0f, 1f);
 
 		static GameObject AddCamera()
@@ -93,10 +82,11 @@ namespace Host
 		static void BuildMainMenu()
 		{
 			var coll = tk2dSpriteCollectionData.Create("menu_sprites", Vector2.one, "blank");
-			var fade = MenuSprite(coll, "Fade", null, Vector3.zero, Black);
+			var fade = Sprite(null, "Fade", coll, null);
+			fade.color = Black;
 			var touchText = new GameObject("TouchText").AddComponent<tk2dTextMesh>();
-			var credits = new[] { MenuSprite(coll, "Credits1", null, Vector3.zero, Clear), MenuSprite(coll, "Credits2", null, Vector3.zero, Clear) };
-			var saveMark = MenuSprite(coll, "DeleteSave", null, new Vector3(3f, 2.5f, 0f), Color.white);
+			var credits = new[] { Sprite(null, "Credits1", coll, null), Sprite(null, "Credits2", coll, null) };
+			var saveMark = Sprite(null, "DeleteSave", coll, null, 1f, new Vector3(3f, 2.5f, 0f));
 
 			// Pages are made before their entries, so that MainMenu.Start (which hands the entries their
 			// manager) runs before MenuOption.Start.
@@ -117,7 +107,7 @@ namespace Host
 			volume.GetComponent<tk2dTextMesh>().text = "50";
 			// Left and right buttons: screen (636, 702) and (1284, 702).
 			foreach (var side in new[] { "Left", "Right" })
-				MenuSprite(coll, side, volume.transform, new Vector3(side == "Left" ? -3f : 3f, 1.5f, 0f), Color.white)
+				Sprite(volume.gameObject, side, coll, null, 1f, new Vector3(side == "Left" ? -3f : 3f, 1.5f, 0f))
 					.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1f, 0.8f);
 			MenuEntry(coll, options, "Resolution", 0.5f).isResolution = true;
 			MenuEntry(coll, options, "Back", -0.5f).toMenu = "Main";
@@ -137,8 +127,9 @@ namespace Host
 		static void BuildMenu()
 		{
 			var coll = tk2dSpriteCollectionData.Create("menu_intro_sprites", Vector2.one, "blank");
-			var black = MenuSprite(coll, "BlackFade", null, Vector3.zero, Black);
-			var loader = MenuSprite(coll, "RepinLoader", null, Vector3.zero, Clear).gameObject.AddComponent<tk2dSpriteAnimator>();
+			var black = Sprite(null, "BlackFade", coll, null);
+			black.color = Black;
+			var loader = Sprite(null, "RepinLoader", coll, null).gameObject.AddComponent<tk2dSpriteAnimator>();
 			new GameObject("Console").AddComponent<PavilionConsoleCommands>();
 
 			var menu = new GameObject("MenuScript").AddComponent<menuScript>();
@@ -152,19 +143,19 @@ namespace Host
 				// The prompt (SHIELD pad: others are switched off) and the scroll's far end with the symbol.
 				var entity = new GameObject("ControllerIntro").AddComponent<ControllerIntroEntity>();
 				entity.platform = ControllerIntroEntity.CONTROLLER_PLATFORM.SHIELD;
-				entity.action_button = MenuSprite(coll, "ActionButton", entity.transform, Vector3.zero, Clear);
-				entity.action_button_glow = MenuSprite(coll, "ActionButtonGlow", entity.transform, Vector3.zero, Clear);
-				entity.directions = MenuSprite(coll, "Directions", entity.transform, Vector3.zero, Clear);
-				entity.directions_glow = MenuSprite(coll, "DirectionsGlow", entity.transform, Vector3.zero, Clear);
+				entity.action_button = Sprite(entity.gameObject, "ActionButton", coll, null, 0f, Vector3.zero);
+				entity.action_button_glow = Sprite(entity.gameObject, "ActionButtonGlow", coll, null, 0f, Vector3.zero);
+				entity.directions = Sprite(entity.gameObject, "Directions", coll, null, 0f, Vector3.zero);
+				entity.directions_glow = Sprite(entity.gameObject, "DirectionsGlow", coll, null, 0f, Vector3.zero);
 				entity.background = new GameObject("PromptBackground");
 				entity.background.SetActive(false);
 
 				menu.scroll_to = new GameObject("ScrollTo");
 				menu.scroll_to.transform.position = new Vector3(40f, 0f, 0f);
-				menu.symbol = MenuSprite(coll, "Symbol", null, new Vector3(40f, 0f, 0f), Clear);
-				MenuSprite(coll, "SymbolPart", menu.symbol.transform, new Vector3(40f, 1f, 0f), Clear);
-				menu.lightning = MenuSprite(coll, "Lightning", null, new Vector3(40f, 0f, 0f), Color.white);
-				menu.whiteout = MenuSprite(coll, "Whiteout", null, new Vector3(40f, 0f, 0f), Clear);
+				menu.symbol = Sprite(null, "Symbol", coll, null, 0f, new Vector3(40f, 0f, 0f));
+				Sprite(menu.symbol.gameObject, "SymbolPart", coll, null, 0f, new Vector3(40f, 1f, 0f));
+				menu.lightning = Sprite(null, "Lightning", coll, null, 1f, new Vector3(40f, 0f, 0f));
+				menu.whiteout = Sprite(null, "Whiteout", coll, null, 0f, new Vector3(40f, 0f, 0f));
 				menu.dustBeginning = new GameObject("Dust").AddComponent<ParticleSystem>();
 			}
 			AddCamera();
@@ -185,13 +176,14 @@ namespace Host
 			var intro = new GameObject("Intro").AddComponent<introScript>();
 			intro.start_level = StartLevel;
 			intro.controller_intro = true;
-			intro.pavilion = MenuSprite(coll, "Logo", null, Vector3.zero, Color.white);
-			intro.stick = MenuSprite(coll, "Stick", null, Vector3.zero, Color.white);
-			intro.button = MenuSprite(coll, "Button", null, Vector3.zero, Color.white);
-			intro.controller = MenuSprite(coll, "Controller", null, Vector3.zero, Color.white);
-			intro.button_feedback = MenuSprite(coll, "ButtonFeedback", null, Vector3.zero, Color.white);
-			intro.stick_feedback = MenuSprite(coll, "StickFeedback", null, Vector3.zero, Color.white);
-			intro.black = MenuSprite(coll, "Black", null, Vector3.zero, new Color(0f, 0f, 0f, 0f));
+			intro.pavilion = Sprite(null, "Logo", coll, null, 1f);
+			intro.stick = Sprite(null, "Stick", coll, null, 1f);
+			intro.button = Sprite(null, "Button", coll, null, 1f);
+			intro.controller = Sprite(null, "Controller", coll, null, 1f);
+			intro.button_feedback = Sprite(null, "ButtonFeedback", coll, null, 1f);
+			intro.stick_feedback = Sprite(null, "StickFeedback", coll, null, 1f);
+			intro.black = Sprite(null, "Black", coll, null);
+			intro.black.color = new Color(0f, 0f, 0f, 0f);
 			AddCamera();
 		}
 	}

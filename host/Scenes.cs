@@ -19,7 +19,7 @@ namespace Host
 		{
 			if (registered) return;
 			registered = true;
-			// Script execution order (as a Unity project's settings would have it; shared order 1.3).
+			// Script execution order (as a Unity project's settings would have it).
 			Engine.ExecutionOrder[typeof(PavilionCamera)] = -30;
 			Engine.ExecutionOrder[typeof(RepinWalk)] = -20;
 			Engine.ExecutionOrder[typeof(LevelManager)] = -10;

@@ -5,7 +5,7 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// The level for the session jobs (issue 16, first part): a1_bell_room_second. One row of tiles
+	/// The level for the session jobs: a1_bell_room_second. One row of tiles
 	/// (Repin starts at "start", walks to target "t1", whose message reports an achievement; "bell_point"
 	/// at the far end is where the bell calls him), a bell above the row, weather (a rain config, a
 	/// lightning bolt, fog), the recorder playing Assets/recording_bell_room.xml, a trailer camera

@@ -40,7 +40,7 @@ namespace Host
 			};
 		}
 
-		// ---- D18: the secret bush, its signs, flipped entry, a secret goal ----
+		// ---- the secret bush, its signs, flipped entry, a secret goal ----
 
 		static void BuildSecretBush()
 		{
@@ -72,7 +72,7 @@ namespace Host
 			sign.gameObject.AddComponent<SecretSign>().id = "sign_a";
 		}
 
-		// ---- D19: the ritual (a1_ritual): locked camera and cursor, prayer, the big bell ----
+		// ---- the ritual (a1_ritual): locked camera and cursor, prayer, the big bell ----
 
 		static void BuildRitual()
 		{
@@ -105,7 +105,7 @@ namespace Host
 			bell.broken_bell_handle = Sprite(bellGo, "BrokenHandle", rig.Data, "bell");
 		}
 
-		// ---- D19: the church set pieces (a1_church_pieces) ----
+		// ---- the church set pieces (a1_church_pieces) ----
 
 		/// <summary>The clips of the set pieces' own animators (events as their code waits on them).</summary>
 		static tk2dSpriteAnimation SetPieceClips()
@@ -129,17 +129,6 @@ namespace Host
 				new tk2dSpriteAnimationClip("WomanFace", 12f, Once, 24));
 		}
 
-		/// <summary>An object with a sprite and an animator on the set-piece clips (defaultClip: what Play() plays).</summary>
-		static tk2dSpriteAnimator SpAnimator(GameObject parent, string name, tk2dSpriteCollectionData coll, tk2dSpriteAnimation clips, Vector3 position, string defaultClip = null)
-		{
-			var go = Marker(parent, name, position);
-			tk2dSprite.AddComponent(go, coll, 0).color = new Color(1f, 1f, 1f, 0f);
-			var anim = go.AddComponent<tk2dSpriteAnimator>();
-			anim.Library = clips;
-			if (defaultClip != null) anim.DefaultClipId = clips.GetClipIdByName(defaultClip);
-			return anim;
-		}
-
 		static void BuildChurchPieces()
 		{
 			var rig = BuildLevelRig("a1_church_pieces", new[] { "church_ambience" });
@@ -149,18 +138,18 @@ namespace Host
 			rig.Manager.m_osf_animation = clips;
 
 			// The church window (tag = the tile message "churchAnimation"): its Glass clip sends Repin to the goal.
-			var church = SpAnimator(null, "ChurchWindow", rig.Data, clips, new Vector3(1.2f, 1.5f, 0f));
+			var church = Animator(Sprite(null, "ChurchWindow", rig.Data, null, 0f, new Vector3(1.2f, 1.5f, 0f)).gameObject, clips);
 			church.gameObject.tag = "churchAnimation";
 			var window = church.gameObject.AddComponent<ChurchAnimation>();
-			window.flower.Add(SpAnimator(church.gameObject, "Flower", rig.Data, clips, new Vector3(0.6f, 1.5f, 0f)));
-			window.flower_small.Add(SpAnimator(church.gameObject, "FlowerSmall", rig.Data, clips, new Vector3(1.8f, 1.5f, 0f)));
+			window.flower.Add(Animator(Sprite(church.gameObject, "Flower", rig.Data, null, 0f, new Vector3(0.6f, 1.5f, 0f)).gameObject, clips));
+			window.flower_small.Add(Animator(Sprite(church.gameObject, "FlowerSmall", rig.Data, null, 0f, new Vector3(1.8f, 1.5f, 0f)).gameObject, clips));
 
 			// The wife: runs along her waypoints from the trigger tile, holds the key on the fourth.
 			var wifeTrigger = new GameObject("WifeTrigger");
 			wifeTrigger.transform.position = new Vector3(3f, -1f, 0f);
 			tk2dSprite.AddComponent(wifeTrigger, rig.Data, 0);
 			var wife = wifeTrigger.AddComponent<WifeTrigger>();
-			wife.wife = SpAnimator(null, "Wife", rig.Data, clips, new Vector3(3f, 0f, 0f));
+			wife.wife = Animator(Sprite(null, "Wife", rig.Data, null, 0f, new Vector3(3f, 0f, 0f)).gameObject, clips);
 			for (int i = 0; i < 5; i++)
 			{
 				wife.waypoints.Add(Marker(wifeTrigger, "WifeWaypoint" + i, new Vector3(3f + 0.6f * i, 0.3f * i, 0f)));
@@ -168,14 +157,14 @@ namespace Host
 			}
 
 			// The white knight: walks to its point, fades into its overlay, lights the mirrors.
-			var knight = SpAnimator(null, "WhiteKnight", rig.Data, clips, new Vector3(6f, -1f, 0f));
+			var knight = Animator(Sprite(null, "WhiteKnight", rig.Data, null, 0f, new Vector3(6f, -1f, 0f)).gameObject, clips);
 			var wk = knight.gameObject.AddComponent<WhiteKnight>();
 			wk.to_point = Marker(null, "KnightPoint", new Vector3(5f, -1.5f, 0f));
-			wk.overlay_anim = SpAnimator(knight.gameObject, "KnightOverlay", rig.Data, clips, new Vector3(5f, -1f, 0f), "Overlay");
+			wk.overlay_anim = Animator(Sprite(knight.gameObject, "KnightOverlay", rig.Data, null, 0f, new Vector3(5f, -1f, 0f)).gameObject, clips, null, "Overlay");
 			for (int i = 0; i < 3; i++)
 			{
-				wk.mirror_left.Add(SpAnimator(null, "MirrorLeft" + i, rig.Data, clips, new Vector3(3.5f + i * 0.3f, 0.5f, 0f), "Mirror"));
-				wk.mirror_right.Add(SpAnimator(null, "MirrorRight" + i, rig.Data, clips, new Vector3(6.5f + i * 0.3f, 0.5f, 0f), "Mirror"));
+				wk.mirror_left.Add(Animator(Sprite(null, "MirrorLeft" + i, rig.Data, null, 0f, new Vector3(3.5f + i * 0.3f, 0.5f, 0f)).gameObject, clips, null, "Mirror"));
+				wk.mirror_right.Add(Animator(Sprite(null, "MirrorRight" + i, rig.Data, null, 0f, new Vector3(6.5f + i * 0.3f, 0.5f, 0f)).gameObject, clips, null, "Mirror"));
 			}
 
 			// Decor of the church: a drifting wisp in its area, a dancer, the cutscene holders and trailer data.
@@ -188,17 +177,17 @@ namespace Host
 			area.transform.position = wisp.transform.position;
 			nackros.area = area.AddComponent<CircleCollider2D>();
 			nackros.area.radius = 2f;
-			SpAnimator(null, "Dancer", rig.Data, clips, new Vector3(-1f, 1f, 0f)).gameObject.AddComponent<Dance>();
+			Animator(Sprite(null, "Dancer", rig.Data, null, 0f, new Vector3(-1f, 1f, 0f)).gameObject, clips).gameObject.AddComponent<Dance>();
 			var scene = new GameObject("ChurchScene").AddComponent<churchScene>();
-			scene.woman_face = SpAnimator(scene.gameObject, "WomanFace", rig.Data, clips, Vector3.zero, "woman_face_whole");
+			scene.woman_face = Animator(Sprite(scene.gameObject, "WomanFace", rig.Data, null, 0f, Vector3.zero).gameObject, clips, null, "woman_face_whole");
 			scene.lightning = Sprite(scene.gameObject, "SceneLightning", rig.Data, "placeholder");
 			scene.white = Sprite(scene.gameObject, "SceneWhite", rig.Data, "placeholder");
 			var mid = new GameObject("MidScene").AddComponent<midScene>();
 			mid.logo = Sprite(mid.gameObject, "Logo", rig.Data, "placeholder");
 			var tower = new GameObject("DarkTower").AddComponent<darkTower>();
 			tower.mid = tower.gameObject;
-			tower.repin = SpAnimator(tower.gameObject, "TowerRepin", rig.Data, clips, Vector3.zero);
-			tower.dark_repin = SpAnimator(tower.gameObject, "TowerDarkRepin", rig.Data, clips, Vector3.zero);
+			tower.repin = Animator(Sprite(tower.gameObject, "TowerRepin", rig.Data, null, 0f, Vector3.zero).gameObject, clips);
+			tower.dark_repin = Animator(Sprite(tower.gameObject, "TowerDarkRepin", rig.Data, null, 0f, Vector3.zero).gameObject, clips);
 			new GameObject("TrailerWaypoint").AddComponent<RepinTrailerWaypoint>().animation = "RepinIdle";
 			new GameObject("TrailerCursorWaypoint").AddComponent<RepinTrailerCursorWaypoint>().speed = 1f;
 

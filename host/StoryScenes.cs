@@ -5,7 +5,7 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// The story's scenes (issue 14): the end portal (a1_end_portal: EndSwitch → end, FakeEndPortal), the end
+	/// The story's scenes: the end portal (a1_end_portal: EndSwitch → end, FakeEndPortal), the end
 	/// of act one (a1_end: Act1End), the closing scene "end" (end), the closing apartment (apartment_end:
 	/// Apartment), the mansion gate, the apartments (ApartmentPortal, ApartmentManager, PortalApartment; the
 	/// entrance portal in a1_apartment_second), the coast's telescopes and the train station.
@@ -32,7 +32,7 @@ namespace Host
 				Engine.Prefabs[name] = () =>
 				{
 					var go = new GameObject(name);
-					Animator(go, StorySprites(), Clip(name, 4, true));
+					Animator(go, tk2dSpriteAnimation.Create(go.name + "Clips", Clip(name, 4, true)), StorySprites());
 					return go;
 				};
 			}
@@ -42,23 +42,6 @@ namespace Host
 		{
 			return tk2dSpriteCollectionData.Create("StoryData", new Vector2(1f, 1f),
 				"placeholder", "black", "portal", "text", "room", "figure", "highlight", "lever", "door", "crystal", "glow");
-		}
-
-		/// <summary>A sprite of the story collection at a world position (alpha as given).</summary>
-		static tk2dSprite StorySprite(GameObject parent, string name, tk2dSpriteCollectionData coll, string sprite, Vector3 position, float alpha = 1f)
-		{
-			var go = Marker(parent, name, position);
-			var s = tk2dSprite.AddComponent(go, coll, coll.GetSpriteIdByName(sprite));
-			s.color = new Color(1f, 1f, 1f, alpha);
-			return s;
-		}
-
-		static tk2dSpriteAnimator Animator(GameObject go, tk2dSpriteCollectionData coll, params tk2dSpriteAnimationClip[] clips)
-		{
-			if (go.GetComponent<tk2dSprite>() == null) tk2dSprite.AddComponent(go, coll, 0);
-			var anim = go.AddComponent<tk2dSpriteAnimator>();
-			anim.Library = tk2dSpriteAnimation.Create(go.name + "Clips", clips);
-			return anim;
 		}
 
 		static tk2dSpriteAnimationClip Clip(string name, int frames, bool loop = false)
@@ -74,7 +57,7 @@ namespace Host
 			rig.RepinClips.clips = all.ToArray();
 		}
 
-		// ---- D14: the end portal ------------------------------------------------------------------
+		// ---- the end portal ------------------------------------------------------------------
 
 		/// <summary>
 		/// Row of 6 tiles; on tile 3 Repin looks into the portal (callback:playAnim:RepinInvestPortal, its
@@ -87,23 +70,18 @@ namespace Host
 			var rig = BuildLevelRig("a1_end_portal", new[] { "act1_theme" });
 			AddRepinClips(rig, Clip("RepinInvestPortal", 24).SetEvent(0, "repinInvest"));
 			var coll = StorySprites();
-			var portal = StorySprite(null, "EndPortal", coll, "portal", new Vector3(3.6f, -1f, -2f)).gameObject;
+			var portal = Sprite(null, "EndPortal", coll, "portal", 1f, new Vector3(3.6f, -1f, -2f)).gameObject;
 			portal.tag = "endPortal";
-			Animator(portal, coll,
-				Clip("portalLoop", 4, true),
-				Clip("EndportalSmudge", 2).SetEvent(0, "endportalSmudge"),
-				Clip("EndportalFlickr", 4, true),
-				Clip("EndportalOpenSpace", 4, true),
-				Clip("EndPortalClose", 4).SetEvent(-1, "endportalClose"));
+			Animator(portal, tk2dSpriteAnimation.Create(portal.name + "Clips", Clip("portalLoop", 4, true), Clip("EndportalSmudge", 2).SetEvent(0, "endportalSmudge"), Clip("EndportalFlickr", 4, true), Clip("EndportalOpenSpace", 4, true), Clip("EndPortalClose", 4).SetEvent(-1, "endportalClose")), coll);
 			portal.AddComponent<EndSwitch>();
 
 			// The fake end portal (FakeEndPortal): a figure that looks in (its clip plays at once) and a portal
 			// of its own (untagged); each finished clip starts the next: smudge, sucked in, open space, close.
-			var fakeRepin = StorySprite(null, "FakeRepin", coll, "figure", new Vector3(5f, 1f, -2f)).gameObject;
-			var fr = Animator(fakeRepin, coll, Clip("RepinInvestPortal", 6), Clip("RepinSuckedDimension", 6));
+			var fakeRepin = Sprite(null, "FakeRepin", coll, "figure", 1f, new Vector3(5f, 1f, -2f)).gameObject;
+			var fr = Animator(fakeRepin, tk2dSpriteAnimation.Create(fakeRepin.name + "Clips", Clip("RepinInvestPortal", 6), Clip("RepinSuckedDimension", 6)), coll);
 			fr.playAutomatically = true;
-			var fakePortal = StorySprite(null, "FakePortal", coll, "portal", new Vector3(6f, 1f, -2f)).gameObject;
-			var fp = Animator(fakePortal, coll, Clip("EndportalSmudge", 4), Clip("EndportalOpenSpace", 4, true), Clip("EndPortalClose", 4));
+			var fakePortal = Sprite(null, "FakePortal", coll, "portal", 1f, new Vector3(6f, 1f, -2f)).gameObject;
+			var fp = Animator(fakePortal, tk2dSpriteAnimation.Create(fakePortal.name + "Clips", Clip("EndportalSmudge", 4), Clip("EndportalOpenSpace", 4, true), Clip("EndPortalClose", 4)), coll);
 			var fake = new GameObject("FakeEndPortal").AddComponent<FakeEndPortal>();
 			fake.repin = fr;
 			fake.portal = fp;
@@ -129,11 +107,11 @@ namespace Host
 			var mp = go.AddComponent<MansionPortal>();
 			foreach (var side in new[] { "Left", "Right" })
 			{
-				var sprite = StorySprite(go, side + "Side", coll, "door", go.transform.position + new Vector3(side == "Left" ? -1f : 1f, 0f, 0f));
+				var sprite = Sprite(go, side + "Side", coll, "door", 1f, go.transform.position + new Vector3(side == "Left" ? -1f : 1f, 0f, 0f));
 				var crystal = Child(sprite.gameObject, side + "Crystal");
-				Animator(crystal, coll, Clip("Crystal" + side + "Fire", 6).SetEvent(-1, "crystalFull"), Clip("Crystal" + side + "Loop", 4, true));
+				Animator(crystal, tk2dSpriteAnimation.Create(crystal.name + "Clips", Clip("Crystal" + side + "Fire", 6).SetEvent(-1, "crystalFull"), Clip("Crystal" + side + "Loop", 4, true)), coll);
 				crystal.GetComponent<tk2dSprite>().color = new Color(1f, 1f, 1f, 0f);
-				var glow = StorySprite(go, side + "Glow", coll, "glow", sprite.transform.position, 0f);
+				var glow = Sprite(go, side + "Glow", coll, "glow", 0f, sprite.transform.position);
 				if (side == "Left") { mp.left_side = sprite; mp.left_glow = glow; } else { mp.right_side = sprite; mp.right_glow = glow; }
 			}
 			for (int i = 0; i < 3; i++)
@@ -143,7 +121,7 @@ namespace Host
 				mp.darkness.Add(dark);
 			}
 			mp.disable_on_full.Add(Child(go, "Roses"));
-			mp.portal_fg = StorySprite(go, "PortalFg", coll, "portal", go.transform.position, 0f);
+			mp.portal_fg = Sprite(go, "PortalFg", coll, "portal", 0f, go.transform.position);
 
 			// The lever: highlight at the cursor's start, doors either side, direction arrow, head. It stands
 			// in the last darkness, so it is there only on the full portal's visit, and free from the start
@@ -153,15 +131,15 @@ namespace Host
 			var spak = spakGo.AddComponent<Spak>();
 			spak.isDone = false;
 			spak.fall_to_tile = "repinInDarkness";
-			spak.highlight_Sprite = StorySprite(spakGo, "SpakHighlight", coll, "highlight", spakGo.transform.position, 0f);
+			spak.highlight_Sprite = Sprite(spakGo, "SpakHighlight", coll, "highlight", 0f, spakGo.transform.position);
 			spak.camera_to = Child(spakGo, "SpakCamera");
 			spak.spak_head = Child(spakGo, "SpakHead");
 			var dir = Child(spakGo, "SpakDirection");
-			spak.spak_direction = Animator(dir, coll, Clip("SpakDirection", 4, true));
-			spak.rose = StorySprite(null, "Rose", coll, "placeholder", new Vector3(38f, 0f, -2f), 0f);
-			spak.left_door = StorySprite(null, "LeftDoor", coll, "door", new Vector3(38f, 0f, -2f));
-			spak.right_door = StorySprite(null, "RightDoor", coll, "door", new Vector3(39.6f, 0f, -2f));
-			spak.on_complete.Add(StorySprite(null, "DoorLight", coll, "glow", new Vector3(38.8f, 0f, -2f), 0f));
+			spak.spak_direction = Animator(dir, tk2dSpriteAnimation.Create(dir.name + "Clips", Clip("SpakDirection", 4, true)), coll);
+			spak.rose = Sprite(null, "Rose", coll, "placeholder", 0f, new Vector3(38f, 0f, -2f));
+			spak.left_door = Sprite(null, "LeftDoor", coll, "door", 1f, new Vector3(38f, 0f, -2f));
+			spak.right_door = Sprite(null, "RightDoor", coll, "door", 1f, new Vector3(39.6f, 0f, -2f));
+			spak.on_complete.Add(Sprite(null, "DoorLight", coll, "glow", 0f, new Vector3(38.8f, 0f, -2f)));
 			spak.RepinFallToPos = new GameObject("RepinFallToPos");
 
 			// The portal gate: three spinning rings.
@@ -169,7 +147,7 @@ namespace Host
 			gate.transform.position = new Vector3(5f, 2f, -4f);
 			var pg = gate.AddComponent<PortalGate>();
 			for (int i = 0; i < 3; i++)
-				pg.sprites.Add(StorySprite(gate, "Ring" + (i + 1), coll, "portal", gate.transform.position));
+				pg.sprites.Add(Sprite(gate, "Ring" + (i + 1), coll, "portal", 1f, gate.transform.position));
 			// No particles: at a fixed 1/60 s frame a particle steps 0.033 towards the centre and one that
 			// lands 0.01-0.023 from it steps across it for ever (the gate waits for all within 0.01).
 			pg.maxParticles = 0;
@@ -206,13 +184,13 @@ namespace Host
 			var ap = go.AddComponent<ApartmentPortal>();
 			ap.light = Child(go, "PortalLight").AddComponent<Light>();
 			ap.main_light = roomLight;
-			ap.exit_fade = StorySprite(go, "ExitFade", coll, "black", new Vector3(1.5f, -0.5f, -30f), 0f);
+			ap.exit_fade = Sprite(go, "ExitFade", coll, "black", 0f, new Vector3(1.5f, -0.5f, -30f));
 			ap.goal_name = "portalGoal";
 			ap.to_level = "a1_coast_first";
 			ap.to_level_door = "start";
 			// A floating chair the portal lifts (furnitureOnActivation → Furniture.moveUp).
 			ap.furnitureOnActivation = true;
-			StorySprite(null, "FloatingChair", coll, "room", new Vector3(3.5f, 0.5f, -2f)).gameObject.AddComponent<Furniture>().moveOnStart = false;
+			Sprite(null, "FloatingChair", coll, "room", 1f, new Vector3(3.5f, 0.5f, -2f)).gameObject.AddComponent<Furniture>().moveOnStart = false;
 
 			// ApartmentManager on the level manager's object: tile (1,0) (callback:startApartment) shows the
 			// first visit's props and floats its book, or, entered at start_second, the second visit's.
@@ -221,7 +199,7 @@ namespace Host
 			am.m_second_time.Add(new GameObject("SecondTimeProps"));
 			am.m_first_time_books.Add(MakeBook(coll, "BookFirst", new Vector3(0f, 1.8f, -2f)));
 			am.m_second_time_books.Add(MakeBook(coll, "BookSecond", new Vector3(1f, 1.8f, -2f)));
-			StorySprite(null, "Radio", coll, "figure", new Vector3(-1f, 0.5f, -2f)).gameObject.AddComponent<ApartmentElectronic>();
+			Sprite(null, "Radio", coll, "figure", 1f, new Vector3(-1f, 0.5f, -2f)).gameObject.AddComponent<ApartmentElectronic>();
 
 			// The aquarium (tiles "aquarium" (4,2), (5,2)): dims while the shelf half covers it; covered,
 			// it locks the shelf that covered it.
@@ -229,41 +207,41 @@ namespace Host
 			aq.id = "aquarium";
 			aq.light = Child(aq.gameObject, "AquariumLight").AddComponent<Light>();
 			aq.light.intensity = 1f;
-			aq.sprites.Add(StorySprite(aq.gameObject, "AquariumWater", coll, "glow", new Vector3(3.9f, -0.4f, -2f)));
-			aq.sprites.Add(StorySprite(aq.gameObject, "AquariumFish", coll, "figure", new Vector3(3.9f, -0.4f, -2.1f)));
+			aq.sprites.Add(Sprite(aq.gameObject, "AquariumWater", coll, "glow", 1f, new Vector3(3.9f, -0.4f, -2f)));
+			aq.sprites.Add(Sprite(aq.gameObject, "AquariumFish", coll, "figure", 1f, new Vector3(3.9f, -0.4f, -2.1f)));
 
 			// Second visit (door start_second): the ghost portal (PortalApartment). Repin's target tile
 			// "portalTarget" fades its last piece in (a Fade named by the tile's message); whole, the portal
 			// lifts Repin and after 10 s (+3) loads to_scene at to_scene_start.
-			var paGo = StorySprite(null, "PortalApartment", coll, "portal", new Vector3(0.6f, 1.8f, -2f)).gameObject;
+			var paGo = Sprite(null, "PortalApartment", coll, "portal", 1f, new Vector3(0.6f, 1.8f, -2f)).gameObject;
 			var pa = paGo.AddComponent<PortalApartment>();
-			var piece = StorySprite(null, "PortalPiece", coll, "portal", new Vector3(1.2f, 1.8f, -2f), 0f);
+			var piece = Sprite(null, "PortalPiece", coll, "portal", 0f, new Vector3(1.2f, 1.8f, -2f));
 			piece.gameObject.AddComponent<Fade>().name = "portalPiece";
 			pa.portals.Add(piece);
-			pa.full_portal = StorySprite(paGo, "FullPortal", coll, "glow", paGo.transform.position, 0f);
+			pa.full_portal = Sprite(paGo, "FullPortal", coll, "glow", 0f, paGo.transform.position);
 			for (int i = 0; i < 2; i++)
-				pa.ghosts.Add(Animator(StorySprite(paGo, "Ghost" + (i + 1), coll, "figure", paGo.transform.position).gameObject, coll, Clip("Ghost", 4, true)).gameObject);
+				pa.ghosts.Add(Animator(Sprite(paGo, "Ghost" + (i + 1), coll, "figure", 1f, paGo.transform.position).gameObject, tk2dSpriteAnimation.Create("Ghost" + (i + 1) + "Clips", Clip("Ghost", 4, true))).gameObject);
 			pa.portal_tile_name = "portalTarget";
 			pa.to_scene = "a1_infront_church";
 			pa.to_scene_start = "bridge_start";
 
-			// The book shelf (D13): selected at the cursor's start, slides along its row (2,2) one tile a step.
+			// The book shelf: selected at the cursor's start, slides along its row (2,2) one tile a step.
 			var shelfGo = new GameObject("BookShelf");
 			shelfGo.transform.position = new Vector3(-0.5f, -0.5f, -2f);
 			tk2dSprite.AddComponent(shelfGo, coll, coll.GetSpriteIdByName("room"));
 			var shelf = shelfGo.AddComponent<BookShelf>();
 			shelf.start_tile = "shelfStart";
-			shelf.highlight_sprite = StorySprite(shelfGo, "ShelfHighlight", coll, "highlight", shelfGo.transform.position, 0f);
-			shelf.highlight_goldbars = StorySprite(shelfGo, "ShelfGoldbars", coll, "highlight", shelfGo.transform.position, 0f);
-			shelf.up_dir = Animator(Child(shelfGo, "ShelfUp"), coll, Clip("Arrow", 4, true));
-			shelf.down_dir = Animator(Child(shelfGo, "ShelfDown"), coll, Clip("Arrow", 4, true));
+			shelf.highlight_sprite = Sprite(shelfGo, "ShelfHighlight", coll, "highlight", 0f, shelfGo.transform.position);
+			shelf.highlight_goldbars = Sprite(shelfGo, "ShelfGoldbars", coll, "highlight", 0f, shelfGo.transform.position);
+			shelf.up_dir = Animator(Child(shelfGo, "ShelfUp"), tk2dSpriteAnimation.Create("ShelfUpClips", Clip("Arrow", 4, true)), coll);
+			shelf.down_dir = Animator(Child(shelfGo, "ShelfDown"), tk2dSpriteAnimation.Create("ShelfDownClips", Clip("Arrow", 4, true)), coll);
 		}
 
 		/// <summary>A floating book (Book) with a shadow sprite below it.</summary>
 		static Book MakeBook(tk2dSpriteCollectionData coll, string name, Vector3 position)
 		{
-			var go = StorySprite(null, name, coll, "text", position).gameObject;
-			StorySprite(go, name + "Shadow", coll, "black", position + new Vector3(0f, -0.3f, 0.1f));
+			var go = Sprite(null, name, coll, "text", 1f, position).gameObject;
+			Sprite(go, name + "Shadow", coll, "black", 1f, position + new Vector3(0f, -0.3f, 0.1f));
 			return go.AddComponent<Book>();
 		}
 
@@ -274,15 +252,15 @@ namespace Host
 		/// </summary>
 		static void BuildCoastFirst()
 		{
-			var rig = BuildLevelRig("a1_coast_first", new[] { "coast_bgm" });
+			BuildLevelRig("a1_coast_first", new[] { "coast_bgm" });
 			var coll = StorySprites();
 			var go = new GameObject("Telescope");
 			var t = go.AddComponent<Telescope>();
-			t.black = StorySprite(go, "TelescopeBlack", coll, "black", new Vector3(1.5f, -0.5f, -40f), 0f);
-			t.pavilion_sprite = StorySprite(null, "LookoutView", coll, "room", new Vector3(1.5f, -0.5f, -35f), 0f);
-			StorySprite(t.pavilion_sprite.gameObject, "LookoutDetail", coll, "figure", new Vector3(1.5f, -0.5f, -35.5f), 0f);
-			t.parallax_sprites.Add(StorySprite(go, "LookoutLayer", coll, "room", new Vector3(1.5f, -0.5f, -36f), 0f));
-			t.telescope = StorySprite(go, "TelescopeFrame", coll, "portal", new Vector3(1.5f, -0.5f, -38f), 0f).gameObject;
+			t.black = Sprite(go, "TelescopeBlack", coll, "black", 0f, new Vector3(1.5f, -0.5f, -40f));
+			t.pavilion_sprite = Sprite(null, "LookoutView", coll, "room", 0f, new Vector3(1.5f, -0.5f, -35f));
+			Sprite(t.pavilion_sprite.gameObject, "LookoutDetail", coll, "figure", 0f, new Vector3(1.5f, -0.5f, -35.5f));
+			t.parallax_sprites.Add(Sprite(go, "LookoutLayer", coll, "room", 0f, new Vector3(1.5f, -0.5f, -36f)));
+			t.telescope = Sprite(go, "TelescopeFrame", coll, "portal", 0f, new Vector3(1.5f, -0.5f, -38f)).gameObject;
 			t.top = Child(go, "Top").transform; t.top.position = new Vector3(1.5f, 1.5f, 0f);
 			t.bottom = Child(go, "Bottom").transform; t.bottom.position = new Vector3(1.5f, -2.5f, 0f);
 			t.left = Child(go, "Left").transform; t.left.position = new Vector3(-1.5f, -0.5f, 0f);
@@ -294,12 +272,12 @@ namespace Host
 			bob.move = 0.2f;
 			t.side_fog.Add(bob);
 
-			// D13 props on the cursor's way right: a wind tree (hit by the cursor's foot) and a flower
+			// Props on the cursor's way right: a wind tree (hit by the cursor's foot) and a flower
 			// (opens while the cursor is inside its circle, closes with the "Reverse" clip).
-			var tree = StorySprite(null, "WindTree", coll, "figure", new Vector3(0.5f, -0.5f, -2f));
+			var tree = Sprite(null, "WindTree", coll, "figure", 1f, new Vector3(0.5f, -0.5f, -2f));
 			tree.gameObject.AddComponent<WindTree>().hasPhysics = true;
-			var flowerGo = StorySprite(null, "Flower", coll, "figure", new Vector3(2.5f, -0.5f, -2f)).gameObject;
-			Animator(flowerGo, coll, Clip("FlowerOpen", 6), Clip("FlowerOpenReverse", 6));
+			var flowerGo = Sprite(null, "Flower", coll, "figure", 1f, new Vector3(2.5f, -0.5f, -2f)).gameObject;
+			Animator(flowerGo, tk2dSpriteAnimation.Create(flowerGo.name + "Clips", Clip("FlowerOpen", 6), Clip("FlowerOpenReverse", 6)), coll);
 			flowerGo.AddComponent<CircleCollider2D>().radius = 0.5f;
 			flowerGo.AddComponent<Flower>();
 
@@ -314,22 +292,22 @@ namespace Host
 			var mt = mtGo.AddComponent<MovingTelescope>();
 			mt.aim = Child(mtGo, "Aim");
 			mt.aim.transform.localPosition = new Vector3(5f, 0f, 0f);
-			mt.spak = StorySprite(null, "BeamLever", coll, "lever", new Vector3(-0.5f, -0.5f, -3f));
-			mt.spak_highlight = StorySprite(mt.spak.gameObject, "BeamLeverHighlight", coll, "highlight", mt.spak.transform.position, 0f);
-			mt.spak_glow = StorySprite(mt.spak.gameObject, "BeamLeverGlow", coll, "glow", mt.spak.transform.position, 0f);
-			mt.spak_on = StorySprite(mt.spak.gameObject, "BeamLeverOn", coll, "lever", mt.spak.transform.position, 0f);
-			mt.spak_on_glow = StorySprite(mt.spak.gameObject, "BeamLeverOnGlow", coll, "glow", mt.spak.transform.position, 0f);
-			mt.spak_direction = Animator(Child(mt.spak.gameObject, "BeamLeverDirection"), coll, Clip("SpakDirection", 4, true));
+			mt.spak = Sprite(null, "BeamLever", coll, "lever", 1f, new Vector3(-0.5f, -0.5f, -3f));
+			mt.spak_highlight = Sprite(mt.spak.gameObject, "BeamLeverHighlight", coll, "highlight", 0f, mt.spak.transform.position);
+			mt.spak_glow = Sprite(mt.spak.gameObject, "BeamLeverGlow", coll, "glow", 0f, mt.spak.transform.position);
+			mt.spak_on = Sprite(mt.spak.gameObject, "BeamLeverOn", coll, "lever", 0f, mt.spak.transform.position);
+			mt.spak_on_glow = Sprite(mt.spak.gameObject, "BeamLeverOnGlow", coll, "glow", 0f, mt.spak.transform.position);
+			mt.spak_direction = Animator(Child(mt.spak.gameObject, "BeamLeverDirection"), tk2dSpriteAnimation.Create("BeamLeverDirectionClips", Clip("SpakDirection", 4, true)), coll);
 			mt.spak_head = Child(mt.spak.gameObject, "BeamLeverHead");
 			mt.camera_to = Child(mtGo, "BeamCamera");
-			mt.beam_sprites.Add(StorySprite(mtGo, "Beam", coll, "glow", pivot, 0f));
-			mt.door_full_highlight = StorySprite(null, "BeamDoorFull", coll, "highlight", new Vector3(1f, 1.5f, -2f), 0f);
-			mt.door_bg = StorySprite(null, "BeamDoorBack", coll, "door", new Vector3(1f, 1.5f, -1.9f));
-			mt.door_fg = StorySprite(null, "BeamDoorFront", coll, "door", new Vector3(1f, 1.5f, -2.1f));
+			mt.beam_sprites.Add(Sprite(mtGo, "Beam", coll, "glow", 0f, pivot));
+			mt.door_full_highlight = Sprite(null, "BeamDoorFull", coll, "highlight", 0f, new Vector3(1f, 1.5f, -2f));
+			mt.door_bg = Sprite(null, "BeamDoorBack", coll, "door", 1f, new Vector3(1f, 1.5f, -1.9f));
+			mt.door_fg = Sprite(null, "BeamDoorFront", coll, "door", 1f, new Vector3(1f, 1.5f, -2.1f));
 			foreach (float deg in new[] { 4f, 8f })
 			{
 				float r = deg * Mathf.Deg2Rad;
-				var seg = StorySprite(null, "BeamDoorSegment" + deg, coll, "highlight", pivot + new Vector3(5f * Mathf.Cos(r), 5f * Mathf.Sin(r), 0f), 0f);
+				var seg = Sprite(null, "BeamDoorSegment" + deg, coll, "highlight", 0f, pivot + new Vector3(5f * Mathf.Cos(r), 5f * Mathf.Sin(r), 0f));
 				seg.gameObject.AddComponent<CircleCollider2D>().radius = 0.2f;
 				mt.door_highlights.Add(seg);
 			}
@@ -345,26 +323,26 @@ namespace Host
 		/// </summary>
 		static void BuildTrainStation()
 		{
-			var rig = BuildLevelRig("a1_train_station", new[] { "train_station_bgm" });
+			BuildLevelRig("a1_train_station", new[] { "train_station_bgm" });
 			var coll = StorySprites();
-			var go = StorySprite(null, "Train", coll, "room", new Vector3(1.2f, -0.6f, -2f)).gameObject;
+			var go = Sprite(null, "Train", coll, "room", 1f, new Vector3(1.2f, -0.6f, -2f)).gameObject;
 			go.AddComponent<CircleCollider2D>().radius = 0.6f;
 			var train = go.AddComponent<Train>();
 			train.interactive_point = Child(go, "TrainPoint");
 			train.interactive_point.transform.position = new Vector3(-0.5f, -0.5f, -2f);
-			train.highlight_sprite = StorySprite(go, "TrainHighlight", coll, "highlight", go.transform.position, 0f);
-			train.highlight = StorySprite(go, "TrainSelected", coll, "highlight", go.transform.position, 0f);
+			train.highlight_sprite = Sprite(go, "TrainHighlight", coll, "highlight", 0f, go.transform.position);
+			train.highlight = Sprite(go, "TrainSelected", coll, "highlight", 0f, go.transform.position);
 
 			// A broken cart (Train.broken, BrokenTrain) on its own track tile: no highlight, never driven.
-			var brokenGo = StorySprite(null, "BrokenCart", coll, "room", new Vector3(3f, -1.5f, -2f)).gameObject;
+			var brokenGo = Sprite(null, "BrokenCart", coll, "room", 1f, new Vector3(3f, -1.5f, -2f)).gameObject;
 			var broken = brokenGo.AddComponent<Train>();
 			broken.broken = true;
 			broken.start_tile_name = "brokenStart";
 			brokenGo.AddComponent<BrokenTrain>();
 
-			// D13: a wind tree by the track; the moving cart's circle knocks it down (WindTree.setDown) and
+			// A wind tree by the track; the moving cart's circle knocks it down (WindTree.setDown) and
 			// it rises again behind the cart.
-			StorySprite(null, "TrackTree", coll, "figure", new Vector3(2.5f, -0.2f, -2f)).gameObject.AddComponent<WindTree>().hasPhysics = true;
+			Sprite(null, "TrackTree", coll, "figure", 1f, new Vector3(2.5f, -0.2f, -2f)).gameObject.AddComponent<WindTree>().hasPhysics = true;
 		}
 
 		/// <summary>
@@ -380,7 +358,7 @@ namespace Host
 			AddRepinClips(rig, Clip("RepinPushBox", 6, true), Clip("RepinPushBoxDown", 6, true));
 			var coll = StorySprites();
 
-			var box = StorySprite(null, "Box", coll, "room", new Vector3(1f, -0.4f, -2f)).gameObject.AddComponent<Box>();
+			var box = Sprite(null, "Box", coll, "room", 1f, new Vector3(1f, -0.4f, -2f)).gameObject.AddComponent<Box>();
 			foreach (var wp in new[] { new Vector3(1.4f, -0.6f, -2f), new Vector3(1.8f, -0.7f, -2f) })
 			{
 				var w = new GameObject("BoxWaypoint");
@@ -393,19 +371,19 @@ namespace Host
 			go.transform.position = new Vector3(3f, 0f, -2f);
 			var ep = go.AddComponent<ApartmentEntrancePortal>();
 			var sideClips = new[] { Clip("portal_left", 4), Clip("portal_left_back", 4), Clip("portal_right", 4), Clip("portal_right_back", 4) };
-			ep.portal_left = Animator(StorySprite(go, "PortalLeft", coll, "portal", go.transform.position + Vector3.left).gameObject, coll, sideClips);
-			ep.portal_right = Animator(StorySprite(go, "PortalRight", coll, "portal", go.transform.position + Vector3.right).gameObject, coll, sideClips);
-			ep.left_glow = StorySprite(go, "LeftGlow", coll, "glow", go.transform.position, 0f);
-			ep.right_glow = StorySprite(go, "RightGlow", coll, "glow", go.transform.position, 0f);
-			ep.left_connection = StorySprite(go, "LeftConnection", coll, "glow", go.transform.position, 0f);
-			ep.right_connection = StorySprite(go, "RightConnection", coll, "glow", go.transform.position, 0f);
-			ep.left_unlit = StorySprite(go, "LeftUnlit", coll, "portal", go.transform.position);
-			ep.right_unlit = StorySprite(go, "RightUnlit", coll, "portal", go.transform.position);
-			ep.portal_darkness = StorySprite(go, "PortalDarkness", coll, "black", go.transform.position, 0f);
-			ep.left_sprites.Add(StorySprite(go, "LeftLit", coll, "glow", go.transform.position, 0f));
-			ep.right_sprites.Add(StorySprite(go, "RightLit", coll, "glow", go.transform.position, 0f));
+			ep.portal_left = Animator(Sprite(go, "PortalLeft", coll, "portal", 1f, go.transform.position + Vector3.left).gameObject, tk2dSpriteAnimation.Create("PortalLeftClips", sideClips));
+			ep.portal_right = Animator(Sprite(go, "PortalRight", coll, "portal", 1f, go.transform.position + Vector3.right).gameObject, tk2dSpriteAnimation.Create("PortalRightClips", sideClips));
+			ep.left_glow = Sprite(go, "LeftGlow", coll, "glow", 0f, go.transform.position);
+			ep.right_glow = Sprite(go, "RightGlow", coll, "glow", 0f, go.transform.position);
+			ep.left_connection = Sprite(go, "LeftConnection", coll, "glow", 0f, go.transform.position);
+			ep.right_connection = Sprite(go, "RightConnection", coll, "glow", 0f, go.transform.position);
+			ep.left_unlit = Sprite(go, "LeftUnlit", coll, "portal", 1f, go.transform.position);
+			ep.right_unlit = Sprite(go, "RightUnlit", coll, "portal", 1f, go.transform.position);
+			ep.portal_darkness = Sprite(go, "PortalDarkness", coll, "black", 0f, go.transform.position);
+			ep.left_sprites.Add(Sprite(go, "LeftLit", coll, "glow", 0f, go.transform.position));
+			ep.right_sprites.Add(Sprite(go, "RightLit", coll, "glow", 0f, go.transform.position));
 			for (int i = 0; i < 3; i++)
-				ep.sunwheel.Add(StorySprite(null, "Sunwheel" + (i + 1), coll, "glow", new Vector3(3f, 1f, -2f), 0f));
+				ep.sunwheel.Add(Sprite(null, "Sunwheel" + (i + 1), coll, "glow", 0f, new Vector3(3f, 1f, -2f)));
 			ep.portal_ball_left = MakePortalBall(coll, "PortalBallLeft", new Vector3(2f, 1f, -2f));
 			ep.portal_ball_right = MakePortalBall(coll, "PortalBallRight", new Vector3(4f, 1f, -2f));
 			// Static over the portal: drifts up and fades, over and over, from the portal's opening.
@@ -417,9 +395,9 @@ namespace Host
 			ep.end_delay = 0.5f;
 
 			// Portal furniture: base (hidden) and the pieces it finds by name.
-			var pf = StorySprite(null, "PortalChair", coll, "room", new Vector3(2f, -1.5f, -2f), 0f).gameObject;
+			var pf = Sprite(null, "PortalChair", coll, "room", 0f, new Vector3(2f, -1.5f, -2f)).gameObject;
 			foreach (var n in new[] { "Lit", "Pixel", "Blur", "Shadow" })
-				StorySprite(pf, n, coll, n == "Shadow" ? "black" : "glow", pf.transform.position, 0f);
+				Sprite(pf, n, coll, n == "Shadow" ? "black" : "glow", 0f, pf.transform.position);
 			ep.portal_furniture.Add(pf.AddComponent<PortalFurniture>());
 
 			// Portal walls: a sparkle runs along two waypoints (children) every 3-6 s.
@@ -428,19 +406,19 @@ namespace Host
 			for (int i = 0; i < 2; i++)
 				Child(walls, "WallPoint" + i).transform.position = new Vector3(4.5f + i, 1.5f, -2f);
 			var pw = walls.AddComponent<PortalWalls>();
-			pw.sparkle = Animator(StorySprite(null, "WallSparkle", coll, "glow", walls.transform.position, 0f).gameObject, coll, Clip("Sparkle", 4, true));
-			pw.beat_sprites.Add(StorySprite(walls, "WallBeat", coll, "glow", walls.transform.position, 0f));
+			pw.sparkle = Animator(Sprite(null, "WallSparkle", coll, "glow", 0f, walls.transform.position).gameObject, tk2dSpriteAnimation.Create("WallSparkleClips", Clip("Sparkle", 4, true)));
+			pw.beat_sprites.Add(Sprite(walls, "WallBeat", coll, "glow", 0f, walls.transform.position));
 		}
 
 		/// <summary>A portal ball (PortalBall): idle sprite, lit/unlit/glow pieces and a curve for its walker.</summary>
 		static PortalBall MakePortalBall(tk2dSpriteCollectionData coll, string name, Vector3 position)
 		{
-			var go = StorySprite(null, name, coll, "crystal", position).gameObject;
+			var go = Sprite(null, name, coll, "crystal", 1f, position).gameObject;
 			var ball = go.AddComponent<PortalBall>();
-			ball.alt_gfx = StorySprite(go, name + "Alt", coll, "crystal", position, 0f);
-			ball.ball_off = StorySprite(go, name + "Off", coll, "crystal", position, 0.1f);
-			ball.ball_on = StorySprite(go, name + "On", coll, "crystal", position, 0f);
-			ball.ball_glow = StorySprite(go, name + "Glow", coll, "glow", position, 0f);
+			ball.alt_gfx = Sprite(go, name + "Alt", coll, "crystal", 0f, position);
+			ball.ball_off = Sprite(go, name + "Off", coll, "crystal", 0.1f, position);
+			ball.ball_on = Sprite(go, name + "On", coll, "crystal", 0f, position);
+			ball.ball_glow = Sprite(go, name + "Glow", coll, "glow", 0f, position);
 			ball.curve = Child(go, name + "Curve").AddComponent<BezierSpline>();
 			ball.curve.points = new[] { Vector3.zero, new Vector3(0.5f, 0.5f, 0f), new Vector3(1f, 0.5f, 0f), new Vector3(1.5f, 0f, 0f) };
 			ball.curve_speed = 4f;
@@ -455,15 +433,15 @@ namespace Host
 		/// </summary>
 		static void BuildAct1End()
 		{
-			var rig = BuildLevelRig("a1_end", new[] { "apartment" });
+			BuildLevelRig("a1_end", new[] { "apartment" });
 			var coll = StorySprites();
 			var go = new GameObject("Act1End");
 			var end = go.AddComponent<Act1End>();
-			end.black = StorySprite(go, "Black", coll, "black", new Vector3(1.5f, -0.5f, -20f));
+			end.black = Sprite(go, "Black", coll, "black", 1f, new Vector3(1.5f, -0.5f, -20f));
 			var figure = new GameObject("RepinFigure");
-			end.repin = Animator(figure, coll, Clip("RepinFallScaredStand", 6));
-			end.end_text_1 = StorySprite(go, "EndText1", coll, "text", new Vector3(1.5f, 0f, -21f), 0f);
-			end.end_text_2 = StorySprite(go, "EndText2", coll, "text", new Vector3(1.5f, -1f, -21f), 0f);
+			end.repin = Animator(figure, tk2dSpriteAnimation.Create(figure.name + "Clips", Clip("RepinFallScaredStand", 6)), coll);
+			end.end_text_1 = Sprite(go, "EndText1", coll, "text", 0f, new Vector3(1.5f, 0f, -21f));
+			end.end_text_2 = Sprite(go, "EndText2", coll, "text", 0f, new Vector3(1.5f, -1f, -21f));
 		}
 
 		/// <summary>"end": the end object with its black cover, an audio listener and the audio manager.</summary>
@@ -477,7 +455,7 @@ namespace Host
 			if (GameObject.FindGameObjectWithTag("AudioManager") == null)
 				Object.Instantiate(Resources.Load("MasterAudio"));
 			var go = new GameObject("End");
-			go.AddComponent<end>().black = StorySprite(go, "Black", coll, "black", new Vector3(0f, 0f, -10f), 0f);
+			go.AddComponent<end>().black = Sprite(go, "Black", coll, "black", 0f, new Vector3(0f, 0f, -10f));
 		}
 
 		/// <summary>
@@ -496,21 +474,21 @@ namespace Host
 			var go = new GameObject("Apartment");
 			var ap = go.AddComponent<Apartment>();
 			go.AddComponent<TiltShiftHdr>();
-			ap.black = StorySprite(go, "Black", coll, "black", new Vector3(0f, 0f, -20f), 0f);
-			ap.last_black = StorySprite(go, "LastBlack", coll, "black", new Vector3(0f, 0f, -30f), 0f);
-			ap.apartment = StorySprite(go, "Room1", coll, "room", Vector3.zero).gameObject;
-			ap.apartment2 = StorySprite(go, "Room2", coll, "room", Vector3.zero).gameObject;
-			ap.apartment3 = StorySprite(go, "Room3", coll, "room", Vector3.zero).gameObject;
+			ap.black = Sprite(go, "Black", coll, "black", 0f, new Vector3(0f, 0f, -20f));
+			ap.last_black = Sprite(go, "LastBlack", coll, "black", 0f, new Vector3(0f, 0f, -30f));
+			ap.apartment = Sprite(go, "Room1", coll, "room", 1f, Vector3.zero).gameObject;
+			ap.apartment2 = Sprite(go, "Room2", coll, "room", 1f, Vector3.zero).gameObject;
+			ap.apartment3 = Sprite(go, "Room3", coll, "room", 1f, Vector3.zero).gameObject;
 			ap.apartment.transform.localEulerAngles = new Vector3(0f, 0f, 30f);
 			ap.apartment2.transform.localEulerAngles = new Vector3(0f, 0f, 60f);
 			ap.apartment3.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
 			var figure = Child(go, "RepinFigure");
-			ap.repin = Animator(figure, coll, Clip("RepinFallScaredStand", 6).SetEvent(-1, "repinFallScaredStand"), Clip("RepinIdle", 4, true));
+			ap.repin = Animator(figure, tk2dSpriteAnimation.Create(figure.name + "Clips", Clip("RepinFallScaredStand", 6).SetEvent(-1, "repinFallScaredStand"), Clip("RepinIdle", 4, true)), coll);
 			var other = Child(go, "OtherFigure");
-			ap.other_repins.Add(Animator(other, coll, Clip("RepinIdle", 4, true)));
+			ap.other_repins.Add(Animator(other, tk2dSpriteAnimation.Create(other.name + "Clips", Clip("RepinIdle", 4, true)), coll));
 			other.GetComponent<tk2dSprite>().color = new Color(1f, 1f, 1f, 0f);
 			for (int i = 0; i < 2; i++)
-				ap.thankyou.Add(StorySprite(go, "ThankYou" + (i + 1), coll, "text", new Vector3(0f, 0f, -25f), 0f));
+				ap.thankyou.Add(Sprite(go, "ThankYou" + (i + 1), coll, "text", 0f, new Vector3(0f, 0f, -25f)));
 		}
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// Water and the underground (jobs D15, D16): a water level with swim tiles and the water scenery,
+	/// Water and the underground: a water level with swim tiles and the water scenery,
 	/// the dark level with its way points and static lights, the dark doubles, the wolf, the den, the
 	/// mirror (with the fall into water), the big gate and the energy-ball box, the shaft (mirror
 	/// characters, the mirror Repin, layers, the smoke pillar), the start panel with timed lamps and a
@@ -29,7 +29,7 @@ namespace Host
 			RegisterUnderworldPrefabs();
 		}
 
-		// ---- D15 water ----
+		// ---- water ----
 
 		/// <summary>
 		/// One row: Repin wades in at (2,0), swims (3..5,0), sets the house adrift at (7,0) and stops on t1
@@ -67,28 +67,28 @@ namespace Host
 			waterFoam.addPart();
 
 			// A drip falling into a splash, a drop with its splash, a rain splash.
-			var dripGo = UwSprite(null, "WaterDrip", coll, 1f);
+			var dripGo = Sprite(null, "WaterDrip", coll, null, 1f).gameObject;
 			dripGo.transform.position = new Vector3(3f, -1f, 0f);
-			UwAnimator(dripGo, UwClips("DripClips", "Splash"));
+			Animator(dripGo, UwClips("DripClips", "Splash"));
 			var drip = dripGo.AddComponent<WaterDrip>();
 			drip.drip_height = 2f;
-			var dropGo = UwSprite(null, "Drip", coll, 1f);
+			var dropGo = Sprite(null, "Drip", coll, null, 1f).gameObject;
 			dropGo.transform.position = new Vector3(4f, -1f, 0f);
-			var dropSplash = UwSprite(null, "DripSplash", coll, 0f);
-			dropGo.AddComponent<Drip>().splash_animation = UwAnimator(dropSplash, UwClips("DropClips", "Splash"));
-			var rain = UwSprite(null, "RainSplash", coll, 1f);
-			UwAnimator(rain, UwClips("RainClips", "RainSplash", "RainSplashGround"));
+			var dropSplash = Sprite(null, "DripSplash", coll, null, 0f).gameObject;
+			dropGo.AddComponent<Drip>().splash_animation = Animator(dropSplash, UwClips("DropClips", "Splash"));
+			var rain = Sprite(null, "RainSplash", coll, null, 1f).gameObject;
+			Animator(rain, UwClips("RainClips", "RainSplash", "RainSplashGround"));
 			rain.AddComponent<RainSplash>();
 
 			// A waterfall sheet and a wave moving to their targets; a row of waves.
-			var fall = UwSprite(null, "Waterfall", coll, 1f);
-			UwAnimator(fall, UwClips("FallClips", "Waterfall"));
+			var fall = Sprite(null, "Waterfall", coll, null, 1f).gameObject;
+			Animator(fall, UwClips("FallClips", "Waterfall"));
 			var waterfall = fall.AddComponent<Waterfall>();
 			waterfall.target = Marker(null, "WaterfallTo", new Vector3(0f, -3f, 0f));
 			waterfall.speed = 2f;
-			var waveGo = UwSprite(null, "WaterWave", coll, 0.8f);
+			var waveGo = Sprite(null, "WaterWave", coll, null, 0.8f).gameObject;
 			waveGo.transform.position = new Vector3(5f, -2f, 0f);
-			UwAnimator(waveGo, UwClips("WaveClips", "Wave"));
+			Animator(waveGo, UwClips("WaveClips", "Wave"));
 			var waterWave = waveGo.AddComponent<WaterWave>();
 			waterWave.target = Marker(null, "WaterWaveTo", new Vector3(6f, -2.5f, 0f));
 			var waves = new GameObject("WaterWaves");
@@ -96,21 +96,21 @@ namespace Host
 			waves.AddComponent<WaterWaves>();
 			for (int i = 0; i < 2; i++)
 			{
-				var w = UwSprite(waves, "Wave" + i, coll, 0f);
+				var w = Sprite(waves, "Wave" + i, coll, null, 0f).gameObject;
 				w.transform.localPosition = new Vector3(i, 0f, 0f);
-				UwSprite(w, "Foam", coll, 0f);
+				Sprite(w, "Foam", coll, null, 0f);
 				var wave = w.AddComponent<Wave>();
 				wave.to_position = new Vector2(i, 0.4f);
-				wave.leftover = UwSprite(waves, "Leftover" + i, coll, 0f).GetComponent<tk2dSprite>();
+				wave.leftover = Sprite(waves, "Leftover" + i, coll, null, 0f);
 			}
 
 			// The house carried off by the water (tile callback showWaterHouse).
-			var house = UwSprite(null, "HouseWater", coll, 1f);
+			var house = Sprite(null, "HouseWater", coll, null, 1f).gameObject;
 			house.transform.position = new Vector3(6f, 0f, 0f);
 			var houseWater = house.AddComponent<HouseWater>();
 			houseWater.house_to = Marker(null, "HouseTo", new Vector3(9f, 1f, 0f));
-			houseWater.water = UwSprite(house, "HouseWaterSurface", coll, 1f).GetComponent<tk2dSprite>();
-			houseWater.foregrounds.Add(UwSprite(null, "HouseForeground", coll, 1f).GetComponent<tk2dSprite>());
+			houseWater.water = Sprite(house, "HouseWaterSurface", coll, null, 1f);
+			houseWater.foregrounds.Add(Sprite(null, "HouseForeground", coll, null, 1f));
 
 			// The flood gate on gate tile "floodGate" (10,0): its hatch rises when Repin reaches t1, its switch.
 			var flood = new GameObject("FloodGate");
@@ -123,7 +123,7 @@ namespace Host
 			floodGate.lights = Sprite(flood, "FloodLights", coll, "placeholder");
 		}
 
-		// ---- D16 dark and underground levels ----
+		// ---- dark and underground levels ----
 
 		static void BuildUnderground()
 		{
@@ -139,10 +139,10 @@ namespace Host
 			lampC.AddComponent<SerialLamp>().trigger_name = "lampsC";
 			// Scenery of the dark levels: a lit object with an underground light, a wall fading with
 			// Repin's distance, a room hidden while its LOD gate is inactive, hanging drops, a fuse box.
-			var lit = UwSprite(null, "UndergroundLight", coll, 1f);
-			UwAnimator(lit, UwClips("LitClips", "UndergroundLight"));
+			var lit = Sprite(null, "UndergroundLight", coll, null, 1f).gameObject;
+			Animator(lit, UwClips("LitClips", "UndergroundLight"));
 			lit.AddComponent<UndergroundLight>();
-			var wall = UwSprite(null, "FadeWall", coll, 1f);
+			var wall = Sprite(null, "FadeWall", coll, null, 1f).gameObject;
 			wall.transform.position = new Vector3(TilePos(4, 0).x, TilePos(4, 0).y, 0f);
 			var aod = wall.AddComponent<AlphaOnDistance>();
 			aod.to_object = rig.Repin;
@@ -154,14 +154,14 @@ namespace Host
 			lodGate.isActive = false;
 			var lod = new GameObject("LodRoom");
 			lod.AddComponent<LodObject>().connected_gates.Add("room");
-			UwSprite(lod, "LodRoomWall", coll, 1f);
-			var dropParent = UwSprite(null, "BlackDropParent", coll, 1f);
-			var dropAnim = UwAnimator(dropParent, UwClips("BlackDropClips", "BlackDrop"));
+			Sprite(lod, "LodRoomWall", coll, null, 1f);
+			var dropParent = Sprite(null, "BlackDropParent", coll, null, 1f).gameObject;
+			var dropAnim = Animator(dropParent, UwClips("BlackDropClips", "BlackDrop"));
 			dropAnim.playAutomatically = true;
-			var drop = UwSprite(null, "HangingBlackDrop", coll, 0f);
+			var drop = Sprite(null, "HangingBlackDrop", coll, null, 0f).gameObject;
 			var hanging = drop.AddComponent<HangingBlackDrop>();
 			hanging.parent_anim = dropAnim;
-			var fuse = UwSprite(null, "FuseBox", coll, 1f);
+			var fuse = Sprite(null, "FuseBox", coll, null, 1f).gameObject;
 			fuse.AddComponent<FuseBox>().id = "fuse";
 			// Lamp C's control box, pulsing until its trigger fires.
 			var machine = Sprite(null, "SerialLampMachine", coll, "placeholder");
@@ -184,48 +184,48 @@ namespace Host
 
 		static void BuildUndergroundDoubles()
 		{
-			var rig = BuildLevelRig("a1_underground_prison_first", new[] { "underground_ambience" });
+			BuildLevelRig("a1_underground_prison_first", new[] { "underground_ambience" });
 		}
 
 		static void BuildUndergroundWolf()
 		{
-			var rig = BuildLevelRig("a1_underground_prison_second", new[] { "underground_ambience" });
+			BuildLevelRig("a1_underground_prison_second", new[] { "underground_ambience" });
 			var coll = UwCollection("WolfData");
-			var wolf = UwSprite(null, "Wolf", coll, 1f);
+			var wolf = Sprite(null, "Wolf", coll, null, 1f).gameObject;
 			wolf.transform.position = new Vector3(TilePos(4, 0).x, TilePos(4, 0).y + 1f, 0f);
-			UwAnimator(wolf, UwClips("WolfClips", "WolfHead", "Wolf"));
+			Animator(wolf, UwClips("WolfClips", "WolfHead", "Wolf"));
 			wolf.AddComponent<Wolf>();
 		}
 
 		static void BuildUndergroundDen()
 		{
-			var rig = BuildLevelRig("a1_underground_den", new[] { "underground_ambience" });
+			BuildLevelRig("a1_underground_den", new[] { "underground_ambience" });
 			var coll = UwCollection("DenData");
 			var denGo = new GameObject("UndergroundDen");
 			var den = denGo.AddComponent<UndergroundDen>();
-			var woman = UwSprite(denGo, "Woman", coll, 1f);
+			var woman = Sprite(denGo, "Woman", coll, null, 1f).gameObject;
 			var womanClips = tk2dSpriteAnimation.Create("WomanClips",
 				new tk2dSpriteAnimationClip("idleFront", 12f, tk2dSpriteAnimationClip.WrapMode.Loop, 4),
 				new tk2dSpriteAnimationClip("giveFlower", 12f, tk2dSpriteAnimationClip.WrapMode.Once, 12).SetEvent(8, "gaveFlower"));
-			den.woman = UwAnimator(woman, womanClips);
+			den.woman = Animator(woman, womanClips);
 			den.camera_to = Marker(denGo, "DenCameraTo", new Vector3(2f, 0f, 0f));
-			den.pavilion = UwSprite(denGo, "Pavilion", coll, 1f).GetComponent<tk2dSprite>();
-			den.rose = UwSprite(denGo, "Rose", coll, 0f).GetComponent<tk2dSprite>();
-			den.rose_pedal = UwSprite(denGo, "RosePedal", coll, 0f).GetComponent<tk2dSprite>();
+			den.pavilion = Sprite(denGo, "Pavilion", coll, null, 1f);
+			den.rose = Sprite(denGo, "Rose", coll, null, 0f);
+			den.rose_pedal = Sprite(denGo, "RosePedal", coll, null, 0f);
 			den.rose_pedal_to = Marker(denGo, "RosePedalTo", new Vector3(2f, 2f, 0f));
-			den.rose_highlight = UwSprite(denGo, "RoseHighlight", coll, 0f).GetComponent<tk2dSprite>();
-			den.rose_glows.Add(UwSprite(denGo, "RoseGlow", coll, 0f).GetComponent<tk2dSprite>());
-			var blackDrop = UwSprite(denGo, "DenBlackDrop", coll, 0f);
-			den.black_drop = UwAnimator(blackDrop, UwClips("DenDropClips", "BlackDrop"));
-			den.sun_wheel = UwSprite(denGo, "SunWheel", coll, 0f).GetComponent<tk2dSprite>();
+			den.rose_highlight = Sprite(denGo, "RoseHighlight", coll, null, 0f);
+			den.rose_glows.Add(Sprite(denGo, "RoseGlow", coll, null, 0f));
+			var blackDrop = Sprite(denGo, "DenBlackDrop", coll, null, 0f).gameObject;
+			den.black_drop = Animator(blackDrop, UwClips("DenDropClips", "BlackDrop"));
+			den.sun_wheel = Sprite(denGo, "SunWheel", coll, null, 0f);
 			den.pavilion_broken_to = Marker(denGo, "PavilionBrokenTo", new Vector3(2f, -3f, 0f));
 			den.pavilion_to_pos = Marker(denGo, "PavilionToPos", new Vector3(2f, 1f, 0f));
-			den.pavilion_to = UwSprite(denGo, "PavilionTo", coll, 1f).GetComponent<tk2dSprite>();
-			den.pavilion_base = UwSprite(denGo, "PavilionBase", coll, 1f).GetComponent<tk2dSprite>();
-			den.hole_darkness = UwSprite(denGo, "HoleDarkness", coll, 0f).GetComponent<tk2dSprite>();
+			den.pavilion_to = Sprite(denGo, "PavilionTo", coll, null, 1f);
+			den.pavilion_base = Sprite(denGo, "PavilionBase", coll, null, 1f);
+			den.hole_darkness = Sprite(denGo, "HoleDarkness", coll, null, 0f);
 			for (int i = 0; i < 2; i++)
-				den.broken_pavilion.Add(UwSprite(denGo, "BrokenPavilion" + i, coll, 0f).GetComponent<tk2dSprite>());
-			den.change_z_to_cover_broken_pavilion.Add(UwSprite(denGo, "DenCover", coll, 1f).GetComponent<tk2dSprite>());
+				den.broken_pavilion.Add(Sprite(denGo, "BrokenPavilion" + i, coll, null, 0f));
+			den.change_z_to_cover_broken_pavilion.Add(Sprite(denGo, "DenCover", coll, null, 1f));
 			// Rose petals blown after the break (a spawner that waits to be fired).
 			var petals = new GameObject("RosePetals");
 			petals.transform.parent = denGo.transform;
@@ -240,33 +240,33 @@ namespace Host
 			// The visions shown further on (tile callback showVisions).
 			den.vision_cam_to = Marker(denGo, "VisionCameraTo", new Vector3(3f, 0f, 0f));
 			for (int i = 0; i < 2; i++)
-				den.visions.Add(UwSprite(denGo, "Vision" + i, coll, 0f).GetComponent<tk2dSprite>());
+				den.visions.Add(Sprite(denGo, "Vision" + i, coll, null, 0f));
 		}
 
 		static void BuildUndergroundMirror()
 		{
-			var rig = BuildLevelRig("a1_underground_exit", new[] { "underground_ambience" });
+			BuildLevelRig("a1_underground_exit", new[] { "underground_ambience" });
 			var coll = UwCollection("MirrorData");
 			var mirrorGo = new GameObject("UndergroundPavilionMirror");
 			var mirror = mirrorGo.AddComponent<UndergroundPavilionMirror>();
-			var dark = UwSprite(mirrorGo, "MirrorDarkRepin", coll, 0f);
+			var dark = Sprite(mirrorGo, "MirrorDarkRepin", coll, null, 0f).gameObject;
 			dark.transform.position = new Vector3(TilePos(2, 0).x, TilePos(2, 0).y + 1.5f, 0f);
-			mirror.dark_repin = UwAnimator(dark, UwClips("MirrorDarkClips", "RepinIdle", "RepinDiscoverPathDownShort", "DarkCharacterDisappears", "RunDown"));
-			var wolf = UwSprite(mirrorGo, "MirrorWolfHead", coll, 0f);
-			mirror.wolf_head = UwAnimator(wolf, UwClips("MirrorWolfClips", "WolfHead"));
-			mirror.dark_mirror = UwSprite(mirrorGo, "DarkMirror", coll, 0f).GetComponent<tk2dSprite>();
-			mirror.dark_mirror_fg = UwSprite(mirrorGo, "DarkMirrorFg", coll, 0f).GetComponent<tk2dSprite>();
-			mirror.fall_fg = UwSprite(mirrorGo, "FallFg", coll, 0f).GetComponent<tk2dSprite>();
+			mirror.dark_repin = Animator(dark, UwClips("MirrorDarkClips", "RepinIdle", "RepinDiscoverPathDownShort", "DarkCharacterDisappears", "RunDown"));
+			var wolf = Sprite(mirrorGo, "MirrorWolfHead", coll, null, 0f).gameObject;
+			mirror.wolf_head = Animator(wolf, UwClips("MirrorWolfClips", "WolfHead"));
+			mirror.dark_mirror = Sprite(mirrorGo, "DarkMirror", coll, null, 0f);
+			mirror.dark_mirror_fg = Sprite(mirrorGo, "DarkMirrorFg", coll, null, 0f);
+			mirror.fall_fg = Sprite(mirrorGo, "FallFg", coll, null, 0f);
 			mirror.wolf_to = Marker(mirrorGo, "WolfTo", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1f, 0f));
 			mirror.dark_repin_to_first = Marker(mirrorGo, "DarkRepinToFirst", new Vector3(TilePos(3, 0).x, TilePos(3, 0).y + 1.5f, 0f));
 			mirror.dark_repin_to = Marker(mirrorGo, "DarkRepinTo", new Vector3(TilePos(5, 0).x, TilePos(5, 0).y + 1.5f, 0f));
 			mirror.fall_to_tile = "fallTo";
 			// The fall tile is water ("swim"): the splash (found by name) plays, then Repin climbs out and swims.
-			var splash = UwSprite(null, "Splash", coll, 0f);
+			var splash = Sprite(null, "Splash", coll, null, 0f).gameObject;
 			splash.transform.position = new Vector3(TilePos(6, 0).x, TilePos(6, 0).y, 0f);
-			UwAnimator(splash, UwClips("SplashClips", "WaterSplash"));
+			Animator(splash, UwClips("SplashClips", "WaterSplash"));
 			for (int i = 0; i < 2; i++)
-				UwSprite(splash, "SplashDrop" + i, coll, 0f);
+				Sprite(splash, "SplashDrop" + i, coll, null, 0f);
 		}
 
 		/// <summary>
@@ -283,17 +283,17 @@ namespace Host
 			light.AddComponent<RepinLight>();
 			for (int i = 0; i < 2; i++)
 			{
-				var mc = UwSprite(null, "MirrorCharacter" + i, coll, 0f);
-				UwAnimator(mc, UwClips("MirrorCharacterClips" + i, "RepinIdleBack", "RunDown", "RunUp"));
-				UwSprite(mc, "MirrorShadow" + i, coll, 0f);
+				var mc = Sprite(null, "MirrorCharacter" + i, coll, null, 0f).gameObject;
+				Animator(mc, UwClips("MirrorCharacterClips" + i, "RepinIdleBack", "RunDown", "RunUp"));
+				Sprite(mc, "MirrorShadow" + i, coll, null, 0f);
 				mc.AddComponent<MirrorCharacter>().repin_offset = new Vector2(i == 0 ? -3f : 3f, 1.5f);
 			}
 			// The mirror Repin: turns, runs to the first way point and stops; runs on to the second and is gone.
 			var mirrorGo = new GameObject("RepinMirror");
 			var mirror = mirrorGo.AddComponent<RepinMirror>();
-			var mr = UwSprite(mirrorGo, "MirrorRepin", coll, 1f);
+			var mr = Sprite(mirrorGo, "MirrorRepin", coll, null, 1f).gameObject;
 			mr.transform.position = new Vector3(TilePos(2, 0).x, TilePos(2, 0).y + 2f, 0f);
-			mirror.repin = UwAnimator(mr, UwClips("MirrorRepinClips", "RepinIdle", "RepinTurn", "RepinRunSide", "RepinStop"));
+			mirror.repin = Animator(mr, UwClips("MirrorRepinClips", "RepinIdle", "RepinTurn", "RepinRunSide", "RepinStop"));
 			for (int i = 0; i < 2; i++)
 			{
 				var at = TilePos(3 + 2 * i, 0);
@@ -309,7 +309,7 @@ namespace Host
 			foreach (var l in new[] { "ShaftStartWall:startLayer", "ShaftWall:shaftLayer", "ShaftSign:shaftLayer" })
 			{
 				var parts = l.Split(':');
-				var dl = UwSprite(null, parts[0], coll, 1f).AddComponent<DisableLayer>();
+				var dl = Sprite(null, parts[0], coll, null, 1f).gameObject.AddComponent<DisableLayer>();
 				dl.myLayer = parts[1];
 				dl.oneTime = parts[0] == "ShaftSign";
 			}
@@ -318,7 +318,7 @@ namespace Host
 			var pillar = new GameObject("SmokePillar");
 			pillar.transform.position = new Vector3(TilePos(6, 0).x, TilePos(6, 0).y + 1f, 0f);
 			for (int i = 0; i < 2; i++)
-				UwAnimator(UwSprite(pillar, "Smoke" + i, coll, 0f), UwClips("SmokeClips" + i, "Smoke"));
+				Animator(Sprite(pillar, "Smoke" + i, coll, null, 0f).gameObject, UwClips("SmokeClips" + i, "Smoke"));
 			pillar.AddComponent<SmokePillar>().to_position = Marker(null, "SmokeTo", new Vector3(TilePos(6, 0).x, TilePos(6, 0).y + 4f, 0f));
 			for (int i = 0; i < 2; i++)
 			{
@@ -359,7 +359,7 @@ namespace Host
 			rig.Manager.m_abilities.Add("light_block");
 			rig.Manager.m_using_sprite_lightning = true;
 			rig.Data.AddSprite("light_block_lit");	// the light block's sprite while lit (Block.Start)
-			var wall = UwSprite(null, "LitWall", UwCollection("LitData"), 1f);
+			var wall = Sprite(null, "LitWall", UwCollection("LitData"), null, 1f).gameObject;
 			wall.transform.position = new Vector3(4.2f, 1.2f, 0f);
 			var lit = wall.AddComponent<LitByBlock>();
 			lit.block_distance = 4f;
@@ -413,27 +413,27 @@ namespace Host
 
 		static void BuildUndergroundGate()
 		{
-			var rig = BuildLevelRig("a1_underground_gate", new[] { "underground_ambience" });
+			BuildLevelRig("a1_underground_gate", new[] { "underground_ambience" });
 			var coll = UwCollection("GateData");
 			// The big door: its own sprite, two doors, walls and shadows; a SerialLamp (firstStage sets its alphaOverride).
-			var doorGo = UwSprite(null, "UndergroundGateBigDoor", coll, 1f);
+			var doorGo = Sprite(null, "UndergroundGateBigDoor", coll, null, 1f).gameObject;
 			doorGo.transform.position = new Vector3(TilePos(7, 0).x, TilePos(7, 0).y + 1f, -1f);
 			doorGo.AddComponent<SerialLamp>();
 			var door = doorGo.AddComponent<UndergroundGateBigDoor>();
-			door.inside = UwSprite(doorGo, "Inside", coll, 1f).GetComponent<tk2dSprite>();
-			door.left_wall = UwSprite(doorGo, "LeftWall", coll, 1f).GetComponent<tk2dSprite>();
-			door.right_wall = UwSprite(doorGo, "RightWall", coll, 1f).GetComponent<tk2dSprite>();
-			door.left_door = UwSprite(doorGo, "LeftDoor", coll, 1f).GetComponent<tk2dSprite>();
-			door.right_door = UwSprite(doorGo, "RightDoor", coll, 1f).GetComponent<tk2dSprite>();
-			door.left_door_fg = UwSprite(doorGo, "LeftDoorFg", coll, 1f).GetComponent<tk2dSprite>();
-			door.shadow_left_wall = UwSprite(doorGo, "ShadowLeftWall", coll, 0f).GetComponent<tk2dSprite>();
-			door.shadow_right_wall = UwSprite(doorGo, "ShadowRightWall", coll, 0f).GetComponent<tk2dSprite>();
+			door.inside = Sprite(doorGo, "Inside", coll, null, 1f);
+			door.left_wall = Sprite(doorGo, "LeftWall", coll, null, 1f);
+			door.right_wall = Sprite(doorGo, "RightWall", coll, null, 1f);
+			door.left_door = Sprite(doorGo, "LeftDoor", coll, null, 1f);
+			door.right_door = Sprite(doorGo, "RightDoor", coll, null, 1f);
+			door.left_door_fg = Sprite(doorGo, "LeftDoorFg", coll, null, 1f);
+			door.shadow_left_wall = Sprite(doorGo, "ShadowLeftWall", coll, null, 0f);
+			door.shadow_right_wall = Sprite(doorGo, "ShadowRightWall", coll, null, 0f);
 			// The hatch the energy ball opens.
 			var hatchGo = new GameObject("Hatch");
 			var hatch = hatchGo.AddComponent<Hatch>();
 			hatch.id = "gateHatch";
-			hatch.hatch_sprite = UwSprite(hatchGo, "HatchSprite", coll, 1f).GetComponent<tk2dSprite>();
-			hatch.hatch_sprite_lit = UwSprite(hatchGo, "HatchLit", coll, 0f).GetComponent<tk2dSprite>();
+			hatch.hatch_sprite = Sprite(hatchGo, "HatchSprite", coll, null, 1f);
+			hatch.hatch_sprite_lit = Sprite(hatchGo, "HatchLit", coll, null, 0f);
 		}
 
 		/// <summary>Prefabs the water and underground code loads by name.</summary>
@@ -457,8 +457,6 @@ namespace Host
 				go.AddComponent<DarkRepin>();
 				return go;
 			};
-			// The energy-ball boxes (UndergroundBoxOSF loads one by the callback's argument); the dark
-			// level's box starts the serial lamps "lampsC" when solved.
 			// A light block's sprite light (the glow and its child) and its indicator.
 			Engine.Prefabs["BlockLightSprite"] = () =>
 			{
@@ -471,6 +469,8 @@ namespace Host
 				return go;
 			};
 			Engine.Prefabs["LightCenter"] = () => UwPrefabAnim("LightCenter", null);
+			// The energy-ball boxes (UndergroundBoxOSF loads one by the callback's argument); the dark
+			// level's box starts the serial lamps "lampsC" when solved.
 			Engine.Prefabs["UndergroundBox"] = () => UwEnergyBox("UndergroundBox", null);
 			Engine.Prefabs["UndergroundBoxLamps"] = () => UwEnergyBox("UndergroundBoxLamps", "lampsC");
 		}
@@ -503,36 +503,19 @@ namespace Host
 
 		// ---- small builders (Uw: this file's own) ----
 
-		/// <summary>World position of tile (ix, iy) (jobs.md 3.1).</summary>
-
+		/// <summary>A collection of one placeholder sprite.</summary>
 		static tk2dSpriteCollectionData UwCollection(string name)
 		{
 			return tk2dSpriteCollectionData.Create(name, new Vector2(1f, 1f), "placeholder");
 		}
 
-		/// <summary>An object with a sprite of alpha a.</summary>
-		static GameObject UwSprite(GameObject parent, string name, tk2dSpriteCollectionData coll, float a)
-		{
-			var go = Child(parent, name);
-			tk2dSprite.AddComponent(go, coll, 0).color = new Color(1f, 1f, 1f, a);
-			return go;
-		}
-
-		/// <summary>Clips of 6 frames at 12 fps, the first looping when it is the only one, else all once.</summary>
+		/// <summary>Clips of 6 frames at 12 fps, each played once.</summary>
 		static tk2dSpriteAnimation UwClips(string name, params string[] clips)
 		{
 			var list = new List<tk2dSpriteAnimationClip>();
 			foreach (var c in clips)
 				list.Add(new tk2dSpriteAnimationClip(c, 12f, tk2dSpriteAnimationClip.WrapMode.Once, 6));
 			return tk2dSpriteAnimation.Create(name, list.ToArray());
-		}
-
-		static tk2dSpriteAnimator UwAnimator(GameObject go, tk2dSpriteAnimation lib)
-		{
-			var anim = go.AddComponent<tk2dSpriteAnimator>();
-			anim.Library = lib;
-			if (lib != null) lib.transform.parent = go.transform;
-			return anim;
 		}
 
 		/// <summary>A prefab root with a sprite and (with clips) an animator.</summary>
@@ -542,7 +525,8 @@ namespace Host
 			var coll = UwCollection(name + "Data");
 			coll.transform.parent = go.transform;
 			tk2dSprite.AddComponent(go, coll, 0);
-			UwAnimator(go, clips);
+			if (clips != null) clips.transform.parent = go.transform;
+			Animator(go, clips);
 			return go;
 		}
 
