@@ -14,13 +14,6 @@ namespace Game.Tests
 		static Vector3 RepinAt() { return GameObject.FindWithTag("Repin").transform.position; }
 		static string Current() { return LevelManager.instance.osfManager().current()?.name; }
 
-		// Runs frames until the condition holds (at most 20 s).
-		static void Until(Play p, Func<bool> condition)
-		{
-			for (int i = 0; i < 1200 && !condition(); i++) p.Do("frames 1");
-			Assert.True(condition());
-		}
-
 		// Moves the cursor with the stick for some frames, then lets go.
 		static string[] Stick(string xy, int frames) { return new[] { "stick " + xy, "frames " + frames, "stick 0 0", "frames 2" }; }
 
@@ -50,7 +43,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DrawerLocketAndItsKeyAreTakenThenCombined()
+		public void DrawerLocketAndKeyAreTakenAndCombined_ThenAutoSilentSelfPlayingAndPanelOverlaysLetRepinThrough()
 		{
 			var p = new Play("a1_church");
 			p.Do("frames 200").Do(Stick("0.5 0.875", 30)).Do("tap Space", "frames 400");
@@ -64,15 +57,6 @@ namespace Game.Tests
 			p.Do(Stick("1 0.6", 13)).Do("tap Space", "frames 400");
 			Assert.True(p.Logged("Sound: play locket - key turn ambience"));
 			Assert.NotEqual("drawerLocketKeyCombined", Current());
-			Assert.True(NoException(p));
-		}
-
-		[Fact]
-		public void AutoSilentSelfPlayingAndPanelOverlaysLetRepinThroughToHisTarget()
-		{
-			var p = new Play("a1_church");
-			p.Do("frames 200").Do(Stick("0.5 0.875", 30)).Do("tap Space", "frames 400")
-				.Do(Stick("0 -1", 28)).Do("tap Space", "frames 200").Do(Stick("1 0.6", 13)).Do("tap Space", "frames 400");
 			// key1:auto takes its key without input, key2:silent plays nothing, the locket fades in and out by itself
 			// and then clears the dark overlay; Repin stops at the first gate panel.
 			Until(p, () => Current() == "locket");

@@ -72,6 +72,13 @@ namespace Game.Tests
 			Assert.True(p.Logged(text), "not logged: " + text);
 		}
 
+		/// <summary>Runs frames until `done` holds, at most `seconds`.</summary>
+		protected static void Until(Play p, Func<bool> done, float seconds = 30f, string what = null)
+		{
+			for (int i = 0; i < seconds * 60 && !done(); i++) p.Do("frames 1");
+			Assert.True(done(), what);
+		}
+
 		/// <summary>Moves the cursor with the stick towards `to` until `done` holds (at most 5 s), then lets go.</summary>
 		protected static void Steer(Play p, Transform to, Func<bool> done)
 		{

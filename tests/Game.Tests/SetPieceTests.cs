@@ -12,13 +12,6 @@ namespace Game.Tests
 		static tk2dSprite Sprite(string name) { return Go(name).GetComponent<tk2dSprite>(); }
 		static Tile RepinTile { get { return Repin.inst.onTile; } }
 
-		// Runs frames until `done` holds (at most `seconds`).
-		static void Until(Play p, Func<bool> done, float seconds, string what)
-		{
-			for (int i = 0; i < seconds * 60 && !done(); i++) p.Do("frames 1");
-			Assert.True(done(), what);
-		}
-
 		static int Count(Play p, string text) { return p.Log.Count(l => l == text); }
 
 		[Fact]

@@ -31,9 +31,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D14_TheMansionGate_LastStateOpensThePortal_CursorUpgraded_SavedAsA1End_LeadsToTheApartment()
+		public void D12_D14_TheMansionGatesLastState_ItsPortalUpgradesTheCursorAndLeadsOn_TheLeverOpensTheDoorsMeanwhile()
 		{
-			// Second visit, entered by the left door: the state drops to the last one (1).
+			Save.SetString("door", "start");                                 // the first visit: no lever
+			new Play("a1_mansion_entrance").Do("frames 2");
+			Assert.False(Go("Spak").activeInHierarchy);
+
+			// Back from a1_mansion_left, by the left door: the state drops to the last one (1).
 			menuScript.startedThroughMenu = true;
 			Save.SetString("door", "startLeft");
 			Save.SetInt("gateState", 2);
@@ -41,33 +45,19 @@ namespace Game.Tests
 			var mp = UnityEngine.Object.FindObjectOfType<MansionPortal>();
 			Assert.Equal(1, mp.gateState);
 			Assert.All(mp.darkness, d => Assert.True(d.activeSelf));
-			Until(p, "Sound: play BoxLightFire");                          // tile 3: callback mansionGate:right
-			Assert.Equal(1, Save.GetInt("gateState"));
-			Assert.Equal(1, Save.GetInt("mansionGateright"));
-			Assert.True(p.Logged("Saving data, next level a1_end") && p.Logged("Saving gate state: 1"));
-			Until(p, "Sound: play CursorCreation", 12f);                   // the gate's particles gathered
-			Assert.True(LevelManager.instance.m_cursor.upgrade_cursor.gameObject.activeSelf || p.Logged("thunder"));
-			Until(p, "Sound: fade furniture_drag");                        // the sides moved apart
-			Until(p, "Loaded scene: a1_apartment", 25f);
-			Assert.True(NoException(p));
-		}
-
-		[Fact]
-		public void D12_TheLeverStandsInTheFullDarkness_TurnedPast80DegreesItOpensTheDoorsBeforeThePortalLeaves()
-		{
-			Save.SetString("door", "start");                                 // the first visit: no lever
-			new Play("a1_mansion_entrance").Do("frames 2");
-			Assert.False(Go("Spak").activeInHierarchy);
-
-			menuScript.startedThroughMenu = true;
-			Save.SetString("door", "startLeft");                             // back from a1_mansion_left: the last state
-			Save.SetInt("gateState", 2);
-			var p = new Play("a1_mansion_entrance").Do("frames 2");
 			var spak = UnityEngine.Object.FindObjectOfType<Spak>();
 			var left = Go("LeftDoor").transform;
 			float x0 = left.position.x;
 			p.Do("tap Space", "press RightArrow", "seconds 3");
 			Assert.True(left.position.x < x0);                             // the doors part as the lever turns
+			Until(p, "Sound: play BoxLightFire");                          // tile 3: callback mansionGate:right
+			Assert.Equal(1, Save.GetInt("gateState"));
+			Assert.Equal(1, Save.GetInt("mansionGateright"));
+			Assert.True(p.Logged("Saving data, next level a1_end"));
+			Assert.True(p.Logged("Saving gate state: 1"));
+			Until(p, "Sound: play CursorCreation", 12f);                   // the gate's particles gathered
+			Assert.True(p.Logged("Sound: play thunder"));                    // the cursor upgrade's thunder
+			Until(p, "Sound: fade furniture_drag");                        // the sides moved apart
 			Until(p, "Sound: play pavilion_black_drop", 25f);
 			p.Do("release RightArrow", "seconds 4");
 			Assert.True(spak.isDone);

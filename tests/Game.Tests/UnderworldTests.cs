@@ -57,14 +57,7 @@ namespace Game.Tests
 			Assert.Equal("t1", Repin.inst.onTile.tile_data.name);
 			Assert.True(p.Logged("Sound: play RumbleEnd"));
 		}
-			static Tile TileAt(int x) { return LevelManager.instance.getCurrentLevel().tileFromIndex(x, 0); }
-
-		// Runs frames until the condition holds (at most 30 s).
-		static void Until(Play p, Func<bool> done)
-		{
-			for (int i = 0; i < 1800 && !done(); i++) p.Do("frames 1");
-			Assert.True(done());
-		}
+		static Tile TileAt(int x) { return LevelManager.instance.getCurrentLevel().tileFromIndex(x, 0); }
 
 		[Fact]
 		public void DarkLevel_OnlyLitTilesAreOpen_RepinFollowsTheWayPoints_ALampLightsOnceTheBoxIsSolved()
@@ -170,7 +163,7 @@ namespace Game.Tests
 			Until(p, () => p.Logged("Sound: play pavilion_after_down"));
 			// The petal flew off, the pieces fell, the drop played; after the visions Repin walks on to his target.
 			Assert.Equal(0f, den.rose_pedal.color.a, 2);
-			Assert.True(den.black_drop.Playing || den.black_drop.Sprite.color.a == 1f);
+			Assert.Equal(1f, den.black_drop.Sprite.color.a);
 			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
 			Assert.True(NoException(p));
 
