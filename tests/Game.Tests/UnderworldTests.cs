@@ -282,7 +282,7 @@ namespace Game.Tests
 			// (1,4): he jumps to the ledge while the lift tilts and falls 5 units; then he walks on to t1.
 			Until(p, () => Repin.inst.onTile.tile_data.name == "t1");
 			p.Do("seconds 3");
-			Assert.True(p.Log.Contains("Sound: play elevator_going_down"));
+			Assert.Contains("Sound: play elevator_going_down", p.Log);
 			Assert.Equal(0.3f - 5f, lift.transform.position.y, 3);
 			Assert.Equal(340f, lift.transform.eulerAngles.z, 1);
 			Assert.True(NoException(p));
