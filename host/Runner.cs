@@ -55,15 +55,16 @@ namespace Host
 		{
 			int hash = line.IndexOf('#');
 			if (hash >= 0) line = line.Substring(0, hash);
+			line = line.Trim();
 			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0 || Ended) return;
 			try
 			{
-				Run(w, line.Trim());
+				Run(w, line);
 			}
 			catch (Exception e)
 			{
-				Engine.Log("Bad command '" + line.Trim() + "': " + e.Message);
+				Engine.Log("Bad command '" + line + "': " + e.Message);
 			}
 		}
 

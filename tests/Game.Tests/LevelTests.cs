@@ -190,7 +190,7 @@ namespace Game.Tests
 			// Pause menu, RESET SCENE: the same level again.
 			p = new Play("a1_water_entrance").Do("frames 90", "tap Escape", "seconds 1", "tap DownArrow", "frames 20", "tap Return");
 			Assert.True(p.Logged("Restart Level"));
-			for (int i = 0; i < 120 && p.Log.Count(l => l == "Loaded scene: a1_water_entrance") < 2; i++) p.Do("frames 1");
+			Until(p, () => p.Log.Count(l => l == "Loaded scene: a1_water_entrance") >= 2, 2f);
 			Assert.Equal(2, p.Log.Count(l => l == "Loaded scene: a1_water_entrance"));
 			p.Do("frames 1");
 			Assert.Equal("start", Repin.inst.onTile.tile_data.name);

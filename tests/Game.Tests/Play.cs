@@ -68,8 +68,7 @@ namespace Game.Tests
 		/// <summary>Runs frames until the text is logged, at most `seconds`.</summary>
 		protected static void Until(Play p, string text, float seconds = 10f)
 		{
-			for (int i = 0; i < seconds * 60 && !p.Logged(text); i++) p.Do("frames 1");
-			Assert.True(p.Logged(text), "not logged: " + text);
+			Until(p, () => p.Logged(text), seconds, "not logged: " + text);
 		}
 
 		/// <summary>Runs frames until `done` holds, at most `seconds`.</summary>

@@ -263,9 +263,7 @@ namespace Game.Tests
 			var p = new Play("a1_apartment_second");
 			var furniture = UnityEngine.Object.FindObjectOfType<PortalFurniture>();
 			var sparkle = Go("WallSparkle").transform;
-			bool sparkled = false;                                                  // the portal walls' sparkle runs (after 3-6 s)
-			for (int i = 0; i < 7 * 60 && !sparkled; i++) { p.Do("frames 1"); sparkled = sparkle.position.x > 4.1f; }
-			Assert.True(sparkled);
+			Until(p, () => sparkle.position.x > 4.1f, 7f, "the portal walls' sparkle runs (after 3-6 s)");
 			Until(p, "Sound: play portal_ball", 5f);                                // right side lit (setStuckTo): the left ball bobs
 			Until(p, "Sound: play ElectricityLoop", 5f);
 			p.Do("seconds 3");                                                      // left side lit too (Repin on repinPortal)
