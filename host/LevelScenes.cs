@@ -55,6 +55,7 @@ namespace Host
 			{
 				var rig = BuildLevelRig("a1_infront_church", new[] { "act1_theme", "church_bells_bgm" });
 				rig.Manager.m_abilities.Add("block");
+				BuildMovingTelescope();
 			});
 			RegisterLevelPrefabs();
 		}

@@ -96,7 +96,7 @@ namespace Host
 			MenuEntry(coll, main, "New Game", 1.5f).toMenu = "New Game";
 			MenuEntry(coll, main, "Options", 0.5f).toMenu = "Options";
 			o = MenuEntry(coll, main, "Level Select", -0.5f);
-			o.loadSave = true; o.toScene = "level_menu";
+			o.loadSave = true; o.toScene = "level_menu"; o.toMenu = "LevelMenu";
 			MenuEntry(coll, main, "Credits", -1.5f).show_sprites.AddRange(credits);
 			MenuEntry(coll, main, "Quit", -2.5f).toMenu = "Quit";
 

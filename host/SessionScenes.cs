@@ -9,8 +9,7 @@ namespace Host
 	/// (Repin starts at "start", walks to target "t1", whose message reports an achievement; "bell_point"
 	/// at the far end is where the bell calls him), a bell above the row, weather (a rain config, a
 	/// lightning bolt, fog), the recorder playing Assets/recording_bell_room.xml, a trailer camera
-	/// replaying Assets/camera_bell_room.txt and the console's command object. The pause menu is the
-	/// rig's (every level has it).
+	/// replaying Assets/camera_bell_room.txt. The pause menu is the rig's (every level has it).
 	/// </summary>
 	public static partial class Scenes
 	{
@@ -71,7 +70,7 @@ namespace Host
 			Sprite(null, "LightningBolt", coll, "lightning_bolt").gameObject.AddComponent<Lightning>();
 			new GameObject("Fog").AddComponent<Fog>();
 
-			// Recording and playback, the console.
+			// Recording and playback.
 			new GameObject("Recorder").AddComponent<PavilionRecorder>();
 			var trailer = new GameObject("TrailerCamera");
 			trailer.AddComponent<Camera>().orthographicSize = ViewHalfHeight;
@@ -85,7 +84,6 @@ namespace Host
 				take.m_record_type = CameraRecorder.record_info.POSITION;
 				take.file_name = SessionCameraTake;
 			}
-			new GameObject("Console").AddComponent<PavilionConsoleCommands>();
 		}
 	}
 }

@@ -8,7 +8,8 @@ namespace Host
 	/// The story's scenes: the end portal (a1_end_portal: EndSwitch → end, FakeEndPortal), the end
 	/// of act one (a1_end: Act1End), the closing scene "end" (end), the closing apartment (apartment_end:
 	/// Apartment), the mansion gate, the apartments (ApartmentPortal, ApartmentManager, PortalApartment; the
-	/// entrance portal in a1_apartment_second), the coast's telescopes and the train station.
+	/// entrance portal in a1_apartment_second), the coast's telescope, the beam telescope by a1_infront_church's
+	/// bridge and the train station.
 	/// Levels are the shared rig plus the objects the code reads; the cursor starts 2 units left of the camera.
 	/// </summary>
 	public static partial class Scenes
@@ -280,12 +281,18 @@ namespace Host
 			Animator(flowerGo, tk2dSpriteAnimation.Create(flowerGo.name + "Clips", Clip("FlowerOpen", 6), Clip("FlowerOpenReverse", 6)), coll);
 			flowerGo.AddComponent<CircleCollider2D>().radius = 0.5f;
 			flowerGo.AddComponent<Flower>();
+		}
 
-			// Entered at "start_beam" (by a1_infront_church's "mansionGoal", the bridge's way on): on the target
-			// tile (callback:startBeam) Repin looks on and 2 s later the beam starts (MovingTelescope.startBeam);
-			// then the lever (highlight at the cursor's start)
-			// takes Activate and Right, turning the telescope so its aim passes the two door segments; the
-			// last opens the door (2 s) and makes "mansion_goal" a goal to a1_mansion_entrance.
+		/// <summary>
+		/// a1_infront_church's beam telescope (MovingTelescope), on the bridge_start side: on the target tile
+		/// (callback:startBeam) Repin looks on and 2 s later the beam starts; then the lever (highlight at the
+		/// cursor's start) takes Activate and Right, turning the telescope so its aim passes the two door
+		/// segments; the last opens the door (2 s) and makes "mansion_goal" a goal to a1_mansion_entrance,
+		/// which Repin, idle by the door's bridge tile, then finds.
+		/// </summary>
+		static void BuildMovingTelescope()
+		{
+			var coll = StorySprites();
 			var pivot = new Vector3(-4f, 1f, -2f);
 			var mtGo = new GameObject("MovingTelescope");
 			mtGo.transform.position = pivot;

@@ -7,7 +7,7 @@ public class PavilionConsoleCommands : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		console = ConsoleCommandsRepository.Instance;
-		console.RegisterCommand("startLevel", startLevel);
+		console.RegisterCommand("startLevel", FindObjectOfType<menuScript>().startLevel);
 	}
 
 	/// <summary>

@@ -208,10 +208,12 @@ namespace Game.Tests
 			Assert.True(File.Exists(Path.Combine(p.DataPath, "userData.sav")));
 			Assert.Equal(saved, Save.loadFromDisk());
 
+			Until(p, "Loaded scene: a1_bell_room_first", 30f);             // by the route's goal, not the bridge's
+
 			// Another day: Continue in the main menu.
 			ResetStatics();
 			p = new Play("main_menu", p.DataPath).Do("frames 40", "tap Return");
-			Until(p, "Loaded scene: a1_infront_church", 2f);
+			Until(p, "Loaded scene: a1_bell_room_first", 2f);
 			Assert.True(p.Logged("Loaded scene: menu"));
 			p.Do("frames 1");
 			Assert.Equal("start", Level.m_start_tile.tile_data.name);

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Boot, main menu, menu router, intro and demo end (jobs A1-A6, B1-B12).</summary>
+	/// <summary>Boot, main menu, menu router, intro and demo end (jobs A1-A6, B1-B12, D29).</summary>
 	public sealed class MenuTests : GameTest
 	{
 		static MainMenu Page(string name) { return Go(name).GetComponent<MainMenu>(); }
@@ -196,6 +196,9 @@ namespace Game.Tests
 			p.Do("frames 40");
 			Assert.True(MenuManager.isDemo);
 			Assert.Equal(1, Page("Main").current_option);           // Continue grey: no saves in the demo
+			Assert.Equal(Color.grey, Go("Level Select").GetComponent<MenuOption>().current_color);
+			p.Do("tap DownArrow", "frames 20", "tap DownArrow", "frames 20");
+			Assert.Equal(4, Page("Main").current_option);           // Options, then past Level Select to Credits
 			Assert.False(p.Logged("PlayGamesPlatform"));
 			Assert.Single(p.Log, l => l.StartsWith("Label: ") && l.Contains(" on twitter for more info"));   // OnGUI's demo label, shown once
 			Assert.True(NoException(p));
@@ -269,14 +272,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A6_StartLevelAnswersItsCall()
+		public void A6_D29_TheConsolesStartLevelFadesTheMenuIntoTheTypedLevel()
 		{
 			Scenes.MenuControllerIntro = true;
-			var p = new Play("Menu").Do("frames 2");
-			var menu = UnityEngine.Object.FindObjectOfType<menuScript>();
-			Assert.Equal("Started level main_menu", menu.startLevel("main_menu"));
-			p.Do("seconds 3.5");
-			Assert.Equal("main_menu", Application.loadedLevelName);
+			var p = new Play("Menu").Do("frames 2", "console startLevel a1_coast");
+			Assert.True(p.Logged("Started level a1_coast"));
+			Until(p, "Loaded scene: a1_coast", 5f);
 		}
 	}
 }

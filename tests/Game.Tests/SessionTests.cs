@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Pause menu, weather, recording, input modes, platform services, console (jobs D21, D23, D26-D29).</summary>
+	/// <summary>Pause menu, weather, recording, input modes, platform services (jobs D21, D23, D26-D28).</summary>
 	public sealed class SessionTests : GameTest
 	{
 		const string Room = "a1_bell_room_second";
@@ -205,15 +205,6 @@ namespace Game.Tests
 			Assert.False(p.Logged("PlayGamesPlatform: event"));       // incremented only on success
 			Assert.NotNull(GameObject.FindGameObjectWithTag("Steamworks").GetComponent<PavilionSteamworks>());
 			Assert.False(p.Logged("Steam user:"));                     // no Steam client: not initialized
-		}
-
-		// ---- D29 console ----
-
-		[Fact]
-		public void D29_ATypedConsoleLineRunsTheCommandTheGameRegistered()
-		{
-			var p = new Play(Room).Do("frames 1", "console startLevel a1_coast");
-			Assert.True(p.Logged("Started level a1_coast"));
 		}
 	}
 }

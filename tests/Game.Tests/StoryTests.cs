@@ -276,26 +276,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D12_FromTheBridgeRepinGoesToTheCoastByTheBeamsDoor_WhereTheBeamStarts()
-		{
-			LevelManager.firstTime = false;	// a later level of the session keeps the door
-			Save.SetString("door", "bridge_start");
-			var p = new Play("a1_infront_church");
-			Until(p, "Loaded scene: a1_coast_first", 15f);
-			Assert.Equal("start_beam", Save.GetString("door"));
-			Until(p, "Sound: play beam_loop", 6f);                                  // callback:startBeam, next to that door
-			Assert.True(NoException(p));
-		}
-
-		[Fact]
-		public void D12_TheMovingTelescopesLever_TurnsItsAimOverTheDoor_OpensItAndMakesTheMansionGoal()
+		public void D12_FromTheBridge_TheMovingTelescopesLeverTurnsItsAimOverTheDoor_RepinWalksOnIntoTheMansion()
 		{
 			// The arrows move the cursor (onto the lever) and push the lever.
 			menuScript.startedThroughMenu = true;
 			Save.SetInt("input_mode", 1);
-			Save.SetString("door", "start_beam");
-			var p = new Play("a1_coast_first").Do("seconds 3");
-			Assert.True(p.Logged("Sound: play beam_loop"));                        // callback:startBeam, 2 s on
+			LevelManager.firstTime = false;	// a later level of the session keeps the door
+			Save.SetString("door", "bridge_start");
+			var p = new Play("a1_infront_church");
+			Until(p, "Sound: play beam_loop", 6f);                                 // callback:startBeam, 2 s after the beam tile
 			p.Do("press RightArrow", "frames 2", "release RightArrow", "seconds 0.5", "tap Space", "press RightArrow");
 			Until(p, "Sound: play beam_activate", 15f);                            // the aim reached the last door segment
 			p.Do("release RightArrow", "seconds 4");
@@ -305,6 +294,7 @@ namespace Game.Tests
 			Assert.True(goal.tile_data.goal);
 			Assert.Equal("a1_mansion_entrance", goal.tile_data.link);
 			Assert.True(p.Logged("Achievement ACHIEVEMENT_ID_BEAM"));
+			Until(p, "Loaded scene: a1_mansion_entrance", 20f);               // idle, Repin finds the new goal past the door's bridge tile
 			Assert.True(NoException(p));
 		}
 
