@@ -281,6 +281,7 @@ namespace Game.Tests
 			Assert.Equal(new Vector2(1f, 3f), Repin.inst.onTile.tile_data.tile_index);
 			// (1,4): he jumps to the ledge while the lift tilts and falls 5 units; then he walks on to the goal.
 			Until(p, () => lift.transform.position.y < 0.3f - 5f + 0.001f, 6f);
+			Assert.Equal(0.3f - 5f, lift.transform.position.y, 3);
 			Assert.Equal(340f, lift.transform.eulerAngles.z, 1);
 			Until(p, "Loaded scene: a1_underground_prison_first", 15f);        // on by the route's goal
 			Assert.True(NoException(p));
