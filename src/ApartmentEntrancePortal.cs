@@ -63,6 +63,7 @@ public class ApartmentEntrancePortal : MonoBehaviour {
     public bool inverted = false;
 
     private Tweener unlit_tween;
+    private Tweener right_unlit_tween;
 
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> anim_complete;
 
@@ -96,8 +97,10 @@ public class ApartmentEntrancePortal : MonoBehaviour {
         // A zero relative move is used only as a timer. nextLevel runs end_delay seconds after the
         // fade finishes.
         transform.DOMove(new Vector3(0f, 0f, 0f), end_delay, false).SetRelative().OnComplete(()=>{
-            portal_ball_right.walk();
-            portal_ball_left.walk();
+            if(portal_ball_right != null)
+                portal_ball_right.walk();
+            if(portal_ball_left != null)
+                portal_ball_left.walk();
 
             LevelManager.instance.nextLevel(to_level, to_door, false);
         });
@@ -369,7 +372,7 @@ public class ApartmentEntrancePortal : MonoBehaviour {
                                 // through basic path handling.
                                 left_unlit.transform.DOLocalMoveY(0f, 0.5f, false).SetRelative(true).OnComplete(delegate() {
                                                 Repin.inst.repin_walk.dontUpdate = false;
-                                                left_portal_on = true;
+                                                left_portal_on = left_state;
                                                 // walkTo is called first. handleBasic runs only when
                                                 // walkTo returns false.
                                                 if(LevelManager.instance.walkTo(Repin.inst.target, true, null) || 
@@ -396,8 +399,7 @@ public class ApartmentEntrancePortal : MonoBehaviour {
                 } else if(!left_open && left_state) {
                     turnOffGlowLeft = true;
 
-                    // unlit_tween is shared by both sides, so this kills whichever flicker tween
-                    // was started last.
+                    // unlit_tween holds only this side's flicker tween.
                     if(unlit_tween != null)
                         unlit_tween.Kill();
 
@@ -417,8 +419,8 @@ public class ApartmentEntrancePortal : MonoBehaviour {
                     foreach(tk2dSprite sprite in (inverted ? right_sprites : left_sprites)) {
                         sprite.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
                     }
-                    // Both flags are cleared together, so a pending 0.5s callback from this side
-                    // can still set left_portal_on back to true afterwards.
+                    // Both flags are cleared together. A pending callback from this side reads
+                    // left_state, so it leaves left_portal_on off.
                     left_state = left_portal_on = false;
                     LevelManager.instance.playSound("ElectricityEnd");
                     LevelManager.instance.stopAllOfSound("ElectricityLoop");
@@ -435,7 +437,7 @@ public class ApartmentEntrancePortal : MonoBehaviour {
                         Repin.inst.shouldStop = true;
                     }
 
-                    unlit_tween = right_unlit.transform.DOLocalMoveY(0f, 1f, false).SetRelative(true).OnUpdate(delegate() {
+                    right_unlit_tween = right_unlit.transform.DOLocalMoveY(0f, 1f, false).SetRelative(true).OnUpdate(delegate() {
                                 if((right_unlit_counter += Time.deltaTime) > 0.05f) {
                                     right_unlit_counter = 0f;
                                     right_unlit.color = new Color(1.0f, 1.0f, 1.0f, UnityEngine.Random.Range(0f, 1f));
@@ -447,7 +449,7 @@ public class ApartmentEntrancePortal : MonoBehaviour {
                                 LevelManager.instance.playSound("ElectricityLoop");
                                 right_unlit.transform.DOLocalMoveY(0f, 0.5f, false).SetRelative(true).OnComplete(delegate() {
                                             Repin.inst.repin_walk.dontUpdate = false;
-                                            right_portal_on = true;
+                                            right_portal_on = right_state;
                                             // handleBasic runs only when no bell call is handled,
                                             // and traverse is set only when handleBasic succeeds.
                                             if(!Repin.inst.repin_walk.m_repin_path.handleBellCall() && 
@@ -471,15 +473,15 @@ public class ApartmentEntrancePortal : MonoBehaviour {
 
                         })
                     ;    
-                    // right_portal_on becomes true here, at the moment the right side starts
-                    // lighting. The left side's flag is set only at the end of its sequence.
-                    right_state = right_portal_on = true;
+                    // right_state becomes true here, at the moment the right side starts
+                    // lighting. Each side's on flag is set only at the end of its sequence.
+                    right_state = true;
                 } else if(!right_open && right_state) {
                     LevelManager.instance.playSound("ElectricityEnd");
                     LevelManager.instance.stopAllOfSound("ElectricityLoop");
                     turnOffGlowRight = true;
-                    if(unlit_tween != null)
-                        unlit_tween.Kill();
+                    if(right_unlit_tween != null)
+                        right_unlit_tween.Kill();
 
                     if(portal_ball_left != null) {
                         portal_ball_left.stopMove = true;
