@@ -86,7 +86,7 @@ public class Bell : MonoBehaviour {
         // extra eyetracker sprites built from its collection, so highlight_Sprite must be set.
         if (highlight_Sprite != null && !LevelManager.instance.hasEyetracker) {
             highlightInterface.highlight_sprites.Add(new KeyValuePair<tk2dSprite, float>(highlight_Sprite, 0.5f));
-        } else if (isBell) {
+        } else if (isBell && LevelManager.instance.hasEyetracker) {
             eyetracker_sprites.Add(newSprite("interactive_highlights_0001_small_bell_eyetracker_1", highlight_Sprite.Collection, highlight_Sprite.transform.position, new Vector2(1f, 1f), gameObject));
             eyetracker_sprites.Add(newSprite("interactive_highlights_0001_small_bell_eyetracker_2", highlight_Sprite.Collection, highlight_Sprite.transform.position, new Vector2(1f, 1f), gameObject));
             eyetracker_sprites.Add(newSprite("interactive_highlights_0001_small_bell_eyetracker_3", highlight_Sprite.Collection, highlight_Sprite.transform.position, new Vector2(1f, 1f), gameObject));
