@@ -480,6 +480,7 @@ public class BellAutomatic : MonoBehaviour
 					{
 						flicker_counter = 0;
 						stopAnimate = false;
+						CancelInvoke("animate");
 						animate();
 					}
 				}
