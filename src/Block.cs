@@ -447,8 +447,14 @@ public class Block : MonoBehaviour
 
         // ladderLeft and ladderRight exist only for ladder tiles, and for one-sided ladders one of
         // them is null.
-        ladderLeft.SetActive(false);
-        ladderRight.SetActive(false);
+        if (ladderLeft != null)
+        {
+          ladderLeft.SetActive(false);
+        }
+        if (ladderRight != null)
+        {
+          ladderRight.SetActive(false);
+        }
       }
     }
   }
@@ -751,7 +757,7 @@ public class Block : MonoBehaviour
     Tile closest_tile = null;
     float closest_distance = -1f;
     int i = 0;
-    if (ladder_type == "left" || ladder_type.Length == 0)
+    if ((ladder_type == "left" || ladder_type.Length == 0) && m_left_block_ladder != null)
     {
       i = 0;
       for (; i < m_left_block_ladder.m_ladder_tiles.Count; i++)
@@ -771,7 +777,7 @@ public class Block : MonoBehaviour
         }
       }
     }
-    if (ladder_type == "right" || ladder_type.Length == 0)
+    if ((ladder_type == "right" || ladder_type.Length == 0) && m_right_block_ladder != null)
     {
       i = 0;
       for (; i < m_right_block_ladder.m_ladder_tiles.Count; i++)
