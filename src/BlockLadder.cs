@@ -5,7 +5,7 @@ using System;
 
 /// <summary>
 /// Ladder links made by a block: index 0 of m_ladder_tiles is the block's own start, so loops skip
-/// it and reLinkTopLadder adds the top tile at the end.
+/// it, and reLinkTopLadder records the new top tile in m_ladder_top_tile rather than in the list.
 /// </summary>
 public class BlockLadder
 {
@@ -46,7 +46,7 @@ public class BlockLadder
         tile.tile_data.link = a_tile.tile_data.name;
         tile.addLinkedTile(a_tile);
         tile.addBackLinkedTile(a_tile);
-        m_ladder_tiles.Add(a_tile);
+        m_ladder_top_tile = a_tile;
     }
 
     public void resetLadder(List<Tile> a_upper)
