@@ -257,7 +257,7 @@ public class BlockLight : MonoBehaviour {
 				float new_alpha = Mathf.Clamp(m_block.in_shadow_overlay.color.a - (Time.deltaTime * light_change), 0, 1);
 				m_block.in_shadow_overlay.color = new Color(1,1,1,new_alpha);
 			}
-			if(sprite.color.a > 0)
+			if(isSprite && sprite.color.a > 0)
 			{
 				// Rate is 5 * 0.15 * alphaAtCancelPulse per second. With alphaAtCancelPulse at
 				// 0.5, that is 0.375 alpha per second.
