@@ -180,8 +180,9 @@ public class BlockShrine : MonoBehaviour
 			tri_anim.Play();
 
 			DOTween.To(()=> (Color)tri_anim.Sprite.color, x=> tri_anim.Sprite.color = x, LevelManager.spriteColor(tri_anim.Sprite, false), 1.0f).SetEase(Ease.Linear);
-			// tri_glow is not null-checked here, so a set tri_anim with an unset tri_glow throws.
-			DOTween.To(()=> (Color)tri_glow.color, x=> tri_glow.color = x, LevelManager.spriteColor(tri_glow, false), 1.0f).SetEase(Ease.Linear);
+			// tri_glow is optional; its glow only fades in when it is assigned.
+			if(tri_glow != null)
+				DOTween.To(()=> (Color)tri_glow.color, x=> tri_glow.color = x, LevelManager.spriteColor(tri_glow, false), 1.0f).SetEase(Ease.Linear);
 		}
 
 		
