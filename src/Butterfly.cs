@@ -87,15 +87,22 @@ public class Butterfly : MonoBehaviour {
             returnToIdleTimer += Time.deltaTime;
             if(returnToIdleTimer >= returnToIdleTime)
             {
+                // Returns null when every perch is taken or the list is empty; the butterfly then
+                // keeps flitting and tries again after another full wait.
+                GameObject free_pos = closestIdlePosition();
+                if (free_pos == null)
+                {
+                    returnToIdleTimer = 0;
+                    return;
+                }
+
                 // Set before the tween so the move chain started by startMove stops at its next
                 // OnComplete.
                 returnToIdle = true;
                 returnToIdleTime = -1;
                 returnToIdleTimer = 0;
 
-                // Returns null when every perch is taken or the list is empty, and the DOMove
-                // below then throws.
-                current_idle_pos = closestIdlePosition();
+                current_idle_pos = free_pos;
 
                 transform.DOMove(current_idle_pos.transform.position, UnityEngine.Random.Range(0.4f, 0.6f)).SetEase(Ease.Linear).OnComplete(()=> {
                     returnToIdle = false;
