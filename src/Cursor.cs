@@ -260,15 +260,14 @@ public class Cursor : MonoBehaviour
             ho_new = a_override;
         }
         // The old highlight is switched off only when the object changes. The same object is kept
-        // lit without being turned off and on again. If ho_new is null, this check and the
-        // GetComponent call below would dereference null.
-        if (ho != null && ho.highlightObj != null && ho.highlightObj.GetInstanceID() != ho_new.highlightObj.GetInstanceID())
+        // lit without being turned off and on again. A null ho_new also switches the old one off.
+        if (ho != null && ho.highlightObj != null && (ho_new == null || ho.highlightObj.GetInstanceID() != ho_new.highlightObj.GetInstanceID()))
         {
             ho.off();
             ho = null;
         }
         ho = ho_new;
-        Block b = ho.GetComponent<Block>();
+        Block b = ho != null ? ho.GetComponent<Block>() : null;
         if (ho != null && ho.canHighlight)
         {
             // A picked block is never lit; the highlight colour is a fixed gold.
@@ -730,10 +729,10 @@ public class Cursor : MonoBehaviour
 
                 old_speed = speed;
             
-            // Refreshing the highlight here also sets forceUpdateCursor back to true. As long as
-            // the cursor stays inside the rect, the stick branch is therefore entered again on the
-            // next frame even with no stick input.
+            // Refreshing the highlight here also sets forceUpdateCursor to true, so it is cleared
+            // again afterwards; the stick branch then runs on the next frame only with stick input.
             updateHighlight();
+            forceUpdateCursor = false;
         }else if(LevelManager.instance.hasEyetracker && gaze.magnitude >0)
 		{
 			Vector2 pos = (Vector2)LevelManager.instance.camera().ScreenToWorldPoint(new Vector3(gaze.x, gaze.y));
