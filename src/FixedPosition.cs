@@ -45,13 +45,13 @@ public class FixedPosition : MonoBehaviour {
 
 		if (fixed_x)
         {
-			// Pinned axis keeps start position plus offset, while the other axis gets the offset
-			// added once more on top of the follow.
-			transform.position=new Vector3(start_position.x+start_offset.x,this.transform.position.y+start_offset.y,this.transform.position.z);
+			// Pinned axis keeps start position plus offset, while the other axis keeps the
+			// followed position, which already includes the offset.
+			transform.position=new Vector3(start_position.x+start_offset.x,this.transform.position.y,this.transform.position.z);
 		}
         if (fixed_y)
         {
-			transform.position=new Vector3(this.transform.position.x+start_offset.x,start_position.y+start_offset.y,this.transform.position.z);
+			transform.position=new Vector3(this.transform.position.x,start_position.y+start_offset.y,this.transform.position.z);
 		}
         if (fixed_z)
         {
