@@ -68,7 +68,7 @@ public class FlowerOSF : OnScreenFeedback
 	/// <summary>
 	/// The camera lock taken in play() is released here, before base.end.
 	/// </summary>
-	public void end(){
+	public override void end(){
 
 		LevelManager.instance.cameraLocked = false;
 		isPlaying = false;
