@@ -210,7 +210,7 @@ public class Grid : MonoBehaviour
         }
 
         // Only positive shifts are applied; negative moves are ignored.
-        if (a_move_x > 0 || a_move_y > 0)
+        if (a_move_x >= 0 && a_move_y >= 0 && (a_move_x > 0 || a_move_y > 0))
         {
             // Iterates from the highest index down so a moved tile is not found again at its new
             // index in the same pass.
