@@ -119,6 +119,7 @@ public class HealingShrine : MonoBehaviour
         // after a full down-up cycle.
         if (shouldEndFloating)
         {
+            shouldEndFloating = false;
             LevelManager.instance.fadeInRepinShadow(0.5f);
             Repin.inst.repin_walk.m_repin_animation.setRepinAnimationWithTween("RepinFloatAirEnd", false).OnComplete(postHealed);
 
