@@ -149,7 +149,7 @@ public class Key1OSF : OnScreenFeedback
 		drawer_go.transform.DOMove(new Vector3(drawer_go.transform.position.x, drawer_go.transform.position.y+10, drawer_go.transform.position.z), 1).OnComplete(end);
 	}
 	
-	public void end(){
+	public override void end(){
 		LevelManager.instance.cameraLocked = false;
 		// DestroyImmediate removes the objects in the same frame, before base.end runs.
 		GameObject.DestroyImmediate(drawer_go);
