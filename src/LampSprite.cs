@@ -14,8 +14,8 @@ public class LampSprite : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // Lamp is on
-        if (lamp.isOn && onOn || lamp.isOn && onOn == false)
+        // Lamp state matches onOn
+        if (lamp.isOn && onOn || lamp.isOn == false && onOn == false)
         {
             // Sprite is on
             if (sprt.color.a < 1.0f)
@@ -24,7 +24,7 @@ public class LampSprite : MonoBehaviour {
                 sprt.color = LevelManager.spriteColor(sprt, false);
             }
         }
-        else if (lamp.isOn == false && onOn || lamp.isOn == false && onOn == false)
+        else if (lamp.isOn == false && onOn || lamp.isOn && onOn == false)
         {
             // Sprite is off
             if (sprt.color.a > 0.0f)
