@@ -229,8 +229,8 @@ public class Level {
 
 			if(m_repin_animation == null)
 				Debug.Log("no repin");
-
-			m_repin_animation.transform.position = new Vector3(m_start_tile.tile_data.position.x, m_start_tile.tile_data.position.y + 32f, m_start_tile.z_value - 0.0002f);
+			else
+				m_repin_animation.transform.position = new Vector3(m_start_tile.tile_data.position.x, m_start_tile.tile_data.position.y + 32f, m_start_tile.z_value - 0.0002f);
 		}
 
 		if(LevelManager.instance.m_dark_level)
@@ -451,7 +451,8 @@ public class Level {
 		{
 			float l_distance= Vector2.Distance(a_position, m_bridge_tiles[l_tile_index].tile_data.position);
 
-			if(m_bridge_tiles[l_tile_index].tile_data.name.Length > 0 && l_distance <= float.Parse(m_bridge_tiles[l_tile_index].tile_data.name))
+			float l_reach;
+			if(m_bridge_tiles[l_tile_index].tile_data.name.Length > 0 && float.TryParse(m_bridge_tiles[l_tile_index].tile_data.name, out l_reach) && l_distance <= l_reach)
 			{
 				m_bridge_tiles[l_tile_index].DISABLED = a_value;
 				if(l_ret == null)
@@ -761,7 +762,7 @@ public class Level {
 			Tile l_run_tile = l_list[l_list.Count-1].owner;
 
 			//Should move towards tile
-			if(l_run_tile.tile_data.link.Length == 0 || (l_list.Count > 2 && l_run_tile.tile_data.link == l_list[l_list.Count-2].owner.tile_data.name))
+			if(l_run_tile.tile_data.link.Length == 0 || (l_list.Count > 1 && l_run_tile.tile_data.link == l_list[l_list.Count-2].owner.tile_data.name))
 			{
 				// getTileAt reads only the current layer, so runs across other layers happen only
 				// through links.
@@ -1864,10 +1865,14 @@ public class Level {
 			l_loop_count++;
 		}
 
+		if(l_search_list.Count == 0)
+			l_search_list.Add(new List<SearchNode>());
+
 		// Only a started walk sets m_current_path and uses up the flood-fill results.
 		if(a_start_walk)
 		{
-			Debug.Log("Shortest path index " + l_shortest_index + " " + l_search_list[l_shortest_index].Count + " target it " + l_search_list[l_shortest_index][l_search_list[l_shortest_index].Count-1].owner.m_object_name);
+			if(l_search_list[l_shortest_index].Count > 0)
+				Debug.Log("Shortest path index " + l_shortest_index + " " + l_search_list[l_shortest_index].Count + " target it " + l_search_list[l_shortest_index][l_search_list[l_shortest_index].Count-1].owner.m_object_name);
 			m_current_path = l_search_list[l_shortest_index];
 			m_available_targets.Clear();
 		}
@@ -2092,7 +2097,7 @@ public class Level {
 
 		// The start node is appended last and the list is reversed, so index 0 is the start and
 		// the last entry is the target.
-		SearchNode l_start_node = m_start_tile.search_node;
+		SearchNode l_start_node = l_base_node;
 		l_list.Add(l_start_node);
 		
 		l_list.Reverse();
