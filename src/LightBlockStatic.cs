@@ -385,7 +385,7 @@ public class LightBlockStatic : MonoBehaviour {
 							}
 						if(LevelManager.instance.active_block_light.GetComponent<BlockLight>() != null){
 							LevelManager.instance.active_block_light.GetComponent<BlockLight>().turnOff(gameObject, true);
-						}else{
+						}else if(LevelManager.instance.active_block_light != gameObject){
 							// This block's lit tiles are passed as the skip list to the previous
 							// LightBlockStatic's turnOff.
 							LevelManager.instance.active_block_light.GetComponent<LightBlockStatic>().turnOff(gameObject, static_light.tile_list);
