@@ -49,9 +49,9 @@ public class LocationOSF : MonoBehaviour {
 					killTweens();
 					for (int j = 0; j < sprites.Length; j++) {
 						tk2dSprite sprt = sprites[j];
-						// Only fully transparent sprites are faded in; partly visible ones are
-						// left as they are.
-						if (sprt.color.a == 0f) {
+						// Sprites not already at their visible colour are faded in, including
+						// partly visible ones.
+						if (sprt.color != LevelManager.spriteColor(sprt, false)) {
 							tweens.Add(TweenSettingsExtensions.SetEase(DOTween.To(()=>sprt.color, x=>sprt.color = x, LevelManager.spriteColor(sprt, false), 1f), Ease.Linear));
 						}
 					}
@@ -68,9 +68,9 @@ public class LocationOSF : MonoBehaviour {
 				for (int i = 0; i < sprites.Length; i++) {
 					tk2dSprite sprt = sprites[i];
 					if (sprt.color.a > 0f) {
-						// Fade-out tweens are not added to the list, so a later killTweens on
-						// re-entry does not stop them.
-						TweenSettingsExtensions.SetEase(DOTween.To(()=>sprt.color, x=>sprt.color = x, LevelManager.spriteColor(sprt, true), 1f), Ease.Linear);
+						// Fade-out tweens are added to the list, so a later killTweens on
+						// re-entry stops them.
+						tweens.Add(TweenSettingsExtensions.SetEase(DOTween.To(()=>sprt.color, x=>sprt.color = x, LevelManager.spriteColor(sprt, true), 1f), Ease.Linear));
 					}
 				}
 			}
