@@ -275,10 +275,9 @@ public class MenuManager : MonoBehaviour
 
 	public void doCallback(string a_callback)
 	{
-		// A non-null change_scene_tween blocks every callback, so once any fade has been created,
-		// menu actions stop firing until the scene changes. Start calls fadeOut, which always
-		// assigns it.
-		if(callbacks.ContainsKey(a_callback) && change_scene_tween == null)
+		// An active change_scene_tween blocks every callback, so menu actions wait until the
+		// current fade has finished. Start calls fadeOut, which always assigns it.
+		if(callbacks.ContainsKey(a_callback) && (change_scene_tween == null || !change_scene_tween.IsActive()))
 		{
 			callbacks[a_callback]();
 		}
