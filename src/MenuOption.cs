@@ -167,6 +167,10 @@ public class MenuOption : MonoBehaviour {
 		{
 			is_selected = false;
 			transform.localScale = new Vector3(transform.localScale.x - 0.2f, transform.localScale.y - 0.2f, transform.localScale.z);
+
+			foreach (tk2dSprite indicator in indicators) {
+				indicator.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+			}
 		}
 
 	}
