@@ -91,6 +91,13 @@ public class MotionBlurHandler : MonoBehaviour
                 one.y = base.transform.localPosition.y - _currentOffset.y;
                 one.z = base.transform.localPosition.z - _currentOffset.z;
                 tk2dSprite tk2dSprite = Object.Instantiate(trailMotionSpriteObject, base.transform.localPosition - _currentOffset, base.transform.rotation) as tk2dSprite;
+                // A copy keeps only its sprite: no trail handler, no physics body and no earlier copies.
+                Destroy(tk2dSprite.GetComponent<MotionBlurHandler>());
+                Destroy(tk2dSprite.GetComponent<Rigidbody>());
+                foreach (FadeInTime oldCopy in tk2dSprite.GetComponentsInChildren<FadeInTime>())
+                {
+                    Destroy(oldCopy.gameObject);
+                }
                 _copyList.Add(tk2dSprite.gameObject);
                 _currentCopies++;
                 bool flag3 = front;
