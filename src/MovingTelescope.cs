@@ -129,6 +129,12 @@ public class MovingTelescope: MonoBehaviour {
 				LevelManager.instance.playSound("beam_after_activation");
 			});
 		}
+		else
+		{
+			LevelManager.instance.fadeOutAllOfSound("beam_loop", 1f, true);
+			Repin.inst.repin_walk.m_repin_path.doCallback("callback:achievement:beam");
+			LevelManager.instance.playSound("beam_after_activation");
+		}
 
 		LevelManager.instance.cursor_is_locked = false;
 		isOn = false;
