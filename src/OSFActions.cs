@@ -29,9 +29,8 @@ public class OSFActionMove : OSFActionBase
     public override Tweener play(tk2dSprite a_sprite)
     {
         Debug.Log("Play action move");
-        // With DOMove the vector is the target world position; the relative field is not read
-        // here.
-        return a_sprite.transform.DOMove(move_vector, duration).SetEase(Ease.Linear);
+        // With DOMove the vector is the target world position, or an offset when relative is set.
+        return a_sprite.transform.DOMove(move_vector, duration).SetRelative(relative).SetEase(Ease.Linear);
     }
 }
 
