@@ -25,6 +25,10 @@ public class OSFCamera : MonoBehaviour {
 			all_osf_camera.Add(this);
 	}
 	
+	void OnDestroy () {
+		all_osf_camera.Remove(this);
+	}
+
 	// Update is called once per frame
 	void Update () {
 	
