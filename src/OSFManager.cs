@@ -90,7 +90,7 @@ public class OSFManager
 		}
 
 		DOTween.To(()=> blur.blurArea, x=> blur.blurArea = x, 15.0f, 1.0f)
-			.SetEase(Ease.Linear);
+			.SetEase(Ease.Linear).SetTarget(blur);
     }
 
     public void disableBlur()
@@ -124,6 +124,7 @@ public class OSFManager
 		}
 
         // Returns to the level's own base blur, not to zero.
+        DOTween.Kill(blur);
         DOTween.To(() => blur.blurArea, x => blur.blurArea = x, LevelManager.instance.m_baseBlur, 0.5f).SetEase(Ease.Linear);
     }
 
