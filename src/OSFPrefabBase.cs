@@ -34,7 +34,7 @@ public class OSFPrefabBase : MonoBehaviour
         if (current_stage < stages.Count)
         {
             OSFStage stage = stages[current_stage];
-            stage.play();
+            longest_tween = stage.play();
         }
     }
 
@@ -42,10 +42,10 @@ public class OSFPrefabBase : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// longest_tween is never set in the code shown, so this step does not run.
+	/// Moves to the next stage once longest_tween has finished.
 	/// </summary>
 	void Update () {
-	    if(longest_tween != null) {
+	    if(longest_tween != null && (!longest_tween.IsActive() || longest_tween.IsComplete())) {
             longest_tween = null;
             stepAction();
         }
