@@ -245,9 +245,9 @@ public class PavilionCamera : MonoBehaviour {
     public string positionForSaveData() {
         string save_result = string.Empty;
 
-        save_result += transform.position.x;
+        save_result += transform.position.x.ToString(System.Globalization.CultureInfo.InvariantCulture);
         save_result += ",";
-        save_result += transform.position.y;
+        save_result += transform.position.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
         return save_result;
     }
