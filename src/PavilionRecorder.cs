@@ -75,8 +75,8 @@ public class PavilionRecorder : MonoBehaviour {
 
 	public void playRecording(string a_name) {
 		Debug.Log("Playing recording " + a_name);
-		// Appends to the current path, so a second call stacks the new name onto the previous one.
-		save_file_path = save_file_path + a_name;
+		// Builds the path from the data folder each time, so earlier names are not carried over.
+		save_file_path = Application.dataPath + "/" + a_name;
 		playing_recording = true;
 		// Must run before DeserializeObject, which parses the text LoadXML leaves in
 		// record_string.
