@@ -79,6 +79,9 @@ public class PortalApartment : MonoBehaviour {
 	}
 
 	public void setNewGhost() {
+		// A single ghost stays once shown, as there is no other to change to.
+		if(ghosts.Count < 2 && current_ghost != -1)
+			return;
 		// Only this round's tweens are kept, so hideGhosts can kill the fades still running.
 		tweens.Clear();
 		tk2dSpriteAnimator[] old_sprts = null;
@@ -86,8 +89,7 @@ public class PortalApartment : MonoBehaviour {
 			old_sprts = ghosts[current_ghost].GetComponentsInChildren<tk2dSpriteAnimator>();
 		}
 		int new_ghost = Random.Range(0, ghosts.Count);
-		// Guarantees a different ghost each time; with exactly one ghost after the first pick this
-		// never exits.
+		// Guarantees a different ghost each time.
 		while(current_ghost == new_ghost) {
 			new_ghost = Random.Range(0, ghosts.Count);
 		}
@@ -160,6 +162,8 @@ public class PortalApartment : MonoBehaviour {
 					}
 				}
 				LevelManager.instance.walkTo(portal_tile);
+				waypoint_tile_name = string.Empty;
+				waypoint_tile = null;
 				// Forces the traverse state right after walkTo so the path runs while the walk is
 				// otherwise held by dontUpdate.
 				Repin.inst.repin_walk.m_repin_path.setState(RepinWalk.RepinState.traverse);
