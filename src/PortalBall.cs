@@ -48,12 +48,12 @@ public class PortalBall : MonoBehaviour {
 
         if (tween_up != null)
         {
-            DOTween.Kill(tween_up, false);
+            tween_up.Kill(false);
         }
 
         if (tween_down != null)
         {
-            DOTween.Kill(tween_down, false);
+            tween_down.Kill(false);
         }
     }
 
