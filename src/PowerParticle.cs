@@ -31,7 +31,7 @@ public class PowerParticle : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The result is added to the spawn y. It is the spawner's full world scale, or 0 for MIDDLE.
+	/// The result is added to the spawn x for LEFT and RIGHT, and to the spawn y otherwise. It is the spawner's full world scale, or 0 for MIDDLE.
 	/// </summary>
 	public float offsetPosition() {
 		if (spawn_offset == SPAWN_OFFSET.LEFT) {
@@ -93,7 +93,8 @@ public class PowerParticle : MonoBehaviour {
 		}
 
 		// x is jittered by ±0.25, and z is 0.1 behind the spawner.
-		transform.position = new Vector3 (spawner.transform.position.x+Random.Range(-0.25f,0.25f), spawner.transform.position.y+offsetPosition(), spawner.transform.position.z+0.1f);
+		bool horizontal_offset = spawn_offset == SPAWN_OFFSET.LEFT || spawn_offset == SPAWN_OFFSET.RIGHT;
+		transform.position = new Vector3 (spawner.transform.position.x+Random.Range(-0.25f,0.25f)+(horizontal_offset ? offsetPosition() : 0f), spawner.transform.position.y+(horizontal_offset ? 0f : offsetPosition()), spawner.transform.position.z+0.1f);
 
 		if (!repeate) {
 			// Non-repeating particles end transparent through done. Repeating ones respawn at the
