@@ -2,12 +2,14 @@ using UnityEngine;
 
 public class RepinLight : MonoBehaviour {
     Light light;
+    float on_intensity;
 
     public int max_tile_count;
     public float run_time;
 
     void Start() {
         light = GetComponent<Light>();
+        on_intensity = light.intensity;
         light.intensity = 0f;
 
         max_tile_count = 6;
@@ -17,7 +19,7 @@ public class RepinLight : MonoBehaviour {
     }
 
     public void restart() {
-        light.spotAngle = run_time;
+        light.intensity = on_intensity;
     }
 
     public void stop() {
