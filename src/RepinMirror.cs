@@ -50,7 +50,7 @@ public class RepinMirror : MonoBehaviour {
             repin.Sprite.color = new Color(1f, 1f, 1f, 0f);
         }
 
-        if(current_waypoint >= waypoints.Count) {
+        if(current_waypoint >= waypoints.Count - 1) {
             Repin.inst.repin_mirror = null;
         }
 
