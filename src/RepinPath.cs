@@ -918,7 +918,7 @@ public class RepinPath : RepinPathBase
 					{
 						// The closest lit bell is the one with the shortest path to its target.
 						float count = LevelManager.instance.getCurrentLevel().getPathTo(bell_target, true, null, null).Count;
-						if (closest_bell == null || count < closest_count)
+						if (count > 0 && (closest_bell == null || count < closest_count))
 						{
 							closest_bell = bell;
 							closest_count = count;
@@ -1848,7 +1848,7 @@ public class RepinPath : RepinPathBase
 							Repin.inst.target = LevelManager.instance.getCurrentLevel().m_goal_tile;
 						}
 					}
-					else if (!this.checkForceDirection(startTile) || !this.forceDirection(tile, startTile))
+					else if (!this.checkForceDirection(startTile) || !this.forceDirection(ref tile, startTile))
 					{
 						if (Repin.inst.box)
 						{
@@ -1948,10 +1948,10 @@ public class RepinPath : RepinPathBase
 	}
 
 	/// <summary>
-	/// Returns true when the walk ended. Assigning to a_current_tile only changes the local copy,
-	/// so the caller still steps to its own tile.
+	/// Returns true when the walk ended. Otherwise the caller steps to a_current_tile, which it
+	/// passes by ref.
 	/// </summary>
-	private bool forceDirection(Tile a_current_tile, Tile a_last_tile)
+	private bool forceDirection(ref Tile a_current_tile, Tile a_last_tile)
 	{
 		Tile tileAt = LevelManager.instance.getCurrentLevel().getTileAt(a_last_tile.xIndex() + (int)this.force_direction.x, a_last_tile.yIndex() + (int)this.force_direction.y);
 		if (tileAt != null && !tileAt.DISABLED)
