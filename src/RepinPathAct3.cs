@@ -509,8 +509,8 @@ public class RepinPathAct3 : RepinPathBase
 
 	/// <summary>
 	/// Runs when a walk stops, either because it reached the end or because it was cut short. Path
-	/// entries are read before resetTraverseData nulls the path. The direct index at m_path_index -
-	/// 1 needs m_path_index to be at least 1.
+	/// entries are read before resetTraverseData nulls the path. The entry at m_path_index - 1 is
+	/// read only when m_path_index is at least 1.
 	/// </summary>
 	public override void endTraverse(Tile a_tile = null)
 	{
@@ -522,7 +522,7 @@ public class RepinPathAct3 : RepinPathBase
 			lastTile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner;
 		}
 		Tile currentTile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index].owner;
-		Tile lastTraverseTile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner;
+		Tile lastTraverseTile = lastTile;
 		resetTraverseData();
 		if (currentTile.tile_data.goal && currentTile.tile_data.unlockDoor.Length == 0)
 		{
@@ -980,11 +980,14 @@ public class RepinPathAct3 : RepinPathBase
 			{
 				lastTile.visited = true;
 				GameObject.FindGameObjectWithTag(lastTile.tile_data.message).GetComponent<ChurchAnimation>().activate();
-				m_animation.setDirectionAnimation(
-					lastTile, 
-					m_animation.IdleAnimation, 
-					m_animation.IdleBackAnimation,
-					null, false, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner);
+				if (LevelManager.instance.getCurrentLevel().m_path_index > 0)
+				{
+					m_animation.setDirectionAnimation(
+						lastTile, 
+						m_animation.IdleAnimation, 
+						m_animation.IdleBackAnimation,
+						null, false, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner);
+				}
 				pause(2.5f, false);
 				return;
 			}
