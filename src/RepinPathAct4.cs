@@ -22,6 +22,8 @@ public class RepinPathAct4 : RepinPathBase
 
 	private Vector2 force_direction = new Vector2(0, 0);
 
+	private Tile m_force_tile;
+
 	private float m_pause_time = -1f;
 
 	private float m_pause_current = -1f;
@@ -1216,6 +1218,7 @@ public class RepinPathAct4 : RepinPathBase
 				{
 					return;
 				}
+				tile = this.m_force_tile;
 			}
 			bool flag3 = this.m_animation.animateToTile(startTile, ref tile);
 			LevelManager.instance.getCurrentLevel().setStartTile(tile, true);
@@ -1252,8 +1255,8 @@ public class RepinPathAct4 : RepinPathBase
 	}
 
 	/// <summary>
-	/// Returns true when it ended the traverse. The replacement tile goes only into the local
-	/// parameter, so the caller's tile is unchanged.
+	/// Returns true when it ended the traverse. Otherwise the tile to walk to is left in
+	/// m_force_tile for the caller.
 	/// </summary>
 	private bool forceDirection(Tile a_current_tile, Tile a_last_tile)
 	{
@@ -1297,6 +1300,7 @@ public class RepinPathAct4 : RepinPathBase
 				return true;
 			}
 		}
+		this.m_force_tile = a_current_tile;
 		return false;
 	}
 
