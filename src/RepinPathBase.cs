@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Repins basic state handling
@@ -461,9 +462,9 @@ public abstract class RepinPathBase {
 
     public void setRepinSpeed(string a_string)
     {
-        // float.Parse throws on text that is not a number and follows the current culture's
-        // decimal separator.
-        speed_multiplier = float.Parse(a_string);
+        // float.Parse throws on text that is not a number and reads '.' as the decimal separator
+        // whatever the current culture.
+        speed_multiplier = float.Parse(a_string, CultureInfo.InvariantCulture);
     }
 
     public void endTrailer(string a_string)
@@ -1087,7 +1088,7 @@ public abstract class RepinPathBase {
 
     public void setZOverride(string a_string)
     {
-        z_override = float.Parse(a_string);
+        z_override = float.Parse(a_string, CultureInfo.InvariantCulture);
     }
 
     public void butterfly(string a_id)
