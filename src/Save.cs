@@ -254,7 +254,8 @@ public static class Save
 		
 		start_tile = last_level_start_tile = last_level_name = level_name = string.Empty;	
 		
-		PlayerPrefs.DeleteAll();
+		DeleteAll();
+		items.Clear();
 		PlayerPrefs.Save();
 
 		File.Delete(data_file_name);
@@ -287,25 +288,25 @@ public static class Save
 					
 					case "lastScene":
 						last_level_name = s[1];
-						PlayerPrefs.SetString("lastScene",last_level_name);
+						Save.SetString("lastScene",last_level_name);
 						break;
 					
 					case "door":
 						start_tile = s[1];
-						PlayerPrefs.SetString("door",start_tile);
+						Save.SetString("door",start_tile);
 						break;
 					
 					case "lastSceneDoor":
 						last_level_start_tile = s[1];
-						PlayerPrefs.SetString("lastSceneDoor",last_level_start_tile);
+						Save.SetString("lastSceneDoor",last_level_start_tile);
 						break;
 						
 					case "mansion_gate":
 						// On a parse failure TryParse sets gate_state to 0, which is then stored.
 						int.TryParse( s[1],out gate_state );
-						// Restored values go straight to PlayerPrefs, bypassing the caches, so
-						// Save.GetInt/GetString do not see them.
-						PlayerPrefs.SetInt("gateState",gate_state);						
+						// Restored values go through Save.SetInt/SetString, so both the caches
+						// and PlayerPrefs hold them.
+						Save.SetInt("gateState",gate_state);						
 						break;
 					
 					// Unparseable item values are stored as 0.
