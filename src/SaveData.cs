@@ -77,11 +77,10 @@ public class DoorSaveData
 
 	public DoorSaveData(){}
 	/// <summary>
-	/// a_id is not stored, so every door entry keeps id 0 and getDoorSaveData lookups by a non-zero
-	/// id never match, adding a new entry each call.
+	/// a_id is stored so getDoorSaveData lookups by id match the existing entry.
 	/// </summary>
 	public DoorSaveData( int a_id ) {
-		
+		id = a_id;
 	}
 }
 
@@ -92,10 +91,10 @@ public class FadeSaveData
 
 	public FadeSaveData(){}
 	/// <summary>
-	/// a_id is not stored here either, with the same effect on getFadeSaveData.
+	/// a_id is stored here too, so getFadeSaveData lookups match.
 	/// </summary>
 	public FadeSaveData( int a_id ) {
-		
+		id = a_id;
 	}
 }
 
@@ -206,8 +205,9 @@ public class SaveManager
 				current_save_data.cursor_abilities.Add(a_ability);
 			}
 		} else {
-			// Throws if no ability was ever added, since the list is still null.
-			current_save_data.cursor_abilities.Remove( a_ability );
+			// Nothing to remove if no ability was ever added, since the list is still null.
+			if(current_save_data.cursor_abilities != null)
+				current_save_data.cursor_abilities.Remove( a_ability );
 		}
 	}
 	
