@@ -136,7 +136,7 @@ public class Sephirot : MonoBehaviour
         }
         // Stops at the last unlocked entry until all are unlocked. Only then does the move wrap to
         // 0.
-        if(current_level+1 == maxLevel && maxLevel != level_circles.Count)
+        if(current_level+1 >= maxLevel && maxLevel != level_circles.Count)
         {
             return;
         }
