@@ -34,11 +34,11 @@ public class SerialLampMachine : MonoBehaviour
             tk2dSprite s = activate_sprites[i];
             if (i == 0)
             {
-                DOTween.To(() => s.color, x => s.color = x, LevelManager.spriteColor(s), 0.5f).SetEase(Ease.Linear).OnComplete(flickerLightOff);
+                DOTween.To(() => s.color, x => s.color = x, LevelManager.spriteColor(s), 0.5f).SetEase(Ease.Linear).SetId(this).OnComplete(flickerLightOff);
             }
             else
             {
-                DOTween.To(() => s.color, x => s.color = x, LevelManager.spriteColor(s), 0.5f).SetEase(Ease.Linear);
+                DOTween.To(() => s.color, x => s.color = x, LevelManager.spriteColor(s), 0.5f).SetEase(Ease.Linear).SetId(this);
             }
         }
     }
@@ -50,21 +50,22 @@ public class SerialLampMachine : MonoBehaviour
             tk2dSprite s = activate_sprites[i];
             if (i == 0)
             {
-                DOTween.To(() => s.color, x => s.color = x, new Color(s.color.r, s.color.g, s.color.b, 0.5f), 1f).SetEase(Ease.Linear).OnComplete(flickerLightOn);
+                DOTween.To(() => s.color, x => s.color = x, new Color(s.color.r, s.color.g, s.color.b, 0.5f), 1f).SetEase(Ease.Linear).SetId(this).OnComplete(flickerLightOn);
             }
             else
             {
-                DOTween.To(() => s.color, x => s.color = x, new Color(s.color.r, s.color.g, s.color.b, 0.5f), 1f).SetEase(Ease.Linear);
+                DOTween.To(() => s.color, x => s.color = x, new Color(s.color.r, s.color.g, s.color.b, 0.5f), 1f).SetEase(Ease.Linear).SetId(this);
             }
         }
     }
 
     /// <summary>
-    /// The pulse tweens are not killed here, so the running chain can still retarget the colours
+    /// The pulse tweens are killed here first, so the running chain cannot retarget the colours
     /// after these 0.2 s tweens.
     /// </summary>
     public void activate()
     {
+        DOTween.Kill(this);
         for (int i = 0; i < activate_sprites.Count; i++)
         {
             tk2dSprite s = activate_sprites[i];

@@ -25,14 +25,14 @@ namespace DG.Tweening
 		public static Tweener To<T>(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration) =>
 			new TweenerCore<T, T, NoOptions>(getter, setter, endValue, duration, Plug<T>.Resolve, Plug<T>.Lerp);
 
-		/// <summary>Kills the tweens whose target is targetOrId. Returns how many were killed.</summary>
+		/// <summary>Kills the tweens whose target or id is targetOrId. Returns how many were killed.</summary>
 		public static int Kill(object targetOrId, bool complete = false)
 		{
 			if (targetOrId == null) return 0;
 			int n = 0;
 			foreach (Tween t in TweenRunner.All)
 			{
-				if (!t.active || !Equals(t.target, targetOrId)) continue;
+				if (!t.active || (!Equals(t.target, targetOrId) && !Equals(t.id, targetOrId))) continue;
 				t.Kill();
 				n++;
 			}

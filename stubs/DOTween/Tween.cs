@@ -20,6 +20,7 @@ namespace DG.Tweening
 		internal Ease ease = Ease.OutQuad; // the library's default ease
 		internal bool isRelative, active = true, playing = true, started, completed;
 		internal object target; // the transform/sprite of a shortcut tween, else null
+		internal object id;
 		internal TweenCallback onStart, onUpdate, onComplete;
 
 		// Summed frame steps fall a hair short of round times; this keeps e.g. 30 frames = 0.5 s.

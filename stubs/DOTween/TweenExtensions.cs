@@ -47,6 +47,12 @@ namespace DG.Tweening
 			return t;
 		}
 
+		public static T SetId<T>(this T t, object id) where T : Tween
+		{
+			if (t != null && t.active) t.id = id;
+			return t;
+		}
+
 		public static T SetTarget<T>(this T t, object target) where T : Tween
 		{
 			if (t != null && t.active) t.target = target;
