@@ -141,11 +141,16 @@ public class SplineWalker : MonoBehaviour {
 
             if (progress > 1.0f)
             {
-				if (mode == SplineWalkerMode.Once)
+				if (mode == SplineWalkerMode.Once && on_complete_callback_called)
                 {
-					// Clamped at 1 so every later frame in Once mode repeats this block, making
-					// the callback and trail stop fire each frame.
+                    progress = 1.0f;
+                }
+				else if (mode == SplineWalkerMode.Once)
+                {
+					// Clamped at 1; on_complete_callback_called keeps this block, with its
+					// callback and trail stop, to the first frame past the end.
 					progress = 1.0f;
+                    on_complete_callback_called = true;
 
                     Color col = sprite.color;
                     if (spawner == null || spawner.dontRemoveOnComplete == false)
