@@ -109,14 +109,13 @@ public class StaticLight : MonoBehaviour {
     }
 
     /// <summary>
-    /// Tiles are matched by index rather than by reference; a null entry in tile_list would throw
-    /// here.
+    /// Tiles are matched by index rather than by reference; null entries in tile_list are skipped.
     /// </summary>
     public bool hasTile(Tile a_tile)
     {
         foreach(Tile t in tile_list)
         {
-            if (t.index == a_tile.index)
+            if (t != null && t.index == a_tile.index)
                 return true;
         }
         return false;
@@ -146,7 +145,7 @@ public class StaticLight : MonoBehaviour {
         // this recalculation.
         foreach (Tile t in tile_list)
         {
-            if (t.hasRepin)
+            if (t != null && t.hasRepin)
             {
                 had_repins = true;
             }
