@@ -344,7 +344,7 @@ public class TileData
     }
 
     /// <summary>
-    /// link, unlockDoor and the overrides are not checked, so a tile holding only those is treated
+    /// The overrides are not checked, so a tile holding only those is treated
     /// as unused and dropped by removeUnused.
     /// </summary>
     public bool isUnused()
@@ -394,6 +394,10 @@ public class TileData
             return false;
         }
         else if (message.Length > 0)
+        {
+            return false;
+        }
+        else if (unlockDoor != "" || link != "")
         {
             return false;
         }
