@@ -1220,7 +1220,7 @@ public class Train : MoveAble
            LevelManager.instance.getCurrentLevel().getTileAt(current_tile.xIndex() + a_index_x, current_tile.yIndex() + a_index_y, current_tile.tile_data.layer);
 
         /* If there is trouble in the specified directions */
-        if (move_tile == null || move_tile.tile_data.message == "block" || ((move_tile.tile_data.gate_door == true && move_tile.gate_open == false) || ((PavilionInput.input_mode == PavilionInput.InputMode.Gamepad || LevelManager.instance.hasEyetracker == true) && a_pushed == false)))
+        if (move_tile == null || move_tile.tile_data.message == "block" || (move_tile.tile_data.gate_door == true && move_tile.gate_open == false))
         {
             showFoam(a_index_x, a_index_y, false, a_pushed);
 
