@@ -128,8 +128,9 @@ public class UndergroundGateLeft : OnScreenFeedback
     {
         // The point is taken after the slide-in finishes, so it is the key's lowered position; the
         // 350 is passed unchanged to setInteractionPoint.
+        interact_points.Clear();
         interact_points.Add(new KeyValuePair<Vector3, float>(key_go.transform.position, 350));
-        // Always uses the first entry, so a second play adds a point that is never used.
+        // The list is cleared first, so the first entry is always this play's point.
         setInteractionPoint(interact_points[0]);
         activateClose();
         // In auto play the press is simulated at once, so the panel closes without input.
@@ -220,6 +221,7 @@ public class UndergroundGateLeft : OnScreenFeedback
         GameObject.DestroyImmediate(left_off);
         GameObject.DestroyImmediate(right_on);
         GameObject.DestroyImmediate(right_off);
+        move_sprites.Clear();
         isPlaying = false;
         base.end();
     }
