@@ -123,6 +123,7 @@ public class UndergroundGateRight : OnScreenFeedback
 
     public void openDrawer()
     {
+        interact_points.Clear();
         interact_points.Add(new KeyValuePair<Vector3, float>(key_go.transform.position, 350));
         setInteractionPoint(interact_points[0]);
         activateClose();
@@ -204,6 +205,7 @@ public class UndergroundGateRight : OnScreenFeedback
         GameObject.DestroyImmediate(left_off);
         GameObject.DestroyImmediate(right_on);
         GameObject.DestroyImmediate(right_off);
+        move_sprites.Clear();
         isPlaying = false;
         base.end();
     }
