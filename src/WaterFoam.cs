@@ -68,7 +68,7 @@ public class WaterFoam : MonoBehaviour
 			foam_parts[i].sprite.CurrentSprite.positions[3] = new Vector3(0.2f, 0.2f, 0f);
 			foam_parts[i].sprite.CurrentSprite.positions[2] = new Vector3(0.2f, -0.2f, 0f);
 			foam_parts[i].sprite.GetComponent<MeshFilter>().sharedMesh.vertices = foam_parts[i].sprite.CurrentSprite.positions;
-			DestroyImmediate(foam_parts[i].sprite);
+			DestroyImmediate(foam_parts[i].sprite.gameObject);
 		}
 		foam_parts.Clear();
 	}
