@@ -5,6 +5,7 @@ public class WaterFoamPart {
 	
 	public tk2dSprite sprite;
 	public int[] vertex_index = new int[4];
+	private Vector3[] positions;
 	/// <summary>
 	/// Expects at least four indices; any beyond four are ignored, and fewer throws.
 	/// </summary>
@@ -16,6 +17,7 @@ public class WaterFoamPart {
 		vertex_index[3] = a_index[3];
 	
 		sprite = ((GameObject)Object.Instantiate(Resources.Load("WaterFoam"))).GetComponent<tk2dSprite>();
+		positions = (Vector3[])sprite.CurrentSprite.positions.Clone();
 		
 	}
 	
@@ -28,7 +30,7 @@ public class WaterFoamPart {
 			
 			if(vertex_index[i] == a_index){
 				update = true;
-				sprite.CurrentSprite.positions[i] = a_position;
+				positions[i] = a_position;
 			}
 			
 		}
@@ -37,7 +39,7 @@ public class WaterFoamPart {
 			
 			// Writes the changed sprite positions into this object's mesh so the bend shows right
 			// away.
-			sprite.gameObject.GetComponent<MeshFilter>().mesh.vertices = sprite.CurrentSprite.positions;
+			sprite.gameObject.GetComponent<MeshFilter>().mesh.vertices = positions;
 			
 		}
 		
