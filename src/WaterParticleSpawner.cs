@@ -176,8 +176,8 @@ public class WaterParticleSpawner : MonoBehaviour {
 		tk2dSprite sprt = a_walker.GetComponent<tk2dSprite>();
 
 		float fadeTime = fade_in_time>0f?fade_in_time:Random.Range(1f,3f);
-		// Delay plus fade time equals the duration, so alpha reaches 0 exactly as the walk ends.
-		DOTween.To(()=> sprt.color, x=>sprt.color = x, new Color(sprt.color.r,sprt.color.g,sprt.color.b,0), fadeTime).SetDelay(a_walker.duration-fadeTime);
+		// Delay plus fade time equals the start delay (-1 once started) plus the duration, so alpha reaches 0 exactly as the walk ends.
+		DOTween.To(()=> sprt.color, x=>sprt.color = x, new Color(sprt.color.r,sprt.color.g,sprt.color.b,0), fadeTime).SetDelay(Mathf.Max(a_walker.start_delay, 0f)+a_walker.duration-fadeTime);
 	}
 
 	public void setRGBColor(Color a_new_color, bool a_direct=false)
