@@ -70,7 +70,7 @@ public class WifeTrigger : MonoBehaviour {
     public void startWife() {
         play_counter++;
         wife_started = true;
-        if (wife != null && waypoints.Count > 0) {
+        if (wife != null && current_waypoint < waypoints.Count) {
 
             DOTween.To(() => wife.Sprite.color, x => wife.Sprite.color = x, new Color(wife.Sprite.color.r, wife.Sprite.color.g, wife.Sprite.color.b, 0.8f), 0.5f).SetEase(Ease.Linear);
             DOTween.To(() => wife.Sprite.color, x => wife.Sprite.color = x, new Color(wife.Sprite.color.r, wife.Sprite.color.g, wife.Sprite.color.b, 0.0f), 0.5f).SetEase(Ease.Linear).SetDelay(1.5f);
