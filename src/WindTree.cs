@@ -66,6 +66,8 @@ public class WindTree : MonoBehaviour
 			return;
 		}
 		isDown = true;
+		transform.DOKill ();
+		isHit = false;
 		wind_tween.Kill ();
 		wind_tween = null;
 		if (a_direction == "up") {
@@ -90,8 +92,8 @@ public class WindTree : MonoBehaviour
 
 	public void hit (string a_type="default")
 	{
-		// Trees that are constantly down never react to hits.
-		if (isHit || constant_down) {
+		// Trees that are down never react to hits.
+		if (isHit || constant_down || isDown) {
 			return;
 		}
 		isHit = true;

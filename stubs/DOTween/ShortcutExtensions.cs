@@ -8,6 +8,9 @@ namespace DG.Tweening
 {
 	public static class ShortcutExtensions
 	{
+		/// <summary>Kills the tweens whose target is this transform.</summary>
+		public static int DOKill(this Transform target, bool complete = false) => DOTween.Kill(target, complete);
+
 		// The game passes snapping only as false: positions are never rounded.
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
 			Vec(target, () => target.position, v => target.position = v, endValue, duration);
