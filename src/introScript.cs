@@ -77,7 +77,7 @@ public class introScript : MonoBehaviour
             black.color = LevelManager.spriteColor(black, true);
 
             // Starts the stick and button prompt pulse; fadeIn and fadeOut then chain through the
-            // stick tween's OnComplete.
+            // stick tween's OnComplete, or the button tween's once the stick has been used.
             fadeOut();
 
             GameObject audioManager = GameObject.FindGameObjectWithTag("AudioManager");
@@ -98,9 +98,8 @@ public class introScript : MonoBehaviour
 
         if (!active_x)
         {
-            // The button tween has no OnComplete, so the loop only keeps going while the stick
-            // tween is still running.
-            button_tween = DOTween.To(() => button.color, x => button.color = x, LevelManager.spriteColor(button, true), 1f).SetEase(Ease.Linear);
+            // The button tween only continues the loop once the stick tween has stopped.
+            button_tween = DOTween.To(() => button.color, x => button.color = x, LevelManager.spriteColor(button, true), 1f).SetEase(Ease.Linear).OnComplete(() => { if (active_stick) fadeIn(); });
         }
     }
 
@@ -113,7 +112,7 @@ public class introScript : MonoBehaviour
 
         if (!active_x)
         {
-            button_tween = DOTween.To(() => button.color, x => button.color = x, LevelManager.spriteColor(button, false), 1f).SetEase(Ease.Linear);
+            button_tween = DOTween.To(() => button.color, x => button.color = x, LevelManager.spriteColor(button, false), 1f).SetEase(Ease.Linear).OnComplete(() => { if (active_stick) fadeOut(); });
         }
     }
 
