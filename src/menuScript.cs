@@ -250,9 +250,11 @@ public class menuScript : MonoBehaviour {
 	}
 
 	public void startGame() {
-		// The save is wiped before loading, so this always starts a fresh game.
+		// The save is wiped before loading and the start settings are stored again, so this always
+		// starts a fresh game.
 		Save.DeleteAll ();
 		Save.clearSave ();
+		setPlayerPrefs ();
 		black_tween = null;
 		bg1tween.Kill ();
 		bg1tween = null;
