@@ -1227,7 +1227,7 @@ public class RepinPathAct3 : RepinPathBase
 		bool hasForced = checkForceDirection(lastTile);
 		if (hasForced)
 		{
-			bool result = forceDirection(tile, lastTile);
+			bool result = forceDirection(ref tile, lastTile);
 			if (result)
 			{
 				return;
@@ -1267,14 +1267,13 @@ public class RepinPathAct3 : RepinPathBase
 		m_animation.m_animated_sprite.Sprite.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 	}
 
-	private bool forceDirection(Tile a_current_tile, Tile a_last_tile)
+	private bool forceDirection(ref Tile a_current_tile, Tile a_last_tile)
 	{
 		Tile possibleTile = LevelManager.instance.getCurrentLevel().getTileAt(a_last_tile.xIndex() + (int)force_direction.x,
 			a_last_tile.yIndex() + (int)force_direction.y);
 		if (possibleTile != null && !possibleTile.DISABLED)
 		{
-			// The reassignment only changes the parameter. The caller's tile is not changed, so a
-			// false return carries no new tile.
+			// a_current_tile is passed by ref, so on a false return the caller steps to it.
 			a_current_tile = possibleTile;
 		}
 		else if (possibleTile != null && possibleTile.DISABLED && possibleTile.tile_data.upper)
