@@ -1472,7 +1472,10 @@ public class RepinPath : RepinPathBase
 						startTile.visited = true;
 						GameObject.FindGameObjectWithTag(startTile.tile_data.message).GetComponent<ChurchAnimation>().activate();
 						// This reads the previous path tile, so it needs the index above 0.
-						this.m_animation.setDirectionAnimation(startTile, this.m_animation.IdleAnimation, this.m_animation.IdleBackAnimation, null, false, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner);
+						if (LevelManager.instance.getCurrentLevel().m_path_index > 0)
+						{
+							this.m_animation.setDirectionAnimation(startTile, this.m_animation.IdleAnimation, this.m_animation.IdleBackAnimation, null, false, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner);
+						}
 						this.pause(2.5f, false);
 						return;
 					}

@@ -517,8 +517,8 @@ public class RepinPathAct4 : RepinPathBase
 
 	public override void endTraverse(Tile a_tile = null)
 	{
-		// Reads the current and previous path nodes directly. It assumes m_path_index is at least
-		// 1 and that a path exists, because these are read before resetTraverseData clears them.
+		// Reads the current and previous path nodes before resetTraverseData clears them. It
+		// assumes a path exists; the previous node is read only when m_path_index is at least 1.
 		Tile repinTile = LevelManager.instance.getCurrentLevel().getRepinTile();
 		Tile a_last_tile = null;
 		this.canStart = true;
@@ -528,7 +528,7 @@ public class RepinPathAct4 : RepinPathBase
 			a_last_tile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner;
 		}
 		Tile owner = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index].owner;
-		Tile owner2 = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner;
+		Tile owner2 = a_last_tile;
 		this.resetTraverseData();
 		if (owner.tile_data.goal && owner.tile_data.unlockDoor.Length == 0)
 		{
@@ -971,7 +971,10 @@ public class RepinPathAct4 : RepinPathBase
 			{
 				startTile.visited = true;
 				GameObject.FindGameObjectWithTag(startTile.tile_data.message).GetComponent<ChurchAnimation>().activate();
-				this.m_animation.setDirectionAnimation(startTile, this.m_animation.IdleAnimation, this.m_animation.IdleBackAnimation, null, false, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner);
+				if (LevelManager.instance.getCurrentLevel().m_path_index > 0)
+				{
+					this.m_animation.setDirectionAnimation(startTile, this.m_animation.IdleAnimation, this.m_animation.IdleBackAnimation, null, false, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner);
+				}
 				this.pause(2.5f, false);
 				return;
 			}
