@@ -35,9 +35,14 @@ public class AlphaOnDistance : MonoBehaviour
 	public bool shouldUpdate = true;
 	public static bool dontUpdate = false;
 
+	private void OnDestroy ()
+	{
+		all_aod.Remove (this);
+	}
+
 	private void Start () 
 	{
-		// Every instance registers here and is never removed in the shown code.
+		// Every instance registers here and is removed when destroyed.
 		all_aod.Add (this);
 
 		// For two tales intro, special case

@@ -92,12 +92,16 @@ public class BellAutomatic : MonoBehaviour
 
 	public float lineAlpha = 0.5f;
 
+	private void OnDestroy()
+	{
+		BellAutomatic.allAutoBells.Remove(this);
+	}
+
 	private void Start()
 	{
 		// Static flag shared by all lamps; it is set back to true whenever any lamp starts.
 		canAffectRepin = true;
-		// Registered in a static list that is never cleared here, so entries from earlier scenes
-		// stay in it unless cleared elsewhere.
+		// Registered in a static list, which it leaves when destroyed.
 		BellAutomatic.allAutoBells.Add(this);
 		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Contains("apartment"))
 		{

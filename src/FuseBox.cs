@@ -37,11 +37,16 @@ public class FuseBox : MonoBehaviour
     public int maxState = -1;
 
     /// <summary>
-    /// Static list is never cleared here, so it keeps boxes from earlier scenes.
+    /// Static list of the boxes in the scene; a box leaves it when destroyed.
     /// </summary>
     public static List<FuseBox> allFuseboxes = new List<FuseBox>();
 
     private int current_state = -1;
+
+    private void OnDestroy()
+    {
+        allFuseboxes.Remove(this);
+    }
 
     private void Start()
     {

@@ -8,13 +8,17 @@ using DG.Tweening;
 public class HangingBlackDrop : MonoBehaviour {
 
     /// <summary>
-    /// Static registry; entries are added in Start and never removed here.
+    /// Static registry; entries are added in Start and removed when destroyed.
     /// </summary>
     public static List<HangingBlackDrop> allBlackDrops = new List<HangingBlackDrop>();
 
     public tk2dSpriteAnimator parent_anim;
     public float start_delay;
     public bool start_parent;
+
+    void OnDestroy () {
+        allBlackDrops.Remove(this);
+    }
 
 	// Use this for initialization
 	void Start () {
