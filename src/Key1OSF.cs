@@ -84,6 +84,7 @@ public class Key1OSF : OnScreenFeedback
 	public void openDrawer() {
 		// The interaction point is taken where the key has come to rest, so openDrawer must run
 		// only after the slide-in finishes.
+		interact_points.Clear();
 		interact_points.Add( new KeyValuePair<Vector3, float>(key_go.transform.position, 350) );
 		setInteractionPoint(interact_points[0]);
 		activateClose ();

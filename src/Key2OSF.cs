@@ -78,6 +78,7 @@ public class Key2OSF : OnScreenFeedback
 	public void openDrawer() {
 		// The point is recorded at the key's position after the slide-in, which the one-second
 		// timer in play guarantees.
+		interact_points.Clear();
 		interact_points.Add( new KeyValuePair<Vector3, float>(key_go.transform.position, 350) );
 		setInteractionPoint(interact_points[0]);
 		activateClose ();

@@ -106,6 +106,7 @@ public class LetterCombiOSF : OnScreenFeedback
 	public void activateInteraction(){
 		LevelManager.instance.playSound("locket_open");
 		// The point sits at the camera centre, where the halves meet, at z -500.
+		interact_points.Clear();
 		interact_points.Add( new KeyValuePair<Vector3, float>(new Vector3(camera.transform.position.x, camera.transform.position.y, -500), 550) );
 		setInteractionPoint(interact_points[0]);
 	}

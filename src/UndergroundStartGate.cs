@@ -103,6 +103,7 @@ public class UndergroundStartGate : OnScreenFeedback
 
     public void openDrawer()
     {
+        interact_points.Clear();
         interact_points.Add(new KeyValuePair<Vector3, float>(key_go.transform.position, 350));
         setInteractionPoint(interact_points[0]);
         activateClose();
@@ -184,6 +185,7 @@ public class UndergroundStartGate : OnScreenFeedback
         GameObject.DestroyImmediate(left_off);
         GameObject.DestroyImmediate(right_on);
         GameObject.DestroyImmediate(right_off);
+        move_sprites.Clear();
         isPlaying = false;
         base.end();
     }
