@@ -1459,7 +1459,7 @@ public class RepinPath : RepinPathBase
 					}
 					else
 					{
-						this.pause(float.Parse(pause_parts[1]), true);
+						this.pause(float.Parse(pause_parts[1], System.Globalization.CultureInfo.InvariantCulture), true);
 					}
 					return;
 				}

@@ -1308,7 +1308,7 @@ public abstract class RepinPathBase {
             // 0.
             setIdle(Repin.inst.onTile, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner, false);
             float num = 0.0f;
-            float.TryParse(a_string, out num);
+            float.TryParse(a_string, NumberStyles.Float, CultureInfo.InvariantCulture, out num);
             Repin.inst.repin_walk.m_repin_path.pause(num);
             return_after_callback = true;
             Repin.inst.onTile.tile_data.message = string.Empty;
@@ -1426,7 +1426,7 @@ public abstract class RepinPathBase {
 
     public void setScrollArea(string a_string)
     {
-        LevelManager.instance.camera().screen_bound = float.Parse(a_string);
+        LevelManager.instance.camera().screen_bound = float.Parse(a_string, CultureInfo.InvariantCulture);
     }
 
     /// <summary>

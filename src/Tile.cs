@@ -208,7 +208,7 @@ public class Tile
 				if (array[i] == "z_boost")
 				{
 					num = i;
-					z_boost = float.Parse(array[i + 1]);
+					z_boost = float.Parse(array[i + 1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if (i != num + 1)
 				{
