@@ -44,14 +44,14 @@ public class introScript : MonoBehaviour
 
         // Clears every stored preference before the debug and door keys are written, so values
         // left over from a previous run never carry into this one.
-        PlayerPrefs.DeleteAll();
+        Save.DeleteAll();
 
-        PlayerPrefs.SetInt("debug_mode", Convert.ToInt32(debug_mode));
-        PlayerPrefs.SetString("debug_mode_layer", debug_mode_layer);
+        Save.SetInt("debug_mode", Convert.ToInt32(debug_mode));
+        Save.SetString("debug_mode_layer", debug_mode_layer);
 
         if (start_door.Length > 0)
         {
-            PlayerPrefs.SetString("door", start_door);
+            Save.SetString("door", start_door);
         }
 
         // Without the controller intro the level loads at once, and Update returns early, so
