@@ -51,6 +51,11 @@ namespace Game.Tests
 			p.Do("tap RightArrow", "frames 70", "tap RightArrow", "frames 70");
 			Assert.Equal(1, s.current_level);
 			Assert.Equal("level_menu_img_2", s.level_image_second.CurrentSprite.name);
+
+			// A saved level that the ring doesn't hold opens only the first entry.
+			p = LevelMenu("a1_coast");
+			p.Do("tap RightArrow", "frames 70");
+			Assert.Equal(0, Ring().current_level);
 		}
 
 		[Fact]

@@ -237,8 +237,18 @@ namespace Game.Tests
 			Assert.Equal(("a1_infront_church", "bridge_start", "a1_water_entrance", "start", 2), (Save.level_name, Save.start_tile, Save.last_level_name, Save.last_level_start_tile, Save.gate_state));
 			Assert.Equal(new[] { "letter_left", "drawerLocketKey" }, Save.items.Keys);
 			Assert.Equal(0, Save.items["drawerLocketKey"]);
+
+			// Another session: only the file is left, and what it restored is saved again whole.
+			Save.DeleteAll();
+			Assert.True(Save.loadSave());
+			Save.doSave("a1_bell_room_first");
+			Assert.Equal("level:a1_bell_room_first-lastScene:a1_water_entrance-door:bridge_start-lastSceneDoor:start-mansion_gate:2-letter_left:1-drawerLocketKey:0", Save.save_data);
+
 			Assert.True(Save.clearSave());
 			Assert.False(Save.loadSave());
+			// A new game after the clear saves nothing of the old one.
+			Save.doSave("a1_water_entrance");
+			Assert.Equal("level:a1_water_entrance-door:start", Save.save_data);
 		}
 
 		[Fact]
