@@ -266,6 +266,7 @@ namespace Game.Tests
 			p.Do("seconds 7");
 			Assert.True(p.Logged("Sound: fade end_music to 0 over 1s"));
 			Assert.True(p.Logged("scene: " + Scenes.StartLevel));
+			Assert.Equal(1, Save.GetInt("input_mode"));                // the menu's settings outlive the wiped save
 
 			p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40", "tap Escape", "seconds 2.5");
 			Assert.Equal("main_menu", Application.loadedLevelName);
