@@ -217,6 +217,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D11_InGamepadModeTheCartRunsOnByItself()
+		{
+			menuScript.startedThroughMenu = true;
+			Save.SetInt("input_mode", PavilionInput.InputMode.Gamepad);
+			// Activate is held to drive; one push sets the cart running to the track's end.
+			var p = new Play("a1_train_station").Do("seconds 4", "press Space", "frames 5", "press UpArrow", "frames 30", "release UpArrow");
+			var train = Go("Train").GetComponent<Train>();
+			Until(p, () => Repin.inst.repin_walk.transform.parent == null, 5f);
+			Assert.Equal(3f, train.current_tile.tile_data.tile_index.y);
+		}
+
+		[Fact]
 		public void Apartment_StartApartmentShowsTheVisitsProps_FirstTime_AndFloatsItsBook()
 		{
 			var p = new Play("a1_apartment_first").Do("frames 2");
