@@ -133,6 +133,7 @@ namespace Game.Tests
 			Assert.Equal(5, copies.Count);
 			Assert.Equal(0.35f, copies[0].GetComponent<tk2dSprite>().color.a, 2);
 			Assert.Equal(0.2f, copies[1].GetComponent<tk2dSprite>().color.a, 2);
+			Assert.Single(Engine.AllGameObjects(), g => g.GetComponent<MotionBlurHandler>() != null);   // a copy is only a sprite
 			Go("MotionBlur").GetComponent<Rigidbody>().velocity = Vector3.zero;
 			p.Do("frames 30");
 			Assert.DoesNotContain(Engine.AllGameObjects(), g => g.name == "MotionBlur(Clone)");
