@@ -5,7 +5,7 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// The decorative behaviours (jobs E) on the objects of one level, "a1_coast" (its target tile runs
+	/// The decorative behaviours on the objects of one level, "a1_coast" (its target tile runs
 	/// the coastScene callback that fades the sun wheels in; Static and MoveUpDown stand with what starts
 	/// them, in a1_apartment_second and a1_coast_first), and the editor and debug tools: the
 	/// "editor_tools" scene (Grid, Tiler, the OSF editor classes, BlurControl, Slider, ScrollingTest,

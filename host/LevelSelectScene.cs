@@ -5,7 +5,7 @@ using UnityEngine.Hosting;
 namespace Host
 {
 	/// <summary>
-	/// The level select scene "level_menu" (jobs C1-C3): a ring of 29 level circles run by Sephirot, two
+	/// The level select scene "level_menu": a ring of 29 level circles run by Sephirot, two
 	/// preview sprites that cross-fade, a fade sprite, the side arrows (left_en/right_en) and the marker of
 	/// the selected circle; a stick cursor (LevelMenuCursor) with the left/right colliders; the camera
 	/// bounds; drifting tree nodes joined by lines (LevelMenuSelection) behind it all.

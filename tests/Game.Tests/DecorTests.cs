@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The decorative behaviours in a level, one test a group of jobs E, and the editor and debug tools (D31).</summary>
+	/// <summary>The decorative behaviours in a level, one test a group of behaviours, and the editor and debug tools.</summary>
 	public sealed class DecorTests : GameTest
 	{
 
@@ -20,7 +20,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void E_SpritesPulseFadeAndFlicker()
+		public void SpritesPulseFadeAndFlicker()
 		{
 			var p = new Play("a1_coast").Do("frames 1");
 			Assert.InRange(Go("RandomFrame").GetComponent<tk2dSpriteAnimator>().CurrentFrame, 1, 7);  // never frame 0
@@ -46,7 +46,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void E_MoversFollowOrbitAndDrift()
+		public void MoversFollowOrbitAndDrift()
 		{
 			var p = new Play("a1_coast").Do("frames 2");
 			var start = new Dictionary<string, Vector3>();
@@ -76,7 +76,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void E_StaticAndSideFogMoveOnlyOnceTheirPortalOrTelescopeStartsThem()
+		public void StaticAndSideFogMoveOnlyOnceTheirPortalOrTelescopeStartsThem()
 		{
 			// The telescope's side fog bobs while its view is open and goes back when it closes.
 			var p = new Play("a1_coast_first").Do("frames 2");
@@ -96,7 +96,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void E_FireSparksRiseAndPooledAnimationsWait()
+		public void FireSparksRiseAndPooledAnimationsWait()
 		{
 			var p = new Play("a1_coast").Do("frames 2");
 			var sparks = Engine.AllGameObjects().Where(g => g.name == "PowerParticle(Clone)").ToList();
@@ -121,7 +121,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void E_CamerasTrailsAndParallax()
+		public void CamerasTrailsAndParallax()
 		{
 			var p = new Play("a1_coast").Do("frames 30");
 			Assert.Equal(DepthTextureMode.Depth, Go("MotionBlurCamera").GetComponent<Camera>().depthTextureMode);
@@ -148,7 +148,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D31_EditorToolsAndLevelDebugView()
+		public void EditorToolsAndLevelDebugView()
 		{
 			var p = new Play("editor_tools").Do("frames 1");
 			var grid = Go("Grid").GetComponent<Grid>();

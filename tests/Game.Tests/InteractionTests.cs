@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 12: bells, lamps, blocks, switches and gates, tile scripting, shrines (jobs D6-D10, D17),
+	/// Bells, lamps, blocks, switches and gates, tile scripting, shrines,
 	/// played in the interaction level scenes from their start on host commands.
 	/// </summary>
 	public class InteractionTests : GameTest
@@ -18,7 +18,7 @@ namespace Game.Tests
 		static readonly string[] CursorRight2 = { "stick 1 0", "frames 14", "stick 0 0", "frames 2" };
 
 		[Fact]
-		public void D6_BellCallsRepinAroundTheShadow_CoveredBellDoesNothing()
+		public void BellCallsRepinAroundTheShadow_CoveredBellDoesNothing()
 		{
 			var p = new Play("a1_bell_room_first").Do("frames 120");
 			Assert.True(RepinOn(0, 0));
@@ -37,7 +37,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D7_LampSwitchesItsShadow_LampsSharingAnIdExcludeEachOther()
+		public void LampSwitchesItsShadow_LampsSharingAnIdExcludeEachOther()
 		{
 			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2);
 			Assert.True(TileAt(4, 0).DISABLED);
@@ -58,7 +58,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D6_BellPointGlowsWhileRepinIsCalledThere()
+		public void BellPointGlowsWhileRepinIsCalledThere()
 		{
 			var p = new Play("a1_bell_room_first").Do("frames 120", "tap Return", "frames 70");
 			Assert.Equal(1f, Alpha("BellPointGlow"));
@@ -68,7 +68,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D6_TheBellUnderTheLampRunsItsCallbackWhenRung()
+		public void TheBellUnderTheLampRunsItsCallbackWhenRung()
 		{
 			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2).Do("tap Return", "frames 30").Do(CursorRight2).Do("tap Return", "frames 10");
 			Assert.True(p.Logged("Sound: play bell"));
@@ -76,7 +76,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D6_LampLightLetsRepinReachTheBellDoorsTile_TheDoorOpensAndItsBellCallsHim()
+		public void LampLightLetsRepinReachTheBellDoorsTile_TheDoorOpensAndItsBellCallsHim()
 		{
 			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2);
 			var bell = Go("BellDoor").GetComponent<Bell>();
@@ -96,7 +96,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D7_LampSpriteShowsWhileItsLampIsLit()
+		public void LampSpriteShowsWhileItsLampIsLit()
 		{
 			var p = new Play("a1_bell_room_first").Do("frames 120").Do(CursorRight2);
 			Assert.Equal(0f, Alpha("LampAGlow"));
@@ -107,7 +107,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D6_BellSwitchOnCallsRepin_OffAgainHeGoesHisWay()
+		public void BellSwitchOnCallsRepin_OffAgainHeGoesHisWay()
 		{
 			var p = new Play("a1_heal_shrine").Do("frames 20", "stick 0 -1", "frames 19", "stick 0 0", "frames 2", "tap Return", "frames 20");
 			Assert.Equal(1f, Alpha("BellSwitchLight"));
@@ -120,7 +120,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D7_PortalLampSwitchedOpensItsStopper_OnATargetItShowsTheBlackPortal_ThenTheSecondBackground()
+		public void PortalLampSwitchedOpensItsStopper_OnATargetItShowsTheBlackPortal_ThenTheSecondBackground()
 		{
 			var p = new Play("a1_under_church_portal").Do("frames 1");
 			Assert.True(Level.tileFromName("portalStopper").DISABLED);
@@ -143,7 +143,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D8_BlockPickedMovedOneTileAndDropped_WithItsLadder()
+		public void BlockPickedMovedOneTileAndDropped_WithItsLadder()
 		{
 			var p = new Play("a1_block_church_simple").Do("frames 120");
 			var block = Object.FindObjectOfType<Block>();
@@ -180,7 +180,7 @@ namespace Game.Tests
 		}
 	
 		[Fact]
-		public void D9_TriggerTilesOpenTheirGates_TheTimedGateClosesAfterItsSeconds()
+		public void TriggerTilesOpenTheirGates_TheTimedGateClosesAfterItsSeconds()
 		{
 			var p = new Play("a1_heal_shrine").Do("frames 30");
 			Assert.False(TileAt(4, 0).gate_open);
@@ -199,7 +199,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D9_GateSceneryFollowsItsGates_TheLightOverGate1Flashes_Gate2sFenceRisesAndDropsAgain()
+		public void GateSceneryFollowsItsGates_TheLightOverGate1Flashes_Gate2sFenceRisesAndDropsAgain()
 		{
 			var p = new Play("a1_heal_shrine").Do("frames 2");
 			// The arch's glow, the plate on "Center" and its glow, the goal's exit marker start hidden.
@@ -226,7 +226,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D4_CursorSparksCircleWhatTheCursorRestsOn_AndTrailItAsItMoves()
+		public void CursorSparksCircleWhatTheCursorRestsOn_AndTrailItAsItMoves()
 		{
 			var p = new Play("a1_block_church_simple").Do("frames 10");
 			Transform spark = Go("CursorSpark0").transform, cursor = Go("Cursor").transform;
@@ -244,7 +244,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D10_TileCallbacksRunTheirEffects_AnUnknownOneIsHarmless()
+		public void TileCallbacksRunTheirEffects_AnUnknownOneIsHarmless()
 		{
 			DisableLayer.current_layer = "startLayer";
 			var p = new Play("a1_heal_shrine").Do("frames 30");
@@ -267,7 +267,7 @@ namespace Game.Tests
 		}
 	
 		[Fact]
-		public void D17_HurtRepinHealedAtTheShrine_BlockShrineGrantsItsAbility_TemporaryUpgrade()
+		public void HurtRepinHealedAtTheShrine_BlockShrineGrantsItsAbility_TemporaryUpgrade()
 		{
 			var p = new Play("a1_under_church_portal").Do("frames 150");
 			// Hurt on (1,0), he limped to the heal shrine and crouches there; Activate (the cursor is on it) heals him.

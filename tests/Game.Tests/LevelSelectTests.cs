@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Level select (level_menu, jobs C1-C3): Sephirot's ring, the cursor's side colliders, start and back.</summary>
+	/// <summary>Level select (level_menu): Sephirot's ring, the cursor's side colliders, start and back.</summary>
 	public class LevelSelectTests : GameTest
 	{
 		// The level menu with a saved level, written and read back the way the game does
@@ -25,7 +25,7 @@ namespace Game.Tests
 
 
 		[Fact]
-		public void C1_ArrowsTurnTheRingAndSwapThePreview_LevelsPastTheSavedOneDimmed()
+		public void ArrowsTurnTheRingAndSwapThePreview_LevelsPastTheSavedOneDimmed()
 		{
 			var p = LevelMenu("a1_church");	// entry 7
 			var s = Ring();
@@ -42,7 +42,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void C1_WhileLevelsAreLocked_TheRingStopsAtBothEnds()
+		public void WhileLevelsAreLocked_TheRingStopsAtBothEnds()
 		{
 			var p = LevelMenu("a1_water_entrance");	// entries 0 and 1 open
 			var s = Ring();
@@ -59,7 +59,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void C1_StickMovesTheCursorOntoTheLeftCollider_ActivateThereTurnsTheRingAndStartsThatLevel()
+		public void StickMovesTheCursorOntoTheLeftCollider_ActivateThereTurnsTheRingAndStartsThatLevel()
 		{
 			var p = LevelMenu("a1_end");	// all open: the ring wraps
 			var s = Ring();
@@ -79,7 +79,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void C2_ActivateSavesTheStartTileAndLoadsTheLevel_FurtherInputIgnored()
+		public void ActivateSavesTheStartTileAndLoadsTheLevel_FurtherInputIgnored()
 		{
 			var p = LevelMenu("a1_church");
 			menuScript.startedThroughMenu = false;
@@ -91,7 +91,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void C2_AfterTheEnd_LeftWrapsToTheMansionEntrance_StartedAtItsDoorWithTheGateState()
+		public void AfterTheEnd_LeftWrapsToTheMansionEntrance_StartedAtItsDoorWithTheGateState()
 		{
 			var p = LevelMenu("a1_end");
 			var s = Ring();
@@ -105,7 +105,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void C3_OptionReturnsToTheMainMenu()
+		public void OptionReturnsToTheMainMenu()
 		{
 			var p = LevelMenu("a1_church");
 			p.Do("tap Escape", "frames 70");

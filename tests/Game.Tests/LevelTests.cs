@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>A level plays: the level rig and data, walking, cursor, camera, music, level changes, saves
-	/// and abilities (jobs D1-D5, D22, D24, D25, D30).</summary>
+	/// and abilities.</summary>
 	public sealed class LevelTests : GameTest
 	{
 		static string SaveXml { get { return Path.Combine(Application.dataPath, "Pavilion", "save_data.xml"); } }
@@ -18,7 +18,7 @@ namespace Game.Tests
 		static Tile At(int x, int y) { return Level.tileFromIndex(x, y, "layer0"); }
 
 		[Fact]
-		public void D1_D2_TheLevelIsBuiltFromItsFileAndTheSessionSetUp()
+		public void TheLevelIsBuiltFromItsFileAndTheSessionSetUp()
 		{
 			Save.SetString("lastSceneDoor", "old");                     // wiped: not entered through the menu
 			var p = new Play("a1_water_entrance").Do("frames 1");
@@ -47,7 +47,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D3_RepinWalksTileByTileToTheGoal()
+		public void RepinWalksTileByTileToTheGoal()
 		{
 			var p = new Play("a1_water_entrance");
 			var tiles = new List<Tile>();
@@ -70,7 +70,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D3_RepinReplansWhenTheWayChanges()
+		public void RepinReplansWhenTheWayChanges()
 		{
 			// A tile of his way is switched off (as a lamp does): he goes round by the second row.
 			var p = new Play("a1_water_entrance").Do("frames 40");
@@ -97,7 +97,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D4_TheCursorMovesWithinTheCameraAndHighlightsTheClosestThing()
+		public void TheCursorMovesWithinTheCameraAndHighlightsTheClosestThing()
 		{
 			// The rig plus one thing to use (a healing shrine) on the cursor's way.
 			Engine.AddScene("level_test_shrine", () =>
@@ -125,7 +125,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D5_TheCameraPansAtTheEdgeAndStaysInsideTheBounds()
+		public void TheCameraPansAtTheEdgeAndStaysInsideTheBounds()
 		{
 			var p = new Play("a1_water_entrance").Do("frames 40");
 			var camera = LevelManager.instance.camera();
@@ -142,7 +142,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D22_MusicStartsAfterASecondCarriesOverAndFadesAtTheLevelChange()
+		public void MusicStartsAfterASecondCarriesOverAndFadesAtTheLevelChange()
 		{
 			var p = new Play("a1_water_entrance").Do("frames 55");
 			Assert.False(p.Logged("Sound: play water_ambience"));
@@ -168,7 +168,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D24_TheGoalClosesTheEyesAndLoadsTheNextLevelAtItsStartTile_RestartReloads()
+		public void TheGoalClosesTheEyesAndLoadsTheNextLevelAtItsStartTile_RestartReloads()
 		{
 			var p = new Play("a1_water_entrance");
 			Until(p, "a1_infront_church");                                // the goal's link, logged by nextLevel
@@ -198,7 +198,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D25_AForwardLevelChangeSavesAndContinueBringsTheLevelBack()
+		public void AForwardLevelChangeSavesAndContinueBringsTheLevelBack()
 		{
 			var p = new Play("main_menu").Do("frames 40", "tap Return");       // New Game
 			Until(p, "Loaded scene: a1_water_entrance", 2f);
@@ -221,7 +221,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D25_SaveDoSaveIsReadBackWholeByLoadSave()
+		public void SaveDoSaveIsReadBackWholeByLoadSave()
 		{
 			var p = new Play("a1_water_entrance");
 			Save.SetString("lastScene", "a1_water_entrance");
@@ -252,7 +252,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D25_D30_SaveManagerKeepsTheTileAndAbilitiesAndTheLevelStartsFromThem()
+		public void SaveManagerKeepsTheTileAndAbilitiesAndTheLevelStartsFromThem()
 		{
 			try
 			{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Boot, main menu, menu router, intro and demo end (jobs A1-A6, B1-B12, D29).</summary>
+	/// <summary>Boot, main menu, menu router, intro and demo end.</summary>
 	public sealed class MenuTests : GameTest
 	{
 		static MainMenu Page(string name) { return Go(name).GetComponent<MainMenu>(); }
@@ -22,7 +22,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A1_BootPlaysTheMovieThenLoadsTheMainMenu()
+		public void BootPlaysTheMovieThenLoadsTheMainMenu()
 		{
 			var p = new Play(Scenes.Boot).Do("frames 3");
 			int movie = p.Log.IndexOf("Movie: intro");
@@ -32,7 +32,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B1_MenuStartMakesItsPrefabsOncePlaysMusicAndFadesIn()
+		public void MenuStartMakesItsPrefabsOncePlaysMusicAndFadesIn()
 		{
 			var p = new Play("main_menu").Do("frames 40");
 			Assert.True(p.Logged("Sound: play end_music"));
@@ -45,7 +45,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B2_KeysStickAndMouseMoveTheSelectionSkippingGreyEntries()
+		public void KeysStickAndMouseMoveTheSelectionSkippingGreyEntries()
 		{
 			var p = new Play("main_menu").Do("frames 40");
 			var main = Page("Main");
@@ -64,7 +64,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B3_NewGameLoadsMenu()
+		public void NewGameLoadsMenu()
 		{
 			Save.level_name = "a1_infront_church";
 			var p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40");
@@ -73,7 +73,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B4_ContinueLoadsMenuOrLevelMenuAfterTheEnd()
+		public void ContinueLoadsMenuOrLevelMenuAfterTheEnd()
 		{
 			var p = new Play("main_menu");
 			SaveGame("a1_infront_church");
@@ -90,7 +90,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B5_QuitEndsTheRun()
+		public void QuitEndsTheRun()
 		{
 			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap Return");
 			Assert.True(p.Runner.Ended);
@@ -98,7 +98,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B6_OptionsOpensItsPageAndBackReturnsToTheSameEntry()
+		public void OptionsOpensItsPageAndBackReturnsToTheSameEntry()
 		{
 			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap Return", "frames 2");
 			var manager = UnityEngine.Object.FindObjectOfType<MenuManager>();
@@ -110,7 +110,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B7_LevelSelectIsGreyWithoutASave_WithOneItLoadsTheLevelMenu()
+		public void LevelSelectIsGreyWithoutASave_WithOneItLoadsTheLevelMenu()
 		{
 			new Play("main_menu").Do("frames 40");
 			Assert.Equal(Color.grey, Go("Level Select").GetComponent<MenuOption>().current_color);
@@ -126,7 +126,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B8_CyclingValueAndCounterChangeAndAreSaved()
+		public void CyclingValueAndCounterChangeAndAreSaved()
 		{
 			var p = new Play("main_menu");
 			Save.SetInt("Volume", 99);
@@ -146,7 +146,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B9_CreditSpritesFadeInOneASecondAndOutAgain()
+		public void CreditSpritesFadeInOneASecondAndOutAgain()
 		{
 			var p = new Play("main_menu").Do("frames 40", "tap DownArrow", "tap DownArrow", "tap Return", "seconds 0.4");
 			var c1 = Go("Credits1").GetComponent<tk2dSprite>();
@@ -164,7 +164,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B10_DeleteSaveMarksHideWithoutASave()
+		public void DeleteSaveMarksHideWithoutASave()
 		{
 			new Play("main_menu").Do("frames 2");
 			Assert.False(Go("DeleteSave").activeSelf);
@@ -175,7 +175,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B11_EyetrackerScreenActivateStartsOptionQuits()
+		public void EyetrackerScreenActivateStartsOptionQuits()
 		{
 			Scenes.MenuBuildSettings |= MenuManager.MISC_BUILD_SETTINGS.EYETRACKING;
 			var p = new Play("main_menu").Do("frames 40");
@@ -188,7 +188,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void B12_DemoBuildSetsIsDemoIgnoresTheSaveAndSkipsSignIn()
+		public void DemoBuildSetsIsDemoIgnoresTheSaveAndSkipsSignIn()
 		{
 			Scenes.MenuBuildSettings |= MenuManager.MISC_BUILD_SETTINGS.DEMO;
 			var p = new Play("main_menu");
@@ -205,7 +205,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A2_DemoEndWipesTheSaveAndReturnsToANewMainMenu()
+		public void DemoEndWipesTheSaveAndReturnsToANewMainMenu()
 		{
 			var p = new Play("main_menu").Do("frames 5");
 			var audio = GameObject.FindGameObjectWithTag("AudioManager");
@@ -221,7 +221,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A3_IntroStartsTheFirstLevelAfterBothInputsAndTheFade_EscapeQuits()
+		public void IntroStartsTheFirstLevelAfterBothInputsAndTheFade_EscapeQuits()
 		{
 			var p = new Play("intro").Do("frames 5", "tap Space", "frames 30");
 			Assert.Equal(0f, Go("Black").GetComponent<tk2dSprite>().color.a);
@@ -237,7 +237,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A4_MenuRoutesToTheStartOrSavedLevelAndWritesTheSettings()
+		public void MenuRoutesToTheStartOrSavedLevelAndWritesTheSettings()
 		{
 			var p = new Play("Menu").Do("frames 2");
 			Assert.True(p.Logged("Loaded scene: " + Scenes.StartLevel));
@@ -251,7 +251,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A5_ControllerIntroRingsScrollsWhitesOutThenStarts_OptionGoesBack()
+		public void ControllerIntroRingsScrollsWhitesOutThenStarts_OptionGoesBack()
 		{
 			Scenes.MenuControllerIntro = true;
 			var p = new Play("main_menu").Do("frames 40", "tap Return", "frames 40");
@@ -273,7 +273,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A6_D29_TheConsolesStartLevelFadesTheMenuIntoTheTypedLevel()
+		public void TheConsolesStartLevelFadesTheMenuIntoTheTypedLevel()
 		{
 			Scenes.MenuControllerIntro = true;
 			var p = new Play("Menu").Do("frames 2", "console startLevel a1_coast");

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Close-up overlays (OSF, job D20) in a1_inside_church and a1_church, and the overlay manager's rules.</summary>
+	/// <summary>Close-up overlays (OSF) in a1_inside_church and a1_church, and the overlay manager's rules.</summary>
 	public sealed class OverlayTests : GameTest
 	{
 		// Save and the menu flag outlive a scene load: start each test from none.

@@ -8,17 +8,17 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Pause menu, weather, recording, input modes, platform services (jobs D21, D23, D26-D28).</summary>
+	/// <summary>Pause menu, weather, recording, input modes, platform services.</summary>
 	public sealed class SessionTests : GameTest
 	{
 		const string Room = "a1_bell_room_second";
 
 		static bool Paused { get { return LevelManager.instance.m_paused; } }
 
-		// ---- D23 pause menu ----
+		// ---- pause menu ----
 
 		[Fact]
-		public void D23_EscapeOpensTheMenuAndStopsTime_DownDownReturnGoesToTheMainMenu()
+		public void EscapeOpensTheMenuAndStopsTime_DownDownReturnGoesToTheMainMenu()
 		{
 			var p = new Play("a1_water_entrance").Do("frames 60", "tap Escape", "frames 40");
 			Assert.True(Paused);
@@ -33,7 +33,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D23_ResumeClosesTheMenuAndTimeRunsAgain()
+		public void ResumeClosesTheMenuAndTimeRunsAgain()
 		{
 			new Play("a1_water_entrance").Do("frames 60", "tap Escape", "frames 40", "tap Return", "frames 40");
 			Assert.False(Paused);
@@ -42,7 +42,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D23_BumpersSkipToThePreviousAndNextLevelOfTheRoute()
+		public void BumpersSkipToThePreviousAndNextLevelOfTheRoute()
 		{
 			var p = new Play(Room).Do("frames 20", "tap Escape", "frames 40", "button LeftBumper", "frames 2", "unbutton LeftBumper");
 			Until(p, "Loaded scene: a1_inside_church");
@@ -53,7 +53,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D23_InTheDemo60SecondsWithoutInputOpenTheMenu()
+		public void InTheDemo60SecondsWithoutInputOpenTheMenu()
 		{
 			MenuManager.isDemo = true;
 			var p = new Play(Room).Do("seconds 59");
@@ -62,10 +62,10 @@ namespace Game.Tests
 			Assert.True(Paused);
 		}
 
-		// ---- D21 weather ----
+		// ---- weather ----
 
 		[Fact]
-		public void D21_LightningStrikesEveryThreeSecondsWithThunderAndTheLevelFlash()
+		public void LightningStrikesEveryThreeSecondsWithThunderAndTheLevelFlash()
 		{
 			var p = new Play(Room);
 			Until(p, "Sound: play thunder");
@@ -80,10 +80,10 @@ namespace Game.Tests
 			Assert.True(p.Logged("Starting fog"));
 		}
 
-		// ---- D26 recording and playback ----
+		// ---- recording and playback ----
 
 		[Fact]
-		public void D26_TheLevelPlaysItsRecordingByTimeAndTheTrailerCameraReplaysItsFile()
+		public void TheLevelPlaysItsRecordingByTimeAndTheTrailerCameraReplaysItsFile()
 		{
 			var p = new Play(Room).Do("frames 3");
 			Assert.True(p.Logged("Playing recording " + Scenes.SessionRecording));
@@ -98,7 +98,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D26_ARecordingCameraWritesOnePositionAFrameOnQuit()
+		public void ARecordingCameraWritesOnePositionAFrameOnQuit()
 		{
 			Scenes.SessionCameraRecord = true;
 			string file = Path.Combine(Application.dataPath, Scenes.SessionCameraTake + ".txt");
@@ -119,10 +119,10 @@ namespace Game.Tests
 			finally { File.Delete(file); }
 		}
 
-		// ---- D27 input modes ----
+		// ---- input modes ----
 
 		[Fact]
-		public void D27_KeyboardModeHasNoGamepadBindings_ArrowsMoveTheCursor()
+		public void KeyboardModeHasNoGamepadBindings_ArrowsMoveTheCursor()
 		{
 			Scenes.SessionInputMode = 0;
 			var p = new Play(Room).Do("frames 60");
@@ -135,7 +135,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D27_GamepadStickMovesTheCursor_OptionsOpensTheMenu()
+		public void GamepadStickMovesTheCursor_OptionsOpensTheMenu()
 		{
 			var p = new Play(Room).Do("frames 60");
 			Assert.Equal(1, LevelManager.instance.input_mode);
@@ -146,7 +146,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D27_ATouchPutsTheCursorUnderTheFinger()
+		public void ATouchPutsTheCursorUnderTheFinger()
 		{
 			var p = new Play(Room).Do("frames 60", "touch 1260 340", "frames 2");
 			var cam = Pos("LevelCamera");
@@ -155,7 +155,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D27_EyetrackerGazeMovesTheCursor_DwellRingsTheBell_TheCameraFollows()
+		public void EyetrackerGazeMovesTheCursor_DwellRingsTheBell_TheCameraFollows()
 		{
 			Scenes.SessionInputMode = PavilionInput.InputMode.eyetracker_mode;
 			var p = new Play(Room).Do("frames 60", "mouse 1210 640", "frames 2");
@@ -171,7 +171,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D27_Mode2_ClosingTheMenuQuits()
+		public void Mode2_ClosingTheMenuQuits()
 		{
 			Scenes.SessionInputMode = PavilionInput.InputMode.touch_mode;
 			var p = new Play(Room).Do("frames 60", "tap Escape", "frames 40");
@@ -181,10 +181,10 @@ namespace Game.Tests
 			Assert.True(p.Runner.Ended);
 		}
 
-		// ---- D28 platform services ----
+		// ---- platform services ----
 
 		[Fact]
-		public void D28_ATileCallbackReportsTheAchievement_NotInTheDemo()
+		public void ATileCallbackReportsTheAchievement_NotInTheDemo()
 		{
 			var p = new Play(Room);
 			Until(p, "Achievement ACHIEVEMENT_ID_VANTAGE_POINT");
@@ -197,7 +197,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D28_TheMainMenuSignsInToGooglePlayAndStartsSteamworks_NoClientAnswers()
+		public void TheMainMenuSignsInToGooglePlayAndStartsSteamworks_NoClientAnswers()
 		{
 			var p = new Play("main_menu").Do("frames 5");
 			Assert.True(p.Logged("PlayGamesPlatform: activated"));

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Secrets (D18), the later acts (a3_/a4_) and the ritual and church set pieces (D19).</summary>
+	/// <summary>Secrets, the later acts (a3_/a4_) and the ritual and church set pieces.</summary>
 	public sealed class SetPieceTests : GameTest
 	{
 		static tk2dSprite Sprite(string name) { return Go(name).GetComponent<tk2dSprite>(); }
@@ -15,7 +15,7 @@ namespace Game.Tests
 		static int Count(Play p, string text) { return p.Log.Count(l => l == text); }
 
 		[Fact]
-		public void D18_SignAndSecretGoalAreKeptAndTheLevelIsEnteredFlipped()
+		public void SignAndSecretGoalAreKeptAndTheLevelIsEnteredFlipped()
 		{
 			// Through the menu router (the Save survives the level change); first visit by the door "start".
 			var p = new Play("secret_bush_menu").Do("frames 2");
@@ -79,7 +79,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D19_TheRitualLocksCameraAndCursorThenTheBellCallsRepin()
+		public void TheRitualLocksCameraAndCursorThenTheBellCallsRepin()
 		{
 			var p = new Play("a1_ritual").Do("frames 2");
 			Assert.True(LevelManager.instance.cameraLocked);
@@ -102,7 +102,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D19_TheBellStaysSilentUntilThePrayer()
+		public void TheBellStaysSilentUntilThePrayer()
 		{
 			var p = new Play("a1_ritual").Do("frames 2");
 			var bell = GameObject.FindGameObjectWithTag("bigBell").GetComponent<BigBell>();
@@ -116,7 +116,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D19_ChurchPiecesPlayTheirPartsAndAClickStandsTheIntroRepinUp()
+		public void ChurchPiecesPlayTheirPartsAndAClickStandsTheIntroRepinUp()
 		{
 			var p = new Play("a1_church_pieces").Do("frames 2");
 			var intro = Go("RepinIntro").GetComponent<tk2dAnimatedSprite>();

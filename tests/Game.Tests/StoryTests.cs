@@ -6,13 +6,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The story's objects and ends (jobs D11-D14, a1_end, end, the closing apartment).</summary>
+	/// <summary>The story's objects and ends (a1_end, end, the closing apartment).</summary>
 	public sealed class StoryTests : GameTest
 	{
 		static Tile RepinTile { get { return Repin.inst.onTile; } }
 
 		[Fact]
-		public void D12_TheTelescopeViewOpens_TheStickPansIt_ActivateClosesItAndRepinWalksOn()
+		public void TheTelescopeViewOpens_TheStickPansIt_ActivateClosesItAndRepinWalksOn()
 		{
 			var p = new Play("a1_coast_first").Do("seconds 4");
 			var t = UnityEngine.Object.FindObjectOfType<Telescope>();
@@ -31,7 +31,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D12_D14_TheMansionGatesLastState_ItsPortalUpgradesTheCursorAndLeadsOn_TheLeverOpensTheDoorsMeanwhile()
+		public void TheMansionGatesLastState_ItsPortalUpgradesTheCursorAndLeadsOn_TheLeverOpensTheDoorsMeanwhile()
 		{
 			Save.SetString("door", "start");                                 // the first visit: no lever
 			new Play("a1_mansion_entrance").Do("frames 2");
@@ -70,7 +70,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D14_TheApartmentPortalOpensWhenTheRoomLightDies_RepinOnItsTileLeavesForToLevel()
+		public void TheApartmentPortalOpensWhenTheRoomLightDies_RepinOnItsTileLeavesForToLevel()
 		{
 			var p = new Play("a1_apartment_first").Do("seconds 3");
 			Assert.Equal("portalGoal", RepinTile.tile_data.name);
@@ -88,7 +88,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D14_TheEndPortalTakesRepin_EndSwitchLoadsEnd_ThereActivateFadesTheMusicAndEscapeQuits()
+		public void TheEndPortalTakesRepin_EndSwitchLoadsEnd_ThereActivateFadesTheMusicAndEscapeQuits()
 		{
 			var p = new Play("a1_end_portal").Do("frames 2");
 			Assert.True(p.Logged("Sound: play end_music"));               // keyed on the level's name
@@ -133,7 +133,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D13_TheBookShelfSlidesOneTileAStep_FreeingAndCoveringTiles()
+		public void TheBookShelfSlidesOneTileAStep_FreeingAndCoveringTiles()
 		{
 			var p = new Play("a1_apartment_first").Do("frames 30");
 			var shelf = UnityEngine.Object.FindObjectOfType<BookShelf>();
@@ -155,7 +155,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D13_TheCursorHitsTheWindTreeAndOpensTheFlowerWhileInside()
+		public void TheCursorHitsTheWindTreeAndOpensTheFlowerWhileInside()
 		{
 			var p = new Play("a1_coast_first").Do("frames 30");
 			var tree = Go("WindTree").transform;
@@ -173,7 +173,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D11_RepinBoardsTheCart_TheArrowsDriveItTileByTile_HeGetsOffWhereItStopsAndWalksOnToTheGoal()
+		public void RepinBoardsTheCart_TheArrowsDriveItTileByTile_HeGetsOffWhereItStopsAndWalksOnToTheGoal()
 		{
 			menuScript.startedThroughMenu = true;	// as the menu leaves it: input mode 1
 			Save.SetInt("input_mode", 1);
@@ -193,7 +193,7 @@ namespace Game.Tests
 				treeDown |= Math.Abs(tree.eulerAngles.z - 270f) < 0.5f;
 			}
 			p.Do("release UpArrow");
-			Assert.True(treeDown);                                                  // D13: the cart knocked the wind tree down
+			Assert.True(treeDown);                                                  // the cart knocked the wind tree down
 			Assert.Equal(3f, train.current_tile.tile_data.tile_index.y);          // (2,0) to the track's end (2,3)
 			Assert.True(train.locked);                                             // got off there
 			Assert.Equal(new Vector2(2f, 3f), Repin.inst.onTile.tile_data.tile_index);
@@ -208,7 +208,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D11_StoppedAfterOneTile_RepinGetsOffThereAndWalksOnToTheGoal()
+		public void StoppedAfterOneTile_RepinGetsOffThereAndWalksOnToTheGoal()
 		{
 			var p = new Play("a1_train_station").Do("seconds 4", "tap Space", "press UpArrow", "frames 30", "release UpArrow", "seconds 1");
 			Assert.Equal(1f, Go("Train").GetComponent<Train>().current_tile.tile_data.tile_index.y);
@@ -217,7 +217,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D11_InGamepadModeTheCartRunsOnByItself()
+		public void InGamepadModeTheCartRunsOnByItself()
 		{
 			menuScript.startedThroughMenu = true;
 			Save.SetInt("input_mode", PavilionInput.InputMode.Gamepad);
@@ -244,7 +244,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D14_SecondVisit_TheGhostPortalWholeLiftsRepinAndLeadsToToScene()
+		public void SecondVisit_TheGhostPortalWholeLiftsRepinAndLeadsToToScene()
 		{
 			menuScript.startedThroughMenu = true;
 			Save.SetString("door", "start_second");
@@ -261,7 +261,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D13_RepinPushesTheBoxAlongItsWaypoints()
+		public void RepinPushesTheBoxAlongItsWaypoints()
 		{
 			var p = new Play("a1_apartment_second").Do("seconds 2");
 			Assert.True(p.Logged("Sound: play box_push"));
@@ -270,7 +270,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D14_TheEntrancePortal_BothSidesLit_OpensAndTakesRepinToTheNextLevel()
+		public void TheEntrancePortal_BothSidesLit_OpensAndTakesRepinToTheNextLevel()
 		{
 			var p = new Play("a1_apartment_second");
 			var furniture = UnityEngine.Object.FindObjectOfType<PortalFurniture>();
@@ -288,7 +288,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D12_FromTheBridge_TheMovingTelescopesLeverTurnsItsAimOverTheDoor_RepinWalksOnIntoTheMansion()
+		public void FromTheBridge_TheMovingTelescopesLeverTurnsItsAimOverTheDoor_RepinWalksOnIntoTheMansion()
 		{
 			// The arrows move the cursor (onto the lever) and push the lever.
 			menuScript.startedThroughMenu = true;
@@ -311,7 +311,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void D14_TheFakeEndPortal_SmudgesPullsTheFigureInAndCloses()
+		public void TheFakeEndPortal_SmudgesPullsTheFigureInAndCloses()
 		{
 			var p = new Play("a1_end_portal").Do("seconds 2");
 			var repin = Go("FakeRepin");

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Water (D15) and the dark and underground levels (D16).</summary>
+	/// <summary>Water and the dark and underground levels (D16).</summary>
 	public sealed class UnderworldTests : GameTest
 	{
 		static string RepinClip() { return Go("Repin").GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
