@@ -1,265 +1,252 @@
-using UnityEngine;
+using System;
 using System.Collections.Generic;
-using DG.Tweening;
+using System.Linq;
+using UnityEngine;
 
 /// <summary>
-/// Single-image overlay named "locket" that fades in and back out on its own.
+/// Base for one close-up overlay: subclasses build sprites in init, start on play, step through
+/// phaseDelegates and finish by calling end so the overlay manager is told by name.
 /// </summary>
-public class LockerOSF : OnScreenFeedback
+public class OnScreenFeedback
 {
-    private List<tk2dSpriteCollectionData> m_data_list;
-    private tk2dSprite window_sprite;
-    public bool initialized = false;
-    GameObject gameObject;
-    public LockerOSF(List<tk2dSpriteCollectionData> a_data_list, PavilionCamera a_camera)
-    {
-        camera = a_camera;
-        m_data_list = a_data_list;
+    public OnScreenFeedback.PhaseDelegate[] phaseDelegates;
+    public List<KeyValuePair<Vector3, float>> interact_points;
+    public List<KeyValuePair<string, bool>> combinations;
+    public PavilionCamera camera;
 
-        shouldStop = true;
-        name = "locket";
+    /// <summary>
+    /// -1 means no phase has run yet; nextPhase raises it to 0 before the first call, and end sets
+    /// it back to -1.
+    /// </summary>
+    public int phaseDelegateIndex = -1;
+    public bool isPlaying;
+
+    public List<OSFHighlight> highlights = new List<OSFHighlight>();
+
+    public bool canClose;
+    public string misc = string.Empty;
+    public string name = string.Empty;
+
+    /// <summary>
+    /// Every subclass constructor shown, except TestOSF, sets this to true again.
+    /// </summary>
+    public bool shouldStop = true;
+
+    public OnScreenFeedback()
+    {
+
     }
 
-    public override void init()
+    public virtual void init()
     {
-        base.init();
 
-        if (!isPlaying)
-        {
-            gameObject = newGameObject();
-            // Placed at 60% of the screen extents right and half up from the camera, at z -999.
-            gameObject.transform.position = new Vector3(camera.transform.position.x + (camera.ScreenExtents.x * 0.6f), camera.transform.position.y + camera.ScreenExtents.y * 0.5f, -999);
-
-            window_sprite = tk2dSprite.AddComponent(gameObject, m_data_list[2], m_data_list[2].GetSpriteIdByName("locket_osf"));
-            window_sprite.scale = new Vector3(1.0f, 1.0f, 1.0f);
-            // Starts transparent so play can fade it in.
-            window_sprite.color = new Color(window_sprite.color.r, window_sprite.color.g, window_sprite.color.b, 0);
-
-            highlights.Add(gameObject.AddComponent<OSFHighlight>());
-        }
     }
 
-    public override void reset()
+    public virtual void reset()
     {
-        base.reset();
+
     }
 
-    public override bool update()
+    public virtual bool update()
     {
-        return base.update();
+        return isPlaying;
     }
 
-    public override void play() {
-        base.play();
-        isPlaying = true;
+    public virtual void play()
+    {
 
-        DOTween.To(() => window_sprite.color, x => window_sprite.color = x, LevelManager.spriteColor(window_sprite, false), 2.0f);
-
-        // Delayed by the 2 seconds of the fade in, so fading out starts only after the image is
-        // fully visible.
-        DOTween.To(() => window_sprite.color, x => window_sprite.color = x, LevelManager.spriteColor(window_sprite, true), 2.0f).SetDelay(2.0f).OnComplete(end);
+    }
+    public virtual void playSilent()
+    {
+        // Still marks the path's overlay as ended, so a caller waiting on that flag is not left
+        // stuck.
+        Repin.inst.repin_walk.m_repin_path.m_osf_ended = true;
     }
 
-    public void end()
+    public virtual void close()
     {
-        isPlaying = false;
 
-        base.end();
     }
 
-    public override void destroy()
+    public virtual void destroy()
     {
-        base.destroy();
+
     }
-}
-
-/// <summary>
-/// Left letter piece: fades in, waits for activation, then fades out in its single phase.
-/// </summary>
-public class LetterLeftOSF : OnScreenFeedback
-{
-    private List<tk2dSpriteCollectionData> m_data_list;
-    private tk2dSprite window_sprite;
-    public bool initialized = false;
-    GameObject gameObject;
-    public LetterLeftOSF(List<tk2dSpriteCollectionData> a_data_list, PavilionCamera a_camera)
+    public virtual void updateCombi()
     {
-        // One phase only; the first nextPhase fades the letter out.
-        phaseDelegates = new PhaseDelegate[1];
-        phaseDelegates[0] = fadeOut;
-        interact_points = new List<KeyValuePair<Vector3, float>>();
 
-        camera = a_camera;
-        m_data_list = a_data_list;
-
-        shouldStop = true;
-        name = "letter_left";
     }
 
-    public override void init()
+    public virtual void activateClose()
     {
-        base.init();
-
-        if (!isPlaying)
-        {
-            gameObject = newGameObject();
-            gameObject.transform.position = new Vector3(camera.transform.position.x, camera.transform.position.y + 2.0f, -1798f);
-
-            // Uses the first sprite collection, while the locket uses the third.
-            window_sprite = tk2dSprite.AddComponent(gameObject, m_data_list[0], m_data_list[0].GetSpriteIdByName("letter_left"));
-            window_sprite.scale = new Vector3(1.0f, 1.0f, 1.0f);
-            window_sprite.color = new Color(window_sprite.color.r, window_sprite.color.g, window_sprite.color.b, 0);
-
-            // Interaction point sits 15% of screen width left of the letter, with a value of 450.
-            interact_points.Add(new KeyValuePair<Vector3, float>(new Vector3((gameObject.transform.position.x - camera.ScreenExtents.width * 0.15f), gameObject.transform.position.y, gameObject.transform.position.z), 450f));
-        }
-    }
-
-    public override void reset()
-    {
-        base.reset();
-    }
-
-    public override bool update()
-    {
-        return base.update();
+        canClose = true;
     }
 
     /// <summary>
-    /// The highlight is only added once the fade in finishes, so the letter cannot be activated
-    /// while it is appearing.
+    /// Runs the next phase, or does nothing once the last one has run. For a one-entry array, only
+    /// the first call does anything.
     /// </summary>
-    public override void activateClose()
+    public void nextPhase()
     {
-        highlights.Add(gameObject.AddComponent<OSFHighlight>());
+        if (phaseDelegateIndex + 1 > phaseDelegates.Length - 1)
+            return;
 
-        base.activateClose();
+        // Highlights from the previous phase are stopped and dropped before the next phase starts.
+        turnHighlightsOff();
 
-        setInteractionPoint(interact_points[0]);
-    }
+        phaseDelegateIndex++;
 
-    public override void play() {
-        // The camera stays locked from here until end.
-        LevelManager.instance.cameraLocked = true;
-        base.play();
+        phaseDelegates[phaseDelegateIndex]();
 
-        isPlaying = true;
-
-        // Records the letter piece as found before the fade in, so combinations can see it.
-        Save.setItem("letter_left", 1);
-
-        DOTween.To(() => window_sprite.color, x => window_sprite.color = x, LevelManager.spriteColor(window_sprite, false), 2.0f).OnComplete(activateClose);
-    }
-
-    public void fadeOut()
-    {
-        LevelManager.instance.playSound("letter", null, 0);
-        deactivateInteractionPoint();
-
-        DOTween.To(() => window_sprite.color, x => window_sprite.color = x, LevelManager.spriteColor(window_sprite, true), 2.0f).OnComplete(end);
-    }
-
-    public void end()
-    {
-        LevelManager.instance.cameraLocked = false;
-        isPlaying = false;
-
-        base.end();
-    }
-
-    public override void destroy()
-    {
-        base.destroy();
-    }
-}
-
-/// <summary>
-/// Right letter piece; mirrors the left one with its interaction point 15% of screen width to the
-/// right.
-/// </summary>
-public class LetterRightOSF : OnScreenFeedback
-{
-    private List<tk2dSpriteCollectionData> m_data_list;
-    private tk2dSprite window_sprite;
-    public bool initialized = false;
-    GameObject gameObject;
-    public LetterRightOSF(List<tk2dSpriteCollectionData> a_data_list, PavilionCamera a_camera)
-    {
-        phaseDelegates = new PhaseDelegate[1];
-        phaseDelegates[0] = fadeOut;
-        interact_points = new List<KeyValuePair<Vector3, float>>();
-
-        camera = a_camera;
-        m_data_list = a_data_list;
-
-        shouldStop = true;
-        name = "letter_right";
-    }
-
-    public override void init()
-    {
-        base.init();
-
-        if (!isPlaying)
+        if (interact_points != null && phaseDelegateIndex < interact_points.Count)
         {
-            gameObject = newGameObject();
-            gameObject.transform.position = new Vector3(camera.transform.position.x, camera.transform.position.y + 2.0f, -1798f);
-            window_sprite = tk2dSprite.AddComponent(gameObject, m_data_list[0], m_data_list[0].GetSpriteIdByName("osf_0010_LETTER_OSF_rightpiece"));
-            window_sprite.scale = new Vector3(1.0f, 1.0f, 1.0f);
-            window_sprite.color = new Color(window_sprite.color.r, window_sprite.color.g, window_sprite.color.b, 0);
 
-            interact_points.Add(new KeyValuePair<Vector3, float>(new Vector3((gameObject.transform.position.x + camera.ScreenExtents.width * 0.15f), gameObject.transform.position.y, gameObject.transform.position.z), 450f));
         }
     }
 
-    public override void reset()
+    public void setCanHighlight()
     {
-        base.reset();
+        for (int i = 0; i < highlights.Count; i++)
+        {
+            // In auto play the highlights never light up.
+            highlights[i].canHighlight = !LevelManager.instance.osfManager().m_auto_play;
+        }
     }
 
-    public override bool update()
+    /// <summary>
+    /// Mobile builds use the Default layer and other builds use OSF, so the object is drawn by the
+    /// camera for that platform.
+    /// </summary>
+    public UnityEngine.GameObject newGameObject()
     {
-        return base.update();
+        UnityEngine.GameObject go = new UnityEngine.GameObject();
+
+        if (MenuManager.isMobile)
+            go.layer = LayerMask.NameToLayer("Default");
+        else
+            go.layer = LayerMask.NameToLayer("OSF");
+
+        return go;
     }
 
-    public override void activateClose()
+    public bool hasActiveHighlight()
     {
-        highlights.Add(gameObject.AddComponent<OSFHighlight>());
+        foreach (OSFHighlight highlight in highlights)
+        {
+            if (highlight.isActive)
+                return true;
+        }
 
-        base.activateClose();
-
-        setInteractionPoint(interact_points[0]);
+        return false;
     }
 
-    public override void play() {
-        base.play();
-
-        isPlaying = true;
-        LevelManager.instance.cameraLocked = true;
-        // Marked as found at the start of play.
-        Save.setItem("letter_right", 1);
-
-        DOTween.To(() => window_sprite.color, x => window_sprite.color = x, LevelManager.spriteColor(window_sprite, false), 2.0f).OnComplete(activateClose);
-    }
-
-    public void fadeOut()
+    public bool canAutoActivate()
     {
-        LevelManager.instance.playSound("letter", null, 0);
-        deactivateInteractionPoint();
+        foreach (OSFHighlight highlight in highlights)
+        {
+            if (highlight.can_auto_activate)
+                return true;
+        }
 
-        DOTween.To(() => window_sprite.color, x => window_sprite.color = x, LevelManager.spriteColor(window_sprite, true), 2.0f).OnComplete(end);
+        return false;
     }
 
-    public void end()
+    public void turnHighlightsOff()
     {
-        LevelManager.instance.cameraLocked = false;
-        isPlaying = false;
-
-        base.end();
+        for (int i = 0; i < highlights.Count; i++)
+        {
+            highlights[i].stopLockHighlight();
+        }
+        
+        highlights.Clear();
     }
 
-    public override void destroy()
+    /// <summary>
+    /// The point's Key is a world position and its Value is the distance handed to the cursor
+    /// override.
+    /// </summary>
+    public void setInteractionPoint(KeyValuePair<Vector3, float> a_interact_point)
     {
-        base.destroy();
+        LevelManager.instance.osfManager().interact_go.transform.position = a_interact_point.Key;
+
+        // Only the position moves in auto play; the cursor is not redirected.
+        if (!LevelManager.instance.osfManager().m_auto_play)
+        {
+            LevelManager.instance.m_cursor.m_interact_override = new KeyValuePair<UnityEngine.GameObject, float>(LevelManager.instance.osfManager().interact_go, a_interact_point.Value);
+            LevelManager.instance.m_cursor.toDistance = true;
+        }
     }
+
+    public void deactivateInteractionPoint()
+    {
+        // Auto play never set the cursor override, so there is nothing to clear.
+        if (LevelManager.instance.osfManager().m_auto_play)
+            return;
+
+        LevelManager.instance.cursor_is_locked = false;
+        LevelManager.instance.m_cursor.m_interact_override = new KeyValuePair<UnityEngine.GameObject, float>(null, 0f);
+        LevelManager.instance.m_cursor.m_interact = new KeyValuePair<GameObject, float>(null, 0f);
+        LevelManager.instance.m_cursor.toDistance = false;
+    }
+
+    /// <summary>
+    /// Derived end methods hide this one with new instead of overriding it, so a call through an
+    /// OnScreenFeedback reference runs only this body.
+    /// </summary>
+    public virtual void end()
+    {
+        turnHighlightsOff();
+        phaseDelegateIndex = -1;
+
+        LevelManager.instance.osfManager().end(name);
+    }
+
+    public bool hasCombination(string a_name)
+    {
+        if (combinations == null)
+            return false;
+
+        for (int i = 0; i < combinations.Count; i++)
+        {                      
+            if (combinations[i].Key == a_name)
+                return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Returns true only if the name was found and every combination is now set. An unknown name
+    /// changes nothing and returns false.
+    /// </summary>
+    public bool setCombine(string a_name, bool a_value)
+    {
+        for (int i = 0; i < combinations.Count; i++)
+        {
+            if (combinations[i].Key == a_name)
+            {
+                combinations[i] = new KeyValuePair<string, bool>(a_name, a_value);
+                return isCombined();
+            }
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// With no entries this returns true.
+    /// </summary>
+    public bool isCombined()
+    {
+        for (int i = 0; i < combinations.Count; i++)
+        {
+            if (!combinations[i].Value)
+                return false;
+        }
+
+        return true;
+    }
+
+    public delegate void PhaseDelegate();
+
 }
