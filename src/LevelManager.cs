@@ -2627,8 +2627,8 @@ public class LevelManager : MonoBehaviour
 		style.normal.textColor = Color.yellow;
 		float msec = deltaTime * 1000.0f;
 		float fps = 1.0f / deltaTime;
-		string text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
-		GUI.Label(rect, text, style);
+		string fps_label = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
+		GUI.Label(rect, fps_label, style);
 	}
 
     SaveManager save_manager;

@@ -73,11 +73,11 @@ public class MotionBlurHandler : MonoBehaviour
             _timer = 0f;
         }
         // Needs a Rigidbody on this object; trail grows only above startSpeed.
-        bool flag = Mathf.Abs(Vector3.Magnitude(GetComponent<Rigidbody>().velocity)) > startSpeed;
-        if (flag)
+        bool isMovingFast = Mathf.Abs(Vector3.Magnitude(GetComponent<Rigidbody>().velocity)) > startSpeed;
+        if (isMovingFast)
         {
-            bool flag2 = (float)_currentCopies < maxCopies && _createNow;
-            if (flag2)
+            bool shouldCreateCopy = (float)_currentCopies < maxCopies && _createNow;
+            if (shouldCreateCopy)
             {
                 Vector3 velocity = GetComponent<Rigidbody>().velocity;
                 // Vertical speed is ignored so copies trail only sideways and in depth.
@@ -100,8 +100,8 @@ public class MotionBlurHandler : MonoBehaviour
                 }
                 _copyList.Add(tk2dSprite.gameObject);
                 _currentCopies++;
-                bool flag3 = front;
-                if (flag3)
+                bool inFront = front;
+                if (inFront)
                 {
                     // Copies stack in front or behind by one sorting step each.
                     _currentLayer++;
@@ -120,15 +120,15 @@ public class MotionBlurHandler : MonoBehaviour
         }
         else
         {
-            bool flag4 = _currentCopies == 0;
-            if (!flag4)
+            bool noCopies = _currentCopies == 0;
+            if (!noCopies)
             {
                 // When slow, the newest copy fades out first, one per frame.
                 _copyList[_currentCopies - 1].GetComponent<FadeInTime>().StartFading(copyFadeTime);
                 _copyList.RemoveAt(_currentCopies - 1);
                 _currentCopies--;
-                bool flag5 = _currentCopies == 0;
-                if (flag5)
+                bool noCopiesLeft = _currentCopies == 0;
+                if (noCopiesLeft)
                 {
                     // Offset, alpha and layer reset only once all copies are gone, so the next
                     // trail starts fresh.

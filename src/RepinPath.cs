@@ -1562,11 +1562,11 @@ public class RepinPath : RepinPathBase
 							string tp_message = string.Empty;
 							// Unlike the update branch, this loop has no break, so the last part
 							// containing "fallDown" is used.
-							foreach (string text in fall_parts)
+							foreach (string fall_part in fall_parts)
 							{
-								if (text.Contains("fallDown"))
+								if (fall_part.Contains("fallDown"))
 								{
-									tp_message = text;
+									tp_message = fall_part;
 								}
 							}
 							this.fallToTile(LevelManager.instance.getCurrentLevel().tileFromName(tp_message, string.Empty), from_tile, string.Empty, string.Empty, false);
@@ -1799,8 +1799,8 @@ public class RepinPath : RepinPathBase
 				// tile.
 				if (LevelManager.instance.getCurrentLevel().m_path_index != LevelManager.instance.getCurrentLevel().m_current_path.Count - 1 && LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index + 1].owner.tile_data.message.Length > 0)
 				{
-					Tile owner2 = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index + 1].owner;
-					if (owner2.tile_data.message == "scareRight" || owner2.tile_data.message == "scareLeft")
+					Tile next_tile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index + 1].owner;
+					if (next_tile.tile_data.message == "scareRight" || next_tile.tile_data.message == "scareLeft")
 					{
 						tk2dSpriteAnimator wolf = LevelManager.instance.closestWolf(startTile);
 						if (wolf)
@@ -1810,7 +1810,7 @@ public class RepinPath : RepinPathBase
 							LevelManager.instance.playSound("wolf", null, 0f);
 						}
 					}
-					if (owner2.tile_data.message == "scare")
+					if (next_tile.tile_data.message == "scare")
 					{
 						tk2dSpriteAnimator scare_wolf = LevelManager.instance.closestWolf(startTile);
 						if (scare_wolf)
@@ -1956,15 +1956,15 @@ public class RepinPath : RepinPathBase
 	/// </summary>
 	private bool forceDirection(ref Tile a_current_tile, Tile a_last_tile)
 	{
-		Tile tileAt = LevelManager.instance.getCurrentLevel().getTileAt(a_last_tile.xIndex() + (int)this.force_direction.x, a_last_tile.yIndex() + (int)this.force_direction.y);
-		if (tileAt != null && !tileAt.DISABLED)
+		Tile forced_tile = LevelManager.instance.getCurrentLevel().getTileAt(a_last_tile.xIndex() + (int)this.force_direction.x, a_last_tile.yIndex() + (int)this.force_direction.y);
+		if (forced_tile != null && !forced_tile.DISABLED)
 		{
-			a_current_tile = tileAt;
+			a_current_tile = forced_tile;
 		}
-		else if (tileAt != null && tileAt.DISABLED && tileAt.tile_data.upper)
+		else if (forced_tile != null && forced_tile.DISABLED && forced_tile.tile_data.upper)
 		{
 			Tile lower_tile = null;
-			if (tileAt.tile_data.upper)
+			if (forced_tile.tile_data.upper)
 			{
 				Debug.Log("look for lower tile");
 				// Searches diagonally down-right, up to five steps, for a tile in another layer.

@@ -282,17 +282,17 @@ public class RepinPathAct4 : RepinPathBase
 		{
 			return false;
 		}
-		bool flag = false;
+		bool walkStarted = false;
 		Tile tile = LevelManager.instance.walkToClosestLinkedTarget(true, true, true);
 		if (tile != null)
 		{
-			flag = LevelManager.instance.walkTo(tile, true, null);
+			walkStarted = LevelManager.instance.walkTo(tile, true, null);
 		}
 		else
 		{
-			flag = LevelManager.instance.walkToExplorable(10);
+			walkStarted = LevelManager.instance.walkToExplorable(10);
 		}
-		if (flag)
+		if (walkStarted)
 		{
 			this.setState(RepinWalk.RepinState.traverse);
 			return true;
@@ -362,13 +362,13 @@ public class RepinPathAct4 : RepinPathBase
 
 	public override bool handleAfterOSF()
 	{
-		bool flag = this.handleBasic(false, true);
-		if (!flag)
+		bool walkStarted = this.handleBasic(false, true);
+		if (!walkStarted)
 		{
 			Tile tile = LevelManager.instance.getCurrentLevel().getRepinTile();
 			this.handleTileMessage(tile.tile_data.message, tile, null);
 		}
-		return flag;
+		return walkStarted;
 	}
 
 	/// <summary>
@@ -426,12 +426,12 @@ public class RepinPathAct4 : RepinPathBase
 		}
 		// The z offset moves the sprite toward the camera during the fall, further when the source
 		// tile is lamp-disabled.
-		float num = -5f;
+		float zOffset = -5f;
 		if (a_from_tile.disabledByLamp != null)
 		{
-			num = -100f;
+			zOffset = -100f;
 		}
-		this.m_animation.m_animated_sprite.transform.position = new Vector3(this.m_animation.m_animated_sprite.transform.position.x, this.m_animation.m_animated_sprite.transform.position.y, this.m_animation.m_animated_sprite.transform.position.z + num);
+		this.m_animation.m_animated_sprite.transform.position = new Vector3(this.m_animation.m_animated_sprite.transform.position.x, this.m_animation.m_animated_sprite.transform.position.y, this.m_animation.m_animated_sprite.transform.position.z + zOffset);
 		Tile tile = LevelManager.instance.getCurrentLevel().tileFromIndex((int)a_tile.tile_data.tile_index.x + 1, (int)a_tile.tile_data.tile_index.y, string.Empty, string.Empty);
 		Repin.inst.fallToTile = a_tile;
 		LevelManager.instance.playSound("repinfall", null, 0f);
@@ -528,7 +528,7 @@ public class RepinPathAct4 : RepinPathBase
 			a_last_tile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner;
 		}
 		Tile owner = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index].owner;
-		Tile owner2 = a_last_tile;
+		Tile lastTile = a_last_tile;
 		this.resetTraverseData();
 		if (owner.tile_data.goal && owner.tile_data.unlockDoor.Length == 0)
 		{
@@ -561,8 +561,8 @@ public class RepinPathAct4 : RepinPathBase
 				{
 					// A target tile close to the goal, 1 to 5 steps away, sends the character
 					// straight on to the goal.
-					int num = LevelManager.instance.getCurrentLevel().lengthToTile(LevelManager.instance.getCurrentLevel().m_goal_tile, true, repinTile);
-					if (num > 0 && num <= 5)
+					int stepsToGoal = LevelManager.instance.getCurrentLevel().lengthToTile(LevelManager.instance.getCurrentLevel().m_goal_tile, true, repinTile);
+					if (stepsToGoal > 0 && stepsToGoal <= 5)
 					{
 						LevelManager.instance.walkTo(LevelManager.instance.getCurrentLevel().m_goal_tile, true, null);
 						this.setState(RepinWalk.RepinState.traverse);
@@ -600,7 +600,7 @@ public class RepinPathAct4 : RepinPathBase
 						Debug.Log("Set inactive state");
 						if (!owner.tile_data.ladder && !this.m_animation.isClimbing())
 						{
-							this.setIdle(owner, owner2, false);
+							this.setIdle(owner, lastTile, false);
 						}
 						else
 						{
@@ -654,21 +654,21 @@ public class RepinPathAct4 : RepinPathBase
 				{
 					Repin.inst.at_gate = true;
 					Debug.Log("Open Gate");
-					GameObject[] array = GameObject.FindGameObjectsWithTag("fence");
+					GameObject[] fences = GameObject.FindGameObjectsWithTag("fence");
 					GameObject gameObject = null;
 					a_tile.visited = true;
-					float num = 0f;
-					for (int i = 0; i < array.Length; i++)
+					float closestDistance = 0f;
+					for (int i = 0; i < fences.Length; i++)
 					{
-						float num2 = a_tile.tile_data.position.x - array[i].transform.position.x;
-						float num3 = a_tile.tile_data.position.y - array[i].transform.position.y;
-						float num4 = Mathf.Sqrt(num2 * num2 + num3 * num3);
-						// The null test seeds the minimum with the first fence, since num starts
+						float deltaX = a_tile.tile_data.position.x - fences[i].transform.position.x;
+						float deltaY = a_tile.tile_data.position.y - fences[i].transform.position.y;
+						float distance = Mathf.Sqrt(deltaX * deltaX + deltaY * deltaY);
+						// The null test seeds the minimum with the first fence, since closestDistance starts
 						// at 0 and no distance would be below it.
-						if (num4 < num || gameObject == null)
+						if (distance < closestDistance || gameObject == null)
 						{
-							num = num4;
-							gameObject = array[i];
+							closestDistance = distance;
+							gameObject = fences[i];
 						}
 					}
 					if (gameObject != null)
@@ -737,8 +737,8 @@ public class RepinPathAct4 : RepinPathBase
 					// The wife trigger holds the occlusion for 6 seconds and advances its waypoint
 					// before the script plays.
 					a_occlusion_time = 6f;
-					WifeTrigger component = UnityEngine.Object.FindObjectOfType<WifeTrigger>().GetComponent<WifeTrigger>();
-					component.nextWaypoint();
+					WifeTrigger wifeTrigger = UnityEngine.Object.FindObjectOfType<WifeTrigger>().GetComponent<WifeTrigger>();
+					wifeTrigger.nextWaypoint();
 				}
 				if (a_last_tile.tile_data.item.Length > 0 || a_last_tile.tile_data.message == "drawerLocketKey")
 				{
@@ -829,10 +829,10 @@ public class RepinPathAct4 : RepinPathBase
 		}
 		if (Repin.inst.door_closed != null)
 		{
-			int num = LevelManager.instance.getCurrentLevel().hasPathTile(Repin.inst.door_closed);
+			int doorPathIndex = LevelManager.instance.getCurrentLevel().hasPathTile(Repin.inst.door_closed);
 			// A closed door still ahead on the path, or on the tile just passed, forces a repath.
 			// The character goes idle if none is found.
-			if (num > -1f && num > LevelManager.instance.getCurrentLevel().m_path_index - 1f)
+			if (doorPathIndex > -1f && doorPathIndex > LevelManager.instance.getCurrentLevel().m_path_index - 1f)
 			{
 				Repin.inst.door_closed = null;
 				this.resetTraverseData();
@@ -911,9 +911,9 @@ public class RepinPathAct4 : RepinPathBase
 				LevelManager.instance.getCurrentLevel().m_path_index = -1;
 				this.resetTraverseData();
 				Repin.inst.scared = true;
-				float num2 = 0f;
-				float.TryParse(startTile.tile_data.name, out num2);
-				LevelManager.instance.getCurrentLevel().runInDirection("down", (int)num2, startTile);
+				float runDistance = 0f;
+				float.TryParse(startTile.tile_data.name, out runDistance);
+				LevelManager.instance.getCurrentLevel().runInDirection("down", (int)runDistance, startTile);
 				return;
 			}
 		}
@@ -997,9 +997,9 @@ public class RepinPathAct4 : RepinPathBase
 			if (startTile != null && startTile.tile_data.message == "wifeTrigger" && !startTile.visited)
 			{
 				startTile.visited = true;
-				WifeTrigger component = UnityEngine.Object.FindObjectOfType<WifeTrigger>().GetComponent<WifeTrigger>();
-				component.startWife();
-				if (component.play_counter == 2)
+				WifeTrigger wifeTrigger = UnityEngine.Object.FindObjectOfType<WifeTrigger>().GetComponent<WifeTrigger>();
+				wifeTrigger.startWife();
+				if (wifeTrigger.play_counter == 2)
 				{
 					this.setIdle(null, null, false);
 					this.pause(6f, true);
@@ -1101,15 +1101,15 @@ public class RepinPathAct4 : RepinPathBase
 		if (startTile.tile_data.message == "secret_thing" && !startTile.visited)
 		{
 			startTile.visited = true;
-			bool flag = false;
+			bool signSet = false;
 			foreach (SecretBush bush in LevelManager.instance.m_secret_bush)
 			{
 				if (bush.gameObject.activeSelf)
 				{
-					flag = bush.setSign(Save.GetString("secret_bush_name", string.Empty), 1, true);
+					signSet = bush.setSign(Save.GetString("secret_bush_name", string.Empty), 1, true);
 				}
 			}
-			if (flag)
+			if (signSet)
 			{
 				this.m_animation.m_animated_sprite.transform.localScale = new Vector3(-this.m_animation.m_animated_sprite.transform.localScale.x, 1f, 1f);
 				this.m_animation.setRepinAnimation("RepinPrayLoop", false);
@@ -1171,8 +1171,8 @@ public class RepinPathAct4 : RepinPathBase
 			if (LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index + 1].owner.tile_data.message.Length > 0)
 			{
 				Tile owner = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index].owner;
-				Tile owner2 = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index + 1].owner;
-				if (owner2.tile_data.message == "scareRight" || owner2.tile_data.message == "scareLeft")
+				Tile nextTile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index + 1].owner;
+				if (nextTile.tile_data.message == "scareRight" || nextTile.tile_data.message == "scareLeft")
 				{
 					tk2dSpriteAnimator wolf = LevelManager.instance.closestWolf(startTile);
 					if (wolf)
@@ -1182,7 +1182,7 @@ public class RepinPathAct4 : RepinPathBase
 						LevelManager.instance.playSound("wolf", null, 0f);
 					}
 				}
-				if (owner2.tile_data.message == "scare")
+				if (nextTile.tile_data.message == "scare")
 				{
 					tk2dSpriteAnimator wolf2 = LevelManager.instance.closestWolf(startTile);
 					if (wolf2)
@@ -1204,8 +1204,8 @@ public class RepinPathAct4 : RepinPathBase
 			this.endTraverse(null);
 			return;
 		}
-		bool flag2 = this.checkEvent(tile, startTile);
-		if (flag2)
+		bool eventTookOver = this.checkEvent(tile, startTile);
+		if (eventTookOver)
 		{
 			Debug.Log("Path index " + LevelManager.instance.getCurrentLevel().m_path_index + " of " + LevelManager.instance.getCurrentLevel().m_current_path.Count);
 			if (LevelManager.instance.walkTo(LevelManager.instance.getCurrentLevel().m_goal_tile, false, null))
@@ -1223,7 +1223,7 @@ public class RepinPathAct4 : RepinPathBase
 				}
 				tile = this.m_force_tile;
 			}
-			bool flag3 = this.m_animation.animateToTile(startTile, ref tile);
+			bool startTween = this.m_animation.animateToTile(startTile, ref tile);
 			LevelManager.instance.getCurrentLevel().setStartTile(tile, true);
 			// A duration rather than a velocity, so doubling it while hurt halves the walking
 			// speed.
@@ -1232,7 +1232,7 @@ public class RepinPathAct4 : RepinPathBase
 			{
 				a_speed *= 2f;
 			}
-			if (flag3)
+			if (startTween)
 			{
 				LevelManager.instance.fadeOutBlock(tile);
 				LevelManager.instance.getCurrentLevel().m_current_layer = tile.tile_data.layer;
@@ -1263,17 +1263,17 @@ public class RepinPathAct4 : RepinPathBase
 	/// </summary>
 	private bool forceDirection(Tile a_current_tile, Tile a_last_tile)
 	{
-		Tile tileAt = LevelManager.instance.getCurrentLevel().getTileAt(a_last_tile.xIndex() + (int)this.force_direction.x, a_last_tile.yIndex() + (int)this.force_direction.y);
-		if (tileAt != null && !tileAt.DISABLED)
+		Tile forcedTile = LevelManager.instance.getCurrentLevel().getTileAt(a_last_tile.xIndex() + (int)this.force_direction.x, a_last_tile.yIndex() + (int)this.force_direction.y);
+		if (forcedTile != null && !forcedTile.DISABLED)
 		{
-			a_current_tile = tileAt;
+			a_current_tile = forcedTile;
 		}
 		else
 		{
-			if (tileAt != null && tileAt.DISABLED && tileAt.tile_data.upper)
+			if (forcedTile != null && forcedTile.DISABLED && forcedTile.tile_data.upper)
 			{
 				Tile tile = null;
-				if (tileAt.tile_data.upper)
+				if (forcedTile.tile_data.upper)
 				{
 					Debug.Log("look for lower tile");
 					// Searches up to 5 tiles diagonally down and right for a tile in another
@@ -1322,18 +1322,18 @@ public class RepinPathAct4 : RepinPathBase
 	/// </summary>
 	private float getSpeedForTile(Tile a_from_tile, Tile a_to_tile)
 	{
-		float num = Vector2.Distance(a_from_tile.tile_data.position, a_to_tile.tile_data.position);
-		if (num > 110f)
+		float distance = Vector2.Distance(a_from_tile.tile_data.position, a_to_tile.tile_data.position);
+		if (distance > 110f)
 		{
 			return 0.7f;
 		}
-		if (num > 70f)
+		if (distance > 70f)
 		{
 			return 0.35f;
 		}
-		if (num > 60f)
+		if (distance > 60f)
 		{
-			return num / 128f;
+			return distance / 128f;
 		}
 		return 0.35f;
 	}

@@ -1307,9 +1307,9 @@ public abstract class RepinPathBase {
             // Uses the previous path node as the last tile, so this throws when the path index is
             // 0.
             setIdle(Repin.inst.onTile, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner, false);
-            float num = 0.0f;
-            float.TryParse(a_string, NumberStyles.Float, CultureInfo.InvariantCulture, out num);
-            Repin.inst.repin_walk.m_repin_path.pause(num);
+            float wait_seconds = 0.0f;
+            float.TryParse(a_string, NumberStyles.Float, CultureInfo.InvariantCulture, out wait_seconds);
+            Repin.inst.repin_walk.m_repin_path.pause(wait_seconds);
             return_after_callback = true;
             Repin.inst.onTile.tile_data.message = string.Empty;
         }else{

@@ -444,8 +444,8 @@ public class SaveManager
 		//Pass the file path and file name to the StreamReader constructor
 		StreamReader sr = File.OpenText(Application.dataPath + "/Pavilion/save_data.xml");
 		// read the entire file to a text string
-		string text = sr.ReadToEnd();
+		string fileContents = sr.ReadToEnd();
 		sr.Close();
-		return text;
+		return fileContents;
 	}	
 }

@@ -197,36 +197,36 @@ public class Tile
 		z_value += tile_data.tile_index.x + (100f - tile_data.tile_index.y);
 		if (tile_data.message.Contains("z_boost"))
 		{
-			int num = -2;
-			string text = string.Empty;
+			int boostIndex = -2;
+			string remainingMessage = string.Empty;
 			// Strips the "z_boost:<n>" pair from the colon-separated message and keeps the rest.
 			// Example: "a:z_boost:5:b" gives z_boost 5 and message "a:b". The value after the key
 			// must parse as a float, or Parse throws.
-			string[] array = tile_data.message.Split(':');
-			for (int i = 0; i < array.Length; i++)
+			string[] messageParts = tile_data.message.Split(':');
+			for (int i = 0; i < messageParts.Length; i++)
 			{
-				if (array[i] == "z_boost")
+				if (messageParts[i] == "z_boost")
 				{
-					num = i;
-					z_boost = float.Parse(array[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+					boostIndex = i;
+					z_boost = float.Parse(messageParts[i + 1], System.Globalization.CultureInfo.InvariantCulture);
 				}
-				else if (i != num + 1)
+				else if (i != boostIndex + 1)
 				{
-					if (text == string.Empty)
+					if (remainingMessage == string.Empty)
 					{
-						text = array[i];
+						remainingMessage = messageParts[i];
 					}
 					else
 					{
-						text = text + ":" + array[i];
+						remainingMessage = remainingMessage + ":" + messageParts[i];
 					}
 				}
 			}
 			// A message holding only the pair ("z_boost:5", two parts) becomes empty. A longer
 			// message that leaves nothing after removal keeps its original text.
-			if (text != string.Empty || array.Length == 2)
+			if (remainingMessage != string.Empty || messageParts.Length == 2)
 			{
-				tile_data.message = text;
+				tile_data.message = remainingMessage;
 			}
 		}
 		z_value += z_boost;
@@ -310,25 +310,25 @@ public class Tile
 				{
 					// Raises the object sprite by a quarter of its own height above the tile
 					// position.
-					float num2 = object_sprite.GetBounds().size.y;
-					num2 *= 0.25f;
-					object_sprite.transform.position = new Vector3(object_sprite.transform.position.x, object_sprite.transform.position.y + num2, z_value);
+					float heightOffset = object_sprite.GetBounds().size.y;
+					heightOffset *= 0.25f;
+					object_sprite.transform.position = new Vector3(object_sprite.transform.position.x, object_sprite.transform.position.y + heightOffset, z_value);
 				}
 				if (tile_data.block && tile_data.objectGraphicsOverride.Length > 0)
 				{
 					// Every message part except "blockPoint" is written to upper_layer, so the
 					// last such part wins. This needs object_sprite to carry a Block component.
-					string[] array2 = tile_data.message.Split(':');
-					string[] array3 = array2;
-					foreach (string text2 in array3)
+					string[] messageParts = tile_data.message.Split(':');
+					string[] parts = messageParts;
+					foreach (string part in parts)
 					{
-						if (text2 == "blockPoint")
+						if (part == "blockPoint")
 						{
-							tile_data.message = text2;
+							tile_data.message = part;
 						}
 						else
 						{
-							object_sprite.GetComponent<Block>().upper_layer = text2;
+							object_sprite.GetComponent<Block>().upper_layer = part;
 						}
 					}
 					if (tile_data.message.Contains("disable") || !LevelManager.instance.ability_manager.hasAbility("block"))
@@ -721,10 +721,10 @@ public class Tile
 		m_reset_timer_on = false;
 		// unlockDoor may list several switch names separated by ":". Each one starts its own timed
 		// switch.
-		string[] array = tile_data.unlockDoor.Split(':');
-		for (int i = 0; i < array.Length; i++)
+		string[] switchNames = tile_data.unlockDoor.Split(':');
+		for (int i = 0; i < switchNames.Length; i++)
 		{
-			LevelManager.instance.startTimedSwitch(this, true, LevelManager.instance.closestTimedSwitchFloor(tile_data.position, array[i]).isInner());
+			LevelManager.instance.startTimedSwitch(this, true, LevelManager.instance.closestTimedSwitchFloor(tile_data.position, switchNames[i]).isInner());
 		}
 	}
 

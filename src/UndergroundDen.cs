@@ -184,23 +184,23 @@ public class UndergroundDen : MonoBehaviour
 		LevelManager.instance.osfManager().blurOut();
 		LevelManager.instance.playSound("elevator_metal_swoop");
 		LevelManager.instance.lightningFlash();
-		// num is the base timing: the collapse starts at 4 s (num - 1), the woman fades at 8 s
-		// (num + 3), and the tilt lasts 5 s.
-		float num = 5f;
-		pavilion_base.transform.DOMove(new Vector3(pavilion_base.transform.position.x, pavilion_broken_to.transform.position.y, pavilion_base.transform.position.z), 5f).SetEase(Ease.InSine).SetDelay(num - 1f);
+		// base_time is the base timing: the collapse starts at 4 s (base_time - 1), the woman fades at 8 s
+		// (base_time + 3), and the tilt lasts 5 s.
+		float base_time = 5f;
+		pavilion_base.transform.DOMove(new Vector3(pavilion_base.transform.position.x, pavilion_broken_to.transform.position.y, pavilion_base.transform.position.z), 5f).SetEase(Ease.InSine).SetDelay(base_time - 1f);
 		DOTween.To(() => woman.Sprite.color, delegate(Color x)
 		{
 			woman.Sprite.color = x;
-		}, LevelManager.spriteColor(woman.Sprite, true), 1f).SetEase(Ease.Linear).SetDelay(num + 3f);
+		}, LevelManager.spriteColor(woman.Sprite, true), 1f).SetEase(Ease.Linear).SetDelay(base_time + 3f);
 		DOTween.To(() => sun_wheel.color, delegate(Color x)
 		{
 			sun_wheel.color = x;
-		}, LevelManager.spriteColor(sun_wheel, false), 1f).SetEase(Ease.Linear).SetDelay(num - 1f);
+		}, LevelManager.spriteColor(sun_wheel, false), 1f).SetEase(Ease.Linear).SetDelay(base_time - 1f);
 		// Each piece fades in over 1 s, then fades out over 5 s from 4 s while sinking to
 		// pavilion_broken_to's height.
-		for (int num2 = 0; num2 < broken_pavilion.Count; num2++)
+		for (int piece_index = 0; piece_index < broken_pavilion.Count; piece_index++)
 		{
-			tk2dSprite sprt = broken_pavilion[num2];
+			tk2dSprite sprt = broken_pavilion[piece_index];
 			DOTween.To(() => sprt.color, delegate(Color x)
 			{
 				sprt.color = x;
@@ -208,12 +208,12 @@ public class UndergroundDen : MonoBehaviour
 			DOTween.To(() => sprt.color, delegate(Color x)
 			{
 				sprt.color = x;
-			}, LevelManager.spriteColor(sprt, true), 5f).SetEase(Ease.Linear).SetDelay(num - 1f);
+			}, LevelManager.spriteColor(sprt, true), 5f).SetEase(Ease.Linear).SetDelay(base_time - 1f);
 			// Only the first piece carries the sounds and the follow-up chain, so they fire once
 			// instead of once per piece.
-			if (num2 == 0)
+			if (piece_index == 0)
 			{
-				sprt.transform.DOMove(new Vector3(sprt.transform.position.x, pavilion_broken_to.transform.position.y, sprt.transform.position.z), 5f).SetEase(Ease.InSine).SetDelay(num - 1f).OnStart(delegate
+				sprt.transform.DOMove(new Vector3(sprt.transform.position.x, pavilion_broken_to.transform.position.y, sprt.transform.position.z), 5f).SetEase(Ease.InSine).SetDelay(base_time - 1f).OnStart(delegate
 				{
 					LevelManager.instance.stopAllOfSound("pavilion_apart");
 					LevelManager.instance.playSound("locket_open");
@@ -222,13 +222,13 @@ public class UndergroundDen : MonoBehaviour
 			}
 			else
 			{
-				sprt.transform.DOMove(new Vector3(sprt.transform.position.x, pavilion_broken_to.transform.position.y, sprt.transform.position.z), 5f).SetEase(Ease.InSine).SetDelay(num - 1f);
+				sprt.transform.DOMove(new Vector3(sprt.transform.position.x, pavilion_broken_to.transform.position.y, sprt.transform.position.z), 5f).SetEase(Ease.InSine).SetDelay(base_time - 1f);
 			}
-			if (num2 == 0)
+			if (piece_index == 0)
 			{
 				// Random.Range(0, 101) gives 0 to 100, so above 50 means 50 of 101 cases tilt +7
 				// degrees, the rest -7.
-				sprt.transform.DORotate(new Vector3(0f, 0f, (Random.Range(0, 101) > 50) ? 7f : (-7f)), num).SetRelative().SetEase(Ease.Linear)
+				sprt.transform.DORotate(new Vector3(0f, 0f, (Random.Range(0, 101) > 50) ? 7f : (-7f)), base_time).SetRelative().SetEase(Ease.Linear)
 					.OnComplete(delegate
 					{
 						// Another zero relative move, used as a 4 s wait before the black drop
@@ -263,7 +263,7 @@ public class UndergroundDen : MonoBehaviour
 					});
 				continue;
 			}
-			sprt.transform.DORotate(new Vector3(0f, 0f, (Random.Range(0, 101) > 50) ? 7f : (-7f)), num).SetRelative().SetEase(Ease.Linear);
+			sprt.transform.DORotate(new Vector3(0f, 0f, (Random.Range(0, 101) > 50) ? 7f : (-7f)), base_time).SetRelative().SetEase(Ease.Linear);
 		}
 	}
 
