@@ -100,8 +100,7 @@ public class MotionBlurHandler : MonoBehaviour
                 }
                 _copyList.Add(tk2dSprite.gameObject);
                 _currentCopies++;
-                bool inFront = front;
-                if (inFront)
+                if (front)
                 {
                     // Copies stack in front or behind by one sorting step each.
                     _currentLayer++;

@@ -522,7 +522,6 @@ public class RepinPathAct3 : RepinPathBase
 			lastTile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner;
 		}
 		Tile currentTile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index].owner;
-		Tile lastTraverseTile = lastTile;
 		resetTraverseData();
 		if (currentTile.tile_data.goal && currentTile.tile_data.unlockDoor.Length == 0)
 		{
@@ -599,7 +598,7 @@ public class RepinPathAct3 : RepinPathBase
 				Debug.Log("Set inactive state");
 				if (!currentTile.tile_data.ladder && !m_animation.isClimbing())
 				{
-					setIdle(currentTile, lastTraverseTile);
+					setIdle(currentTile, lastTile);
 				}
 				else
 				{

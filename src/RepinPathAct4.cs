@@ -528,7 +528,6 @@ public class RepinPathAct4 : RepinPathBase
 			a_last_tile = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner;
 		}
 		Tile owner = LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index].owner;
-		Tile lastTile = a_last_tile;
 		this.resetTraverseData();
 		if (owner.tile_data.goal && owner.tile_data.unlockDoor.Length == 0)
 		{
@@ -600,7 +599,7 @@ public class RepinPathAct4 : RepinPathBase
 						Debug.Log("Set inactive state");
 						if (!owner.tile_data.ladder && !this.m_animation.isClimbing())
 						{
-							this.setIdle(owner, lastTile, false);
+							this.setIdle(owner, a_last_tile, false);
 						}
 						else
 						{

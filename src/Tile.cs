@@ -319,8 +319,7 @@ public class Tile
 					// Every message part except "blockPoint" is written to upper_layer, so the
 					// last such part wins. This needs object_sprite to carry a Block component.
 					string[] messageParts = tile_data.message.Split(':');
-					string[] parts = messageParts;
-					foreach (string part in parts)
+					foreach (string part in messageParts)
 					{
 						if (part == "blockPoint")
 						{
