@@ -2568,11 +2568,11 @@ public class LevelManager : MonoBehaviour
         string level_name = Application.loadedLevelName;
 		TileDataContainer new_container = null;
 		
-        string data22 = current_level.text;
+        string level_text = current_level.text;
         // An empty level text leaves the container null.
-        if(data22.ToString() != string.Empty)
+        if(level_text != string.Empty)
         {
-            new_container = (TileDataContainer)DeserializeObject(data22);
+            new_container = (TileDataContainer)DeserializeObject(level_text);
             Debug.Log("Loaded " + new_container.name);
         }
 

@@ -277,8 +277,8 @@ public class RepinPathAct4 : RepinPathBase
 
 	public override bool handleOnInvestigate()
 	{
-		List<Tile> list = LevelManager.instance.getCurrentLevel().setBridgeTilesDisabled(false, new Vector2(this.m_animation.m_animated_sprite.transform.position.x, this.m_animation.m_animated_sprite.transform.position.y));
-		if (list == null)
+		List<Tile> bridgeTiles = LevelManager.instance.getCurrentLevel().setBridgeTilesDisabled(false, new Vector2(this.m_animation.m_animated_sprite.transform.position.x, this.m_animation.m_animated_sprite.transform.position.y));
+		if (bridgeTiles == null)
 		{
 			return false;
 		}
@@ -654,7 +654,7 @@ public class RepinPathAct4 : RepinPathBase
 					Repin.inst.at_gate = true;
 					Debug.Log("Open Gate");
 					GameObject[] fences = GameObject.FindGameObjectsWithTag("fence");
-					GameObject gameObject = null;
+					GameObject closestFence = null;
 					a_tile.visited = true;
 					float closestDistance = 0f;
 					for (int i = 0; i < fences.Length; i++)
@@ -664,15 +664,15 @@ public class RepinPathAct4 : RepinPathBase
 						float distance = Mathf.Sqrt(deltaX * deltaX + deltaY * deltaY);
 						// The null test seeds the minimum with the first fence, since closestDistance starts
 						// at 0 and no distance would be below it.
-						if (distance < closestDistance || gameObject == null)
+						if (distance < closestDistance || closestFence == null)
 						{
 							closestDistance = distance;
-							gameObject = fences[i];
+							closestFence = fences[i];
 						}
 					}
-					if (gameObject != null)
+					if (closestFence != null)
 					{
-						gameObject.GetComponent<Fence>().play();
+						closestFence.GetComponent<Fence>().play();
 					}
 					return true;
 				}
@@ -1183,11 +1183,11 @@ public class RepinPathAct4 : RepinPathBase
 				}
 				if (nextTile.tile_data.message == "scare")
 				{
-					tk2dSpriteAnimator wolf2 = LevelManager.instance.closestWolf(startTile);
-					if (wolf2)
+					tk2dSpriteAnimator wolf = LevelManager.instance.closestWolf(startTile);
+					if (wolf)
 					{
-						Repin.inst.m_wolf = wolf2;
-						wolf2.Play("Wolf");
+						Repin.inst.m_wolf = wolf;
+						wolf.Play("Wolf");
 						LevelManager.instance.playSound("wolf", null, 0f);
 					}
 				}
