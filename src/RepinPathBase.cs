@@ -1304,9 +1304,8 @@ public abstract class RepinPathBase {
         // won't parse waits 0. A clip name plays that animation instead.
         if(m_animation.m_animated_sprite.GetClipByName(a_string) == null)
         {
-            // Uses the previous path node as the last tile, so this throws when the path index is
-            // 0.
-            setIdle(Repin.inst.onTile, LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner, false);
+            // Uses the previous path node as the last tile, or none when the path index is 0.
+            setIdle(Repin.inst.onTile, LevelManager.instance.getCurrentLevel().m_path_index > 0 ? LevelManager.instance.getCurrentLevel().m_current_path[LevelManager.instance.getCurrentLevel().m_path_index - 1].owner : null, false);
             float wait_seconds = 0.0f;
             float.TryParse(a_string, NumberStyles.Float, CultureInfo.InvariantCulture, out wait_seconds);
             Repin.inst.repin_walk.m_repin_path.pause(wait_seconds);
