@@ -105,7 +105,7 @@ public class WifeTrigger : MonoBehaviour {
         // drop-key branches.
         current_waypoint++;
 
-        if (current_waypoint == waypoints.Count) return;
+        if (current_waypoint >= waypoints.Count) return;
             wife.transform.DOMove(waypoints[current_waypoint].transform.position, waypoint_time[current_waypoint], false).OnComplete(nextWaypoint).SetEase(Ease.Linear);
 
         // Fades her out over 2 seconds, starting 2 seconds into the run to the last waypoint.
