@@ -65,5 +65,11 @@ public class FeatherOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
+		if (gameObject != null)
+		{
+			UnityEngine.Object.Destroy(gameObject);
+			gameObject = null;
+		}
+		isPlaying = false;
 	}
 }

@@ -64,5 +64,11 @@ public class FenceOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
+		if (gameObject != null)
+		{
+			UnityEngine.Object.Destroy(gameObject);
+			gameObject = null;
+		}
+		isPlaying = false;
 	}
 }

@@ -78,5 +78,11 @@ public class FlowerOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
+		if (gameObject != null)
+		{
+			UnityEngine.Object.Destroy(gameObject);
+			gameObject = null;
+		}
+		isPlaying = false;
 	}
 }

@@ -136,5 +136,16 @@ public class LetterCombiOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
+		if (gameObject1 != null)
+		{
+			UnityEngine.Object.Destroy(gameObject1);
+			gameObject1 = null;
+		}
+		if (gameObject2 != null)
+		{
+			UnityEngine.Object.Destroy(gameObject2);
+			gameObject2 = null;
+		}
+		isPlaying = false;
 	}
 }

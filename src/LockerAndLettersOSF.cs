@@ -70,6 +70,12 @@ public class LockerOSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
+        if (gameObject != null)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+        isPlaying = false;
     }
 }
 
@@ -170,6 +176,12 @@ public class LetterLeftOSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
+        if (gameObject != null)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+        isPlaying = false;
     }
 }
 
@@ -261,5 +273,11 @@ public class LetterRightOSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
+        if (gameObject != null)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+        isPlaying = false;
     }
 }

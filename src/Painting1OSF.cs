@@ -86,5 +86,11 @@ public class Painting1OSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
+        if (gameObject != null)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+        isPlaying = false;
     }
 }

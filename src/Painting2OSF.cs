@@ -73,5 +73,11 @@ public class Painting2OSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
+        if (gameObject != null)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+        isPlaying = false;
     }
 }

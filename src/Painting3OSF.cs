@@ -71,5 +71,11 @@ public class Painting3OSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
+        if (gameObject != null)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+        isPlaying = false;
     }
 }

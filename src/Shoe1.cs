@@ -105,5 +105,11 @@ public class Shoe1 : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
+        if (gameObject != null)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+        isPlaying = false;
     }
 }

@@ -74,5 +74,6 @@ public class TestOSF : OnScreenFeedback
             UnityEngine.Object.Destroy(gameObject);
             gameObject = null;
         }
+        isPlaying = false;
     }
 }

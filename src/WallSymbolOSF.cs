@@ -54,5 +54,11 @@ public class WallSymbolOSF : OnScreenFeedback {
 
 	public override void destroy(){
 		base.destroy ();
+		if (gameObject != null)
+		{
+			UnityEngine.Object.Destroy(gameObject);
+			gameObject = null;
+		}
+		isPlaying = false;
 	}
 }

@@ -55,5 +55,11 @@ public class WolfOSF : OnScreenFeedback {
 
 	public override void destroy(){
 		base.destroy ();
+		if (gameObject != null)
+		{
+			UnityEngine.Object.Destroy(gameObject);
+			gameObject = null;
+		}
+		isPlaying = false;
 	}
 }
