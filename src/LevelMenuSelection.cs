@@ -11,11 +11,14 @@ public class LevelMenuSelection : MonoBehaviour {
 
 	
 	/// <summary>
-	/// Shared across all instances and never cleared here, so entries from earlier scenes stay in
-	/// the list.
+	/// Shared across all instances; an entry leaves the list when it is destroyed.
 	/// </summary>
 	public static System.Collections.Generic.List<LevelMenuSelection>level_menu_selections = new System.Collections.Generic.List<LevelMenuSelection>();
 	
+	void OnDestroy () {
+		level_menu_selections.Remove(this);
+	}
+
 	// Use this for initialization
 	void Start () {
 		level_menu_selections.Add(this);
