@@ -65,11 +65,7 @@ public class FeatherOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
-		if (gameObject != null)
-		{
-			UnityEngine.Object.Destroy(gameObject);
-			gameObject = null;
-		}
+		destroyGameObject(ref gameObject);
 		isPlaying = false;
 	}
 }

@@ -64,11 +64,7 @@ public class FenceOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
-		if (gameObject != null)
-		{
-			UnityEngine.Object.Destroy(gameObject);
-			gameObject = null;
-		}
+		destroyGameObject(ref gameObject);
 		isPlaying = false;
 	}
 }

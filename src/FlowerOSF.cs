@@ -78,11 +78,7 @@ public class FlowerOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
-		if (gameObject != null)
-		{
-			UnityEngine.Object.Destroy(gameObject);
-			gameObject = null;
-		}
+		destroyGameObject(ref gameObject);
 		isPlaying = false;
 	}
 }

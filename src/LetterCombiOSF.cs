@@ -136,16 +136,8 @@ public class LetterCombiOSF : OnScreenFeedback
 	public override void destroy()
 	{
 		base.destroy();
-		if (gameObject1 != null)
-		{
-			UnityEngine.Object.Destroy(gameObject1);
-			gameObject1 = null;
-		}
-		if (gameObject2 != null)
-		{
-			UnityEngine.Object.Destroy(gameObject2);
-			gameObject2 = null;
-		}
+		destroyGameObject(ref gameObject1);
+		destroyGameObject(ref gameObject2);
 		isPlaying = false;
 	}
 }

@@ -70,11 +70,7 @@ public class LockerOSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
-        if (gameObject != null)
-        {
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
+        destroyGameObject(ref gameObject);
         isPlaying = false;
     }
 }
@@ -176,11 +172,7 @@ public class LetterLeftOSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
-        if (gameObject != null)
-        {
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
+        destroyGameObject(ref gameObject);
         isPlaying = false;
     }
 }
@@ -273,11 +265,7 @@ public class LetterRightOSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
-        if (gameObject != null)
-        {
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
+        destroyGameObject(ref gameObject);
         isPlaying = false;
     }
 }

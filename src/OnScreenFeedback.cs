@@ -129,6 +129,18 @@ public class OnScreenFeedback
         return go;
     }
 
+    /// <summary>
+    /// Destroys an object that init made and clears the reference; a null one is skipped.
+    /// </summary>
+    public void destroyGameObject(ref UnityEngine.GameObject a_object)
+    {
+        if (a_object != null)
+        {
+            UnityEngine.Object.Destroy(a_object);
+            a_object = null;
+        }
+    }
+
     public bool hasActiveHighlight()
     {
         foreach (OSFHighlight highlight in highlights)

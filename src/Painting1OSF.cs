@@ -86,11 +86,7 @@ public class Painting1OSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
-        if (gameObject != null)
-        {
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
+        destroyGameObject(ref gameObject);
         isPlaying = false;
     }
 }

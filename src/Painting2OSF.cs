@@ -73,11 +73,7 @@ public class Painting2OSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
-        if (gameObject != null)
-        {
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
+        destroyGameObject(ref gameObject);
         isPlaying = false;
     }
 }

@@ -71,11 +71,7 @@ public class Painting3OSF : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
-        if (gameObject != null)
-        {
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
+        destroyGameObject(ref gameObject);
         isPlaying = false;
     }
 }

@@ -105,11 +105,7 @@ public class Shoe1 : OnScreenFeedback
     public override void destroy()
     {
         base.destroy();
-        if (gameObject != null)
-        {
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
+        destroyGameObject(ref gameObject);
         isPlaying = false;
     }
 }

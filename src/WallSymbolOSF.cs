@@ -54,11 +54,7 @@ public class WallSymbolOSF : OnScreenFeedback {
 
 	public override void destroy(){
 		base.destroy ();
-		if (gameObject != null)
-		{
-			UnityEngine.Object.Destroy(gameObject);
-			gameObject = null;
-		}
+		destroyGameObject(ref gameObject);
 		isPlaying = false;
 	}
 }

@@ -55,11 +55,7 @@ public class WolfOSF : OnScreenFeedback {
 
 	public override void destroy(){
 		base.destroy ();
-		if (gameObject != null)
-		{
-			UnityEngine.Object.Destroy(gameObject);
-			gameObject = null;
-		}
+		destroyGameObject(ref gameObject);
 		isPlaying = false;
 	}
 }

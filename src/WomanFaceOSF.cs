@@ -83,16 +83,8 @@ public class WomanFaceOSF : OnScreenFeedback {
 
 	public override void destroy(){
 		base.destroy ();
-		if (gameObject != null)
-		{
-			UnityEngine.Object.Destroy(gameObject);
-			gameObject = null;
-		}
-		if (woman_gameObject != null)
-		{
-			UnityEngine.Object.Destroy(woman_gameObject);
-			woman_gameObject = null;
-		}
+		destroyGameObject(ref gameObject);
+		destroyGameObject(ref woman_gameObject);
 		isPlaying = false;
 	}
 }
