@@ -467,13 +467,6 @@ public class LevelManager : MonoBehaviour
                 UnityEngine.Object.Instantiate(Resources.Load("InControl"));
             }
         } else {
-            // The furthest level is only overwritten when nothing is saved yet or the current
-            // scene is not behind the saved one in m_level_info order. m_level_info is still empty
-            // at this point, so levelIsFurther returns true unless the saved name is empty.
-            if (Save.GetString("save", string.Empty) == string.Empty || levelIsFurther(Application.loadedLevelName))
-            {
-                Save.SetString("save",Application.loadedLevelName);
-            }
             hasEyetracker = Convert.ToBoolean(Save.GetInt("eyeTracker", 0));
         }
 
@@ -731,6 +724,13 @@ public class LevelManager : MonoBehaviour
             m_level_info.Add(new LevelInfo("a1_mansion_entrance", "startRight", "a1_mansion_right", "start", "goal"));
             m_level_info.Add(new LevelInfo("a1_mansion_right", "start", "a1_mansion_entrance", "start", string.Empty));
             m_level_info.Add(new LevelInfo("a1_mansion_left", "start", "a1_mansion_entrance", "start", string.Empty));
+        }
+
+        // Entered through the menu, the furthest level is only overwritten when nothing is saved
+        // yet or the current scene is not behind the saved one in m_level_info order.
+        if (menuScript.startedThroughMenu && (Save.GetString("save", string.Empty) == string.Empty || levelIsFurther(Application.loadedLevelName)))
+        {
+            Save.SetString("save",Application.loadedLevelName);
         }
     }
 
@@ -1512,8 +1512,15 @@ public class LevelManager : MonoBehaviour
         float go_distance = -1.0f;
 
         // Entries whose object has been destroyed compare equal to null and are pruned before
-        // distances are taken.
-        m_interact_list.RemoveAll(item => item.Key == null);
+        // distances are taken, from both lists so that their indices keep naming the same object.
+        for (int i = m_interact_list.Count - 1; i >= 0; --i)
+        {
+            if (m_interact_list[i].Key == null)
+            {
+                m_interact_list.RemoveAt(i);
+                m_interact_highlight_list.RemoveAt(i);
+            }
+        }
 
         for (int i = 0; i < m_interact_list.Count; ++i)
         {
@@ -2811,7 +2818,7 @@ public class LevelManager : MonoBehaviour
         // fades up to a_alpha.
         if (!a_reverse)
         {
-            if(instance.amplify_color.LutBlendTexture != null && Application.loadedLevelName == "a1_ritual")
+            if(instance.amplify_color != null && instance.amplify_color.LutBlendTexture != null && Application.loadedLevelName == "a1_ritual")
             {
                 instance.amplify_color.BlendAmount = 1.0f;
                 // Only in a1_ritual with a blend LUT: the grade jumps to the blend texture and
