@@ -86,7 +86,7 @@ public class FuseBox : MonoBehaviour
     public void explode()
     {
         // Colour grade jumps to half blend and fades back over one second as a flash.
-        if (LevelManager.instance.amplify_color.LutBlendTexture != null)
+        if (LevelManager.instance.amplify_color != null && LevelManager.instance.amplify_color.LutBlendTexture != null)
         {
             LevelManager.instance.amplify_color.BlendAmount = 0.5f;
             DOTween.To(() => LevelManager.instance.amplify_color.BlendAmount, x => LevelManager.instance.amplify_color.BlendAmount = x, 0.0f, 1.0f).SetEase(Ease.Linear);

@@ -46,7 +46,7 @@ public class HealingShrine : MonoBehaviour
     public void healed()
     {
        
-        if (LevelManager.instance.amplify_color.LutBlendTexture != null)
+        if (LevelManager.instance.amplify_color != null && LevelManager.instance.amplify_color.LutBlendTexture != null)
         {
             DOTween.To(() => LevelManager.instance.amplify_color.BlendAmount,
                            x => LevelManager.instance.amplify_color.BlendAmount = x,
@@ -192,7 +192,7 @@ public class HealingShrine : MonoBehaviour
             if ((highlight.GetComponent<HighlightInterface>().isHighlighted) && healTween == null && shrine_tile.hasRepin && Repin.inst.isHurt)
             {
                
-                if (LevelManager.instance.amplify_color.LutBlendTexture != null)
+                if (LevelManager.instance.amplify_color != null && LevelManager.instance.amplify_color.LutBlendTexture != null)
                 {
                     // Blends the colour grading in over 3 seconds; healed blends it back out over
                     // 1 second.
