@@ -417,11 +417,11 @@ public class SaveManager
 	
 	private void saveFile( string a_data ) {
 		
-		// The XML lives under Application.dataPath, not persistentDataPath like the encrypted
-		// save.
-		Debug.Log(Application.dataPath + "/Pavilion/save_data.xml");
+		// The XML lives under persistentDataPath beside the encrypted save: a built player's
+		// Application.dataPath can be read-only.
+		Debug.Log(Application.persistentDataPath + "/save_data.xml");
 		
-		var sr = new FileInfo(Application.dataPath + "/Pavilion/save_data.xml");
+		var sr = new FileInfo(Application.persistentDataPath + "/save_data.xml");
 		
 		StreamWriter writer;
 		
@@ -442,7 +442,7 @@ public class SaveManager
 	
 	private string loadFile( ) {
 		//Pass the file path and file name to the StreamReader constructor
-		StreamReader sr = File.OpenText(Application.dataPath + "/Pavilion/save_data.xml");
+		StreamReader sr = File.OpenText(Application.persistentDataPath + "/save_data.xml");
 		// read the entire file to a text string
 		string fileContents = sr.ReadToEnd();
 		sr.Close();
