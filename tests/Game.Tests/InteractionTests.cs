@@ -107,6 +107,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThingsLeftAfterOneIsDestroyedStillHighlight()
+		{
+			var p = new Play("a1_bell_room_first").Do("frames 120");
+			var lampLight = LevelManager.instance.m_interact_highlight_list[1].Key.GetComponent<HighlightInterface>();
+			Object.Destroy(Go("Bell1"));	// registered before lamp A
+			p.Do(CursorRight2);
+			Assert.True(lampLight.isHighlighted);
+		}
+
+		[Fact]
 		public void BellSwitchOnCallsRepin_OffAgainHeGoesHisWay()
 		{
 			var p = new Play("a1_heal_shrine").Do("frames 20", "stick 0 -1", "frames 19", "stick 0 0", "frames 2", "tap Return", "frames 20");

@@ -83,10 +83,12 @@ namespace Game.Tests
 		{
 			var p = LevelMenu("a1_church");
 			menuScript.startedThroughMenu = false;
+			Save.SetString("save", "a1_church");	// the furthest level this session entered
 			p.Do("tap RightArrow", "frames 70", "tap Return", "frames 10", "tap Escape", "frames 70");
 			Assert.Equal("start", Save.GetString("door"));
 			Assert.True(menuScript.startedThroughMenu);
 			Assert.Equal("a1_water_entrance", Application.loadedLevelName);
+			Assert.Equal("a1_church", Save.GetString("save"));	// an earlier level leaves it
 			Assert.False(p.Logged("Loaded scene: main_menu"));	// Escape during the fade did nothing
 		}
 

@@ -13,7 +13,7 @@ namespace Game.Tests
 	/// and abilities.</summary>
 	public sealed class LevelTests : GameTest
 	{
-		static string SaveXml { get { return Path.Combine(Application.dataPath, "Pavilion", "save_data.xml"); } }
+		static string SaveXml { get { return Path.Combine(Application.persistentDataPath, "save_data.xml"); } }
 		static Level Level { get { return LevelManager.instance.getCurrentLevel(); } }
 		static Tile At(int x, int y) { return Level.tileFromIndex(x, y, "layer0"); }
 
@@ -273,7 +273,7 @@ namespace Game.Tests
 
 				// Loaded when asked: the abilities come from the save and Repin starts on the saved tile.
 				Save.SetInt("shouldLoad", 1);
-				p = new Play("a1_water_entrance").Do("frames 1");
+				p = new Play("a1_water_entrance", p.DataPath).Do("frames 1");
 				Assert.True(SaveManager.INST.loaded);
 				Assert.True(LevelManager.instance.ability_manager.hasAbility("light_block"));
 				Assert.Equal(tile, Level.m_start_tile.index);

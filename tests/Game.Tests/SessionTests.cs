@@ -78,6 +78,13 @@ namespace Game.Tests
 			p.Do("seconds 1.6");
 			Assert.Equal(2, p.Log.Count(l => l == "Sound: play thunder"));
 			Assert.True(p.Logged("Starting fog"));
+
+			// A level without colour correction flashes too.
+			Engine.AddScene("room_without_grading", () => { Engine.Scenes[Room](); UnityEngine.Object.FindObjectOfType<LevelManager>().color_correction = null; });
+			p = new Play("room_without_grading");
+			Until(p, "Sound: play thunder");
+			Assert.InRange(Alpha("LightningFlash"), 0.4f, 0.5f);
+			Assert.True(NoException(p));
 		}
 
 		// ---- recording and playback ----
